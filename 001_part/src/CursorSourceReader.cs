@@ -1,0 +1,59 @@
+using System;
+using System.Runtime.InteropServices;
+
+/// <summary>
+/// A reader pointed at another ILogReader. m_source keeps the managed source, so source() returns
+/// the same instance and that source stays reachable while this reader is.
+/// </summary>
+public class CursorSourceReader : ILogReader {
+  private ILogReader m_source;
+  private HandleRef swigCPtr;
+
+  public void set_source(ILogReader source) {
+    // m_source is assigned before the native call, so if that call throws, it already holds the
+    // new source.
+    m_source = source;
+    internal_set_source(source);
+  }
+
+  public ILogReader source() {
+    return m_source;
+  }
+
+  internal CursorSourceReader(IntPtr cPtr, bool cMemoryOwn)
+    : base(i3trace_dotnet_reader_interopPINVOKE.CursorSourceReader_SWIGUpcast(cPtr), cMemoryOwn) {
+    swigCPtr = new HandleRef(this, cPtr);
+  }
+
+  internal static HandleRef getCPtr(CursorSourceReader obj) {
+    return (obj == null) ? new HandleRef(null, IntPtr.Zero) : obj.swigCPtr;
+  }
+
+  ~CursorSourceReader() {
+    Dispose();
+  }
+
+  public override void Dispose() {
+    lock(this) {
+      if(swigCPtr.Handle != IntPtr.Zero) {
+        if(swigCMemOwn) {
+          swigCMemOwn = false;
+          i3trace_dotnet_reader_interopPINVOKE.delete_CursorSourceReader(swigCPtr);
+        }
+        swigCPtr = new HandleRef(null, IntPtr.Zero);
+      }
+      GC.SuppressFinalize(this);
+      base.Dispose();
+    }
+  }
+
+  public CursorSourceReader()
+    : this(i3trace_dotnet_reader_interopPINVOKE.new_CursorSourceReader(), true) {
+    if(i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+  }
+
+  internal void internal_set_source(ILogReader newSource) {
+    i3trace_dotnet_reader_interopPINVOKE.CursorSourceReader_internal_set_source(swigCPtr, ILogReader.getCPtr(newSource));
+    if(i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+  }
+}
