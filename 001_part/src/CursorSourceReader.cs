@@ -21,7 +21,7 @@ public class CursorSourceReader : ILogReader {
   }
 
   internal CursorSourceReader(IntPtr cPtr, bool cMemoryOwn)
-    : base(i3trace_dotnet_reader_interopPINVOKE.CursorSourceReader_SWIGUpcast(cPtr), cMemoryOwn) {
+    : base(norsavio_interopPINVOKE.CursorSourceReader_SWIGUpcast(cPtr), cMemoryOwn) {
     swigCPtr = new HandleRef(this, cPtr);
   }
 
@@ -38,7 +38,7 @@ public class CursorSourceReader : ILogReader {
       if(swigCPtr.Handle != IntPtr.Zero) {
         if(swigCMemOwn) {
           swigCMemOwn = false;
-          i3trace_dotnet_reader_interopPINVOKE.delete_CursorSourceReader(swigCPtr);
+          norsavio_interopPINVOKE.delete_CursorSourceReader(swigCPtr);
         }
         swigCPtr = new HandleRef(null, IntPtr.Zero);
       }
@@ -48,12 +48,12 @@ public class CursorSourceReader : ILogReader {
   }
 
   public CursorSourceReader()
-    : this(i3trace_dotnet_reader_interopPINVOKE.new_CursorSourceReader(), true) {
-    if(i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    : this(norsavio_interopPINVOKE.new_CursorSourceReader(), true) {
+    if(norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   internal void internal_set_source(ILogReader newSource) {
-    i3trace_dotnet_reader_interopPINVOKE.CursorSourceReader_internal_set_source(swigCPtr, ILogReader.getCPtr(newSource));
-    if(i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    norsavio_interopPINVOKE.CursorSourceReader_internal_set_source(swigCPtr, ILogReader.getCPtr(newSource));
+    if(norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 }

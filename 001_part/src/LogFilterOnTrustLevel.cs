@@ -8,7 +8,7 @@ public class LogFilterOnTrustLevel : ILogFilter {
   /// The base receives the pointer converted by the upcast call, which may differ from cPtr; this
   /// class keeps the unconverted one for its own native calls.
   /// </summary>
-  internal LogFilterOnTrustLevel(IntPtr cPtr, bool cMemoryOwn) : base(i3trace_dotnet_reader_interopPINVOKE.LogFilterOnTrustLevel_SWIGUpcast(cPtr), cMemoryOwn) {
+  internal LogFilterOnTrustLevel(IntPtr cPtr, bool cMemoryOwn) : base(norsavio_interopPINVOKE.LogFilterOnTrustLevel_SWIGUpcast(cPtr), cMemoryOwn) {
     swigCPtr = new HandleRef(this, cPtr);
   }
 
@@ -27,7 +27,7 @@ public class LogFilterOnTrustLevel : ILogFilter {
           // Ownership is cleared before the delete because base.Dispose shares this flag, and it
           // would otherwise delete the same native object a second time.
           swigCMemOwn = false;
-          i3trace_dotnet_reader_interopPINVOKE.delete_LogFilterOnTrustLevel(swigCPtr);
+          norsavio_interopPINVOKE.delete_LogFilterOnTrustLevel(swigCPtr);
         }
         swigCPtr = new HandleRef(null, IntPtr.Zero);
       }
@@ -40,8 +40,8 @@ public class LogFilterOnTrustLevel : ILogFilter {
   /// Errors raised by the native code are stored as pending and rethrown here once the call
   /// returns.
   /// </summary>
-  public LogFilterOnTrustLevel() : this(i3trace_dotnet_reader_interopPINVOKE.new_LogFilterOnTrustLevel__SWIG_0(), true) {if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();}
-  public LogFilterOnTrustLevel(byte trustLevel) : this(i3trace_dotnet_reader_interopPINVOKE.new_LogFilterOnTrustLevel__SWIG_1(trustLevel), true) {if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();}
-  public byte get_trust_level() { byte ret = i3trace_dotnet_reader_interopPINVOKE.LogFilterOnTrustLevel_get_trust_level(swigCPtr); if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve(); return ret; }
-  public void set_trust_level(byte level) { i3trace_dotnet_reader_interopPINVOKE.LogFilterOnTrustLevel_set_trust_level(swigCPtr, level); if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve(); }
+  public LogFilterOnTrustLevel() : this(norsavio_interopPINVOKE.new_LogFilterOnTrustLevel__SWIG_0(), true) {if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();}
+  public LogFilterOnTrustLevel(byte trustLevel) : this(norsavio_interopPINVOKE.new_LogFilterOnTrustLevel__SWIG_1(trustLevel), true) {if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();}
+  public byte get_trust_level() { byte ret = norsavio_interopPINVOKE.LogFilterOnTrustLevel_get_trust_level(swigCPtr); if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve(); return ret; }
+  public void set_trust_level(byte level) { norsavio_interopPINVOKE.LogFilterOnTrustLevel_set_trust_level(swigCPtr, level); if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve(); }
 }

@@ -8,7 +8,7 @@ public class LogFilterOnUserMsgType : ILogFilter {
   /// The HandleRef holds this wrapper, so the GC cannot finalize it and free the native filter
   /// while a native call is still using the pointer.
   /// </summary>
-  internal LogFilterOnUserMsgType(IntPtr cPtr, bool cMemoryOwn) : base(i3trace_dotnet_reader_interopPINVOKE.LogFilterOnUserMsgType_SWIGUpcast(cPtr), cMemoryOwn) {
+  internal LogFilterOnUserMsgType(IntPtr cPtr, bool cMemoryOwn) : base(norsavio_interopPINVOKE.LogFilterOnUserMsgType_SWIGUpcast(cPtr), cMemoryOwn) {
     swigCPtr = new HandleRef(this, cPtr);
   }
 
@@ -32,7 +32,7 @@ public class LogFilterOnUserMsgType : ILogFilter {
       if(swigCPtr.Handle != IntPtr.Zero) {
         if (swigCMemOwn) {
           swigCMemOwn = false;
-          i3trace_dotnet_reader_interopPINVOKE.delete_LogFilterOnUserMsgType(swigCPtr);
+          norsavio_interopPINVOKE.delete_LogFilterOnUserMsgType(swigCPtr);
         }
         swigCPtr = new HandleRef(null, IntPtr.Zero);
       }
@@ -41,18 +41,18 @@ public class LogFilterOnUserMsgType : ILogFilter {
     }
   }
 
-  public LogFilterOnUserMsgType() : this(i3trace_dotnet_reader_interopPINVOKE.new_LogFilterOnUserMsgType__SWIG_0(), true) {if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();}
+  public LogFilterOnUserMsgType() : this(norsavio_interopPINVOKE.new_LogFilterOnUserMsgType__SWIG_0(), true) {if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();}
   /// <summary>
   /// The enum crosses as its int value, so its numbering must match the native enum.
   /// </summary>
-  public LogFilterOnUserMsgType(EUserMsgSubtype type) : this(i3trace_dotnet_reader_interopPINVOKE.new_LogFilterOnUserMsgType__SWIG_1((int)type), true) {if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();}
-  public LogFilterOnUserMsgType(EUserMsgSubtypeVector_t types) : this(i3trace_dotnet_reader_interopPINVOKE.new_LogFilterOnUserMsgType__SWIG_2(EUserMsgSubtypeVector_t.getCPtr(types)), true) {if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();}
+  public LogFilterOnUserMsgType(EUserMsgSubtype type) : this(norsavio_interopPINVOKE.new_LogFilterOnUserMsgType__SWIG_1((int)type), true) {if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();}
+  public LogFilterOnUserMsgType(EUserMsgSubtypeVector_t types) : this(norsavio_interopPINVOKE.new_LogFilterOnUserMsgType__SWIG_2(EUserMsgSubtypeVector_t.getCPtr(types)), true) {if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();}
   /// <summary>
   /// Fills the vector the caller supplies instead of returning a new one, and the caller keeps that
   /// vector's wrapper.
   /// </summary>
-  public void get_user_msgtypes(EUserMsgSubtypeVector_t types) { i3trace_dotnet_reader_interopPINVOKE.LogFilterOnUserMsgType_get_user_msgtypes(swigCPtr, EUserMsgSubtypeVector_t.getCPtr(types)); if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve(); }
-  public void set_user_msgtypes(EUserMsgSubtypeVector_t types) { i3trace_dotnet_reader_interopPINVOKE.LogFilterOnUserMsgType_set_user_msgtypes(swigCPtr, EUserMsgSubtypeVector_t.getCPtr(types)); if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve(); }
-  public void clear() { i3trace_dotnet_reader_interopPINVOKE.LogFilterOnUserMsgType_clear(swigCPtr); if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve(); }
-  public uint size() { uint ret = i3trace_dotnet_reader_interopPINVOKE.LogFilterOnUserMsgType_size(swigCPtr); if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve(); return ret; }
+  public void get_user_msgtypes(EUserMsgSubtypeVector_t types) { norsavio_interopPINVOKE.LogFilterOnUserMsgType_get_user_msgtypes(swigCPtr, EUserMsgSubtypeVector_t.getCPtr(types)); if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve(); }
+  public void set_user_msgtypes(EUserMsgSubtypeVector_t types) { norsavio_interopPINVOKE.LogFilterOnUserMsgType_set_user_msgtypes(swigCPtr, EUserMsgSubtypeVector_t.getCPtr(types)); if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve(); }
+  public void clear() { norsavio_interopPINVOKE.LogFilterOnUserMsgType_clear(swigCPtr); if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve(); }
+  public uint size() { uint ret = norsavio_interopPINVOKE.LogFilterOnUserMsgType_size(swigCPtr); if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve(); return ret; }
 }

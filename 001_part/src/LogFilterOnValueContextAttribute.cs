@@ -8,7 +8,7 @@ public class LogFilterOnValueContextAttribute : ILogFilter {
   /// Each wrapper level keeps its own view of the native object: the base holds the upcast pointer,
   /// and this class holds the unconverted one.
   /// </summary>
-  internal LogFilterOnValueContextAttribute(IntPtr cPtr, bool cMemoryOwn) : base(i3trace_dotnet_reader_interopPINVOKE.LogFilterOnValueContextAttribute_SWIGUpcast(cPtr), cMemoryOwn) {
+  internal LogFilterOnValueContextAttribute(IntPtr cPtr, bool cMemoryOwn) : base(norsavio_interopPINVOKE.LogFilterOnValueContextAttribute_SWIGUpcast(cPtr), cMemoryOwn) {
     swigCPtr = new HandleRef(this, cPtr);
   }
 
@@ -30,7 +30,7 @@ public class LogFilterOnValueContextAttribute : ILogFilter {
       if(swigCPtr.Handle != IntPtr.Zero) {
         if (swigCMemOwn) {
           swigCMemOwn = false;
-          i3trace_dotnet_reader_interopPINVOKE.delete_LogFilterOnValueContextAttribute(swigCPtr);
+          norsavio_interopPINVOKE.delete_LogFilterOnValueContextAttribute(swigCPtr);
         }
         swigCPtr = new HandleRef(null, IntPtr.Zero);
       }
@@ -39,18 +39,18 @@ public class LogFilterOnValueContextAttribute : ILogFilter {
     }
   }
 
-  public LogFilterOnValueContextAttribute() : this(i3trace_dotnet_reader_interopPINVOKE.new_LogFilterOnValueContextAttribute__SWIG_0(), true) {if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();}
-  public LogFilterOnValueContextAttribute(string attributeName, ulong attributeValue) : this(i3trace_dotnet_reader_interopPINVOKE.new_LogFilterOnValueContextAttribute__SWIG_1(attributeName, attributeValue), true) {if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();}
+  public LogFilterOnValueContextAttribute() : this(norsavio_interopPINVOKE.new_LogFilterOnValueContextAttribute__SWIG_0(), true) {if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();}
+  public LogFilterOnValueContextAttribute(string attributeName, ulong attributeValue) : this(norsavio_interopPINVOKE.new_LogFilterOnValueContextAttribute__SWIG_1(attributeName, attributeValue), true) {if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();}
   /// <summary>
   /// Only the native pointer of attributeValues is passed, and a null vector becomes a zero
   /// pointer.
   /// </summary>
-  public LogFilterOnValueContextAttribute(string attributeName, UInt64Vector_t attributeValues) : this(i3trace_dotnet_reader_interopPINVOKE.new_LogFilterOnValueContextAttribute__SWIG_2(attributeName, UInt64Vector_t.getCPtr(attributeValues)), true) {if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();}
-  public string get_attribute_name() { string ret = i3trace_dotnet_reader_interopPINVOKE.LogFilterOnValueContextAttribute_get_attribute_name(swigCPtr); if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve(); return ret; }
-  public void set_attribute_name(string name) { i3trace_dotnet_reader_interopPINVOKE.LogFilterOnValueContextAttribute_set_attribute_name(swigCPtr, name); if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve(); }
+  public LogFilterOnValueContextAttribute(string attributeName, UInt64Vector_t attributeValues) : this(norsavio_interopPINVOKE.new_LogFilterOnValueContextAttribute__SWIG_2(attributeName, UInt64Vector_t.getCPtr(attributeValues)), true) {if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();}
+  public string get_attribute_name() { string ret = norsavio_interopPINVOKE.LogFilterOnValueContextAttribute_get_attribute_name(swigCPtr); if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve(); return ret; }
+  public void set_attribute_name(string name) { norsavio_interopPINVOKE.LogFilterOnValueContextAttribute_set_attribute_name(swigCPtr, name); if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve(); }
   /// <summary>
   /// Writes the filter's values into attributeValues; nothing is returned.
   /// </summary>
-  public void get_attribute_values(UInt64Vector_t attributeValues) { i3trace_dotnet_reader_interopPINVOKE.LogFilterOnValueContextAttribute_get_attribute_values(swigCPtr, UInt64Vector_t.getCPtr(attributeValues)); if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve(); }
-  public void set_attribute_values(UInt64Vector_t attributeValues) { i3trace_dotnet_reader_interopPINVOKE.LogFilterOnValueContextAttribute_set_attribute_values(swigCPtr, UInt64Vector_t.getCPtr(attributeValues)); if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve(); }
+  public void get_attribute_values(UInt64Vector_t attributeValues) { norsavio_interopPINVOKE.LogFilterOnValueContextAttribute_get_attribute_values(swigCPtr, UInt64Vector_t.getCPtr(attributeValues)); if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve(); }
+  public void set_attribute_values(UInt64Vector_t attributeValues) { norsavio_interopPINVOKE.LogFilterOnValueContextAttribute_set_attribute_values(swigCPtr, UInt64Vector_t.getCPtr(attributeValues)); if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve(); }
 }

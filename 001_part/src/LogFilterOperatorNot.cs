@@ -28,7 +28,7 @@ public class LogFilterOperatorNot : ILogFilter {
   }
 
   internal LogFilterOperatorNot(IntPtr cPtr, bool cMemoryOwn)
-    : base(i3trace_dotnet_reader_interopPINVOKE.LogFilterOperatorNot_SWIGUpcast(cPtr), cMemoryOwn) {
+    : base(norsavio_interopPINVOKE.LogFilterOperatorNot_SWIGUpcast(cPtr), cMemoryOwn) {
     swigCPtr = new HandleRef(this, cPtr);
   }
 
@@ -49,7 +49,7 @@ public class LogFilterOperatorNot : ILogFilter {
       if(swigCPtr.Handle != IntPtr.Zero) {
         if(swigCMemOwn) {
           swigCMemOwn = false;
-          i3trace_dotnet_reader_interopPINVOKE.delete_LogFilterOperatorNot(swigCPtr);
+          norsavio_interopPINVOKE.delete_LogFilterOperatorNot(swigCPtr);
         }
         swigCPtr = new HandleRef(null, IntPtr.Zero);
       }
@@ -59,18 +59,18 @@ public class LogFilterOperatorNot : ILogFilter {
   }
 
   public LogFilterOperatorNot()
-    : this(i3trace_dotnet_reader_interopPINVOKE.new_LogFilterOperatorNot(), true) {
-    if(i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    : this(norsavio_interopPINVOKE.new_LogFilterOperatorNot(), true) {
+    if(norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   internal void internal_set_sub_operation(ILogFilter subOperation) {
-    i3trace_dotnet_reader_interopPINVOKE.LogFilterOperatorNot_internal_set_sub_operation(swigCPtr, ILogFilter.getCPtr(subOperation));
-    if(i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    norsavio_interopPINVOKE.LogFilterOperatorNot_internal_set_sub_operation(swigCPtr, ILogFilter.getCPtr(subOperation));
+    if(norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   internal ILogFilter internal_get_sub_operation() {
-    ILogFilter ret = new ILogFilter(i3trace_dotnet_reader_interopPINVOKE.LogFilterOperatorNot_internal_get_sub_operation(swigCPtr), true);
-    if(i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    ILogFilter ret = new ILogFilter(norsavio_interopPINVOKE.LogFilterOperatorNot_internal_get_sub_operation(swigCPtr), true);
+    if(norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
     return ret;
   }
 }

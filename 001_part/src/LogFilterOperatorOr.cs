@@ -95,7 +95,7 @@ public class LogFilterOperatorOr : ILogFilter, ILogFilterContainer {
   /// the calls made in this class.
   /// </summary>
   internal LogFilterOperatorOr(IntPtr cPtr, bool cMemoryOwn)
-    : base(i3trace_dotnet_reader_interopPINVOKE.LogFilterOperatorOr_SWIGUpcast(cPtr), cMemoryOwn) {
+    : base(norsavio_interopPINVOKE.LogFilterOperatorOr_SWIGUpcast(cPtr), cMemoryOwn) {
     swigCPtr = new HandleRef(this, cPtr);
   }
 
@@ -119,7 +119,7 @@ public class LogFilterOperatorOr : ILogFilter, ILogFilterContainer {
       if(swigCPtr.Handle != IntPtr.Zero) {
         if(swigCMemOwn) {
           swigCMemOwn = false;
-          i3trace_dotnet_reader_interopPINVOKE.delete_LogFilterOperatorOr(swigCPtr);
+          norsavio_interopPINVOKE.delete_LogFilterOperatorOr(swigCPtr);
         }
         swigCPtr = new HandleRef(null, IntPtr.Zero);
       }
@@ -129,43 +129,43 @@ public class LogFilterOperatorOr : ILogFilter, ILogFilterContainer {
   }
 
   public LogFilterOperatorOr()
-    : this(i3trace_dotnet_reader_interopPINVOKE.new_LogFilterOperatorOr(), true) {
+    : this(norsavio_interopPINVOKE.new_LogFilterOperatorOr(), true) {
     // Native errors are held as a pending exception and rethrown here.
-    if(i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    if(norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   internal void internal_set_sub_operations(ILogFilterListPtr_t subOperations) {
-    i3trace_dotnet_reader_interopPINVOKE.LogFilterOperatorOr_internal_set_sub_operations(swigCPtr, ILogFilterListPtr_t.getCPtr(subOperations));
-    if(i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    norsavio_interopPINVOKE.LogFilterOperatorOr_internal_set_sub_operations(swigCPtr, ILogFilterListPtr_t.getCPtr(subOperations));
+    if(norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   internal void internal_get_sub_operations(ILogFilterListPtr_t subOperations) {
-    i3trace_dotnet_reader_interopPINVOKE.LogFilterOperatorOr_internal_get_sub_operations(swigCPtr, ILogFilterListPtr_t.getCPtr(subOperations));
-    if(i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    norsavio_interopPINVOKE.LogFilterOperatorOr_internal_get_sub_operations(swigCPtr, ILogFilterListPtr_t.getCPtr(subOperations));
+    if(norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   public string get_label() {
-    string ret = i3trace_dotnet_reader_interopPINVOKE.LogFilterOperatorOr_get_label(swigCPtr);
-    if(i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    string ret = norsavio_interopPINVOKE.LogFilterOperatorOr_get_label(swigCPtr);
+    if(norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
     return ret;
   }
 
   public void set_label(string label) {
-    i3trace_dotnet_reader_interopPINVOKE.LogFilterOperatorOr_set_label(swigCPtr, label);
-    if(i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    norsavio_interopPINVOKE.LogFilterOperatorOr_set_label(swigCPtr, label);
+    if(norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   internal void internal_clear() {
-    i3trace_dotnet_reader_interopPINVOKE.LogFilterOperatorOr_internal_clear(swigCPtr);
-    if(i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    norsavio_interopPINVOKE.LogFilterOperatorOr_internal_clear(swigCPtr);
+    if(norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   /// <summary>
   /// Counts the native list. It matches m_filters only while all changes go through these methods.
   /// </summary>
   public uint size() {
-    uint ret = i3trace_dotnet_reader_interopPINVOKE.LogFilterOperatorOr_size(swigCPtr);
-    if(i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    uint ret = norsavio_interopPINVOKE.LogFilterOperatorOr_size(swigCPtr);
+    if(norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
     return ret;
   }
 }

@@ -27,7 +27,7 @@ public class LogProperties : IDisposable {
       if(swigCPtr.Handle != IntPtr.Zero) {
         if (swigCMemOwn) {
           swigCMemOwn = false;
-          i3trace_dotnet_reader_interopPINVOKE.delete_LogProperties(swigCPtr);
+          norsavio_interopPINVOKE.delete_LogProperties(swigCPtr);
         }
         swigCPtr = new HandleRef(null, IntPtr.Zero);
       }
@@ -37,17 +37,17 @@ public class LogProperties : IDisposable {
     }
   }
 
-  public bool has_property(string name) { bool ret = i3trace_dotnet_reader_interopPINVOKE.LogProperties_has_property(swigCPtr, name); if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve(); return ret; }
+  public bool has_property(string name) { bool ret = norsavio_interopPINVOKE.LogProperties_has_property(swigCPtr, name); if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve(); return ret; }
   /// <summary>
   /// The returned Property owns its native object and deletes it when disposed, either explicitly
   /// or by its finalizer.
   /// </summary>
-  public Property get_property(string name) { Property ret = new Property(i3trace_dotnet_reader_interopPINVOKE.LogProperties_get_property(swigCPtr, name), true); if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve(); return ret; }
-  public void set_property(Property property) { i3trace_dotnet_reader_interopPINVOKE.LogProperties_set_property(swigCPtr, Property.getCPtr(property)); if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve(); }
+  public Property get_property(string name) { Property ret = new Property(norsavio_interopPINVOKE.LogProperties_get_property(swigCPtr, name), true); if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve(); return ret; }
+  public void set_property(Property property) { norsavio_interopPINVOKE.LogProperties_set_property(swigCPtr, Property.getCPtr(property)); if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve(); }
   /// <summary>
   /// The returned vector likewise owns its native object.
   /// </summary>
-  public PropertyVect_t properties() { PropertyVect_t ret = new PropertyVect_t(i3trace_dotnet_reader_interopPINVOKE.LogProperties_properties(swigCPtr), true); if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve(); return ret; }
+  public PropertyVect_t properties() { PropertyVect_t ret = new PropertyVect_t(norsavio_interopPINVOKE.LogProperties_properties(swigCPtr), true); if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve(); return ret; }
 
-  public LogProperties() : this(i3trace_dotnet_reader_interopPINVOKE.new_LogProperties(), true) {if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();}
+  public LogProperties() : this(norsavio_interopPINVOKE.new_LogProperties(), true) {if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();}
 }

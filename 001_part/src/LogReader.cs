@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 public class LogReader : ILogReader {
   private HandleRef swigCPtr;
 
-  internal LogReader(IntPtr cPtr, bool cMemoryOwn) : base(i3trace_dotnet_reader_interopPINVOKE.LogReader_SWIGUpcast(cPtr), cMemoryOwn) {
+  internal LogReader(IntPtr cPtr, bool cMemoryOwn) : base(norsavio_interopPINVOKE.LogReader_SWIGUpcast(cPtr), cMemoryOwn) {
     swigCPtr = new HandleRef(this, cPtr);
   }
 
@@ -23,7 +23,7 @@ public class LogReader : ILogReader {
       if(swigCPtr.Handle != IntPtr.Zero) {
         if (swigCMemOwn) {
           swigCMemOwn = false;
-          i3trace_dotnet_reader_interopPINVOKE.delete_LogReader(swigCPtr);
+          norsavio_interopPINVOKE.delete_LogReader(swigCPtr);
         }
         swigCPtr = new HandleRef(null, IntPtr.Zero);
       }
@@ -35,19 +35,19 @@ public class LogReader : ILogReader {
   /// <summary>
   /// Only the context's native pointer is handed over, and a null context becomes a zero pointer.
   /// </summary>
-  public LogReader(LogReaderContext context) : this(i3trace_dotnet_reader_interopPINVOKE.new_LogReader(LogReaderContext.getCPtr(context)), true) {if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();}
+  public LogReader(LogReaderContext context) : this(norsavio_interopPINVOKE.new_LogReader(LogReaderContext.getCPtr(context)), true) {if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();}
   /// <summary>
   /// An open failure reported by the native code arrives as a pending exception and is thrown after
   /// the call, not returned as a value.
   /// </summary>
-  public void open_log(string filename, LogProperties properties) { i3trace_dotnet_reader_interopPINVOKE.LogReader_open_log(swigCPtr, filename, LogProperties.getCPtr(properties)); if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve(); }
-  public void close() { i3trace_dotnet_reader_interopPINVOKE.LogReader_close(swigCPtr); if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve(); }
-  public bool is_open() { bool ret = i3trace_dotnet_reader_interopPINVOKE.LogReader_is_open(swigCPtr); if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve(); return ret; }
-  public string filename() { string ret = i3trace_dotnet_reader_interopPINVOKE.LogReader_filename(swigCPtr); if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve(); return ret; }
+  public void open_log(string filename, LogProperties properties) { norsavio_interopPINVOKE.LogReader_open_log(swigCPtr, filename, LogProperties.getCPtr(properties)); if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve(); }
+  public void close() { norsavio_interopPINVOKE.LogReader_close(swigCPtr); if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve(); }
+  public bool is_open() { bool ret = norsavio_interopPINVOKE.LogReader_is_open(swigCPtr); if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve(); return ret; }
+  public string filename() { string ret = norsavio_interopPINVOKE.LogReader_filename(swigCPtr); if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve(); return ret; }
 
   /// <summary>
   /// This is static and needs no reader or open log; each call returns a new vector that owns its
   /// native object.
   /// </summary>
-  public static BinLogSourceDefVector_t registered_sources() { BinLogSourceDefVector_t ret = new BinLogSourceDefVector_t(i3trace_dotnet_reader_interopPINVOKE.LogReader_registered_sources(), true); if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve(); return ret; }
+  public static BinLogSourceDefVector_t registered_sources() { BinLogSourceDefVector_t ret = new BinLogSourceDefVector_t(norsavio_interopPINVOKE.LogReader_registered_sources(), true); if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve(); return ret; }
 }

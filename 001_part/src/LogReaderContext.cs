@@ -26,7 +26,7 @@ public class LogReaderContext : IDisposable {
       if(swigCPtr.Handle != IntPtr.Zero) {
         if (swigCMemOwn) {
           swigCMemOwn = false;
-          i3trace_dotnet_reader_interopPINVOKE.delete_LogReaderContext(swigCPtr);
+          norsavio_interopPINVOKE.delete_LogReaderContext(swigCPtr);
         }
         swigCPtr = new HandleRef(null, IntPtr.Zero);
       }
@@ -37,16 +37,16 @@ public class LogReaderContext : IDisposable {
   /// <summary>
   /// The context created here is owned by this wrapper and is deleted on Dispose.
   /// </summary>
-  public LogReaderContext() : this(i3trace_dotnet_reader_interopPINVOKE.new_LogReaderContext(), true) {if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();}
+  public LogReaderContext() : this(norsavio_interopPINVOKE.new_LogReaderContext(), true) {if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();}
   /// <summary>
   /// The bool comes straight from the native call, while native errors come back as a thrown
   /// exception instead.
   /// </summary>
-  public bool set_crypto_key(CryptoKeyId keyId, CryptoKey key) { bool ret = i3trace_dotnet_reader_interopPINVOKE.LogReaderContext_set_crypto_key(swigCPtr, CryptoKeyId.getCPtr(keyId), CryptoKey.getCPtr(key)); if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve(); return ret; }
-  public bool remove_crypto_key(CryptoKeyId keyId) { bool ret = i3trace_dotnet_reader_interopPINVOKE.LogReaderContext_remove_crypto_key(swigCPtr, CryptoKeyId.getCPtr(keyId)); if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve(); return ret; }
+  public bool set_crypto_key(CryptoKeyId keyId, CryptoKey key) { bool ret = norsavio_interopPINVOKE.LogReaderContext_set_crypto_key(swigCPtr, CryptoKeyId.getCPtr(keyId), CryptoKey.getCPtr(key)); if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve(); return ret; }
+  public bool remove_crypto_key(CryptoKeyId keyId) { bool ret = norsavio_interopPINVOKE.LogReaderContext_remove_crypto_key(swigCPtr, CryptoKeyId.getCPtr(keyId)); if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve(); return ret; }
   /// <summary>
   /// Each call returns a new wrapper that owns its native vector.
   /// </summary>
-  public CryptoKeyIdVect_t get_keyed_crypto_key_ids() { CryptoKeyIdVect_t ret = new CryptoKeyIdVect_t(i3trace_dotnet_reader_interopPINVOKE.LogReaderContext_get_keyed_crypto_key_ids(swigCPtr), true); if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve(); return ret; }
+  public CryptoKeyIdVect_t get_keyed_crypto_key_ids() { CryptoKeyIdVect_t ret = new CryptoKeyIdVect_t(norsavio_interopPINVOKE.LogReaderContext_get_keyed_crypto_key_ids(swigCPtr), true); if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve(); return ret; }
 
 }

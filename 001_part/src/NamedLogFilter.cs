@@ -71,7 +71,7 @@ public class NamedLogFilter : IDisposable {
       if(swigCPtr.Handle != IntPtr.Zero) {
         if(swigCMemOwn) {
           swigCMemOwn = false;
-          i3trace_dotnet_reader_interopPINVOKE.delete_NamedLogFilter(swigCPtr);
+          norsavio_interopPINVOKE.delete_NamedLogFilter(swigCPtr);
         }
         swigCPtr = new HandleRef(null, IntPtr.Zero);
       }
@@ -80,44 +80,44 @@ public class NamedLogFilter : IDisposable {
   }
 
   public NamedLogFilter()
-    : this(i3trace_dotnet_reader_interopPINVOKE.new_NamedLogFilter(), true) {
-    if(i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    : this(norsavio_interopPINVOKE.new_NamedLogFilter(), true) {
+    if(norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   public string name() {
-    string ret = i3trace_dotnet_reader_interopPINVOKE.NamedLogFilter_name(swigCPtr);
-    if(i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    string ret = norsavio_interopPINVOKE.NamedLogFilter_name(swigCPtr);
+    if(norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
     return ret;
   }
 
   public void set_name(string name) {
-    i3trace_dotnet_reader_interopPINVOKE.NamedLogFilter_set_name(swigCPtr, name);
-    if(i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    norsavio_interopPINVOKE.NamedLogFilter_set_name(swigCPtr, name);
+    if(norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   internal void internal_get_filter(ILogFilterListPtr_t filter) {
-    i3trace_dotnet_reader_interopPINVOKE.NamedLogFilter_internal_get_filter(swigCPtr, ILogFilterListPtr_t.getCPtr(filter));
-    if(i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    norsavio_interopPINVOKE.NamedLogFilter_internal_get_filter(swigCPtr, ILogFilterListPtr_t.getCPtr(filter));
+    if(norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   internal void internal_set_filter(ILogFilterListPtr_t filter) {
-    i3trace_dotnet_reader_interopPINVOKE.NamedLogFilter_internal_set_filter(swigCPtr, ILogFilterListPtr_t.getCPtr(filter));
-    if(i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    norsavio_interopPINVOKE.NamedLogFilter_internal_set_filter(swigCPtr, ILogFilterListPtr_t.getCPtr(filter));
+    if(norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   public string get_property(string name) {
-    string ret = i3trace_dotnet_reader_interopPINVOKE.NamedLogFilter_get_property(swigCPtr, name);
-    if(i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    string ret = norsavio_interopPINVOKE.NamedLogFilter_get_property(swigCPtr, name);
+    if(norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
     return ret;
   }
 
   public void set_property(string name, string value) {
-    i3trace_dotnet_reader_interopPINVOKE.NamedLogFilter_set_property(swigCPtr, name, value);
-    if(i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    norsavio_interopPINVOKE.NamedLogFilter_set_property(swigCPtr, name, value);
+    if(norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   internal void internal_clear() {
-    i3trace_dotnet_reader_interopPINVOKE.NamedLogFilter_internal_clear(swigCPtr);
-    if(i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    norsavio_interopPINVOKE.NamedLogFilter_internal_clear(swigCPtr);
+    if(norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 }

@@ -40,7 +40,7 @@ public class NamedLogFilters : IDisposable {
   /// are left out.
   /// </summary>
   public static String get_xml_from_filters(NamedLogFilters filters) {
-    return i3trace_dotnet_reader_interop.internal_get_xml_from_filters(filters);
+    return norsavio_interop.internal_get_xml_from_filters(filters);
   }
 
   public static void get_filters_from_xml(String xml, NamedLogFilters filters) {
@@ -52,7 +52,7 @@ public class NamedLogFilters : IDisposable {
     // The XML is parsed into a temporary object, then its filters and properties are copied into
     // the target.
     NamedLogFilters temp_filters = new NamedLogFilters();
-    i3trace_dotnet_reader_interop.internal_get_filters_from_xml(xml, temp_filters);
+    norsavio_interop.internal_get_filters_from_xml(xml, temp_filters);
     NamedLogFilterList_t temp_filter_list = new NamedLogFilterList_t();
     temp_filters.internal_get_filters(temp_filter_list);
     IList<NamedLogFilter> net_filter_list = new List<NamedLogFilter>();
@@ -103,7 +103,7 @@ public class NamedLogFilters : IDisposable {
       if(swigCPtr.Handle != IntPtr.Zero) {
         if(swigCMemOwn) {
           swigCMemOwn = false;
-          i3trace_dotnet_reader_interopPINVOKE.delete_NamedLogFilters(swigCPtr);
+          norsavio_interopPINVOKE.delete_NamedLogFilters(swigCPtr);
         }
         swigCPtr = new HandleRef(null, IntPtr.Zero);
       }
@@ -112,51 +112,51 @@ public class NamedLogFilters : IDisposable {
   }
 
   public NamedLogFilters()
-    : this(i3trace_dotnet_reader_interopPINVOKE.new_NamedLogFilters(), true) {
-    if(i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    : this(norsavio_interopPINVOKE.new_NamedLogFilters(), true) {
+    if(norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   internal void internal_get_filters(NamedLogFilterList_t filters) {
-    i3trace_dotnet_reader_interopPINVOKE.NamedLogFilters_internal_get_filters(swigCPtr, NamedLogFilterList_t.getCPtr(filters));
-    if(i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    norsavio_interopPINVOKE.NamedLogFilters_internal_get_filters(swigCPtr, NamedLogFilterList_t.getCPtr(filters));
+    if(norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   internal void internal_set_filters(NamedLogFilterList_t filters) {
-    i3trace_dotnet_reader_interopPINVOKE.NamedLogFilters_internal_set_filters(swigCPtr, NamedLogFilterList_t.getCPtr(filters));
-    if(i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    norsavio_interopPINVOKE.NamedLogFilters_internal_set_filters(swigCPtr, NamedLogFilterList_t.getCPtr(filters));
+    if(norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   internal void internal_clear() {
-    i3trace_dotnet_reader_interopPINVOKE.NamedLogFilters_internal_clear(swigCPtr);
-    if(i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    norsavio_interopPINVOKE.NamedLogFilters_internal_clear(swigCPtr);
+    if(norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   public string get_property(string name) {
-    string ret = i3trace_dotnet_reader_interopPINVOKE.NamedLogFilters_get_property(swigCPtr, name);
-    if(i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    string ret = norsavio_interopPINVOKE.NamedLogFilters_get_property(swigCPtr, name);
+    if(norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
     return ret;
   }
 
   public void set_property(string name, string value) {
-    i3trace_dotnet_reader_interopPINVOKE.NamedLogFilters_set_property(swigCPtr, name, value);
-    if(i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    norsavio_interopPINVOKE.NamedLogFilters_set_property(swigCPtr, name, value);
+    if(norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   public int get_property_count() {
-    int ret = i3trace_dotnet_reader_interopPINVOKE.NamedLogFilters_get_property_count(swigCPtr);
-    if(i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    int ret = norsavio_interopPINVOKE.NamedLogFilters_get_property_count(swigCPtr);
+    if(norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
     return ret;
   }
 
   public string get_property_name_at(int index) {
-    string ret = i3trace_dotnet_reader_interopPINVOKE.NamedLogFilters_get_property_name_at(swigCPtr, index);
-    if(i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    string ret = norsavio_interopPINVOKE.NamedLogFilters_get_property_name_at(swigCPtr, index);
+    if(norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
     return ret;
   }
 
   public string get_property_value_at(int index) {
-    string ret = i3trace_dotnet_reader_interopPINVOKE.NamedLogFilters_get_property_value_at(swigCPtr, index);
-    if(i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    string ret = norsavio_interopPINVOKE.NamedLogFilters_get_property_value_at(swigCPtr, index);
+    if(norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
     return ret;
   }
 }

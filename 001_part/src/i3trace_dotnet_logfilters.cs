@@ -12,7 +12,7 @@ public class LogFilterOnThisPointer : ILogFilter {
   /// The base gets the upcast pointer and this class keeps the derived one. Both address the same
   /// native object, and cMemoryOwn sets the ownership flag that Dispose checks.
   /// </summary>
-  internal LogFilterOnThisPointer(IntPtr cPtr, bool cMemoryOwn) : base(i3trace_dotnet_reader_interopPINVOKE.LogFilterOnThisPointer_SWIGUpcast(cPtr), cMemoryOwn) {
+  internal LogFilterOnThisPointer(IntPtr cPtr, bool cMemoryOwn) : base(norsavio_interopPINVOKE.LogFilterOnThisPointer_SWIGUpcast(cPtr), cMemoryOwn) {
     // HandleRef ties the wrapper to the pointer, so the GC cannot finalize this object and free
     // the native filter while a P/Invoke call is still running.
     swigCPtr = new HandleRef(this, cPtr);
@@ -41,7 +41,7 @@ public class LogFilterOnThisPointer : ILogFilter {
           // The flag is cleared before the delete, so a repeated Dispose finds nothing to free.
           // This also means base.Dispose no longer sees this object as owning the native filter.
           swigCMemOwn = false;
-          i3trace_dotnet_reader_interopPINVOKE.delete_LogFilterOnThisPointer(swigCPtr);
+          norsavio_interopPINVOKE.delete_LogFilterOnThisPointer(swigCPtr);
         }
         // A zero handle makes later Dispose calls skip the whole release block.
         swigCPtr = new HandleRef(null, IntPtr.Zero);
@@ -57,20 +57,20 @@ public class LogFilterOnThisPointer : ILogFilter {
   /// Native errors are stashed during the call and rethrown here. If this throws, the instance
   /// already owns the pointer, and only the finalizer will release it.
   /// </summary>
-  public LogFilterOnThisPointer() : this(i3trace_dotnet_reader_interopPINVOKE.new_LogFilterOnThisPointer__SWIG_0(), true) {
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+  public LogFilterOnThisPointer() : this(norsavio_interopPINVOKE.new_LogFilterOnThisPointer__SWIG_0(), true) {
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
-  public LogFilterOnThisPointer(ulong thisPointer) : this(i3trace_dotnet_reader_interopPINVOKE.new_LogFilterOnThisPointer__SWIG_1(thisPointer), true) {
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+  public LogFilterOnThisPointer(ulong thisPointer) : this(norsavio_interopPINVOKE.new_LogFilterOnThisPointer__SWIG_1(thisPointer), true) {
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   /// <summary>
   /// The native side reads the caller's vector during the call. The vector stays owned and disposed
   /// by the caller.
   /// </summary>
-  public LogFilterOnThisPointer(UInt64Vector_t thisPointers) : this(i3trace_dotnet_reader_interopPINVOKE.new_LogFilterOnThisPointer__SWIG_2(UInt64Vector_t.getCPtr(thisPointers)), true) {
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+  public LogFilterOnThisPointer(UInt64Vector_t thisPointers) : this(norsavio_interopPINVOKE.new_LogFilterOnThisPointer__SWIG_2(UInt64Vector_t.getCPtr(thisPointers)), true) {
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   /// <summary>
@@ -78,32 +78,32 @@ public class LogFilterOnThisPointer : ILogFilter {
   /// returned.
   /// </summary>
   public void get_this_pointers(UInt64Vector_t pointers) {
-    i3trace_dotnet_reader_interopPINVOKE.LogFilterOnThisPointer_get_this_pointers(swigCPtr, UInt64Vector_t.getCPtr(pointers));
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    norsavio_interopPINVOKE.LogFilterOnThisPointer_get_this_pointers(swigCPtr, UInt64Vector_t.getCPtr(pointers));
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   /// <summary>
   /// Replaces the filter's pointer set with the vector's contents.
   /// </summary>
   public void set_this_pointers(UInt64Vector_t pointers) {
-    i3trace_dotnet_reader_interopPINVOKE.LogFilterOnThisPointer_set_this_pointers(swigCPtr, UInt64Vector_t.getCPtr(pointers));
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    norsavio_interopPINVOKE.LogFilterOnThisPointer_set_this_pointers(swigCPtr, UInt64Vector_t.getCPtr(pointers));
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   /// <summary>
   /// Empties the set while the native filter itself stays alive.
   /// </summary>
   public void clear() {
-    i3trace_dotnet_reader_interopPINVOKE.LogFilterOnThisPointer_clear(swigCPtr);
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    norsavio_interopPINVOKE.LogFilterOnThisPointer_clear(swigCPtr);
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   /// <summary>
   /// Count of entries in the set, as an unsigned value.
   /// </summary>
   public uint size() {
-    uint ret = i3trace_dotnet_reader_interopPINVOKE.LogFilterOnThisPointer_size(swigCPtr);
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    uint ret = norsavio_interopPINVOKE.LogFilterOnThisPointer_size(swigCPtr);
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
     return ret;
   }
 
@@ -115,7 +115,7 @@ public class LogFilterOnThisPointer : ILogFilter {
 public class LogFilterOnThreadId : ILogFilter {
   private HandleRef swigCPtr;
 
-  internal LogFilterOnThreadId(IntPtr cPtr, bool cMemoryOwn) : base(i3trace_dotnet_reader_interopPINVOKE.LogFilterOnThreadId_SWIGUpcast(cPtr), cMemoryOwn) {
+  internal LogFilterOnThreadId(IntPtr cPtr, bool cMemoryOwn) : base(norsavio_interopPINVOKE.LogFilterOnThreadId_SWIGUpcast(cPtr), cMemoryOwn) {
     swigCPtr = new HandleRef(this, cPtr);
   }
 
@@ -136,7 +136,7 @@ public class LogFilterOnThreadId : ILogFilter {
       if(swigCPtr.Handle != IntPtr.Zero) {
         if(swigCMemOwn) {
           swigCMemOwn = false;
-          i3trace_dotnet_reader_interopPINVOKE.delete_LogFilterOnThreadId(swigCPtr);
+          norsavio_interopPINVOKE.delete_LogFilterOnThreadId(swigCPtr);
         }
         swigCPtr = new HandleRef(null, IntPtr.Zero);
       }
@@ -145,39 +145,39 @@ public class LogFilterOnThreadId : ILogFilter {
     }
   }
 
-  public LogFilterOnThreadId() : this(i3trace_dotnet_reader_interopPINVOKE.new_LogFilterOnThreadId__SWIG_0(), true) {
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+  public LogFilterOnThreadId() : this(norsavio_interopPINVOKE.new_LogFilterOnThreadId__SWIG_0(), true) {
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
-  public LogFilterOnThreadId(ulong threadId) : this(i3trace_dotnet_reader_interopPINVOKE.new_LogFilterOnThreadId__SWIG_1(threadId), true) {
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+  public LogFilterOnThreadId(ulong threadId) : this(norsavio_interopPINVOKE.new_LogFilterOnThreadId__SWIG_1(threadId), true) {
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
-  public LogFilterOnThreadId(UInt64Vector_t threadIds) : this(i3trace_dotnet_reader_interopPINVOKE.new_LogFilterOnThreadId__SWIG_2(UInt64Vector_t.getCPtr(threadIds)), true) {
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+  public LogFilterOnThreadId(UInt64Vector_t threadIds) : this(norsavio_interopPINVOKE.new_LogFilterOnThreadId__SWIG_2(UInt64Vector_t.getCPtr(threadIds)), true) {
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   /// <summary>
   /// The caller supplies the vector to be written into.
   /// </summary>
   public void get_thread_ids(UInt64Vector_t threadIds) {
-    i3trace_dotnet_reader_interopPINVOKE.LogFilterOnThreadId_get_thread_ids(swigCPtr, UInt64Vector_t.getCPtr(threadIds));
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    norsavio_interopPINVOKE.LogFilterOnThreadId_get_thread_ids(swigCPtr, UInt64Vector_t.getCPtr(threadIds));
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   public void set_thread_ids(UInt64Vector_t threadIds) {
-    i3trace_dotnet_reader_interopPINVOKE.LogFilterOnThreadId_set_thread_ids(swigCPtr, UInt64Vector_t.getCPtr(threadIds));
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    norsavio_interopPINVOKE.LogFilterOnThreadId_set_thread_ids(swigCPtr, UInt64Vector_t.getCPtr(threadIds));
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   public void clear() {
-    i3trace_dotnet_reader_interopPINVOKE.LogFilterOnThreadId_clear(swigCPtr);
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    norsavio_interopPINVOKE.LogFilterOnThreadId_clear(swigCPtr);
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   public uint size() {
-    uint ret = i3trace_dotnet_reader_interopPINVOKE.LogFilterOnThreadId_size(swigCPtr);
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    uint ret = norsavio_interopPINVOKE.LogFilterOnThreadId_size(swigCPtr);
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
     return ret;
   }
 
@@ -189,7 +189,7 @@ public class LogFilterOnThreadId : ILogFilter {
 public class LogFilterOnTimeRange : ILogFilter {
   private HandleRef swigCPtr;
 
-  internal LogFilterOnTimeRange(IntPtr cPtr, bool cMemoryOwn) : base(i3trace_dotnet_reader_interopPINVOKE.LogFilterOnTimeRange_SWIGUpcast(cPtr), cMemoryOwn) {
+  internal LogFilterOnTimeRange(IntPtr cPtr, bool cMemoryOwn) : base(norsavio_interopPINVOKE.LogFilterOnTimeRange_SWIGUpcast(cPtr), cMemoryOwn) {
     swigCPtr = new HandleRef(this, cPtr);
   }
 
@@ -206,7 +206,7 @@ public class LogFilterOnTimeRange : ILogFilter {
       if(swigCPtr.Handle != IntPtr.Zero) {
         if(swigCMemOwn) {
           swigCMemOwn = false;
-          i3trace_dotnet_reader_interopPINVOKE.delete_LogFilterOnTimeRange(swigCPtr);
+          norsavio_interopPINVOKE.delete_LogFilterOnTimeRange(swigCPtr);
         }
         swigCPtr = new HandleRef(null, IntPtr.Zero);
       }
@@ -215,28 +215,28 @@ public class LogFilterOnTimeRange : ILogFilter {
     }
   }
 
-  public LogFilterOnTimeRange() : this(i3trace_dotnet_reader_interopPINVOKE.new_LogFilterOnTimeRange__SWIG_0(), true) {
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+  public LogFilterOnTimeRange() : this(norsavio_interopPINVOKE.new_LogFilterOnTimeRange__SWIG_0(), true) {
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   /// <summary>
   /// AbsoluteTime and MessageTimestamp wrappers only lend their native pointers for this call, and
   /// the caller keeps and disposes them.
   /// </summary>
-  public LogFilterOnTimeRange(AbsoluteTime timeStart, AbsoluteTime timeStop) : this(i3trace_dotnet_reader_interopPINVOKE.new_LogFilterOnTimeRange__SWIG_1(AbsoluteTime.getCPtr(timeStart), AbsoluteTime.getCPtr(timeStop)), true) {
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+  public LogFilterOnTimeRange(AbsoluteTime timeStart, AbsoluteTime timeStop) : this(norsavio_interopPINVOKE.new_LogFilterOnTimeRange__SWIG_1(AbsoluteTime.getCPtr(timeStart), AbsoluteTime.getCPtr(timeStop)), true) {
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
-  public LogFilterOnTimeRange(MessageTimestamp timeStart, MessageTimestamp timeStop) : this(i3trace_dotnet_reader_interopPINVOKE.new_LogFilterOnTimeRange__SWIG_2(MessageTimestamp.getCPtr(timeStart), MessageTimestamp.getCPtr(timeStop)), true) {
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+  public LogFilterOnTimeRange(MessageTimestamp timeStart, MessageTimestamp timeStop) : this(norsavio_interopPINVOKE.new_LogFilterOnTimeRange__SWIG_2(MessageTimestamp.getCPtr(timeStart), MessageTimestamp.getCPtr(timeStop)), true) {
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   /// <summary>
   /// The limits are unsigned milliseconds, so they cannot be negative and top out at 4,294,967,295
   /// ms, about 49.7 days. One full day is 86,400,000 ms.
   /// </summary>
-  public LogFilterOnTimeRange(LogFilterOnTimeRange.EMode mode, uint timeStartMs, uint timeStopMs) : this(i3trace_dotnet_reader_interopPINVOKE.new_LogFilterOnTimeRange__SWIG_3((int)mode, timeStartMs, timeStopMs), true) {
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+  public LogFilterOnTimeRange(LogFilterOnTimeRange.EMode mode, uint timeStartMs, uint timeStopMs) : this(norsavio_interopPINVOKE.new_LogFilterOnTimeRange__SWIG_3((int)mode, timeStartMs, timeStopMs), true) {
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   /// <summary>
@@ -244,15 +244,15 @@ public class LogFilterOnTimeRange : ILogFilter {
   /// value instead of an error.
   /// </summary>
   public LogFilterOnTimeRange.EMode get_mode() {
-    LogFilterOnTimeRange.EMode ret = (LogFilterOnTimeRange.EMode)i3trace_dotnet_reader_interopPINVOKE.LogFilterOnTimeRange_get_mode(swigCPtr);
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    LogFilterOnTimeRange.EMode ret = (LogFilterOnTimeRange.EMode)norsavio_interopPINVOKE.LogFilterOnTimeRange_get_mode(swigCPtr);
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
     return ret;
   }
 
   public void set_mode(LogFilterOnTimeRange.EMode mode) {
     // Passed as the enum's ordinal, so the native side must agree on the numbering.
-    i3trace_dotnet_reader_interopPINVOKE.LogFilterOnTimeRange_set_mode(swigCPtr, (int)mode);
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    norsavio_interopPINVOKE.LogFilterOnTimeRange_set_mode(swigCPtr, (int)mode);
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   /// <summary>
@@ -260,14 +260,14 @@ public class LogFilterOnTimeRange : ILogFilter {
   /// Disposing it does not affect this filter.
   /// </summary>
   public MessageTimestamp get_abs_time_start() {
-    MessageTimestamp ret = new MessageTimestamp(i3trace_dotnet_reader_interopPINVOKE.LogFilterOnTimeRange_get_abs_time_start(swigCPtr), true);
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    MessageTimestamp ret = new MessageTimestamp(norsavio_interopPINVOKE.LogFilterOnTimeRange_get_abs_time_start(swigCPtr), true);
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
     return ret;
   }
 
   public MessageTimestamp get_abs_time_stop() {
-    MessageTimestamp ret = new MessageTimestamp(i3trace_dotnet_reader_interopPINVOKE.LogFilterOnTimeRange_get_abs_time_stop(swigCPtr), true);
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    MessageTimestamp ret = new MessageTimestamp(norsavio_interopPINVOKE.LogFilterOnTimeRange_get_abs_time_stop(swigCPtr), true);
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
     return ret;
   }
 
@@ -275,38 +275,38 @@ public class LogFilterOnTimeRange : ILogFilter {
   /// Only the native pointer of time is passed in, and the caller's wrapper remains the owner.
   /// </summary>
   public void set_abs_time_start(MessageTimestamp time) {
-    i3trace_dotnet_reader_interopPINVOKE.LogFilterOnTimeRange_set_abs_time_start(swigCPtr, MessageTimestamp.getCPtr(time));
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    norsavio_interopPINVOKE.LogFilterOnTimeRange_set_abs_time_start(swigCPtr, MessageTimestamp.getCPtr(time));
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   public void set_abs_time_stop(MessageTimestamp time) {
-    i3trace_dotnet_reader_interopPINVOKE.LogFilterOnTimeRange_set_abs_time_stop(swigCPtr, MessageTimestamp.getCPtr(time));
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    norsavio_interopPINVOKE.LogFilterOnTimeRange_set_abs_time_stop(swigCPtr, MessageTimestamp.getCPtr(time));
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   /// <summary>
   /// Unsigned milliseconds, the same range as the constructor's limits.
   /// </summary>
   public uint get_rel_time_start_ms() {
-    uint ret = i3trace_dotnet_reader_interopPINVOKE.LogFilterOnTimeRange_get_rel_time_start_ms(swigCPtr);
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    uint ret = norsavio_interopPINVOKE.LogFilterOnTimeRange_get_rel_time_start_ms(swigCPtr);
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
     return ret;
   }
 
   public uint get_rel_time_stop_ms() {
-    uint ret = i3trace_dotnet_reader_interopPINVOKE.LogFilterOnTimeRange_get_rel_time_stop_ms(swigCPtr);
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    uint ret = norsavio_interopPINVOKE.LogFilterOnTimeRange_get_rel_time_stop_ms(swigCPtr);
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
     return ret;
   }
 
   public void set_rel_time_start_ms(uint timeMs) {
-    i3trace_dotnet_reader_interopPINVOKE.LogFilterOnTimeRange_set_rel_time_start_ms(swigCPtr, timeMs);
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    norsavio_interopPINVOKE.LogFilterOnTimeRange_set_rel_time_start_ms(swigCPtr, timeMs);
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   public void set_rel_time_stop_ms(uint timeMs) {
-    i3trace_dotnet_reader_interopPINVOKE.LogFilterOnTimeRange_set_rel_time_stop_ms(swigCPtr, timeMs);
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    norsavio_interopPINVOKE.LogFilterOnTimeRange_set_rel_time_stop_ms(swigCPtr, timeMs);
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   /// <summary>
@@ -329,7 +329,7 @@ public class LogFilterOnTimeRange : ILogFilter {
 public class LogFilterOnTopicLevel : ILogFilter {
   private HandleRef swigCPtr;
 
-  internal LogFilterOnTopicLevel(IntPtr cPtr, bool cMemoryOwn) : base(i3trace_dotnet_reader_interopPINVOKE.LogFilterOnTopicLevel_SWIGUpcast(cPtr), cMemoryOwn) {
+  internal LogFilterOnTopicLevel(IntPtr cPtr, bool cMemoryOwn) : base(norsavio_interopPINVOKE.LogFilterOnTopicLevel_SWIGUpcast(cPtr), cMemoryOwn) {
     swigCPtr = new HandleRef(this, cPtr);
   }
 
@@ -346,7 +346,7 @@ public class LogFilterOnTopicLevel : ILogFilter {
       if(swigCPtr.Handle != IntPtr.Zero) {
         if(swigCMemOwn) {
           swigCMemOwn = false;
-          i3trace_dotnet_reader_interopPINVOKE.delete_LogFilterOnTopicLevel(swigCPtr);
+          norsavio_interopPINVOKE.delete_LogFilterOnTopicLevel(swigCPtr);
         }
         swigCPtr = new HandleRef(null, IntPtr.Zero);
       }
@@ -355,52 +355,52 @@ public class LogFilterOnTopicLevel : ILogFilter {
     }
   }
 
-  public LogFilterOnTopicLevel() : this(i3trace_dotnet_reader_interopPINVOKE.new_LogFilterOnTopicLevel__SWIG_0(), true) {
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+  public LogFilterOnTopicLevel() : this(norsavio_interopPINVOKE.new_LogFilterOnTopicLevel__SWIG_0(), true) {
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   /// <summary>
   /// The level is a byte, so values are limited to 0 to 255.
   /// </summary>
-  public LogFilterOnTopicLevel(string subsystemName, string topicName, byte topicLevel) : this(i3trace_dotnet_reader_interopPINVOKE.new_LogFilterOnTopicLevel__SWIG_1(subsystemName, topicName, topicLevel), true) {
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+  public LogFilterOnTopicLevel(string subsystemName, string topicName, byte topicLevel) : this(norsavio_interopPINVOKE.new_LogFilterOnTopicLevel__SWIG_1(subsystemName, topicName, topicLevel), true) {
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   /// <summary>
   /// Takes subsystem and topic as one combined string rather than two separate ones.
   /// </summary>
-  public LogFilterOnTopicLevel(string subsystemTopicName, byte topicLevel) : this(i3trace_dotnet_reader_interopPINVOKE.new_LogFilterOnTopicLevel__SWIG_2(subsystemTopicName, topicLevel), true) {
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+  public LogFilterOnTopicLevel(string subsystemTopicName, byte topicLevel) : this(norsavio_interopPINVOKE.new_LogFilterOnTopicLevel__SWIG_2(subsystemTopicName, topicLevel), true) {
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   /// <summary>
   /// Many subsystem/topic/level entries in one call. The caller keeps ownership of the vector.
   /// </summary>
-  public LogFilterOnTopicLevel(TopicAndLevelVector_t subsystemTopicLevels) : this(i3trace_dotnet_reader_interopPINVOKE.new_LogFilterOnTopicLevel__SWIG_3(TopicAndLevelVector_t.getCPtr(subsystemTopicLevels)), true) {
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+  public LogFilterOnTopicLevel(TopicAndLevelVector_t subsystemTopicLevels) : this(norsavio_interopPINVOKE.new_LogFilterOnTopicLevel__SWIG_3(TopicAndLevelVector_t.getCPtr(subsystemTopicLevels)), true) {
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   /// <summary>
   /// The caller supplies the vector, which is filled through its native pointer.
   /// </summary>
   public void get_topic_levels(TopicAndLevelVector_t subsystemTopicLevels) {
-    i3trace_dotnet_reader_interopPINVOKE.LogFilterOnTopicLevel_get_topic_levels(swigCPtr, TopicAndLevelVector_t.getCPtr(subsystemTopicLevels));
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    norsavio_interopPINVOKE.LogFilterOnTopicLevel_get_topic_levels(swigCPtr, TopicAndLevelVector_t.getCPtr(subsystemTopicLevels));
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   public void set_topic_levels(TopicAndLevelVector_t subsystemTopicLevels) {
-    i3trace_dotnet_reader_interopPINVOKE.LogFilterOnTopicLevel_set_topic_levels(swigCPtr, TopicAndLevelVector_t.getCPtr(subsystemTopicLevels));
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    norsavio_interopPINVOKE.LogFilterOnTopicLevel_set_topic_levels(swigCPtr, TopicAndLevelVector_t.getCPtr(subsystemTopicLevels));
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   public void clear() {
-    i3trace_dotnet_reader_interopPINVOKE.LogFilterOnTopicLevel_clear(swigCPtr);
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    norsavio_interopPINVOKE.LogFilterOnTopicLevel_clear(swigCPtr);
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   public uint size() {
-    uint ret = i3trace_dotnet_reader_interopPINVOKE.LogFilterOnTopicLevel_size(swigCPtr);
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    uint ret = norsavio_interopPINVOKE.LogFilterOnTopicLevel_size(swigCPtr);
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
     return ret;
   }
 
@@ -411,7 +411,7 @@ public class LogFilterOnTopicLevel : ILogFilter {
 public class LogFilterOnTopicName : ILogFilter {
   private HandleRef swigCPtr;
 
-  internal LogFilterOnTopicName(IntPtr cPtr, bool cMemoryOwn) : base(i3trace_dotnet_reader_interopPINVOKE.LogFilterOnTopicName_SWIGUpcast(cPtr), cMemoryOwn) {
+  internal LogFilterOnTopicName(IntPtr cPtr, bool cMemoryOwn) : base(norsavio_interopPINVOKE.LogFilterOnTopicName_SWIGUpcast(cPtr), cMemoryOwn) {
     swigCPtr = new HandleRef(this, cPtr);
   }
 
@@ -428,7 +428,7 @@ public class LogFilterOnTopicName : ILogFilter {
       if(swigCPtr.Handle != IntPtr.Zero) {
         if(swigCMemOwn) {
           swigCMemOwn = false;
-          i3trace_dotnet_reader_interopPINVOKE.delete_LogFilterOnTopicName(swigCPtr);
+          norsavio_interopPINVOKE.delete_LogFilterOnTopicName(swigCPtr);
         }
         swigCPtr = new HandleRef(null, IntPtr.Zero);
       }
@@ -437,42 +437,42 @@ public class LogFilterOnTopicName : ILogFilter {
     }
   }
 
-  public LogFilterOnTopicName() : this(i3trace_dotnet_reader_interopPINVOKE.new_LogFilterOnTopicName__SWIG_0(), true) {
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+  public LogFilterOnTopicName() : this(norsavio_interopPINVOKE.new_LogFilterOnTopicName__SWIG_0(), true) {
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
-  public LogFilterOnTopicName(string subsystemName, string topicName) : this(i3trace_dotnet_reader_interopPINVOKE.new_LogFilterOnTopicName__SWIG_1(subsystemName, topicName), true) {
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+  public LogFilterOnTopicName(string subsystemName, string topicName) : this(norsavio_interopPINVOKE.new_LogFilterOnTopicName__SWIG_1(subsystemName, topicName), true) {
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   /// <summary>
   /// The names are read from the caller's vector, which stays owned by the caller.
   /// </summary>
-  public LogFilterOnTopicName(StringVector_t subsystemTopicNames) : this(i3trace_dotnet_reader_interopPINVOKE.new_LogFilterOnTopicName__SWIG_2(StringVector_t.getCPtr(subsystemTopicNames)), true) {
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+  public LogFilterOnTopicName(StringVector_t subsystemTopicNames) : this(norsavio_interopPINVOKE.new_LogFilterOnTopicName__SWIG_2(StringVector_t.getCPtr(subsystemTopicNames)), true) {
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   /// <summary>
   /// Output parameter, written through the supplied vector's native pointer.
   /// </summary>
   public void get_topic_names(StringVector_t subsystemTopicNames) {
-    i3trace_dotnet_reader_interopPINVOKE.LogFilterOnTopicName_get_topic_names(swigCPtr, StringVector_t.getCPtr(subsystemTopicNames));
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    norsavio_interopPINVOKE.LogFilterOnTopicName_get_topic_names(swigCPtr, StringVector_t.getCPtr(subsystemTopicNames));
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   public void set_topic_names(StringVector_t subsystemTopicNames) {
-    i3trace_dotnet_reader_interopPINVOKE.LogFilterOnTopicName_set_topic_names(swigCPtr, StringVector_t.getCPtr(subsystemTopicNames));
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    norsavio_interopPINVOKE.LogFilterOnTopicName_set_topic_names(swigCPtr, StringVector_t.getCPtr(subsystemTopicNames));
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   public void clear() {
-    i3trace_dotnet_reader_interopPINVOKE.LogFilterOnTopicName_clear(swigCPtr);
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    norsavio_interopPINVOKE.LogFilterOnTopicName_clear(swigCPtr);
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   public uint size() {
-    uint ret = i3trace_dotnet_reader_interopPINVOKE.LogFilterOnTopicName_size(swigCPtr);
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    uint ret = norsavio_interopPINVOKE.LogFilterOnTopicName_size(swigCPtr);
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
     return ret;
   }
 
@@ -483,7 +483,7 @@ public class LogFilterOnTopicName : ILogFilter {
 public class LogFilterOnTraceLevel : ILogFilter {
   private HandleRef swigCPtr;
 
-  internal LogFilterOnTraceLevel(IntPtr cPtr, bool cMemoryOwn) : base(i3trace_dotnet_reader_interopPINVOKE.LogFilterOnTraceLevel_SWIGUpcast(cPtr), cMemoryOwn) {
+  internal LogFilterOnTraceLevel(IntPtr cPtr, bool cMemoryOwn) : base(norsavio_interopPINVOKE.LogFilterOnTraceLevel_SWIGUpcast(cPtr), cMemoryOwn) {
     swigCPtr = new HandleRef(this, cPtr);
   }
 
@@ -500,7 +500,7 @@ public class LogFilterOnTraceLevel : ILogFilter {
       if(swigCPtr.Handle != IntPtr.Zero) {
         if(swigCMemOwn) {
           swigCMemOwn = false;
-          i3trace_dotnet_reader_interopPINVOKE.delete_LogFilterOnTraceLevel(swigCPtr);
+          norsavio_interopPINVOKE.delete_LogFilterOnTraceLevel(swigCPtr);
         }
         swigCPtr = new HandleRef(null, IntPtr.Zero);
       }
@@ -509,20 +509,20 @@ public class LogFilterOnTraceLevel : ILogFilter {
     }
   }
 
-  public LogFilterOnTraceLevel() : this(i3trace_dotnet_reader_interopPINVOKE.new_LogFilterOnTraceLevel__SWIG_0(), true) {
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+  public LogFilterOnTraceLevel() : this(norsavio_interopPINVOKE.new_LogFilterOnTraceLevel__SWIG_0(), true) {
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   /// <summary>
   /// The level is a byte, limited to 0 to 255.
   /// </summary>
-  public LogFilterOnTraceLevel(byte traceLevel) : this(i3trace_dotnet_reader_interopPINVOKE.new_LogFilterOnTraceLevel__SWIG_1(traceLevel), true) {
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+  public LogFilterOnTraceLevel(byte traceLevel) : this(norsavio_interopPINVOKE.new_LogFilterOnTraceLevel__SWIG_1(traceLevel), true) {
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
   public byte get_trace_level() {
-    byte ret = i3trace_dotnet_reader_interopPINVOKE.LogFilterOnTraceLevel_get_trace_level(swigCPtr);
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    byte ret = norsavio_interopPINVOKE.LogFilterOnTraceLevel_get_trace_level(swigCPtr);
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
     return ret;
   }
 
@@ -530,8 +530,8 @@ public class LogFilterOnTraceLevel : ILogFilter {
   /// Replaces the single stored level.
   /// </summary>
   public void set_trace_level(byte level) {
-    i3trace_dotnet_reader_interopPINVOKE.LogFilterOnTraceLevel_set_trace_level(swigCPtr, level);
-    if (i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Pending) throw i3trace_dotnet_reader_interopPINVOKE.SWIGPendingException.Retrieve();
+    norsavio_interopPINVOKE.LogFilterOnTraceLevel_set_trace_level(swigCPtr, level);
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
 }

@@ -16,7 +16,7 @@ namespace PELMEDEX.LogViewer {
         }
 
         public bool is_asymmetic_cipher() {
-            return i3trace_dotnet_reader_interop.is_asymmetric_cipher_suite(m_cipherSuite);
+            return norsavio_interop.is_asymmetric_cipher_suite(m_cipherSuite);
         }
 
         public static CryptoKeyInfo from_persistent_string(string value) {

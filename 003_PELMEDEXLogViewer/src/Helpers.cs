@@ -201,7 +201,7 @@ namespace PELMEDEX.LogViewer
                         // the same stored value.
                         tmpDateTime = tmpDateTime.AddMinutes(iOffsetFromUTC);
                         long fileTimeUTC = tmpDateTime.ToFileTimeUtc();
-                        ulong time = i3trace_dotnet_reader_interop.as_nsec_from_filetime((ulong)fileTimeUTC);
+                        ulong time = norsavio_interop.as_nsec_from_filetime((ulong)fileTimeUTC);
                         String fracPart = String.Format("{0}000000000", split[6]).Substring(0, 9);
                         time += Convert.ToUInt64(fracPart);
                         return time;
@@ -590,7 +590,7 @@ namespace PELMEDEX.LogViewer
 
         internal static String get_default_filters_file()
         {
-            string filterFile = to_native_path_separators(i3trace_dotnet_reader_interop.trace_preferences_default_filters_file);
+            string filterFile = to_native_path_separators(norsavio_interop.trace_preferences_default_filters_file);
             try
             {
                 string dirName = Path.GetDirectoryName(filterFile);
@@ -635,7 +635,7 @@ namespace PELMEDEX.LogViewer
             try
             {
                 string today = System.DateTime.Today.ToString("yyyy-MM-dd");
-                dir = to_native_path_separators(Path.Combine(i3trace_dotnet_reader_interop.trace_path, today));
+                dir = to_native_path_separators(Path.Combine(norsavio_interop.trace_path, today));
                 if (!Directory.Exists(dir))
                 {
                     // if it doesn't exist, try and find the latest dir 
@@ -655,13 +655,13 @@ namespace PELMEDEX.LogViewer
                     }
                     if (bestCandidate != String.Empty)
                     {
-                        dir = to_native_path_separators(Path.Combine(i3trace_dotnet_reader_interop.trace_path, bestCandidate));
+                        dir = to_native_path_separators(Path.Combine(norsavio_interop.trace_path, bestCandidate));
                     }
                     else
                     {
                         // With no dated folders at all, the trace root itself is used, and the
                         // result is empty if that does not exist either.
-                        dir = to_native_path_separators(i3trace_dotnet_reader_interop.trace_path);
+                        dir = to_native_path_separators(norsavio_interop.trace_path);
                         if (!Directory.Exists(dir))
                             dir = String.Empty;
                     }

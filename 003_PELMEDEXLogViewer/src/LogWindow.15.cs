@@ -825,7 +825,7 @@ namespace PELMEDEX.LogViewer
 				return string.Empty;
 			}
 
-			return i3trace_dotnet_reader_interop.depot_path_from_file_id(msg.file_name());
+			return norsavio_interop.depot_path_from_file_id(msg.file_name());
 		}
 
 		private string RenderLogColumnTextLineNumber(LogMessage msg)
@@ -1075,7 +1075,7 @@ namespace PELMEDEX.LogViewer
 
 					if (attr != null)
 					{
-						s = i3trace_dotnet_reader_interop.expand_format_message(attr.display_format(), attribVal[ii].ToString());
+						s = norsavio_interop.expand_format_message(attr.display_format(), attribVal[ii].ToString());
 					}
 				}
 			}

@@ -2075,7 +2075,7 @@ namespace PELMEDEX.LogViewer
                                 BinLogContextAttribute whatsThis = sender.LookupContextAttributeForId(active_attr_id.attrib_id());
                                 if (null != whatsThis)
                                 {
-                                    string formatted_context_val = i3trace_dotnet_reader_interop.expand_format_message(whatsThis.display_format(), attr_value.ToString());
+                                    string formatted_context_val = norsavio_interop.expand_format_message(whatsThis.display_format(), attr_value.ToString());
                                     generateText.Append(String.Format("\r\n[Context Attribute '{0}']: ", whatsThis.description()));
                                     generateText.Append(formatted_context_val);
                                 }

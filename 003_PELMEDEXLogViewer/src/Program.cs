@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Collections;
-using Interop = i3trace_dotnet_reader_interop;
+using Interop = norsavio_interop;
 
 namespace PELMEDEX.LogViewer
 {

@@ -274,7 +274,7 @@ namespace PELMEDEX.LogViewer
             Maximized = false;
             // The starting directory comes from the interop trace path, converted to native path
             // separators.
-            LastOpenDirectory = Helpers.to_native_path_separators(i3trace_dotnet_reader_interop.trace_path);
+            LastOpenDirectory = Helpers.to_native_path_separators(norsavio_interop.trace_path);
             OpenToLogEnd = false;
             MainWindowTop = -1;
             MainWindowLeft = -1;

@@ -839,7 +839,7 @@ namespace PELMEDEX.LogViewer
             // WithoutDepot strips the leading "//", so the depot path becomes a relative path
             // under the cache folder. The example above ends up as
             // <trace_path>\PelmedexTraceViewerPerforceFileCache\depot\a\b.rev7.num.cpp.
-            return Helpers.to_native_path_separators( System.IO.Path.Combine( System.IO.Path.Combine( i3trace_dotnet_reader_interop.trace_path, "PelmedexTraceViewerPerforceFileCache"), WithoutDepot( filename ) ) );
+            return Helpers.to_native_path_separators( System.IO.Path.Combine( System.IO.Path.Combine( norsavio_interop.trace_path, "PelmedexTraceViewerPerforceFileCache"), WithoutDepot( filename ) ) );
         }
         // ----------------------------------------------------------------------
         private string FindFileFullyCached( string strFileToFetch, int versionToFetch, bool hasLineNumbers )
@@ -1337,7 +1337,7 @@ namespace PELMEDEX.LogViewer
         {
             // The temp name comes from a timestamp to the millisecond and sits in the cache
             // folder, so each download gets its own file before it is copied to its revision name.
-            return Helpers.to_native_path_separators( System.IO.Path.Combine( System.IO.Path.Combine( i3trace_dotnet_reader_interop.trace_path, "PelmedexTraceViewerPerforceFileCache"), "tmp" + DateTime.Now.ToString("yyyyMMddHHmmssfff") + ".tmp" ) );
+            return Helpers.to_native_path_separators( System.IO.Path.Combine( System.IO.Path.Combine( norsavio_interop.trace_path, "PelmedexTraceViewerPerforceFileCache"), "tmp" + DateTime.Now.ToString("yyyyMMddHHmmssfff") + ".tmp" ) );
         }
         // ----------------------------------------------------------------------
         private string GetPerforceVariables( SharedPerforceSettings localPerforceSettings )

@@ -641,7 +641,7 @@ namespace PELMEDEX.TraceConfig
 						if ( result == DialogResult.Yes )
 						{
 							systemTopic.extra_attributes["piiObfuscationEnabled"] = "no";
-							i3trace_dotnet_reader_interop.persist_topics();
+							norsavio_interop.persist_topics();
 						}
 						m_topicMgr.topics_from_xml = systemTopic.xml;
 					}
@@ -662,7 +662,7 @@ namespace PELMEDEX.TraceConfig
 
 							systemTopic.extra_attributes[ "piiObfuscationEnabled" ] = "yes";
 							m_topicMgr.topics_from_xml = systemTopic.xml;
-							i3trace_dotnet_reader_interop.persist_topics();
+							norsavio_interop.persist_topics();
 						}
 					}
 				}
@@ -691,7 +691,7 @@ namespace PELMEDEX.TraceConfig
 						{
 							systemTopic.extra_attributes[ "piiObfuscationKeyTimestamp" ] = DateTime.UtcNow.ToString( "yyyy-MM-dd HH:mm:ss.fff" );
 							m_topicMgr.topics_from_xml = systemTopic.xml;
-							i3trace_dotnet_reader_interop.persist_topics();
+							norsavio_interop.persist_topics();
 						}
 					}
 				}
@@ -1108,7 +1108,7 @@ namespace PELMEDEX.TraceConfig
 
 			// The level strings are refreshed only after persisting, so the display reflects what
 			// was written.
-			i3trace_dotnet_reader_interop.persist_topics();
+			norsavio_interop.persist_topics();
 
 			// now update topic display
 			foreach ( ListViewItem item in listTopics.Items )
