@@ -2,22 +2,21 @@ using System;
 using System.Runtime.InteropServices;
 
 /// <summary>
-/// A reader pointed at another ILogReader. m_source keeps the managed source, so source() returns
+/// A reader pointed at another ILogReader. m_source keeps the managed source, so source returns
 /// the same instance and that source stays reachable while this reader is.
 /// </summary>
 public class CursorSourceReader : ILogReader {
   private ILogReader m_source;
   private HandleRef swigCPtr;
 
-  public void set_source(ILogReader source) {
-    // m_source is assigned before the native call, so if that call throws, it already holds the
-    // new source.
-    m_source = source;
-    internal_set_source(source);
-  }
-
-  public ILogReader source() {
-    return m_source;
+  public ILogReader source {
+    get { return m_source; }
+    set {
+      // m_source is assigned before the native call, so if that call throws, it already holds the
+      // new source.
+      m_source = value;
+      internal_set_source(value);
+    }
   }
 
   internal CursorSourceReader(IntPtr cPtr, bool cMemoryOwn)

@@ -4,22 +4,20 @@
 /// </summary>
 public class FilteredReader : ILogReader {
   private ILogFilter m_filter;
+  private ILogReader m_source;
   private global::System.Runtime.InteropServices.HandleRef swigCPtr;
 
   /// <summary>
   /// Holding m_filter keeps the managed wrapper, and with it any native filter it owns, from being
-  /// finalized while the native reader still refers to it.
+  /// finalized while the native reader still refers to it. Getting returns the last filter set,
+  /// not a value read back from native code.
   /// </summary>
-  public void set_filter(ILogFilter filter) {
-    m_filter = filter;
-    internal_set_filter(filter);
-  }
-
-  /// <summary>
-  /// Returns the last object passed to set_filter, not a value read back from native code.
-  /// </summary>
-  public ILogFilter filter() {
-    return m_filter;
+  public ILogFilter filter {
+    get { return m_filter; }
+    set {
+      m_filter = value;
+      internal_set_filter(value);
+    }
   }
 
   /// <summary>
@@ -60,9 +58,13 @@ public class FilteredReader : ILogReader {
     if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
-  public void set_source(ILogReader newSource) {
-    norsavio_interopPINVOKE.FilteredReader_set_source(swigCPtr, ILogReader.getCPtr(newSource));
-    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
+  public ILogReader source {
+    get { return m_source; }
+    set {
+      m_source = value;
+      norsavio_interopPINVOKE.FilteredReader_set_source(swigCPtr, ILogReader.getCPtr(value));
+      if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
+    }
   }
 
   internal void internal_set_filter(ILogFilter filter) {
@@ -79,9 +81,16 @@ public class FilteredReader : ILogReader {
     return ret;
   }
 
+  /// <summary>
+  /// The callers spell each direction several ways; the names of one direction share its value.
+  /// </summary>
   public enum EScanDirection : int {
     eScanDirection_Backward = 0,
+    BACKWARD = 0, Backward = 0, EFRD_BACKWARD = 0, ScanBackward = 0, eScanBackward = 0, eScanBackwards = 0,
+    eSearchUp = 0, scan_backward = 0,
     eScanDirection_Forward = 1,
+    FORWARD = 1, Forward = 1, EFRD_FORWARD = 1, ScanForward = 1, eFilterReaderForward = 1, eScanForward = 1,
+    eScanForwards = 1, eSearchDown = 1, forward = 1, kForward = 1, kScanDirection_Forwards = 1, scan_forward = 1,
   }
 
 }

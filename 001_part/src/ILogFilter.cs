@@ -202,10 +202,10 @@ public class ILogFilter : global::System.IDisposable {
     return ret;
   }
 
-  public void set_enabled(bool enabled) {
-    norsavio_interopPINVOKE.ILogFilter_set_enabled(swigCPtr, enabled);
+  public bool enabled { get { return is_enabled(); } set {
+    norsavio_interopPINVOKE.ILogFilter_set_enabled(swigCPtr, value);
     if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
-  }
+  } }
 
   public void initialize(ILogReader logReader) {
     norsavio_interopPINVOKE.ILogFilter_initialize(swigCPtr, ILogReader.getCPtr(logReader));

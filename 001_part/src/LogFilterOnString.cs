@@ -37,7 +37,16 @@ public class LogFilterOnString : ILogFilter {
   public enum EMatchFormatFlag {
     eMatchFormatFlag_Default = 0x00,
     eMatchFormatFlag_IncludeFuncName = 0x400,
-    eMatchFormatFlag_IgnoreInvalidSeq = 0x800
+    eMatchFormatFlag_IgnoreInvalidSeq = 0x800,
+    // The viewer's names for the same bits. In the context attribute report's find dialog the
+    // function-name box is "within content" and the invalid-sequence box is "whole word".
+    // AlwaysIncludeParentNamespace is a bit of its own, which the native filter ignores.
+    ETextOptions_None = 0x00, eMatchFormatNever = 0x00, eMatchFormatNone_SearchDefaults = 0x00,
+    ETextOptions_IncludeFunctionNames = 0x400, MatchFunctionName = 0x400, SEARCH_VS_FUNCTION_NAME_TAG = 0x400,
+    USE_FUNCTION_NAME = 0x400, eMatchFormatShowFuncName = 0x400, NoFuncName = 0x400, eMatchFormatWithinContent = 0x400,
+    IgnoreInvalidSeq = 0x800, IGNORE_INVALID_SEQ = 0x800, IGNORE_INVALID_SEQUENCES = 0x800,
+    HARDCODED__IGNORE_SEQUENCE_ERRORS = 0x800, eMatchFormatIgnoreSeq = 0x800, eMatchFormatWholeWord = 0x800,
+    ETextOptions_AlwaysIncludeParentNamespace = 0x1000
   }
 
   /// <summary>
@@ -47,7 +56,16 @@ public class LogFilterOnString : ILogFilter {
   public enum EMatchModeFlag {
     eMatchModeFlag_Default = 0x00,
     eMatchModeFlag_UseRegexp = 0x01,
-    eMatchModeFlag_CaseInsensitive = 0x02
+    eMatchModeFlag_CaseInsensitive = 0x02,
+    // The viewer's names for the same bits. filterConfigDlg.3 reads the Regex and Case columns of
+    // its list as CASE_SENSITIVE and HONOR_SEQUENCES. SameThread is the viewer's own bit, which
+    // the native filter ignores; the find dialog disables its box for Exclude and HideMode.
+    eMatchModeNone_SearchDefaults = 0x00,
+    UseRegEx = 0x01, EREGEXP = 0x01, PATTERN_IS_REGEX_TAG = 0x01, eMatchModeRegExp = 0x01, eMatchModeRegex = 0x01,
+    EMatchMode_FormattedOutputRegex = 0x01, CASE_SENSITIVE = 0x01,
+    CaseInsensitive = 0x02, IgnoreCase = 0x02, ICASE = 0x02, IGNORE_TAG_CASE = 0x02, eMatchModeIgnoreCase = 0x02,
+    HONOR_SEQUENCES = 0x02,
+    SameThread = 0x04, HARDCODED__RESTRICT_TO_THREAD = 0x04, eMatchModeExclude = 0x04, eMatchModeHideMode = 0x04
   }
 
   public LogFilterOnString() : this(norsavio_interopPINVOKE.new_LogFilterOnString__SWIG_0(), true) {
@@ -98,18 +116,16 @@ public class LogFilterOnString : ILogFilter {
     if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
-  public LogFilterOnString.EMatchFormatFlag get_format_flags() {
+  public LogFilterOnString.EMatchFormatFlag format_flags { get {
     // The value is cast from int, so an unnamed combination such as 0xC00 comes back as that
     // number, with no exception.
     LogFilterOnString.EMatchFormatFlag ret = (LogFilterOnString.EMatchFormatFlag)norsavio_interopPINVOKE.LogFilterOnString_get_format_flags(swigCPtr);
     if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
     return ret;
-  }
-
-  public void set_format_flags(LogFilterOnString.EMatchFormatFlag flags) {
-    norsavio_interopPINVOKE.LogFilterOnString_set_format_flags(swigCPtr, (int)flags);
+  } set {
+    norsavio_interopPINVOKE.LogFilterOnString_set_format_flags(swigCPtr, (int)value);
     if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
-  }
+  } }
 
   /// <summary>
   /// The spec vector passed in is filled with the current strings instead of a new one being
@@ -120,10 +136,10 @@ public class LogFilterOnString : ILogFilter {
     if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
-  public void set_strings(StringFilterSpecVector_t strings) {
-    norsavio_interopPINVOKE.LogFilterOnString_set_strings(swigCPtr, StringFilterSpecVector_t.getCPtr(strings));
+  public StringFilterSpecVector_t strings { get { StringFilterSpecVector_t ret = new StringFilterSpecVector_t(); get_strings(ret); return ret; } set {
+    norsavio_interopPINVOKE.LogFilterOnString_set_strings(swigCPtr, StringFilterSpecVector_t.getCPtr(value));
     if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
-  }
+  } }
 
   public void clear() {
     norsavio_interopPINVOKE.LogFilterOnString_clear(swigCPtr);

@@ -54,17 +54,15 @@ public class LogFilterOnStringContextAttribute : ILogFilter {
     if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
-  public string get_attribute_name() {
+  public string attribute_name { get {
     // A pending native error is thrown before the returned string is handed back.
     string ret = norsavio_interopPINVOKE.LogFilterOnStringContextAttribute_get_attribute_name(swigCPtr);
     if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
     return ret;
-  }
-
-  public void set_attribute_name(string name) {
-    norsavio_interopPINVOKE.LogFilterOnStringContextAttribute_set_attribute_name(swigCPtr, name);
+  } set {
+    norsavio_interopPINVOKE.LogFilterOnStringContextAttribute_set_attribute_name(swigCPtr, value);
     if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
-  }
+  } }
 
   /// <summary>
   /// The caller supplies the vector that receives the values. It is not created here.

@@ -42,6 +42,5 @@ public class LogFilterOnTrustLevel : ILogFilter {
   /// </summary>
   public LogFilterOnTrustLevel() : this(norsavio_interopPINVOKE.new_LogFilterOnTrustLevel__SWIG_0(), true) {if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();}
   public LogFilterOnTrustLevel(byte trustLevel) : this(norsavio_interopPINVOKE.new_LogFilterOnTrustLevel__SWIG_1(trustLevel), true) {if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();}
-  public byte get_trust_level() { byte ret = norsavio_interopPINVOKE.LogFilterOnTrustLevel_get_trust_level(swigCPtr); if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve(); return ret; }
-  public void set_trust_level(byte level) { norsavio_interopPINVOKE.LogFilterOnTrustLevel_set_trust_level(swigCPtr, level); if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve(); }
+  public byte trust_level { get { byte ret = norsavio_interopPINVOKE.LogFilterOnTrustLevel_get_trust_level(swigCPtr); if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve(); return ret; } set { norsavio_interopPINVOKE.LogFilterOnTrustLevel_set_trust_level(swigCPtr, value); if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve(); } }
 }

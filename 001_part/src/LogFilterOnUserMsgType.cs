@@ -52,7 +52,7 @@ public class LogFilterOnUserMsgType : ILogFilter {
   /// vector's wrapper.
   /// </summary>
   public void get_user_msgtypes(EUserMsgSubtypeVector_t types) { norsavio_interopPINVOKE.LogFilterOnUserMsgType_get_user_msgtypes(swigCPtr, EUserMsgSubtypeVector_t.getCPtr(types)); if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve(); }
-  public void set_user_msgtypes(EUserMsgSubtypeVector_t types) { norsavio_interopPINVOKE.LogFilterOnUserMsgType_set_user_msgtypes(swigCPtr, EUserMsgSubtypeVector_t.getCPtr(types)); if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve(); }
+  public EUserMsgSubtypeVector_t user_msgtypes { get { EUserMsgSubtypeVector_t ret = new EUserMsgSubtypeVector_t(); get_user_msgtypes(ret); return ret; } set { norsavio_interopPINVOKE.LogFilterOnUserMsgType_set_user_msgtypes(swigCPtr, EUserMsgSubtypeVector_t.getCPtr(value)); if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve(); } }
   public void clear() { norsavio_interopPINVOKE.LogFilterOnUserMsgType_clear(swigCPtr); if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve(); }
   public uint size() { uint ret = norsavio_interopPINVOKE.LogFilterOnUserMsgType_size(swigCPtr); if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve(); return ret; }
 }

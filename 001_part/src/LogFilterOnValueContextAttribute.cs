@@ -46,8 +46,7 @@ public class LogFilterOnValueContextAttribute : ILogFilter {
   /// pointer.
   /// </summary>
   public LogFilterOnValueContextAttribute(string attributeName, UInt64Vector_t attributeValues) : this(norsavio_interopPINVOKE.new_LogFilterOnValueContextAttribute__SWIG_2(attributeName, UInt64Vector_t.getCPtr(attributeValues)), true) {if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();}
-  public string get_attribute_name() { string ret = norsavio_interopPINVOKE.LogFilterOnValueContextAttribute_get_attribute_name(swigCPtr); if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve(); return ret; }
-  public void set_attribute_name(string name) { norsavio_interopPINVOKE.LogFilterOnValueContextAttribute_set_attribute_name(swigCPtr, name); if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve(); }
+  public string attribute_name { get { string ret = norsavio_interopPINVOKE.LogFilterOnValueContextAttribute_get_attribute_name(swigCPtr); if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve(); return ret; } set { norsavio_interopPINVOKE.LogFilterOnValueContextAttribute_set_attribute_name(swigCPtr, value); if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve(); } }
   /// <summary>
   /// Writes the filter's values into attributeValues; nothing is returned.
   /// </summary>

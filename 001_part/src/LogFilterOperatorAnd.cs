@@ -71,15 +71,15 @@ public class LogFilterOperatorAnd : ILogFilter, ILogFilterContainer {
   /// Replaces the whole set on both sides. An empty list leaves the operator with no
   /// sub-operations.
   /// </summary>
-  public void set_sub_operations(IList<ILogFilter> subOperations) {
+  public IList<ILogFilter> sub_operations { get { IList<ILogFilter> ret = new List<ILogFilter>(); get_sub_operations(ret); return ret; } set {
     m_filters.Clear();
     ILogFilterListPtr_t subOperationsList = new ILogFilterListPtr_t();
-    foreach(ILogFilter filter in subOperations) {
+    foreach(ILogFilter filter in value) {
       m_filters.Add(filter);
       subOperationsList.Add(filter);
     }
     internal_set_sub_operations(subOperationsList);
-  }
+  } }
 
   /// <summary>
   /// Both sides are cleared together so that m_filters and size() stay in step.
@@ -142,16 +142,14 @@ public class LogFilterOperatorAnd : ILogFilter, ILogFilterContainer {
     if(norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
-  public string get_label() {
+  public string label { get {
     string ret = norsavio_interopPINVOKE.LogFilterOperatorAnd_get_label(swigCPtr);
     if(norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
     return ret;
-  }
-
-  public void set_label(string label) {
-    norsavio_interopPINVOKE.LogFilterOperatorAnd_set_label(swigCPtr, label);
+  } set {
+    norsavio_interopPINVOKE.LogFilterOperatorAnd_set_label(swigCPtr, value);
     if(norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
-  }
+  } }
 
   internal void internal_clear() {
     norsavio_interopPINVOKE.LogFilterOperatorAnd_internal_clear(swigCPtr);

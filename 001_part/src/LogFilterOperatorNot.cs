@@ -18,14 +18,12 @@ public class LogFilterOperatorNot : ILogFilter {
     internal_set_sub_operation(subfilter);
   }
 
-  public ILogFilter get_sub_operation() {
+  public ILogFilter sub_operation { get {
     return m_filter;
-  }
-
-  public void set_sub_operation(ILogFilter subOperation) {
-    m_filter = subOperation;
-    internal_set_sub_operation(subOperation);
-  }
+  } set {
+    m_filter = value;
+    internal_set_sub_operation(value);
+  } }
 
   internal LogFilterOperatorNot(IntPtr cPtr, bool cMemoryOwn)
     : base(norsavio_interopPINVOKE.LogFilterOperatorNot_SWIGUpcast(cPtr), cMemoryOwn) {

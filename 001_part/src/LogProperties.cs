@@ -43,7 +43,10 @@ public class LogProperties : IDisposable {
   /// or by its finalizer.
   /// </summary>
   public Property get_property(string name) { Property ret = new Property(norsavio_interopPINVOKE.LogProperties_get_property(swigCPtr, name), true); if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve(); return ret; }
-  public void set_property(Property property) { norsavio_interopPINVOKE.LogProperties_set_property(swigCPtr, Property.getCPtr(property)); if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve(); }
+  /// <summary>
+  /// Setting adds the property, or replaces the one of the same name.
+  /// </summary>
+  public Property property { set { norsavio_interopPINVOKE.LogProperties_set_property(swigCPtr, Property.getCPtr(value)); if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve(); } }
   /// <summary>
   /// The returned vector likewise owns its native object.
   /// </summary>

@@ -47,6 +47,6 @@ public class LogReaderContext : IDisposable {
   /// <summary>
   /// Each call returns a new wrapper that owns its native vector.
   /// </summary>
-  public CryptoKeyIdVect_t get_keyed_crypto_key_ids() { CryptoKeyIdVect_t ret = new CryptoKeyIdVect_t(norsavio_interopPINVOKE.LogReaderContext_get_keyed_crypto_key_ids(swigCPtr), true); if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve(); return ret; }
+  public CryptoKeyIdVect_t keyed_crypto_key_ids { get { CryptoKeyIdVect_t ret = new CryptoKeyIdVect_t(norsavio_interopPINVOKE.LogReaderContext_get_keyed_crypto_key_ids(swigCPtr), true); if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve(); return ret; } }
 
 }

@@ -22,21 +22,18 @@ public class NamedLogFilter : IDisposable {
     set_name(name);
   }
 
-  public ILogFilter get_filter() {
+  public ILogFilter filter { get {
     return m_filter;
-  }
-
-
-  public void set_filter(ILogFilter filter) {
+  } set {
     ILogFilterListPtr_t subOperationsList = new ILogFilterListPtr_t();
-    if(filter != null) {
-      subOperationsList.Add(filter);
+    if(value != null) {
+      subOperationsList.Add(value);
     }
     internal_set_filter(subOperationsList);
     // m_filter is assigned only after the native call, so if that call throws, m_filter keeps its
     // old value.
-    m_filter = filter;
-  }
+    m_filter = value;
+  } }
 
   /// <summary>
   /// Drops the managed filter and clears the native object.

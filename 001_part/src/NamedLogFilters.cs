@@ -15,19 +15,17 @@ public class NamedLogFilters : IDisposable {
   /// Returns the live list. Adding to it does not change the native list, which only set_filters
   /// updates.
   /// </summary>
-  public IList<NamedLogFilter> get_filters() {
+  public IList<NamedLogFilter> filters { get {
     return m_filters;
-  }
-
-  public void set_filters(IList<NamedLogFilter> filters) {
+  } set {
     NamedLogFilterList_t filtersList = new NamedLogFilterList_t();
-    foreach(NamedLogFilter op in filters) {
+    foreach(NamedLogFilter op in value) {
       filtersList.Add(op);
     }
     internal_set_filters(filtersList);
     // The caller's list itself is kept, not a copy, so a later clear() empties that same list.
-    m_filters = filters;
-  }
+    m_filters = value;
+  } }
 
 
   public void clear() {
@@ -75,7 +73,7 @@ public class NamedLogFilters : IDisposable {
         net_filter_list.Add(op);
       }
     }
-    filters.set_filters(net_filter_list);
+    filters.filters = net_filter_list;
 
     // The count is read once, and properties are copied by index.
     for(int keys = temp_filters.get_property_count(), counter = 0; counter < keys; ++counter) {

@@ -243,71 +243,59 @@ public class LogFilterOnTimeRange : ILogFilter {
   /// The native int is cast straight to EMode, so a value outside 0 to 3 yields an undeclared enum
   /// value instead of an error.
   /// </summary>
-  public LogFilterOnTimeRange.EMode get_mode() {
+  public LogFilterOnTimeRange.EMode mode { get {
     LogFilterOnTimeRange.EMode ret = (LogFilterOnTimeRange.EMode)norsavio_interopPINVOKE.LogFilterOnTimeRange_get_mode(swigCPtr);
     if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
     return ret;
-  }
-
-  public void set_mode(LogFilterOnTimeRange.EMode mode) {
+  } set {
     // Passed as the enum's ordinal, so the native side must agree on the numbering.
-    norsavio_interopPINVOKE.LogFilterOnTimeRange_set_mode(swigCPtr, (int)mode);
+    norsavio_interopPINVOKE.LogFilterOnTimeRange_set_mode(swigCPtr, (int)value);
     if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
-  }
+  } }
 
   /// <summary>
   /// The returned wrapper is created owning its native object, so the caller must dispose it.
   /// Disposing it does not affect this filter.
   /// </summary>
-  public MessageTimestamp get_abs_time_start() {
+  public MessageTimestamp abs_time_start { get {
     MessageTimestamp ret = new MessageTimestamp(norsavio_interopPINVOKE.LogFilterOnTimeRange_get_abs_time_start(swigCPtr), true);
     if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
     return ret;
-  }
+  } set {
+    // Only the native pointer of value is passed in, and the caller's wrapper remains the owner.
+    norsavio_interopPINVOKE.LogFilterOnTimeRange_set_abs_time_start(swigCPtr, MessageTimestamp.getCPtr(value));
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
+  } }
 
-  public MessageTimestamp get_abs_time_stop() {
+  public MessageTimestamp abs_time_stop { get {
     MessageTimestamp ret = new MessageTimestamp(norsavio_interopPINVOKE.LogFilterOnTimeRange_get_abs_time_stop(swigCPtr), true);
     if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
     return ret;
-  }
-
-  /// <summary>
-  /// Only the native pointer of time is passed in, and the caller's wrapper remains the owner.
-  /// </summary>
-  public void set_abs_time_start(MessageTimestamp time) {
-    norsavio_interopPINVOKE.LogFilterOnTimeRange_set_abs_time_start(swigCPtr, MessageTimestamp.getCPtr(time));
+  } set {
+    norsavio_interopPINVOKE.LogFilterOnTimeRange_set_abs_time_stop(swigCPtr, MessageTimestamp.getCPtr(value));
     if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
-  }
-
-  public void set_abs_time_stop(MessageTimestamp time) {
-    norsavio_interopPINVOKE.LogFilterOnTimeRange_set_abs_time_stop(swigCPtr, MessageTimestamp.getCPtr(time));
-    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
-  }
+  } }
 
   /// <summary>
   /// Unsigned milliseconds, the same range as the constructor's limits.
   /// </summary>
-  public uint get_rel_time_start_ms() {
+  public uint rel_time_start_ms { get {
     uint ret = norsavio_interopPINVOKE.LogFilterOnTimeRange_get_rel_time_start_ms(swigCPtr);
     if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
     return ret;
-  }
+  } set {
+    norsavio_interopPINVOKE.LogFilterOnTimeRange_set_rel_time_start_ms(swigCPtr, value);
+    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
+  } }
 
-  public uint get_rel_time_stop_ms() {
+  public uint rel_time_stop_ms { get {
     uint ret = norsavio_interopPINVOKE.LogFilterOnTimeRange_get_rel_time_stop_ms(swigCPtr);
     if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
     return ret;
-  }
-
-  public void set_rel_time_start_ms(uint timeMs) {
-    norsavio_interopPINVOKE.LogFilterOnTimeRange_set_rel_time_start_ms(swigCPtr, timeMs);
+  } set {
+    norsavio_interopPINVOKE.LogFilterOnTimeRange_set_rel_time_stop_ms(swigCPtr, value);
     if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
-  }
-
-  public void set_rel_time_stop_ms(uint timeMs) {
-    norsavio_interopPINVOKE.LogFilterOnTimeRange_set_rel_time_stop_ms(swigCPtr, timeMs);
-    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
-  }
+  } }
 
   /// <summary>
   /// Crosses to native code as an int in declaration order: eMode_Absolute = 0 through
@@ -318,7 +306,12 @@ public class LogFilterOnTimeRange : ILogFilter {
     eMode_Absolute,
     eMode_DatelessUniveralTime,
     eMode_DatelessCreatorTime,
-    eMode_DatelessLocalTime
+    eMode_DatelessLocalTime,
+    // The viewer's names: the absolute range is stored under eFilterModeOutsideRange.
+    eFilterModeOutsideRange = eMode_Absolute, INCLUDE = eMode_Absolute,
+    eFilterModeRelativeFromUTC = eMode_DatelessUniveralTime,
+    eFilterModeRelativeFromLogLocal = eMode_DatelessCreatorTime,
+    eFilterModeRelativeFromMyLocal = eMode_DatelessLocalTime
   }
 
 }
@@ -388,10 +381,10 @@ public class LogFilterOnTopicLevel : ILogFilter {
     if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
-  public void set_topic_levels(TopicAndLevelVector_t subsystemTopicLevels) {
-    norsavio_interopPINVOKE.LogFilterOnTopicLevel_set_topic_levels(swigCPtr, TopicAndLevelVector_t.getCPtr(subsystemTopicLevels));
+  public TopicAndLevelVector_t topic_levels { get { TopicAndLevelVector_t ret = new TopicAndLevelVector_t(); get_topic_levels(ret); return ret; } set {
+    norsavio_interopPINVOKE.LogFilterOnTopicLevel_set_topic_levels(swigCPtr, TopicAndLevelVector_t.getCPtr(value));
     if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
-  }
+  } }
 
   public void clear() {
     norsavio_interopPINVOKE.LogFilterOnTopicLevel_clear(swigCPtr);
@@ -460,10 +453,10 @@ public class LogFilterOnTopicName : ILogFilter {
     if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
-  public void set_topic_names(StringVector_t subsystemTopicNames) {
-    norsavio_interopPINVOKE.LogFilterOnTopicName_set_topic_names(swigCPtr, StringVector_t.getCPtr(subsystemTopicNames));
+  public StringVector_t topic_names { get { StringVector_t ret = new StringVector_t(); get_topic_names(ret); return ret; } set {
+    norsavio_interopPINVOKE.LogFilterOnTopicName_set_topic_names(swigCPtr, StringVector_t.getCPtr(value));
     if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
-  }
+  } }
 
   public void clear() {
     norsavio_interopPINVOKE.LogFilterOnTopicName_clear(swigCPtr);
@@ -520,18 +513,14 @@ public class LogFilterOnTraceLevel : ILogFilter {
     if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
   }
 
-  public byte get_trace_level() {
+  public byte trace_level { get {
     byte ret = norsavio_interopPINVOKE.LogFilterOnTraceLevel_get_trace_level(swigCPtr);
     if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
     return ret;
-  }
-
-  /// <summary>
-  /// Replaces the single stored level.
-  /// </summary>
-  public void set_trace_level(byte level) {
-    norsavio_interopPINVOKE.LogFilterOnTraceLevel_set_trace_level(swigCPtr, level);
+  } set {
+    // Replaces the single stored level.
+    norsavio_interopPINVOKE.LogFilterOnTraceLevel_set_trace_level(swigCPtr, value);
     if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
-  }
+  } }
 
 }

@@ -11,10 +11,12 @@ public class norsavio_interop {
     return ret;
   }
 
-  public static string get_trace_path() {
-    string ret = norsavio_interopPINVOKE.get_trace_path();
-    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
-    return ret;
+  public static string trace_path {
+    get {
+      string ret = norsavio_interopPINVOKE.get_trace_path();
+      if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
+      return ret;
+    }
   }
 
   public static string get_trace_preferences_path() {
@@ -23,10 +25,12 @@ public class norsavio_interop {
     return ret;
   }
 
-  public static string get_trace_preferences_default_filters_file() {
-    string ret = norsavio_interopPINVOKE.get_trace_preferences_default_filters_file();
-    if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
-    return ret;
+  public static string trace_preferences_default_filters_file {
+    get {
+      string ret = norsavio_interopPINVOKE.get_trace_preferences_default_filters_file();
+      if (norsavio_interopPINVOKE.SWIGPendingException.Pending) throw norsavio_interopPINVOKE.SWIGPendingException.Retrieve();
+      return ret;
+    }
   }
 
   public static ulong as_filetime_from_nsec(ulong val) {
