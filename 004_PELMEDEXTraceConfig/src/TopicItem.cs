@@ -195,13 +195,4 @@ namespace PELMEDEX.TraceConfig
     }
 
 
-    class SubsytemSortComparer : System.Collections.IComparer
-    {
-        public int Compare(object x, object y)
-        {
-            // Expects both items to be SubsystemItem; any other type becomes null here and the
-            // name access throws.
-            return System.String.Compare((x as SubsystemItem).name, (y as SubsystemItem).name, true);
-        }
-    }
 }

@@ -367,6 +367,7 @@ namespace PELMEDEX.TraceConfig
 				translate_old_format_to_new( ref topicsXml );
 
 				m_topicMgr.topics_from_xml = topicsXml;
+				norsavio_interop.persist_topics();
 			}
 			catch   ( System.UnauthorizedAccessException )
 			{
@@ -575,6 +576,7 @@ namespace PELMEDEX.TraceConfig
 							m_topicMgr.topics_from_xml = subsys.xml();
 						}
 					}
+					norsavio_interop.persist_topics();
 					load_topics(textFilter.Text);
 				}
 			}
@@ -740,6 +742,7 @@ namespace PELMEDEX.TraceConfig
 							m_topicMgr.topics_from_xml = topic.xml;
 						}
 					}
+					norsavio_interop.persist_topics();
 					load_topics( textFilter.Text );
 				}
 			}
