@@ -14,7 +14,7 @@ public class SnipTests
         return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "samples", name);
     }
 
-    // The user records of a log, except encrypted ones, which logsnip cannot carry.
+    // The user records of a log, encrypted ones included.
     static List<LogMessage> Records(string path)
     {
         LogReader log = new LogReader(new LogReaderContext());
@@ -24,7 +24,7 @@ public class SnipTests
         ReaderControl rc = new ReaderControl();
         for (bool ok = log.seek_first(msg, rc); ok; ok = log.next(msg, rc))
         {
-            if (msg.msg_type() == EMsgType.eMsgType_BinLogUserMsg && !msg.is_encrypted())
+            if (msg.msg_type() == EMsgType.eMsgType_BinLogUserMsg)
             {
                 records.Add(msg);
                 msg = new LogMessage();
@@ -54,12 +54,13 @@ public class SnipTests
     public void SnipKeepsExactlyTheRecordsInsideTheTimeRange()
     {
         string output = Snip("--from", "2026-12-01@14:00:00.300Z", "--to", "2026-12-01@14:00:00.6Z", "--log", Sample("sample.ininlog"));
-        // Both ends are inclusive: the two records at .300 and the one at .600 are kept.
+        // Both ends are inclusive: the two records at .300 and the one at .600 are kept, and so is
+        // the encrypted one at .560.
         ulong from = Ns("2026-12-01T14:00:00.300Z"), to = Ns("2026-12-01T14:00:00.600Z");
         List<string> expected = Records(Sample("sample.ininlog"))
             .Where(m => m.timestamp().m_time.m_TimeValue >= from && m.timestamp().m_time.m_TimeValue <= to).Select(Key).ToList();
 
-        Assert.Equal(7, expected.Count);
+        Assert.Equal(8, expected.Count);
         Assert.Equal(expected, Records(output).Select(Key).ToList());
         File.Delete(output);
     }

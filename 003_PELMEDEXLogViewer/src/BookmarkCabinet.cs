@@ -77,7 +77,7 @@ namespace PELMEDEX.LogViewer
 
             // Only the timestamp is set on this probe, because the comparer reads nothing else.
             PersistedBookmark pb = new PersistedBookmark();
-            pb.timestamp = ts;
+            pb.set_timestamp(ts);
             int index = m_marks.BinarySearch( pb, new PersistedBookmarkTimestampComparer() );
 
             if( index < 0 )
@@ -100,7 +100,7 @@ namespace PELMEDEX.LogViewer
                 return;
 
             PersistedBookmark pb = new PersistedBookmark();
-            pb.timestamp = startingTime;
+            pb.set_timestamp(startingTime);
             int index = this.m_marks.BinarySearch( pb, new PersistedBookmarkTimestampComparer() );
 
             if (direction == FilteredReader . EScanDirection .eFilterReaderForward )

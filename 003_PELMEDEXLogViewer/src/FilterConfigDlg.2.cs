@@ -80,8 +80,8 @@ namespace PELMEDEX.LogViewer
                         treeCtrl.SelectedNode = selectedNode.Nodes[(selectedNode.Nodes.Count - 1)];
 
                         // Invoke special onSelectRightPaneHandler.
-                        if (z != null)
-                            BeginInvoke(z, new object[] { this });
+                        if (m_SelectRightPane != null)
+                            BeginInvoke(m_SelectRightPane, new object[] { this });
                     }
                     else if (selectedNode.Parent != null && IsOperatorType(selectedNode.Parent))
                     {
@@ -96,8 +96,8 @@ namespace PELMEDEX.LogViewer
                         treeCtrl.SelectedNode = selectedNode.Parent.Nodes[(selectedNode.Parent.Nodes.Count - 1)];
 
                         // Invoke special onSelectRightPaneHandler.
-                        if (z != null)
-                            BeginInvoke(z, new object[] { this });
+                        if (m_SelectRightPane != null)
+                            BeginInvoke(m_SelectRightPane, new object[] { this });
                     }
                     else
                     {
@@ -171,8 +171,8 @@ namespace PELMEDEX.LogViewer
                 treeCtrl.SelectedNode = parentCollection[parentCollection.Count - 1];
 
                 // Invoke special onSelectRightPaneHandler.
-                if (z != null)
-                    BeginInvoke(z, new object[] { this });
+                if (m_SelectRightPane != null)
+                    BeginInvoke(m_SelectRightPane, new object[] { this });
 
                 // Selection and the right-pane focus are queued through BeginInvoke, so they run
                 // after this handler returns.
@@ -886,11 +886,11 @@ namespace PELMEDEX.LogViewer
                 ctrl.SelectedNode = newNode;
 
                 // Invoke special onSelectRightPaneHandler.
-                if (z != null)
-                    BeginInvoke(z, new object[] { this });
+                if (m_SelectRightPane != null)
+                    BeginInvoke(m_SelectRightPane, new object[] { this });
 
-                if (aa != null)
-                    BeginInvoke(aa, new object[] { this });
+                if (m_PaneJustCreated != null)
+                    BeginInvoke(m_PaneJustCreated, new object[] { this });
             }
             else if (IsOperatorType(selectedNode))
             {
@@ -899,11 +899,11 @@ namespace PELMEDEX.LogViewer
                 ctrl.SelectedNode = newNode;
 
                 // Invoke special onSelectRightPaneHandler.
-                if (z != null)
-                    BeginInvoke(z, new object[] { this });
+                if (m_SelectRightPane != null)
+                    BeginInvoke(m_SelectRightPane, new object[] { this });
 
-                if (aa != null)
-                    BeginInvoke(aa, new object[] { this });
+                if (m_PaneJustCreated != null)
+                    BeginInvoke(m_PaneJustCreated, new object[] { this });
             }
             else if (IsOperatorType(selectedNode.Parent))
             {
@@ -912,11 +912,11 @@ namespace PELMEDEX.LogViewer
                 ctrl.SelectedNode = newNode;
 
                 // Invoke special onSelectRightPaneHandler.
-                if (z != null)
-                    BeginInvoke(z, new object[] { this });
+                if (m_SelectRightPane != null)
+                    BeginInvoke(m_SelectRightPane, new object[] { this });
 
-                if (aa != null)
-                    BeginInvoke(aa, new object[] { this });
+                if (m_PaneJustCreated != null)
+                    BeginInvoke(m_PaneJustCreated, new object[] { this });
             }
             else
             {

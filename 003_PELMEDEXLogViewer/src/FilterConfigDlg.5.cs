@@ -596,23 +596,6 @@ namespace PELMEDEX.LogViewer
 		/// </summary>
 		private partial class TreeNodeTimestampRange : IDisplayTreeNode
 		{
-			public partial class EditForm : IDisplayEditBase
-			{
-				internal System.Windows.Forms.CheckBox dontRestrictStartTime;
-				internal System.Windows.Forms.CheckBox dontRestrictStopTime;
-				internal System.Windows.Forms.Label labelStartTime;
-				internal System.Windows.Forms.Label labelStopTime;
-				internal System.Windows.Forms.TextBox textStartTime;
-				internal System.Windows.Forms.TextBox textStopTime;
-				internal System.Windows.Forms.TextBox textStartDay;
-				internal System.Windows.Forms.TextBox textStopDay;
-				internal System.Windows.Forms.GroupBox groupOptions;
-				internal System.Windows.Forms.Label labelTimeZone;
-				internal System.Windows.Forms.ComboBox comboTimeZone;
-				internal System.Windows.Forms.RadioButton radioAbsolute;
-				internal System.Windows.Forms.RadioButton radioRelative;
-				internal System.Windows.Forms.GroupBox groupTime;
-			}// end of class EditForm
 
 
 

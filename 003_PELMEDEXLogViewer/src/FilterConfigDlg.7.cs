@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.IO;
 
-using BinLogReader;
 
 namespace PELMEDEX.LogViewer
 {
@@ -22,7 +21,6 @@ namespace PELMEDEX.LogViewer
 			{
 				public partial class AcceptingTextBox : TextBox
 				{
-					public delegate void OnEnterPressedHandler(object sender, EventArgs e);
 
 					protected override void	OnKeyDown(KeyEventArgs e)
 					{
@@ -32,9 +30,9 @@ namespace PELMEDEX.LogViewer
 							//this gets rid of the ding that normally happens when you hit enter in a textbox
 							e.SuppressKeyPress = true;
 
-							if (ab != null)
+							if (EnterPressed != null)
 							{
-								ab(this, new EventArgs());
+								EnterPressed(this, new EventArgs());
 							}
 						}
 						else

@@ -7,7 +7,6 @@ using System.Reflection;
 using System.Windows.Forms;
 using System.Collections.Generic;
 using System.Media;
-using PELMEDEX.IceLib.DotNetTrace;
 
 namespace PELMEDEX.LogViewer
 {

@@ -810,7 +810,8 @@ namespace PELMEDEX.LogViewer
 
         public void load_from_config(Configuration config)
         {
-            foreach ( KeyValuePair<string, string> kvp in config.logWindowConfig.PersistedCryptoKeys )
+            // A copy is walked, as failed entries are removed from the settings on the way.
+            foreach ( KeyValuePair<string, string> kvp in new List<KeyValuePair<string, string>>(config.logWindowConfig.PersistedCryptoKeys) )
             {
                 CryptoKeyInfo keyInfo = CryptoKeyInfo.from_persistent_string(kvp.Key);
                 // Names that do not parse to a key identity are dropped from the config instead of

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using System.Drawing;
-using PELMEDEX.Diagnostics.InteractionLogging;
 
 namespace PELMEDEX.LogViewer
 {

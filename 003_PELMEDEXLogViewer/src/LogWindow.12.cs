@@ -6,14 +6,9 @@ using System.Drawing;
 using System.Drawing.Printing;
 using System.Collections;
 
-using PELMEDEX.IceLibrary.Context;
-using PELMEDEX.Client.Common.CIC;
-using i3.NetViz.Client.Common.Adapters;
 using System.Collections.Generic;
 
-using PELMEDEX.IceLibrary.Proto;
 
-using i3.Toolkit;
 
 namespace PELMEDEX.LogViewer
 {
@@ -530,7 +525,7 @@ namespace PELMEDEX.LogViewer
 				int relativeToColumn = 0;
 				int columnLength = 0;
 
-				bool inMessageColumn = is_in_message_column( e.Location, out relativeToColumn, out columnLength );
+				bool inMessageColumn = is_in_message_column( e.Location, ref relativeToColumn, ref columnLength );
 
 				bool hitHotTrack = false;
 				string hotTrackValue = null;
@@ -564,7 +559,7 @@ namespace PELMEDEX.LogViewer
 								targetFont,
 								clickArea,
 								stringFormat,
-								out hotTrackValue );
+								ref hotTrackValue );
 					}
 				}
 

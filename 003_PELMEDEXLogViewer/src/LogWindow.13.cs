@@ -12,7 +12,6 @@ using System.Xml.Serialization;
 
 using Microsoft.Win32;
 
-using FilteredReader = PELMEDEX.IceLibrary.Logging.LogViewer.Reader.FilteredReader;
 using Timer_t = System.Threading.Timer;
 
 #pragma warning disable 1591  // disable warning CS1591: Missing XML comment for publicly visible type or member
@@ -228,7 +227,7 @@ namespace PELMEDEX.LogViewer
                                     // id, is built only to render this attribute's value as
                                     // display text. Attributes that render to null or empty text
                                     // are skipped.
-                                    string val = RenderLogColumnTextDefault(new ColumnDef(50 + attrDef.id(), attrDef.name(), attrDef.description(), attrDef.display_format(), 100, HorizontalAlignment.Left, true), msg);
+                                    string val = RenderLogColumnTextDefault(new ColumnDef(50u + attrDef.id(), attrDef.name(), attrDef.description(), attrDef.display_format(), 100, HorizontalAlignment.Left, true), msg);
                                     if (val != null && val != string.Empty)
                                     {
                                         // unify the attribute value and the string type/format version

@@ -320,7 +320,7 @@ namespace PELMEDEX.LogViewer
                 // Perform the necessary setting of the tooltip behaviors.
                 System.Drawing.Point modelTipPoint = new System.Drawing.Point();
 
-                if (columnDef.m_type == (uint)ColumnDef.EColumn.eColumnRawText)
+                if (columnDef.m_type == (uint)ColumnManagement.EColType.eColType_Message)
                 {
                     Font currentFont = m_userBookmarks.is_bookmarked(rowInfo.timestamp()) ? bookmarkFont : listView1.Font;
                     using (Graphics graphics = Graphics.FromHwnd(listView1.Handle))
@@ -340,7 +340,7 @@ namespace PELMEDEX.LogViewer
                         else
                         {
                             string resultLine = null;
-                            bool result = get_hot_track_item_for_location(sSource, screenLocation, graphics, currentFont, layoutBounds, strFormat, out resultLine);
+                            bool result = get_hot_track_item_for_location(sSource, screenLocation, graphics, currentFont, layoutBounds, strFormat, ref resultLine);
 
                             if (result)
                             {
@@ -752,7 +752,7 @@ namespace PELMEDEX.LogViewer
             // whether to raise a selection change.
             if (null != item && !m_SelectedItems.Contains(item))
             {
-                if ((flags & InvalidateFlags.eInvalidateItem) > 0)
+                if ((flags & InvalidateFlags.FLAG_INVALIDATE) > 0)
                 {
                     InvalidateItem(item);
                 }
@@ -767,7 +767,7 @@ namespace PELMEDEX.LogViewer
             bool changed = false;
             if (null != item && m_SelectedItems.Contains(item))
             {
-                if ((flags & InvalidateFlags.eInvalidateItem) > 0)
+                if ((flags & InvalidateFlags.FLAG_INVALIDATE) > 0)
                 {
                     InvalidateItem(item);
                 }

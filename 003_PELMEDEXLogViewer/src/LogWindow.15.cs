@@ -1068,8 +1068,8 @@ namespace PELMEDEX.LogViewer
 				ContextAttribValRef entry = attribIdx[ii];
 			
 				// Dynamic attribute columns are numbered after the static column types, so the
-				// column type minus eColType_EndStaticTypes gives the attribute id.
-				if (entry.attrib_id() == (col.m_type - (uint)ColumnManagement.EColType.eColType_EndStaticTypes))
+				// column type minus eColType_LAST gives the attribute id.
+				if (entry.attrib_id() == (col.m_type - (uint)ColumnManagement.EColType.eColType_LAST))
 				{
 					BinLogContextAttribute attr = LookupContextAttributeForId(entry.attrib_id());
 

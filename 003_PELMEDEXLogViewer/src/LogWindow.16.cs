@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using System.Text.RegularExpressions;
 
 
-using PELMEDEX.LogViewer.I3Trace;
 
 namespace PELMEDEX.LogViewer
 {
@@ -942,7 +941,7 @@ namespace PELMEDEX.LogViewer
                     }
 
                     foreach (ColumnDef cdef in m_colInfo.col_definitions()) {
-                        if ((cdef.m_type != (uint)ETokenType.eTokenTypeMenuIcons) && cdef.m_usedInCurrentLog) {
+                        if ((cdef.m_type != (uint)ColumnManagement.EColType.eColType_Icon) && cdef.m_usedInCurrentLog) {
                             String align;
 
                             // "left" "center" "right"
@@ -1037,7 +1036,7 @@ namespace PELMEDEX.LogViewer
                     uint xPlace = 0;
 
                     foreach (ColumnDef cdef in m_colInfo.col_definitions()) {
-                        if ((cdef.m_type != (uint)ETokenType.eTokenTypeMenuIcons) && cdef.m_usedInCurrentLog) {
+                        if ((cdef.m_type != (uint)ColumnManagement.EColType.eColType_Icon) && cdef.m_usedInCurrentLog) {
                             // cellx takes the right edge of each cell in twips; widths are
                             // multiplied by 15, twips per pixel at 96 DPI, so columns of 100 and
                             // 50 pixels end at 1500 and 2250.
@@ -1049,7 +1048,7 @@ namespace PELMEDEX.LogViewer
                     sb.Append("\\cf0 ");
 
                     foreach (ColumnDef cdef in m_colInfo.col_definitions()) {
-                        if ((cdef.m_type != (uint)ETokenType.eTokenTypeMenuIcons) && cdef.m_usedInCurrentLog) {
+                        if ((cdef.m_type != (uint)ColumnManagement.EColType.eColType_Icon) && cdef.m_usedInCurrentLog) {
                             // fs is in half points, hence the doubling: 9 points becomes fs18.
                             sb.Append(String.Format("\\pard\\intbl\\b0\\fs{0}", fontSizeInPoints * 2));
 
@@ -1096,7 +1095,7 @@ namespace PELMEDEX.LogViewer
                     }
 
                     foreach (ColumnDef cdef in m_colInfo.col_definitions()) {
-                        if ((cdef.m_type != (uint)ETokenType.eTokenTypeMenuIcons) && cdef.m_usedInCurrentLog) {
+                        if ((cdef.m_type != (uint)ColumnManagement.EColType.eColType_Icon) && cdef.m_usedInCurrentLog) {
                             sb.Append(RenderLogColumnText(cdef, msg, false));
                             sb.Append(" ");
                         }

@@ -6,7 +6,6 @@ using System.IO;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
-using i3.DotNetReader; // used for finding and parsing stuff out of logs
 
 namespace PELMEDEX.LogViewer
 {
@@ -132,6 +131,8 @@ namespace PELMEDEX.LogViewer
             timeSynchroNowToolStripMenuItem.Click += new EventHandler(timeSynchroNowToolStripButton_Click);
             timeSynchroAllToolStripMenuItem.Click += new EventHandler(timeSynchroAllToolStripButton_Click);
             decryptMessageToolStripMenuItem.Click += new EventHandler(enterDecryptionPassphraseForFocusedMessage_Click);
+            manageSmartTagsToolStripMenuItem.Click += new EventHandler(manageSmartTagsToolStripMenuItem_Click);
+            manageSmartTagsDrawEmToolStripMenuItem.Click += new EventHandler(manageSmartTagsDrawEmToolStripMenuItem_Click);
 
             Activated += new EventHandler(LogWindow_Activated);
             Deactivate += new EventHandler(LogWindow_Deactivate);
@@ -380,7 +381,6 @@ namespace PELMEDEX.LogViewer
             catch (Exception) { }
         }
 
-        private delegate void WindowsActivatedHelperHandler(int index);
         private void window_activated_helper(int index)
         {
             try
@@ -428,6 +428,8 @@ namespace PELMEDEX.LogViewer
                 // before the reader thread is stopped.
                 this.writeConfigurationChanges();
                 kill_log_read_thread();
+                if (m_interfaceSearchThreadCtrl != null)
+                    m_interfaceSearchThreadCtrl.Dispose();
                 Thread.Sleep(400);	// this is contrived, but A) it will be killed off anyway as soon as the windows command returns, and B) The reason I wait
                 // is because I do some tricks in the worker thread, and I dont want any dead pointer derefs, so I give it a moment to finish.
                 flush_memory_bookmarks_to_sources();

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Media;
 using System.Windows.Forms;
-using PELMEDEX.i3tracereader;
 
 
 namespace PELMEDEX.LogViewer
@@ -392,10 +391,10 @@ namespace PELMEDEX.LogViewer
 				// and return silently below, with no beep.
 				switch ((m_focusedMessage).msg_type())
 				{
-					case PELMEDEX.i3tracereader.EMsgType.USER_MESSAGE:
+					case EMsgType.USER_MESSAGE:
 						switch ((m_focusedMessage).user_msg_type())
 						{
-							case PELMEDEX.i3tracereader.EUserMsgSubtype.METHOD_BEGIN:
+							case EUserMsgSubtype.METHOD_BEGIN:
 								eScanDir = FilteredReader.EScanDirection.EFRD_FORWARD;
 								ilfSearch = new LogFilterOperatorAnd(new ILogFilter[] 
                         {
@@ -406,7 +405,7 @@ namespace PELMEDEX.LogViewer
                         }
 								);
 								break;
-							case PELMEDEX.i3tracereader.EUserMsgSubtype.METHOD_END:
+							case EUserMsgSubtype.METHOD_END:
 								eScanDir = FilteredReader.EScanDirection.EFRD_BACKWARD;
 								ilfSearch = new LogFilterOperatorAnd(new ILogFilter[] 
                         {
@@ -417,7 +416,7 @@ namespace PELMEDEX.LogViewer
                         }
 								);
 								break;
-							case PELMEDEX.i3tracereader.EUserMsgSubtype.OBJECT_CONSTRUCT:
+							case EUserMsgSubtype.OBJECT_CONSTRUCT:
 								eScanDir = FilteredReader.EScanDirection.EFRD_FORWARD;
 								ilfSearch = new LogFilterOperatorAnd(new ILogFilter[] 
                         {
@@ -426,7 +425,7 @@ namespace PELMEDEX.LogViewer
                         }
 								);
 								break;
-							case PELMEDEX.i3tracereader.EUserMsgSubtype.OBJECT_DESTRUCT:
+							case EUserMsgSubtype.OBJECT_DESTRUCT:
 								eScanDir = FilteredReader.EScanDirection.EFRD_BACKWARD;
 								ilfSearch = new LogFilterOperatorAnd(new ILogFilter[] 
                         {
@@ -435,11 +434,11 @@ namespace PELMEDEX.LogViewer
                         }
 								);
 								break;
-							case PELMEDEX.i3tracereader.EUserMsgSubtype.TOPIC_MESSAGE_CREATE:
+							case EUserMsgSubtype.TOPIC_MESSAGE_CREATE:
 								eScanDir = FilteredReader.EScanDirection.EFRD_FORWARD;
 								ilfSearch = new LogFilterOnUserMsgType(EUserMsgSubtype.TOPIC_MESSAGE_DESTROY);
 								break;
-							case PELMEDEX.i3tracereader.EUserMsgSubtype.TOPIC_MESSAGE_DESTROY:
+							case EUserMsgSubtype.TOPIC_MESSAGE_DESTROY:
 								eScanDir = FilteredReader.EScanDirection.EFRD_BACKWARD;
 								ilfSearch = new LogFilterOnUserMsgType(EUserMsgSubtype.TOPIC_MESSAGE_CREATE);
 								break;
@@ -517,7 +516,7 @@ namespace PELMEDEX.LogViewer
 				}
 
 				LogMessage currentMessageCopy = m_focusedMessage;
-				if (currentMessageCopy.msg_type() != PELMEDEX.i3tracereader.EMsgType.USER_MESSAGE)
+				if (currentMessageCopy.msg_type() != EMsgType.USER_MESSAGE)
 				{
 					SystemSounds.Beep.Play();
 					return;
@@ -581,7 +580,7 @@ namespace PELMEDEX.LogViewer
 
 				// copy message
 				LogMessage currentMessageCopy = m_focusedMessage;
-				if (currentMessageCopy.msg_type() != PELMEDEX.i3tracereader.EMsgType.USER_MESSAGE)
+				if (currentMessageCopy.msg_type() != EMsgType.USER_MESSAGE)
 				{
 					SystemSounds.Beep.Play();
 					return;
@@ -655,7 +654,7 @@ namespace PELMEDEX.LogViewer
 				}
 
 				LogMessage currentMessageCopy = m_focusedMessage;
-				if (currentMessageCopy.msg_type() != PELMEDEX.i3tracereader.EMsgType.USER_MESSAGE)
+				if (currentMessageCopy.msg_type() != EMsgType.USER_MESSAGE)
 				{
 					SystemSounds.Beep.Play();
 					return;
@@ -728,7 +727,7 @@ namespace PELMEDEX.LogViewer
 				// construct a filter for this
 				// first we'll copy the message (aids with ptr consistency)
 				LogMessage currentMessageCopy = m_focusedMessage;
-				if (currentMessageCopy.msg_type() != PELMEDEX.i3tracereader.EMsgType.USER_MESSAGE)
+				if (currentMessageCopy.msg_type() != EMsgType.USER_MESSAGE)
 				{
 					SystemSounds.Beep.Play();
 					return;
@@ -790,7 +789,7 @@ namespace PELMEDEX.LogViewer
 				}
 
 				LogMessage currentMessageCopy = m_focusedMessage;
-				if (currentMessageCopy.msg_type() != PELMEDEX.i3tracereader.EMsgType.USER_MESSAGE)
+				if (currentMessageCopy.msg_type() != EMsgType.USER_MESSAGE)
 				{
 					SystemSounds.Beep.Play();
 					return;
@@ -857,7 +856,7 @@ namespace PELMEDEX.LogViewer
 				}
 
 				LogMessage currentMessageCopy = m_focusedMessage;
-				if (currentMessageCopy.msg_type() != PELMEDEX.i3tracereader.EMsgType.USER_MESSAGE)
+				if (currentMessageCopy.msg_type() != EMsgType.USER_MESSAGE)
 				{
 					SystemSounds.Beep.Play();
 					return;
@@ -911,11 +910,11 @@ namespace PELMEDEX.LogViewer
 				ILogFilter fltrTargetAttribData = null;
 				// STRING and STRUID attributes are both matched by their string form, and every
 				// other type is matched by its 64-bit value.
-				if (attribObj.type() == PELMEDEX.i3tracereader.EContextAttributeType.STRING)
+				if (attribObj.type() == EContextAttributeType.STRING)
 				{
 					fltrTargetAttribData = new LogFilterOnStringContextAttribute(attribObj.name(), targAttribDataObj.string_value());
 				}
-				else if (attribObj.type() == PELMEDEX.i3tracereader.EContextAttributeType.STRUID)
+				else if (attribObj.type() == EContextAttributeType.STRUID)
 				{
 					// The result of uuid_value is discarded; the filter uses string_value.
 					targAttribDataObj.uuid_value();
@@ -965,7 +964,7 @@ namespace PELMEDEX.LogViewer
 					return;
 				}
 				LogMessage currentMessage = m_focusedMessage;
-				if (currentMessage.msg_type() != PELMEDEX.i3tracereader.EMsgType.USER_MESSAGE)
+				if (currentMessage.msg_type() != EMsgType.USER_MESSAGE)
 				{
 					SystemSounds.Beep.Play();
 					return;
@@ -1018,7 +1017,7 @@ namespace PELMEDEX.LogViewer
 					return;
 				}
 				LogMessage currentMessage = m_focusedMessage;
-				if (currentMessage.msg_type() != PELMEDEX.i3tracereader.EMsgType.USER_MESSAGE)
+				if (currentMessage.msg_type() != EMsgType.USER_MESSAGE)
 				{
 					SystemSounds.Beep.Play();
 					return;
@@ -1082,7 +1081,7 @@ namespace PELMEDEX.LogViewer
 					return;
 				}
 				LogMessage currentMessage = m_focusedMessage;
-				if (currentMessage.msg_type() != PELMEDEX.i3tracereader.EMsgType.USER_MESSAGE)
+				if (currentMessage.msg_type() != EMsgType.USER_MESSAGE)
 				{
 					SystemSounds.Beep.Play();
 					return;
@@ -1137,7 +1136,7 @@ namespace PELMEDEX.LogViewer
 					return;
 				}
 				LogMessage currentMessage = m_focusedMessage;
-				if (currentMessage.msg_type() != PELMEDEX.i3tracereader.EMsgType.USER_MESSAGE)
+				if (currentMessage.msg_type() != EMsgType.USER_MESSAGE)
 				{
 					SystemSounds.Beep.Play();
 					return;
@@ -1155,7 +1154,7 @@ namespace PELMEDEX.LogViewer
 				// Step out: the nearest entry on the same thread exactly one level up, for example
 				// level 3 looks for level 2.
 				ILogFilter foo = new LogFilterOperatorAnd(
-					new LogFilterOnCallLevel(currentMessage.call_level() - 1),
+					new LogFilterOnCallLevel(currentMessage.call_level() - 1u),
 					new LogFilterOnThreadId(currentMessage.thread_id())
 				);
 				this.searchJumpCommonCallLevelToolStripMenuItem_Click(foo, eDirection);

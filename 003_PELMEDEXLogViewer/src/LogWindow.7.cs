@@ -12,7 +12,6 @@ using System.Reflection;
 using System.Net;
 using System.Security.Cryptography;
 using System.Windows.Forms.VisualStyles;
-using PELMEDEX.TraceWrapper;
 
 namespace PELMEDEX.LogViewer
 {
@@ -707,6 +706,7 @@ namespace PELMEDEX.LogViewer
     
                 DiscoverMyTimeZone();
                 DiscoverLogsTimeZone();
+                NewTimeZoneSetting();
                 ReportOnLogsUuid();
 
                 read_bookmark_file();

@@ -567,7 +567,7 @@ namespace PELMEDEX.LogViewer
 		internal ILogReader pseudo_clone_log_reader()
 		{
 			CursorSourceReader pseudo_clone = new CursorSourceReader();
-			pseudo_clone.source = m_interfaceLogCursor.source();
+			pseudo_clone.source = m_interfaceLogCursor.source;
 			 
 			return pseudo_clone; 
 		}

@@ -38,7 +38,7 @@ namespace PELMEDEX.LogViewer{
         {
             int m_relativeOffest;
             LogMessage m_relativeMsg;
-            public SpecialLogMessageRelativeLoaded(LogMessage relativeMessage, int relativeOffset)
+            public SpecialLogMessageRelativeLoaded(LogMessage relativeMessage, int relativeOffset = 0)
             {
                 // construct from an anchor message and an optional offset around it.
                 m_relativeMsg = relativeMessage;

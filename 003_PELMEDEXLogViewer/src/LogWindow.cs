@@ -9,7 +9,6 @@ using System.Drawing.Printing;
 using System.Text;   //for StringBuilder
 using System.Security.Cryptography;
 
-using i3TraceDotNetReader;
 
 namespace PELMEDEX.LogViewer
 {

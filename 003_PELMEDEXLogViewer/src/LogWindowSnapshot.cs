@@ -178,7 +178,7 @@ namespace PELMEDEX.LogViewer
                     try
                     {
                         var bk = new PersistedBookmark();
-                        bk.message = node.InnerText.Trim();
+                        bk.set_message(node.InnerText.Trim());
 
                         XmlAttribute sourceAttr = node.Attributes["id"];
                         if (sourceAttr != null)
@@ -186,7 +186,7 @@ namespace PELMEDEX.LogViewer
                             // The id must parse as a byte (0 to 255). Anything larger or
                             // non-numeric throws and drops just this bookmark through the catch
                             // below.
-                            bk.log_source_id = (ushort)Convert.ToByte(sourceAttr.Value);
+                            bk.set_log_source_id((ushort)Convert.ToByte(sourceAttr.Value));
                         }
 
                         XmlAttribute timestampAttr = node.Attributes["time"];
@@ -195,7 +195,7 @@ namespace PELMEDEX.LogViewer
                         {
                             MessageTimestamp tm = new MessageTimestamp();
                             Helpers.string_as_timestamp(timestampAttr.Value, 0, ref tm);
-                            bk.timestamp = tm;
+                            bk.set_timestamp(tm);
 
                             // A bookmark is kept only when it has a time attribute. One without a
                             // time is silently skipped, while one without an id keeps the default

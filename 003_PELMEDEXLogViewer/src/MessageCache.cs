@@ -461,9 +461,9 @@ namespace PELMEDEX.LogViewer
 				return new NullEnumerator();
 			
 			if( direction == FilteredReader.EScanDirection.forward)
-				return new CacheBackwardEnumerator( m_msgBySort, idx+1);
+				return new CacheForwardEnumerator( m_msgBySort, idx-1);
 			
-			return new CacheForwardEnumerator( m_msgBySort, idx-1);
+			return new CacheBackwardEnumerator( m_msgBySort, idx+1);
 		} // CacheEnumerator GetEnumeratorAt()
 		
 		/// <summary>

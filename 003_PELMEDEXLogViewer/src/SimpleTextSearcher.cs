@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using System.Media;
 using System.Text.RegularExpressions;
 
-using i3.FilterLanguage2;
 
 namespace PELMEDEX.LogViewer
 {

@@ -42,6 +42,9 @@ namespace PELMEDEX.LogViewer
             // Stays zero until the font changes, and until then the hover bounds test in MouseMove
             // is tighter by one character.
             m_charSize = new SizeF(0.0f,0.0f);
+            // Mono's TextBox comes with its own ContextMenu, which is shown instead of the
+            // ContextMenuStrip the main form gives this box.
+            this.ContextMenu = null;
         }
 
         //This is the main entry point for drawing the lines on top of any matches with smart tags

@@ -5,11 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Drawing;
-using PELMEDEX.IceLib.Diagnostics;
-using PELMEDEX.Diagnostics;
-using PELMEDEX.Diagnostics.LogFilters;
-using PELMEDEX.Diagnostics.LogContexts;
-using PELMEDEX.Diagnostics.LogReaders.BinaryToTextFacade;
 
 namespace PELMEDEX.LogViewer
 {
@@ -48,9 +43,9 @@ namespace PELMEDEX.LogViewer
             //
             // Builds a filter criteria object for this filter configuration branch node.
             //
-            public override PELMEDEX.Diagnostics.LogFilters.ILogFilter BuildFilterCriteria()
+            public override ILogFilter BuildFilterCriteria()
             {
-                PELMEDEX.Diagnostics.LogFilters.ILogFilter rtn = null;
+                ILogFilter rtn = null;
 
                 TreeNodeStringMatch.EditForm thisEditForm = m_editForm as TreeNodeStringMatch.EditForm;
                 if ( thisEditForm != null )
@@ -780,6 +775,5 @@ namespace PELMEDEX.LogViewer
             this.ResumeLayout(false);
         }
 
-        private System.Windows.Forms.Panel treePanel1LabelPanel;
     }
 }

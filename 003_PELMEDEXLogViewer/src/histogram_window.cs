@@ -1,6 +1,5 @@
 namespace PELMEDEX.LogViewer
 {
-    using IniLogParserLib;
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;

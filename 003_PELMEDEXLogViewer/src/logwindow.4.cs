@@ -5,7 +5,6 @@ using System.Text;
 using System.Security.Permissions;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
-using PELMEDEX.Diagnostics;
 using System.IO;
 
 namespace PELMEDEX.LogViewer

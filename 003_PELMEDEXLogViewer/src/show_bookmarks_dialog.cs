@@ -328,7 +328,7 @@ namespace PELMEDEX.LogViewer
                     return;
                 }
 
-                bookmark.message = newLabel;
+                bookmark.set_message(newLabel);
                 m_dirty = true;
             }
             catch (Exception found_exception)
@@ -379,52 +379,7 @@ namespace PELMEDEX.LogViewer
                     // file.
                     try
                     {
-                        XmlDocument doc = new XmlDocument();
-                        // With no resolver, loading the file does not fetch external DTDs or
-                        // entities.
-                        doc.XmlResolver = null;
-                        doc.Load(filename);
-                        var nodes = doc.SelectNodes("/BookmarkData/Bookmark");
-                        foreach (XmlNode node in nodes)
-                        {
-                            string message = String.Empty;
-                            MessageTimestamp ts = new MessageTimestamp();
-                            var messageNode = node.SelectSingleNode("Message");
-                            if (messageNode != null) { message = messageNode.InnerText; }
-                            var timeNode = node.SelectSingleNode("Timestamp/Time");
-                            var seqNode = node.SelectSingleNode("Timestamp/Sequence");
-                            // A Bookmark element without both Time and Sequence is skipped.
-                            // Message defaults to empty when it is missing.
-                            if (timeNode != null && seqNode != null)
-                            {
-                                try
-                                {
-                                    // A value that does not parse or overflows throws here, and
-                                    // only that bookmark is skipped.
-                                    ts.m_time.m_TimeValue = Convert.ToUInt64(timeNode.InnerText);
-                                    ts.m_sequenceId = Convert.ToUInt32(seqNode.InnerText);
-                                    // A bookmark with the same timestamp as an existing one only
-                                    // replaces that bookmark's message, so importing the same file
-                                    // twice adds no duplicates.
-                                    var pb = m_bookmarks.find_bookmark(ts);
-                                    if (pb == null)
-                                    {
-                                        pb = new PersistedBookmark();
-                                        pb.timestamp = ts;
-                                        pb.message = message;
-                                        pb.log_source_id = 0;
-                                        m_bookmarks.Add(pb);
-                                    }
-                                    else
-                                    {
-                                        pb.message = message;
-                                    }
-                                }
-                                catch (Exception)
-                                {
-                                }
-                            }
-                        }
+                        read_bookmarks(filename, m_bookmarks);
                     }
                     catch (Exception found_exception)
                     {
@@ -481,38 +436,7 @@ namespace PELMEDEX.LogViewer
                     // holding Message and a Timestamp with Time and Sequence children. The import
                     // step reads exactly these paths. Newlines and indentation are written by hand
                     // for readability.
-                    XmlWriter writer = XmlWriter.Create(strOutputFile);
-                    writer.WriteRaw("\n");
-                    writer.WriteStartElement("BookmarkData");
-                    writer.WriteRaw("\n");
-
-                    foreach (PersistedBookmark bookmark in m_bookmarks)
-                    {
-                        writer.WriteWhitespace("  ");
-                        writer.WriteStartElement("Bookmark");
-                        writer.WriteRaw("\n");
-                        writer.WriteWhitespace("    ");
-                        writer.WriteStartElement("Message");
-                        writer.WriteValue(bookmark.message());
-                        writer.WriteEndElement();
-                        writer.WriteRaw("\n");
-                        writer.WriteWhitespace("    ");
-                        writer.WriteStartElement("Timestamp");
-                        writer.WriteStartElement("Time");
-                        writer.WriteValue(bookmark.timestamp().m_time.m_TimeValue.ToString());
-                        writer.WriteEndElement();
-                        writer.WriteStartElement("Sequence");
-                        writer.WriteValue(bookmark.timestamp().m_sequenceId);
-                        writer.WriteEndElement();
-                        writer.WriteEndElement();
-                        writer.WriteRaw("\n");
-                        writer.WriteWhitespace("  ");
-                        writer.WriteEndElement();
-                        writer.WriteRaw("\n");
-                    }
-
-                    writer.WriteEndElement();
-                    writer.Close();
+                    write_bookmarks(strOutputFile, m_bookmarks);
                 }
                 catch (UnauthorizedAccessException)
                 {
@@ -537,6 +461,100 @@ namespace PELMEDEX.LogViewer
             {
                 LogWindow.ShowStandardException(found_exception, "An error was caught while exporting bookmarks.");
             }
+        }
+
+        /// <summary>
+        /// Adds the bookmarks of a .ininlog_bkmk file to the cabinet (Import Bookmarks, and the
+        /// log window reading its log's bookmark file).
+        /// </summary>
+        internal static void read_bookmarks(string filename, BookmarkCabinet bookmarks)
+        {
+            XmlDocument doc = new XmlDocument();
+            // With no resolver, loading the file does not fetch external DTDs or
+            // entities.
+            doc.XmlResolver = null;
+            doc.Load(filename);
+            var nodes = doc.SelectNodes("/BookmarkData/Bookmark");
+            foreach (XmlNode node in nodes)
+            {
+                string message = String.Empty;
+                MessageTimestamp ts = new MessageTimestamp();
+                var messageNode = node.SelectSingleNode("Message");
+                if (messageNode != null) { message = messageNode.InnerText; }
+                var timeNode = node.SelectSingleNode("Timestamp/Time");
+                var seqNode = node.SelectSingleNode("Timestamp/Sequence");
+                // A Bookmark element without both Time and Sequence is skipped.
+                // Message defaults to empty when it is missing.
+                if (timeNode != null && seqNode != null)
+                {
+                    try
+                    {
+                        // A value that does not parse or overflows throws here, and
+                        // only that bookmark is skipped.
+                        ts.m_time.m_TimeValue = Convert.ToUInt64(timeNode.InnerText);
+                        ts.m_sequenceId = Convert.ToUInt32(seqNode.InnerText);
+                        // A bookmark with the same timestamp as an existing one only
+                        // replaces that bookmark's message, so importing the same file
+                        // twice adds no duplicates.
+                        var pb = bookmarks.find_bookmark(ts);
+                        if (pb == null)
+                        {
+                            pb = new PersistedBookmark();
+                            pb.set_timestamp(ts);
+                            pb.set_message(message);
+                            pb.set_log_source_id(0);
+                            bookmarks.Add(pb);
+                        }
+                        else
+                        {
+                            pb.set_message(message);
+                        }
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Writes the cabinet as a .ininlog_bkmk file (Export Bookmarks, and the log window writing
+        /// its log's bookmark file).
+        /// </summary>
+        internal static void write_bookmarks(string filename, BookmarkCabinet bookmarks)
+        {
+            XmlWriter writer = XmlWriter.Create(filename);
+            writer.WriteRaw("\n");
+            writer.WriteStartElement("BookmarkData");
+            writer.WriteRaw("\n");
+
+            foreach (PersistedBookmark bookmark in bookmarks)
+            {
+                writer.WriteWhitespace("  ");
+                writer.WriteStartElement("Bookmark");
+                writer.WriteRaw("\n");
+                writer.WriteWhitespace("    ");
+                writer.WriteStartElement("Message");
+                writer.WriteValue(bookmark.message());
+                writer.WriteEndElement();
+                writer.WriteRaw("\n");
+                writer.WriteWhitespace("    ");
+                writer.WriteStartElement("Timestamp");
+                writer.WriteStartElement("Time");
+                writer.WriteValue(bookmark.timestamp().m_time.m_TimeValue.ToString());
+                writer.WriteEndElement();
+                writer.WriteStartElement("Sequence");
+                writer.WriteValue(bookmark.timestamp().m_sequenceId);
+                writer.WriteEndElement();
+                writer.WriteEndElement();
+                writer.WriteRaw("\n");
+                writer.WriteWhitespace("  ");
+                writer.WriteEndElement();
+                writer.WriteRaw("\n");
+            }
+
+            writer.WriteEndElement();
+            writer.Close();
         }
 
         private void listView1_SelectedIndexChanged(object sender, EventArgs e)

@@ -84,6 +84,8 @@ internal static partial class norsavio_interopPINVOKE {
   internal static bool LogMessage_is_encrypted(HandleRef self) { return Rec(self).Payload != null; }
   internal static bool LogMessage_is_decrypted(HandleRef self) { return Get<NMessage>(self).Plain != null; }
   internal static string LogMessage_crypto_cipher_suite(HandleRef self) { return Rec(self).Suite ?? string.Empty; }
+  // The encrypted payload as the log holds it (base64); for logsnip, which copies such records as they are.
+  internal static string LogMessage_crypto_payload(HandleRef self) { return Rec(self).Payload; }
 
   internal static ushort LogMessage_log_source_id(HandleRef self) {
     NMessage m = Get<NMessage>(self);

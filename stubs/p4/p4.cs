@@ -128,6 +128,8 @@ namespace PELMEDEX.Stubs
                     Console.WriteLine(depotFile + "#" + revision);
                 if (outFile != null)
                 {
+                    // As p4 does, the local file's folders are made when missing.
+                    Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(outFile)));
                     File.Copy(archive + "#" + revision, outFile, true);
                 }
                 else
