@@ -4,10 +4,11 @@ using System.Reflection;
 using System.Drawing;
 using System.Windows.Forms;
 
-namespace PELMEDEX.LogViewer
+namespace PELMEDEX
 {
     /// <summary>
-    /// Help > About: the program's name, file version and company, as the assembly carries them.
+    /// Help > About of both programs (the viewer and TraceConfig compile this one file): the program's
+    /// name, file version and company, as the assembly carries them.
     /// </summary>
     public class about_dialog : System.Windows.Forms.Form
     {
@@ -23,6 +24,8 @@ namespace PELMEDEX.LogViewer
             // The file version, as the --version switch (EchoVersion) shows it.
             labelVersion.Text = String.Format("Version {0}", FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileVersion);
             labelCompany.Text = Application.CompanyName;
+            labelProduct.Text = Application.ProductName;
+            Text = "About " + Application.ProductName;
         }
 
         public static void show_about_dialog(Form owner)
@@ -49,7 +52,6 @@ namespace PELMEDEX.LogViewer
             this.labelProduct.Location = new System.Drawing.Point(12, 12);
             this.labelProduct.Name = "labelProduct";
             this.labelProduct.TabIndex = 0;
-            this.labelProduct.Text = "PELMEDEX Log Viewer";
             // 
             // labelVersion
             // 
@@ -92,7 +94,6 @@ namespace PELMEDEX.LogViewer
             this.Name = "about_dialog";
             this.ShowInTaskbar = false;
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
-            this.Text = "About PELMEDEX Log Viewer";
             this.ResumeLayout(false);
             this.PerformLayout();
         }
