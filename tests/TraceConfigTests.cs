@@ -287,7 +287,7 @@ public class TraceConfigTests : IDisposable
     public void AboutShowsAndExitCloses()
     {
         MainForm form = Open();
-        Assert.Equal(new[] { "About PELMEDEX Trace Config" },
+        Assert.Equal(new[] { "About PELMEDEX Tracing Configuration" },
             Answering(() => Menu(form, "&Help", "&About...").PerformClick(), "&OK"));
         Menu(form, "&File", "E&xit").PerformClick();
         Assert.True(form.IsDisposed);
