@@ -586,7 +586,8 @@ namespace PELMEDEX.LogViewer
 
         /// <summary>
         /// The same for a date and time as text (the HTTP jump request); the time is in UTC or in
-        /// the zone shown. Without a date the log's first day is used.
+        /// the zone shown. Without a date the log's first day is used. A sequence number after the
+        /// time ("_N", as Synchronize All App Instances sends it) picks that message of the time.
         /// </summary>
         public void JumpToTimestamp(string date, string time, bool isUtc, bool selectTarget)
         {
@@ -595,8 +596,10 @@ namespace PELMEDEX.LogViewer
                 ? Helpers.timestamp_as_string(m_tmWholeLogStart.m_time, offset, true).Substring(0, 10)
                 : Helpers.massage_day_string(date);
             string timeOfDay = string.IsNullOrEmpty(time) ? "00:00:00.000" : Helpers.massage_time_string(time);
+            if (!string.IsNullOrEmpty(time) && time.IndexOf('_') > -1)
+                timeOfDay += time.Substring(time.IndexOf('_'));
             MessageTimestamp ts = new MessageTimestamp();
-            ts.m_time.m_TimeValue = Helpers.string_as_timestamp(string.Format("{0} {1}", day, timeOfDay), offset);
+            Helpers.string_as_timestamp(string.Format("{0} {1}", day, timeOfDay), offset, ref ts);
             JumpToTimestamp(ts, selectTarget);
         }
 
@@ -771,7 +774,7 @@ namespace PELMEDEX.LogViewer
         {
             m_followCompletionTimer.Stop();
             LogMessage last = m_LoadedEntries.back();
-            if (last == null || m_followLogItem == null || m_focusedMessage == null
+            if (m_windowClosing || last == null || m_followLogItem == null || m_focusedMessage == null
                 || !m_focusedMessage.bookmark().equals(m_followLogItem))
                 return;
             InternalClearSelectedItemsWithInvalidate();

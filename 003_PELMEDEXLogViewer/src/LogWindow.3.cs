@@ -109,6 +109,8 @@ namespace PELMEDEX.LogViewer
         {
             m_bShowFunctionName = !m_bShowFunctionName;
             showFunctionNameToolStripButton.Checked = m_bShowFunctionName;
+            // The rows' cached text carries the function names, so it is built again.
+            m_itemDataSchemaNum++;
             InvalidateAllItems();
         }
 

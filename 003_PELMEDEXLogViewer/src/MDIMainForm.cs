@@ -382,9 +382,11 @@ namespace PELMEDEX.LogViewer
             {
                 if (null != m_filterConfigDlg)
                 {
+                    // The dialog records its bounds while closing, so it is closed before they
+                    // are taken.
+                    m_filterConfigDlg.Close();
                     if (null != m_filterConfigDlg.localConfig)
                         m_config.filterCfgConfig = m_filterConfigDlg.localConfig.clone();
-                    m_filterConfigDlg.Close();
                     m_filterConfigDlg = null;
                 }
             }
