@@ -26,9 +26,10 @@ public class FilterViewTests
         return filter.to_xml().Replace("\r", "").Replace("\n", "").Replace("  ", "");
     }
 
-    // Opens the sample in the main window and hands both to the action. The settings file and the
-    // default filters file the viewer writes are put back afterwards.
-    static void WithSampleWindow(Action<MDIMainForm, LogWindow> action)
+    // Opens the sample in the main window as the command line does and hands both to the action
+    // (here and in ToolsTests). The settings file and the default filters file the viewer writes
+    // are put back afterwards.
+    internal static void WithSampleWindow(Action<MDIMainForm, LogWindow> action)
     {
         string[] kept = { Path.Combine(Helpers.get_preferences_path(), "pelmedex_traceviewer_settings.xml"), Helpers.get_default_filters_file() };
         byte[][] contents = Array.ConvertAll(kept, f => File.Exists(f) ? File.ReadAllBytes(f) : null);

@@ -203,35 +203,6 @@ public class ToolsTests
         Assert.True(CryptoKeyInfo.from_persistent_string("ab").is_empty());
     }
 
-    // Opens the sample in the viewer as the command line does, runs the test on its log window
-    // and puts the user's settings file back.
-    static void WithSampleWindow(Action<MDIMainForm, LogWindow> test)
-    {
-        string file = Path.Combine(Helpers.get_preferences_path(), "pelmedex_traceviewer_settings.xml");
-        byte[] kept = File.Exists(file) ? File.ReadAllBytes(file) : null;
-        string oldDir = Environment.CurrentDirectory;
-        Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
-        MDIMainForm main = null;
-        try
-        {
-            main = new MDIMainForm(new string[] { "samples/sample.ininlog" });
-            main.Show();
-            LogWindow window = (LogWindow)Assert.Single(main.MdiChildren);
-            Until(() => window.m_firstVisibleMsg != null);
-            test(main, window);
-        }
-        finally
-        {
-            Environment.CurrentDirectory = oldDir;
-            if (main != null)
-                main.Close();
-            if (kept != null)
-                File.WriteAllBytes(file, kept);
-            else if (File.Exists(file))
-                File.Delete(file);
-        }
-    }
-
     static T Run<T>(MDIMainForm main, LogWindow window, string handler, object sender) where T : Form
     {
         typeof(LogWindow).GetMethod(handler, Any).Invoke(window, new object[] { sender, EventArgs.Empty });
@@ -249,7 +220,7 @@ public class ToolsTests
     [Fact]
     public void SmartTagAddedForAValueLabelsItAndMakesItHotTracked()
     {
-        WithSampleWindow((main, window) =>
+        FilterViewTests.WithSampleWindow((main, window) =>
         {
             bool offered = false;
             using (Answer<smart_tag_dialog>(d =>
@@ -270,7 +241,7 @@ public class ToolsTests
     [Fact]
     public void HistogramCountsTheSampleIn250MillisecondBars()
     {
-        WithSampleWindow((main, window) =>
+        FilterViewTests.WithSampleWindow((main, window) =>
         {
             histogram_window histogram;
             using (Answer<histogram_settings>(d =>
@@ -295,7 +266,7 @@ public class ToolsTests
     [Fact]
     public void ContextAttributeReportGivesFirstLastAndCountPerValue()
     {
-        WithSampleWindow((main, window) =>
+        FilterViewTests.WithSampleWindow((main, window) =>
         {
             ToolStripMenuItem threadName = new ToolStripMenuItem("Thread Name");
             threadName.Tag = "2";
@@ -311,7 +282,7 @@ public class ToolsTests
     [Fact]
     public void DanglingObjectsPairConstructionAndDestructionByThisPointer()
     {
-        WithSampleWindow((main, window) =>
+        FilterViewTests.WithSampleWindow((main, window) =>
         {
             DanglingObjectWindow report = Run<DanglingObjectWindow>(main, window, "toolsAnaylzeDanglingObjects_Click", null);
             Until(() => ((Label)Field(report, "labelAnalyzing")).Text == "Analysis Complete.");
@@ -328,7 +299,7 @@ public class ToolsTests
     [Fact]
     public void ProfileGivesTheDurationOfEachFunctionScope()
     {
-        WithSampleWindow((main, window) =>
+        FilterViewTests.WithSampleWindow((main, window) =>
         {
             ProfileWindow report = Run<ProfileWindow>(main, window, "toolsProfile_Click", null);
             Until(() => ((Label)Field(report, "labelAnalyzing")).Text == "Analysis Complete.");

@@ -49,7 +49,7 @@ public enum EUserMsgSubtype {
   E_UserMsgSubTypeError = 4,
   eUserMsgSubtype_Assert = 5,
   ASSERT = 5,
-  // The histogram counts fatal messages with the errors, apart from them.
+  // Fatal is the assert value, not the error value; the histogram counts it with the errors.
   E_UserMsgSubTypeFatal = 5,
   eUserMsgSubtype_EnterScope = 6,
   ENTERSCOPE = 6,

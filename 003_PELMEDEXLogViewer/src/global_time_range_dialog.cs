@@ -21,7 +21,6 @@ namespace PELMEDEX.LogViewer
         private System.Windows.Forms.Button buttonCancel;
 
         private ulong m_wholeLogStart;
-        private ulong m_wholeLogEnd;
         private ulong m_clampLo;
         private ulong m_clampHi;
         private int m_EffectiveZoneOffset;
@@ -38,7 +37,6 @@ namespace PELMEDEX.LogViewer
         public void initialize(ulong wholeLogStart, ulong wholeLogEnd, ulong clampLo, ulong clampHi, TimeZoneViewOption timeZoneOption, int logZoneOffset, int localZoneOffset)
         {
             m_wholeLogStart = wholeLogStart;
-            m_wholeLogEnd = wholeLogEnd;
             m_clampLo = clampLo;
             m_clampHi = clampHi;
 
