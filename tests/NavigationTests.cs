@@ -18,7 +18,7 @@ public class NavigationTests
 
     // A main window over copies of the samples in a folder of its own. The code takes arguments
     // starting with '/' for switches, so the logs are named relative to that folder.
-    sealed class Viewer : IDisposable
+    internal sealed class Viewer : IDisposable
     {
         internal readonly string Dir = Path.Combine(Path.GetTempPath(), "nav" + Guid.NewGuid().ToString("N"));
         internal MDIMainForm Main;

@@ -264,6 +264,37 @@ public class ToolsTests
     }
 
     [Fact]
+    public void HistogramLastBarKeepsItsCountsWhenTheLastRecordSitsOnTheRangesEnd()
+    {
+        string[] log =
+        {
+            "ININLOG 1",
+            "H|2026-12-01T14:00:00.000000000Z|0|TZOFFSET|300",
+            "H|2026-12-01T14:00:00.000000000Z|0|UUID|6f1c2a7e-3b4d-4e8f-9a10-5c2d7e8f9a02",
+            "M|2026-12-01T14:00:00.000000000Z|0|note|0x1|0|60|0|0|a.cpp|1|f|-|-|first",
+            "M|2026-12-01T14:00:00.800000000Z|0|error|0x1|0|20|0|0|a.cpp|2|f|-|-|in the last bar",
+            "M|2026-12-01T14:00:00.900000000Z|0|note|0x1|0|60|0|0|a.cpp|3|f|-|-|in the last bar",
+            "M|2026-12-01T14:00:01.000000000Z|0|note|0x1|0|60|0|0|a.cpp|4|f|-|-|on the end",
+        };
+        using (NavigationTests.Viewer v = new NavigationTests.Viewer(dir => File.WriteAllLines(Path.Combine(dir, "end.ininlog"), log), "end.ininlog"))
+        {
+            histogram_window histogram;
+            using (Answer<histogram_settings>(d =>
+            {
+                Find(d, "textHorzAmount").Text = "250";
+                ((ComboBox)Find(d, "comboHorzUnits")).SelectedIndex = 0;
+                ((TrackBar)Find(d, "trackBarDataGranularity")).Value = 0;
+                Ok(d);
+            }))
+                histogram = Run<histogram_window>(v.Main, v.Window, "histogramNewWindow", null);
+            IList buckets = (IList)Field(histogram, "m_virtualBuckets");
+            Until(() => buckets.Count == 4 && (bool)Field(buckets[3], "finalized"));
+            // notes, warnings, errors of the last bar, the record at its end included
+            Assert.Equal("2/0/1", string.Format("{0}/{1}/{2}", Field(buckets[3], "numNotes"), Field(buckets[3], "numWarnings"), Field(buckets[3], "numErrors")));
+        }
+    }
+
+    [Fact]
     public void ContextAttributeReportGivesFirstLastAndCountPerValue()
     {
         FilterViewTests.WithSampleWindow((main, window) =>

@@ -1345,8 +1345,9 @@ namespace PELMEDEX.LogViewer
         /// <summary>
         /// Applies one bucket update on the UI thread. Updates whose schema number differs from the
         /// current one come from an older run and are dropped, so a restart never mixes counts from
-        /// two runs. A bucket number equal to Count folds into the last bucket. Anything beyond
-        /// that is ignored.
+        /// two runs. A bucket number equal to Count (a record exactly at the range's end) folds
+        /// into the last bucket, its counts added to the last bucket's. Anything beyond that is
+        /// ignored.
         /// </summary>
         private void this_OnHistUpdateCounts(object sender, int schemaNum, int BucketNum, BucketData data)
         {
@@ -1361,6 +1362,9 @@ namespace PELMEDEX.LogViewer
                             return;
                         }
                         BucketNum = this.m_virtualBuckets.Count - 1;
+                        data.numErrors += this.m_virtualBuckets[BucketNum].numErrors;
+                        data.numWarnings += this.m_virtualBuckets[BucketNum].numWarnings;
+                        data.numNotes += this.m_virtualBuckets[BucketNum].numNotes;
                     }
                     this.m_virtualBuckets[BucketNum].numErrors = data.numErrors;
                     this.m_virtualBuckets[BucketNum].numWarnings = data.numWarnings;
