@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Threading;
@@ -418,6 +419,31 @@ public class NavigationTests
             UntilFocused(v.Window, "2026-12-01 14:00:01.0000000_0000");
             Assert.Equal("<HTML><BODY>Unknown function name in URL</BODY></HTML>", Request(v, "nosuchthing"));
         }
+    }
+
+    [Fact]
+    public void RescanBookmarksShowsWhatReopeningShowsAfterAnotherViewerWroteThem()
+    {
+        // sample.ininlog keeps a bookmark in the log itself; sample_b.ininlog has none.
+        foreach (string log in new[] { "sample.ininlog", "sample_b.ininlog" })
+            using (Viewer v = new Viewer(log))
+            {
+                MDIMainForm second = new MDIMainForm(new[] { log });
+                second.Show();
+                LogWindow w = (LogWindow)second.MdiChildren[0];
+                Until(() => w.m_firstVisibleMsg != null);
+                Jump(w, "14:00:00.3");
+                string mark = Focused(w);
+                Handler(w, "searchToggleBookmarkToolStripMenuItem_Click");
+                second.Close();
+
+                Func<string> shown = () => string.Join(",", v.Window.m_userBookmarks.Select(b => Helpers.timestamp_as_string(b.timestamp(), 0, true) + " " + b.message()));
+                Assert.Equal("<HTML><BODY>success</BODY></HTML>", Request(v, "rescanbookmarks"));
+                string rescanned = shown();
+                Assert.Contains(mark, rescanned);
+                v.Open(log);
+                Assert.Equal(shown(), rescanned);
+            }
     }
 
     [Fact]

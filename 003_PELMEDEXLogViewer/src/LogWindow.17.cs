@@ -659,35 +659,22 @@ namespace PELMEDEX.LogViewer
         }
 
         /// <summary>
-        /// Loads the window's bookmarks: from its logs' .ininlog_bkmk files (the format the
-        /// bookmarks dialog imports and exports) where there are any, else the bookmarks the
-        /// reader keeps with the logs. The reader is then given the same set for its bookmark
-        /// filters.
+        /// Loads the window's bookmarks from those the reader reads from disk for its logs: each
+        /// log's .ininlog_bkmk file (the format the bookmarks dialog imports and exports) where it
+        /// exists, else the bookmarks kept in the log itself. rescan_bookmarks reads the same.
         /// </summary>
         private void read_bookmark_file()
         {
             try
             {
                 m_userBookmarks.Clear();
-                bool bFromFile = false;
-                foreach (FileWithData fnwd in m_strFileNamesWithData)
+                m_rawLogFile.refresh_persisted_bookmarks();
+                uint uBookmarkCount = m_rawLogFile.persisted_bookmark_count();
+                for (uint i = 0; i < uBookmarkCount; ++i)
                 {
-                    if (!System.IO.File.Exists(fnwd.filename + ".ininlog_bkmk"))
-                        continue;
-                    show_bookmarks_dialog.read_bookmarks(fnwd.filename + ".ininlog_bkmk", m_userBookmarks);
-                    bFromFile = true;
+                    m_userBookmarks.Add(m_rawLogFile.persisted_bookmark_at_idx(i));
                 }
-                if (!bFromFile)
-                {
-                    m_rawLogFile.refresh_persisted_bookmarks();
-                    uint uBookmarkCount = m_rawLogFile.persisted_bookmark_count();
-                    for (uint i = 0; i < uBookmarkCount; ++i)
-                    {
-                        m_userBookmarks.Add(m_rawLogFile.persisted_bookmark_at_idx(i));
-                    }
-                }
-                m_bookmarksDirtyMemory = bFromFile;
-                flush_memory_bookmarks_to_sources();
+                m_bookmarksDirtyMemory = false;
                 m_bookmarksDirtyDisk = false;
                 InvalidateAllItems();
             }

@@ -464,8 +464,8 @@ namespace PELMEDEX.LogViewer
         }
 
         /// <summary>
-        /// Adds the bookmarks of a .ininlog_bkmk file to the cabinet (Import Bookmarks, and the
-        /// log window reading its log's bookmark file).
+        /// Adds the bookmarks of a .ininlog_bkmk file to the cabinet (Import Bookmarks; a log's
+        /// own file is read by the reader, as its persisted bookmarks).
         /// </summary>
         internal static void read_bookmarks(string filename, BookmarkCabinet bookmarks)
         {

@@ -36,6 +36,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Xml.Linq;
 
 internal static partial class norsavio_interopPINVOKE {
   internal const string LogSignature = "ININLOG 1";
@@ -281,12 +282,17 @@ internal static partial class norsavio_interopPINVOKE {
     }
 
     /// <summary>
-    /// Reads the persisted bookmarks from the file again; false when it has none.
+    /// Reads the persisted bookmarks from disk again: the log's .ininlog_bkmk file (the viewer's
+    /// BookmarkData XML) where it exists, else its B lines. True when they differ from those held.
     /// </summary>
     internal bool ReloadBookmarks() {
-      NLogFile fresh = new NLogFile(Path);
-      Bookmarks = fresh.Bookmarks;
-      return Bookmarks.Count > 0;
+      string bkmk = Path + ".ininlog_bkmk";
+      List<NPersistedBookmark> fresh = !File.Exists(bkmk) ? new NLogFile(Path).Bookmarks : XDocument.Load(bkmk).Root.Elements("Bookmark").Select(b => new NPersistedBookmark {
+        Time = (ulong)b.Element("Timestamp").Element("Time"), Seq = (uint)b.Element("Timestamp").Element("Sequence"), Label = (string)b.Element("Message") ?? string.Empty }).ToList();
+      Func<NPersistedBookmark, string> key = b => string.Join("|", b.Time, b.Seq, b.Source, b.Label);
+      bool changed = !new HashSet<string>(fresh.Select(key)).SetEquals(Bookmarks.Select(key));
+      Bookmarks = fresh;
+      return changed;
     }
   }
 }
