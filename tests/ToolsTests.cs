@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -235,6 +236,29 @@ public class ToolsTests
             Assert.True(offered);
             Assert.Equal(new KeyValuePair<string, string>("call-0001", "Jane"), Assert.Single(window.m_smartTagDictionary));
             Assert.Matches(Assert.Single(window.m_smartTagPotentials), "Session opened for call-0001");
+        });
+    }
+
+    [Fact]
+    public void SmartTagTooltipShowsWhenHoveringLowInTheTaggedValue()
+    {
+        FilterViewTests.WithSampleWindow((main, window) =>
+        {
+            using (Answer<smart_tag_dialog>(d =>
+            {
+                ((DataGridView)Find(d, "dataGridView1")).Rows[0].Cells["ColValue"].Value = "Jane";
+                Ok(d);
+            }))
+                window.add_smart_tag("call-0001");
+            window.JumpToTimestamp("2026-12-01", "14:00:00.45", true, true);
+            TextBox detail = (TextBox)Field(main, "textMessageDetail");
+            Until(() => detail.Text.Contains("Session opened for call-0001"));
+
+            // Two thirds down the third character of the value, as the pointer would be.
+            Point pt = detail.GetPositionFromCharIndex(detail.Text.IndexOf("call-0001") + 2);
+            MouseEventArgs move = new MouseEventArgs(MouseButtons.None, 0, pt.X + 1, pt.Y + detail.Font.Height * 2 / 3, 0);
+            typeof(Control).GetMethod("OnMouseMove", Any).Invoke(detail, new object[] { move });
+            Assert.Equal("Jane", ((ToolTip)Field(detail, "m_toolTip")).GetToolTip(detail));
         });
     }
 

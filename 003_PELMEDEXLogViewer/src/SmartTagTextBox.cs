@@ -39,9 +39,9 @@ namespace PELMEDEX.LogViewer
             this.FontChanged += new EventHandler(SmartTagTextBox_FontChanged);
             m_toolTip = new ToolTip();
             m_toolTip.ShowAlways = true;
-            // Stays zero until the font changes, and until then the hover bounds test in MouseMove
-            // is tighter by one character.
-            m_charSize = new SizeF(0.0f,0.0f);
+            // The character size for the hover bounds test in MouseMove is measured as soon as the
+            // handle exists, and again whenever the font changes.
+            this.HandleCreated += new EventHandler(SmartTagTextBox_FontChanged);
             // Mono's TextBox comes with its own ContextMenu, which is shown instead of the
             // ContextMenuStrip the main form gives this box.
             this.ContextMenu = null;
