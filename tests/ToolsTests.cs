@@ -173,6 +173,24 @@ public class ToolsTests
     }
 
     [Fact]
+    public void AnEnteredKeyThatDecryptsNoneOfItsRecordsAppearsNotToWork()
+    {
+        FilterViewTests.WithSampleWindow((main, window) =>
+        {
+            List<CryptoKeyInfo> found = new List<CryptoKeyInfo>();
+            window.discover_crypto_keys(found);
+            CryptoKeyInfo pii = found.Find(k => k.keyId.instance() == "PII");
+            foreach (string passphrase in new[] { "wrong passphrase", "sample passphrase" })
+            {
+                main.LogContext.set_crypto_key(pii.keyId, CryptoKey.crypto_key_from_string(pii.keyId, passphrase));
+                bool appearsNotToWork = false;
+                main.OnNewEncryptionPassphraseEntered(pii, ref appearsNotToWork);
+                Assert.Equal(passphrase == "wrong passphrase", appearsNotToWork);
+            }
+        });
+    }
+
+    [Fact]
     public void CorruptPersistedKeysAreDroppedFromTheSettings()
     {
         Configuration cfg = new Configuration();

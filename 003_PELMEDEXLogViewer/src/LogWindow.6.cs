@@ -260,8 +260,8 @@ namespace PELMEDEX.LogViewer
 		/// <summary>
 		/// Applies a newly entered key to the loaded entries of this window. The schema number is
 		/// bumped and cached keys are dropped even when keyInfo is null, so cached item data is
-		/// refreshed in every case. Any exception is reported only through appearsNotToWork; the
-		/// caller gets no exception.
+		/// refreshed in every case. A record of the key that does not decrypt, and any exception,
+		/// are reported only through appearsNotToWork; the caller gets no exception.
 		/// </summary>
 		public void OnNewEncryptionPassphraseEntered(
 			CryptoKeyInfo keyInfo,
@@ -302,7 +302,7 @@ namespace PELMEDEX.LogViewer
 						CryptoKeyId itemKeyId = eachItem.crypto_key_id();
 						if (keyInfo.key_id_equals(itemKeyId))
 						{
-							eachItem.decrypt();
+							appearsNotToWork |= !eachItem.decrypt();
 							if (this.IsItemVisible(eachItem))
 							{
 								bFlag = true;
