@@ -370,6 +370,25 @@ public class NavigationTests
     }
 
     [Fact]
+    public void SwitchingLogWindowsLeavesOneSetOfTheActiveWindowsButtonsOnTheToolbar()
+    {
+        using (Viewer v = new Viewer("sample.ininlog", "sample_b.ininlog"))
+        {
+            Until(() => v.Main.MdiChildren.Length == 2);
+            LogWindow other = (LogWindow)Array.Find(v.Main.MdiChildren, c => c != v.Window);
+            // Maximised, as the settings start them: the case Mono activates without events.
+            v.Window.WindowState = FormWindowState.Maximized;
+            foreach (LogWindow w in new[] { v.Window, other, v.Window })
+            {
+                w.Activate();
+                Until(() => v.Main.ActiveMdiChild == w && ((ToolStripItem)Field(w, "refreshLogToolStripButton")).Owner == v.Main.toolStrip);
+                // The main form's own 4 items and the 34 of the active log window.
+                Assert.Equal(38, v.Main.toolStrip.Items.Count);
+            }
+        }
+    }
+
+    [Fact]
     public void SynchronizeNowMovesTheOtherWindowsToTheFocusedTime()
     {
         using (Viewer v = new Viewer("sample.ininlog", "sample_b.ininlog"))

@@ -136,6 +136,13 @@ namespace PELMEDEX.LogViewer
 
             Activated += new EventHandler(LogWindow_Activated);
             Deactivate += new EventHandler(LogWindow_Deactivate);
+            // Mono raises no Activated for an MDI child that still has a focused control from
+            // before (focusing it makes the child the main form's ActiveControl, which Mono's
+            // MdiClient takes for "already active"), nor always Deactivate; with maximised log
+            // windows that is every switch after the first. The list gains or loses the focus in
+            // each switch, so once the switch is over the buttons follow the active child.
+            listView1.GotFocus += new EventHandler(ListView_FocusChangedSyncToolbar);
+            listView1.LostFocus += new EventHandler(ListView_FocusChangedSyncToolbar);
             FormClosing += new FormClosingEventHandler(LogWindow_FormClosing);
 
             // The menu items and the toolbar buttons share handlers, so both paths behave the
@@ -228,6 +235,20 @@ namespace PELMEDEX.LogViewer
             SetupBankAdHocFiltersMenus();
         }
 
+        private void ListView_FocusChangedSyncToolbar(object sender, EventArgs e)
+        {
+            BeginInvoke(new MethodInvoker(delegate
+            {
+                MDIMainForm parentForm = MdiParent as MDIMainForm;
+                if (parentForm == null || (parentForm.ActiveMdiChild == this) == (refreshLogToolStripButton.Owner == parentForm.toolStrip))
+                    return;
+                if (parentForm.ActiveMdiChild == this)
+                    LogWindow_Activated(this, EventArgs.Empty);
+                else
+                    LogWindow_Deactivate(this, EventArgs.Empty);
+            }));
+        }
+
         private void LogWindow_Deactivate(object sender, EventArgs e)
         {
             MDIMainForm parentForm = MdiParent as MDIMainForm;
@@ -282,6 +303,10 @@ namespace PELMEDEX.LogViewer
             MDIMainForm parentForm = MdiParent as MDIMainForm;
             if (parentForm != null)
             {
+                // Mono doesn't always raise Deactivate on the log window losing the focus either,
+                // so the buttons of whichever log window has them come off first.
+                LogWindow_Deactivate(sender, e);
+
                 // The scan walks back from the last item and stops at the first ToolStripSeparator
                 // it finds. Index 0 is never tested.
                 int lastSeparator = parentForm.toolStrip.Items.Count-1;
