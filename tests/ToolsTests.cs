@@ -280,29 +280,32 @@ public class ToolsTests
         });
     }
 
+    // A new histogram of the window in 250 ms bars: notes/warnings/errors per bar, once all are in.
+    static List<string> HistogramIn250MillisecondBars(MDIMainForm main, LogWindow window)
+    {
+        histogram_window histogram;
+        using (Answer<histogram_settings>(d =>
+        {
+            Find(d, "textHorzAmount").Text = "250";
+            ((ComboBox)Find(d, "comboHorzUnits")).SelectedIndex = 0;
+            ((TrackBar)Find(d, "trackBarDataGranularity")).Value = 0;
+            Ok(d);
+        }))
+            histogram = Run<histogram_window>(main, window, "histogramNewWindow", null);
+        IList buckets = (IList)Field(histogram, "m_virtualBuckets");
+        Until(() => buckets.Count > 0 && (bool)Field(buckets[buckets.Count - 1], "finalized"));
+        List<string> counts = new List<string>();
+        foreach (object b in buckets)
+            counts.Add(string.Format("{0}/{1}/{2}", Field(b, "numNotes"), Field(b, "numWarnings"), Field(b, "numErrors")));
+        return counts;
+    }
+
     [Fact]
     public void HistogramCountsTheSampleIn250MillisecondBars()
     {
+        // The log's 17 messages from 09:00:00.1 to .9.
         FilterViewTests.WithSampleWindow((main, window) =>
-        {
-            histogram_window histogram;
-            using (Answer<histogram_settings>(d =>
-            {
-                Find(d, "textHorzAmount").Text = "250";
-                ((ComboBox)Find(d, "comboHorzUnits")).SelectedIndex = 0;
-                ((TrackBar)Find(d, "trackBarDataGranularity")).Value = 0;
-                Ok(d);
-            }))
-                histogram = Run<histogram_window>(main, window, "histogramNewWindow", null);
-            IList buckets = (IList)Field(histogram, "m_virtualBuckets");
-            Until(() => buckets.Count > 0 && (bool)Field(buckets[buckets.Count - 1], "finalized"));
-
-            // notes, warnings, errors per bar; the log's 17 messages from 09:00:00.1 to .9.
-            List<string> counts = new List<string>();
-            foreach (object b in buckets)
-                counts.Add(string.Format("{0}/{1}/{2}", Field(b, "numNotes"), Field(b, "numWarnings"), Field(b, "numErrors")));
-            Assert.Equal(new[] { "2/0/0", "4/1/0", "5/1/1", "2/0/1" }, counts.GetRange(0, 4).ToArray());
-        });
+            Assert.Equal(new[] { "2/0/0", "4/1/0", "5/1/1", "2/0/1" }, HistogramIn250MillisecondBars(main, window).GetRange(0, 4).ToArray()));
     }
 
     [Fact]
@@ -319,21 +322,7 @@ public class ToolsTests
             "M|2026-12-01T14:00:01.000000000Z|0|note|0x1|0|60|0|0|a.cpp|4|f|-|-|on the end",
         };
         using (NavigationTests.Viewer v = new NavigationTests.Viewer(dir => File.WriteAllLines(Path.Combine(dir, "end.ininlog"), log), "end.ininlog"))
-        {
-            histogram_window histogram;
-            using (Answer<histogram_settings>(d =>
-            {
-                Find(d, "textHorzAmount").Text = "250";
-                ((ComboBox)Find(d, "comboHorzUnits")).SelectedIndex = 0;
-                ((TrackBar)Find(d, "trackBarDataGranularity")).Value = 0;
-                Ok(d);
-            }))
-                histogram = Run<histogram_window>(v.Main, v.Window, "histogramNewWindow", null);
-            IList buckets = (IList)Field(histogram, "m_virtualBuckets");
-            Until(() => buckets.Count == 4 && (bool)Field(buckets[3], "finalized"));
-            // notes, warnings, errors of the last bar, the record at its end included
-            Assert.Equal("2/0/1", string.Format("{0}/{1}/{2}", Field(buckets[3], "numNotes"), Field(buckets[3], "numWarnings"), Field(buckets[3], "numErrors")));
-        }
+            Assert.Equal(new[] { "1/0/0", "0/0/0", "0/0/0", "2/0/1" }, HistogramIn250MillisecondBars(v.Main, v.Window).ToArray());
     }
 
     [Fact]
