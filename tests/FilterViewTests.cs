@@ -41,7 +41,9 @@ public class FilterViewTests
             main = new MDIMainForm(new string[] { "samples/sample.ininlog" });
             main.Show();
             LogWindow window = (LogWindow)Assert.Single(main.MdiChildren);
-            WaitFor(() => window.m_firstVisibleMsg != null);
+            // All of the sample's rows, not just the first: the reader delivers them one by one.
+            MessageCache rows = (MessageCache)typeof(LogWindow).GetField("m_LoadedEntries", Any).GetValue(window);
+            WaitFor(() => window.m_firstVisibleMsg != null && rows.IsLoadedEOD);
             action(main, window);
         }
         finally

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
 using PELMEDEX.TraceConfig;
@@ -133,9 +134,16 @@ public class TraceConfigTests : IDisposable
         return titles;
     }
 
+    // Opens the user's own folder first, from the dialog's places bar: Mono's dialog refuses any name
+    // while the folder it shows doesn't exist, as a missing Desktop or last-used folder.
     static Action<Form> FileName(string path)
     {
-        return f => f.Controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+        return f =>
+        {
+            Control personal = f.Controls.Cast<Control>().SelectMany(c => c.Controls.Cast<Control>()).Single(b => b.Text == "Personal");
+            typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(personal, new object[] { EventArgs.Empty });
+            f.Controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+        };
     }
 
     [Fact]
