@@ -42,8 +42,7 @@ public class FilterViewTests
             main.Show();
             LogWindow window = (LogWindow)Assert.Single(main.MdiChildren);
             // All of the sample's rows, not just the first: the reader delivers them one by one.
-            MessageCache rows = (MessageCache)typeof(LogWindow).GetField("m_LoadedEntries", Any).GetValue(window);
-            WaitFor(() => window.m_firstVisibleMsg != null && rows.IsLoadedEOD);
+            WaitFor(() => window.m_firstVisibleMsg != null && Loaded(window).IsLoadedEOD);
             action(main, window);
         }
         finally
@@ -69,11 +68,15 @@ public class FilterViewTests
         Assert.True(done());
     }
 
+    static MessageCache Loaded(LogWindow window)
+    {
+        return (MessageCache)typeof(LogWindow).GetField("m_LoadedEntries", Any).GetValue(window);
+    }
+
     static List<LogMessage> LoadedRows(LogWindow window)
     {
         List<LogMessage> rows = new List<LogMessage>();
-        MessageCache cache = (MessageCache)typeof(LogWindow).GetField("m_LoadedEntries", Any).GetValue(window);
-        IEnumerator<LogMessage> it = cache.GetEnumeratorAt(window.m_firstVisibleMsg, FilteredReader.EScanDirection.eScanForward);
+        IEnumerator<LogMessage> it = Loaded(window).GetEnumeratorAt(window.m_firstVisibleMsg, FilteredReader.EScanDirection.eScanForward);
         while (it.MoveNext())
             rows.Add(it.Current);
         return rows;

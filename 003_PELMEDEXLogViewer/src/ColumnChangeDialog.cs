@@ -77,17 +77,7 @@ namespace PELMEDEX.LogViewer
             }
             foreach (BinLogContextAttribute attr in contextAttributes)
             {
-                HorizontalAlignment align = HorizontalAlignment.Left;
-                switch (attr.type())
-                {
-                    case EContextAttributeType.eContextAttrType_Int8:
-                    case EContextAttributeType.eContextAttrType_Int16:
-                    case EContextAttributeType.eContextAttrType_Int32:
-                    case EContextAttributeType.eContextAttrType_Int64:
-                        align = HorizontalAlignment.Right;
-                        break;
-                }
-                ColumnDef def = new ColumnDef(Convert.ToUInt32(ColumnManagement.EColType.eColType_LAST) + attr.id(), attr.name(), attr.description(), attr.display_format(), 80, align, true);
+                ColumnDef def = ColumnManagement.context_attribute_col_definition(attr, 80);
                 if (!shownNames.Contains(def.m_name))
                     listAvailable.Items.Add(new ColumnItem(def));
             }

@@ -215,24 +215,7 @@ namespace PELMEDEX.LogViewer
 
 						if ( label == curAttr.description() )
 						{
-							HorizontalAlignment align = HorizontalAlignment.Left;
-
-							// Only the signed integer attribute types are right-aligned; every
-							// other type stays left-aligned.
-							switch( curAttr.type() )
-							{
-								case EContextAttributeType.eContextAttrType_Int8:
-								case EContextAttributeType.eContextAttrType_Int16:
-								case EContextAttributeType.eContextAttrType_Int32:
-								case EContextAttributeType.eContextAttrType_Int64:
-									align = HorizontalAlignment.Right;
-									break;
-							}
-
-							// The id is the reserved base plus the attribute id; for example,
-							// attribute 7 becomes column 57.
-							m_displayedColumns.Add(new ColumnDef( Convert.ToUInt32(ColumnManagement.EColType.eColType_LAST) + curAttr.id(), curAttr.name(), curAttr.description(), curAttr.display_format(),
-								width, align, true));
+							m_displayedColumns.Add(context_attribute_col_definition(curAttr, width));
 							bBuiltIn = true;
 							break;
 						}
@@ -323,6 +306,30 @@ namespace PELMEDEX.LogViewer
 
 			return defs;
 		} // builtin_col_definitions
+
+		// ======================================================================================
+		// A context attribute's column, as a log's saved columns and the column dialog both build it.
+		static internal ColumnDef context_attribute_col_definition(BinLogContextAttribute curAttr, uint width)
+		{
+			HorizontalAlignment align = HorizontalAlignment.Left;
+
+			// Only the signed integer attribute types are right-aligned; every
+			// other type stays left-aligned.
+			switch( curAttr.type() )
+			{
+				case EContextAttributeType.eContextAttrType_Int8:
+				case EContextAttributeType.eContextAttrType_Int16:
+				case EContextAttributeType.eContextAttrType_Int32:
+				case EContextAttributeType.eContextAttrType_Int64:
+					align = HorizontalAlignment.Right;
+					break;
+			}
+
+			// The id is the reserved base plus the attribute id; for example,
+			// attribute 7 becomes column 57.
+			return new ColumnDef( Convert.ToUInt32(ColumnManagement.EColType.eColType_LAST) + curAttr.id(), curAttr.name(), curAttr.description(), curAttr.display_format(),
+				width, align, true);
+		} // context_attribute_col_definition
 
 		#endregion
 
