@@ -547,23 +547,10 @@ namespace PELMEDEX.LogViewer
         /// </summary>
         private string GetElapsedTimeString()
         {
-            if (m_SelectedItems.Count < 2)
-                return "Total Log Time Range " + span_as_string(m_tmWholeLogStart.m_time.m_TimeValue, m_tmWholeLogEnd.m_time.m_TimeValue);
-            return "Elapsed Time " + span_as_string(m_SelectedItems[0].timestamp().m_time.m_TimeValue,
-                m_SelectedItems[m_SelectedItems.Count - 1].timestamp().m_time.m_TimeValue);
-        }
-
-        /// <summary>
-        /// hh:mm:ss.fffffffff, as set_total_span_in_status_bar writes it.
-        /// </summary>
-        private static string span_as_string(ulong from, ulong to)
-        {
-            ulong span = to > from ? to - from : 0;
-            string nanosStr = (span % 1000000000UL).ToString("D9");
-            if (nanosStr.EndsWith("00"))
-                nanosStr = nanosStr.Substring(0, 7);
-            return string.Format("{0}:{1}:{2}.{3}", (span / NS_IN_ONE_HR).ToString("D2"),
-                (span % NS_IN_ONE_HR / 60000000000UL).ToString("D2"), (span % 60000000000UL / 1000000000UL).ToString("D2"), nanosStr);
+            bool total = m_SelectedItems.Count < 2;
+            ulong from = total ? m_tmWholeLogStart.m_time.m_TimeValue : m_SelectedItems[0].timestamp().m_time.m_TimeValue;
+            ulong to = total ? m_tmWholeLogEnd.m_time.m_TimeValue : m_SelectedItems[m_SelectedItems.Count - 1].timestamp().m_time.m_TimeValue;
+            return (total ? "Total Log Time Range " : "Elapsed Time ") + span_as_string(to > from ? to - from : 0);
         }
         #endregion
 

@@ -1044,33 +1044,36 @@ namespace PELMEDEX.LogViewer
             // this can happen with an empty log
             try
             {
-                // The span is in nanoseconds and is split into hours, minutes, seconds and a
-                // 9-digit fraction. For example, 3723500000000 ns gives 01:02:03.5000000. If the
-                // fraction ends in "00" it is cut to 7 digits.
                 ulong candidate = m_tmWholeLogEnd.m_time.m_TimeValue - m_tmWholeLogStart.m_time.m_TimeValue;
-
-                int numHours = (int)((ulong)candidate / NS_IN_ONE_HR);
-                candidate = (ulong)((ulong)candidate % NS_IN_ONE_HR);
-
-                int numMins = (int)((ulong)candidate / (ulong)60000000000L);
-                candidate = (ulong)((ulong)candidate % (ulong)60000000000L);
-
-                int numSecs = (int)((ulong)candidate / (ulong)1000000000L);
-                candidate = (ulong)((ulong)candidate % (ulong)1000000000L);
-
-                int numNanos = (int)candidate;
-                string nanosStr = "000000000" + numNanos.ToString();
-                nanosStr = nanosStr.Substring(nanosStr.Length - 9);
-                if (nanosStr.EndsWith("00"))
-                    nanosStr = nanosStr.Substring(0, 7);
-
-                string getMeOut = string.Format("Total Log Time Range {0}:{1}:{2}.{3}",
-                    numHours.ToString("D2"), numMins.ToString("D2"), numSecs.ToString("D2"), nanosStr);
-                SetStatusBarLabel(getMeOut);
+                SetStatusBarLabel("Total Log Time Range " + span_as_string(candidate));
             }
             catch (Exception)
             {
             }
+        }
+
+        private static string span_as_string(ulong candidate)
+        {
+            // The span is in nanoseconds and is split into hours, minutes, seconds and a
+            // 9-digit fraction. For example, 3723500000000 ns gives 01:02:03.5000000. If the
+            // fraction ends in "00" it is cut to 7 digits.
+            int numHours = (int)((ulong)candidate / NS_IN_ONE_HR);
+            candidate = (ulong)((ulong)candidate % NS_IN_ONE_HR);
+
+            int numMins = (int)((ulong)candidate / (ulong)60000000000L);
+            candidate = (ulong)((ulong)candidate % (ulong)60000000000L);
+
+            int numSecs = (int)((ulong)candidate / (ulong)1000000000L);
+            candidate = (ulong)((ulong)candidate % (ulong)1000000000L);
+
+            int numNanos = (int)candidate;
+            string nanosStr = "000000000" + numNanos.ToString();
+            nanosStr = nanosStr.Substring(nanosStr.Length - 9);
+            if (nanosStr.EndsWith("00"))
+                nanosStr = nanosStr.Substring(0, 7);
+
+            return string.Format("{0}:{1}:{2}.{3}",
+                numHours.ToString("D2"), numMins.ToString("D2"), numSecs.ToString("D2"), nanosStr);
         }
 	}
 }
