@@ -42,7 +42,7 @@ public class FilterViewTests
             main.Show();
             LogWindow window = (LogWindow)Assert.Single(main.MdiChildren);
             // All of the sample's rows, not just the first: the reader delivers them one by one.
-            WaitFor(() => window.m_firstVisibleMsg != null && Loaded(window).IsLoadedEOD);
+            NavigationTests.Until(() => window.m_firstVisibleMsg != null && Loaded(window).IsLoadedEOD);
             action(main, window);
         }
         finally
@@ -58,14 +58,6 @@ public class FilterViewTests
                     File.Delete(kept[i]);
             }
         }
-    }
-
-    static void WaitFor(Func<bool> done)
-    {
-        DateTime until = DateTime.Now.AddSeconds(20);
-        while (!done() && DateTime.Now < until)
-            Application.DoEvents();
-        Assert.True(done());
     }
 
     static MessageCache Loaded(LogWindow window)
@@ -185,14 +177,14 @@ public class FilterViewTests
         {
             Call(window, "filterConfigToolStripMenuItem_OnApply", new LogFilterOperatorAnd(),
                 ILogFilter.create_from_xml("<LogFilterOperatorAnd enabled=\"true\"><LogFilterOnThreadId enabled=\"true\"><Value>6976</Value></LogFilterOnThreadId></LogFilterOperatorAnd>"));
-            WaitFor(() => window.m_firstVisibleMsg != null && window.m_firstVisibleMsg.thread_id() == 0x1b40);
+            NavigationTests.Until(() => window.m_firstVisibleMsg != null && window.m_firstVisibleMsg.thread_id() == 0x1b40);
 
             List<LogMessage> rows = LoadedRows(window);
             Assert.All(rows, m => Assert.Equal(0x1b40ul, m.thread_id()));
             Assert.Contains(rows, m => m.function_name() == "Connection::read");
 
             Call(window, "filterClearAllToolStripMenuItem_Click", null, EventArgs.Empty);
-            WaitFor(() => LoadedRows(window).Exists(m => m.thread_id() == 0x1a2c));
+            NavigationTests.Until(() => LoadedRows(window).Exists(m => m.thread_id() == 0x1a2c));
         });
     }
 

@@ -64,7 +64,7 @@ public class NavigationTests
         }
     }
 
-    static void Until(Func<bool> done)
+    internal static void Until(Func<bool> done)
     {
         DateTime end = DateTime.Now.AddSeconds(20);
         while (!done() && DateTime.Now < end)

@@ -26,14 +26,6 @@ public class ToolsTests
         return o.GetType().GetField(name, Any).GetValue(o);
     }
 
-    static void Until(Func<bool> done)
-    {
-        DateTime until = DateTime.Now.AddSeconds(20);
-        while (!done() && DateTime.Now < until)
-            Application.DoEvents();
-        Assert.True(done());
-    }
-
     // The first encrypted message of the sample under the key instance, read through the context.
     static LogMessage Encrypted(LogReaderContext context, string instance)
     {
@@ -270,7 +262,7 @@ public class ToolsTests
                 window.add_smart_tag("call-0001");
             window.JumpToTimestamp("2026-12-01", "14:00:00.45", true, true);
             TextBox detail = (TextBox)Field(main, "textMessageDetail");
-            Until(() => detail.Text.Contains("Session opened for call-0001"));
+            NavigationTests.Until(() => detail.Text.Contains("Session opened for call-0001"));
 
             // Two thirds down the third character of the value, as the pointer would be.
             Point pt = detail.GetPositionFromCharIndex(detail.Text.IndexOf("call-0001") + 2);
@@ -293,7 +285,7 @@ public class ToolsTests
         }))
             histogram = Run<histogram_window>(main, window, "histogramNewWindow", null);
         IList buckets = (IList)Field(histogram, "m_virtualBuckets");
-        Until(() => buckets.Count > 0 && (bool)Field(buckets[buckets.Count - 1], "finalized"));
+        NavigationTests.Until(() => buckets.Count > 0 && (bool)Field(buckets[buckets.Count - 1], "finalized"));
         List<string> counts = new List<string>();
         foreach (object b in buckets)
             counts.Add(string.Format("{0}/{1}/{2}", Field(b, "numNotes"), Field(b, "numWarnings"), Field(b, "numErrors")));
@@ -333,7 +325,7 @@ public class ToolsTests
             ToolStripMenuItem threadName = new ToolStripMenuItem("Thread Name");
             threadName.Tag = "2";
             context_attrib_report_window report = Run<context_attrib_report_window>(main, window, "toolsAnaylzeContextAttribItems_Click", threadName);
-            Until(() => ((ToolStripStatusLabel)Field(report, "toolStripStatusLabel")).Text == "Done.");
+            NavigationTests.Until(() => ((ToolStripStatusLabel)Field(report, "toolStripStatusLabel")).Text == "Done.");
 
             ListView list = (ListView)Field(report, "listView1");
             Assert.Equal(new[] { "Main", "09:00:00.1000000_0000", "09:00:00.9000000_0000", "8", "1", "1" }, Row(list.Items["Main"]));
@@ -347,7 +339,7 @@ public class ToolsTests
         FilterViewTests.WithSampleWindow((main, window) =>
         {
             DanglingObjectWindow report = Run<DanglingObjectWindow>(main, window, "toolsAnaylzeDanglingObjects_Click", null);
-            Until(() => ((Label)Field(report, "labelAnalyzing")).Text == "Analysis Complete.");
+            NavigationTests.Until(() => ((Label)Field(report, "labelAnalyzing")).Text == "Analysis Complete.");
 
             // The listener (0x7f3a1c00) is never destroyed; the connection (0x7f3a2e40) is paired
             // and hidden while paired objects are not shown.
@@ -364,7 +356,7 @@ public class ToolsTests
         FilterViewTests.WithSampleWindow((main, window) =>
         {
             ProfileWindow report = Run<ProfileWindow>(main, window, "toolsProfile_Click", null);
-            Until(() => ((Label)Field(report, "labelAnalyzing")).Text == "Analysis Complete.");
+            NavigationTests.Until(() => ((Label)Field(report, "labelAnalyzing")).Text == "Analysis Complete.");
 
             ListView list = (ListView)Field(report, "listView1");
             Assert.Equal(2, list.Items.Count);

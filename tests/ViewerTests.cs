@@ -69,9 +69,7 @@ public class ViewerTests
                     "-m", "samples/sample.ininlog", "samples/missing.ininlog", "--jump", "09:00:00.5", "samples/sample_b.ininlog" });
                 main.Show();
                 LogWindow window = (LogWindow)Assert.Single(main.MdiChildren);
-                DateTime until = DateTime.Now.AddSeconds(20);
-                while (window.m_firstVisibleMsg == null && DateTime.Now < until)
-                    Application.DoEvents();
+                NavigationTests.Until(() => window.m_firstVisibleMsg != null);
 
                 // The missing log is dropped; the other two are merged into one window.
                 Assert.Equal(2, window.m_strFileNamesWithData.Count);
@@ -102,9 +100,7 @@ public class ViewerTests
                 DataObject data = new DataObject(DataFormats.FileDrop, files);
                 typeof(Control).GetMethod("OnDragDrop", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
                     .Invoke(main, new object[] { new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy) });
-                DateTime until = DateTime.Now.AddSeconds(20);
-                while (main.MdiChildren.Length < 2 && DateTime.Now < until)
-                    Application.DoEvents();
+                NavigationTests.Until(() => main.MdiChildren.Length == 2);
 
                 Assert.Equal(2, main.MdiChildren.Length);
                 foreach (Form child in main.MdiChildren)
