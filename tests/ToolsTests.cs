@@ -220,6 +220,14 @@ public class ToolsTests
         return (T)Array.Find(main.MdiChildren, f => f is T);
     }
 
+    // Tools > Analyze Distinct Context Attribute Values > Thread Name, as the submenu builds the item.
+    static context_attrib_report_window ThreadNameReport(MDIMainForm main, LogWindow window)
+    {
+        ToolStripMenuItem threadName = new ToolStripMenuItem("Thread Name");
+        threadName.Tag = "2";
+        return Run<context_attrib_report_window>(main, window, "toolsAnaylzeContextAttribItems_Click", threadName);
+    }
+
     static string[] Row(ListViewItem item)
     {
         List<string> cells = new List<string>();
@@ -322,9 +330,7 @@ public class ToolsTests
     {
         FilterViewTests.WithSampleWindow((main, window) =>
         {
-            ToolStripMenuItem threadName = new ToolStripMenuItem("Thread Name");
-            threadName.Tag = "2";
-            context_attrib_report_window report = Run<context_attrib_report_window>(main, window, "toolsAnaylzeContextAttribItems_Click", threadName);
+            context_attrib_report_window report = ThreadNameReport(main, window);
             NavigationTests.Until(() => ((ToolStripStatusLabel)Field(report, "toolStripStatusLabel")).Text == "Done.");
 
             ListView list = (ListView)Field(report, "listView1");
@@ -366,6 +372,33 @@ public class ToolsTests
                 Assert.Equal("1", row[1]);
                 Assert.Equal(row[0] == "NetIO::run" ? "250.000 ms" : "150.000 ms", row[2]);
             }
+        });
+    }
+
+    [Fact]
+    public void LogWindowKeepsItsMergedMenusAfterAProfileWindowHasOpened()
+    {
+        FilterViewTests.WithSampleWindow((main, window) =>
+        {
+            ProfileWindow report = Run<ProfileWindow>(main, window, "toolsProfile_Click", null);
+            NavigationTests.Until(() => main.ActiveMdiChild == report);
+            window.Activate();
+            NavigationTests.Until(() => main.ActiveMdiChild == window);
+            Assert.Contains(((MenuStrip)Field(main, "menuStrip")).Items.Cast<ToolStripItem>(), item => item.Text == "F&ilter");
+        });
+    }
+
+    [Fact]
+    public void ClosingTheLogWindowLeavesTheOpenReportsButtonsAloneOnTheToolbar()
+    {
+        FilterViewTests.WithSampleWindow((main, window) =>
+        {
+            context_attrib_report_window report = ThreadNameReport(main, window);
+            window.Activate();
+            NavigationTests.Until(() => ((ToolStripItem)Field(window, "refreshLogToolStripButton")).Owner == main.toolStrip);
+            window.Close();
+            // The main form's own 4 items and the report's 3.
+            NavigationTests.Until(() => main.toolStrip.Items.Count == 7 && ((ToolStripItem)Field(report, "jumpFirstToolStripButton")).Owner == main.toolStrip);
         });
     }
 

@@ -108,6 +108,7 @@ namespace PELMEDEX.LogViewer
             this.FormClosed += new FormClosedEventHandler(DanglingObjectWindow_FormClosed);
             this.Deactivate += new EventHandler(OnDeactivate);
             this.Activated += new EventHandler(OnActivated);
+            MDIMainForm.SyncToolbarWithActiveChild(this, listView1, jumpFirstToolStripButton, OnActivated, OnDeactivate);
             listView1.Columns.Clear();
             listView1.Columns.Add("Value", 80);
             listView1.Columns.Add("Constructed", 80);
@@ -160,7 +161,7 @@ namespace PELMEDEX.LogViewer
 
         /// <summary>
         /// Merges this window's four buttons into the MDI parent's toolbar while the window is
-        /// active. OnDeactivate takes them out again by Name.
+        /// active. OnDeactivate takes these instances out again.
         /// </summary>
         void OnActivated(System.Object sender, EventArgs e)
         {
@@ -195,10 +196,10 @@ namespace PELMEDEX.LogViewer
             MDIMainForm form = this.MdiParent as MDIMainForm;
             if (form != null)
             {
-                form.toolStrip.Items.RemoveByKey(this.refreshLogToolStripButton.Name);
-                form.toolStrip.Items.RemoveByKey(this.jumpFirstToolStripButton.Name);
-                form.toolStrip.Items.RemoveByKey(this.jumpLastToolStripButton.Name);
-                form.toolStrip.Items.RemoveByKey(this.showMatchedItemsToolStripButton.Name);
+                form.toolStrip.Items.Remove(this.refreshLogToolStripButton);
+                form.toolStrip.Items.Remove(this.jumpFirstToolStripButton);
+                form.toolStrip.Items.Remove(this.jumpLastToolStripButton);
+                form.toolStrip.Items.Remove(this.showMatchedItemsToolStripButton);
             }
         }
 

@@ -136,13 +136,8 @@ namespace PELMEDEX.LogViewer
 
             Activated += new EventHandler(LogWindow_Activated);
             Deactivate += new EventHandler(LogWindow_Deactivate);
-            // Mono raises no Activated for an MDI child that still has a focused control from
-            // before (focusing it makes the child the main form's ActiveControl, which Mono's
-            // MdiClient takes for "already active"), nor always Deactivate; with maximised log
-            // windows that is every switch after the first. The list gains or loses the focus in
-            // each switch, so once the switch is over the buttons follow the active child.
-            listView1.GotFocus += new EventHandler(ListView_FocusChangedSyncToolbar);
-            listView1.LostFocus += new EventHandler(ListView_FocusChangedSyncToolbar);
+            // With maximised log windows Mono leaves out Activated in every switch after the first.
+            MDIMainForm.SyncToolbarWithActiveChild(this, listView1, refreshLogToolStripButton, LogWindow_Activated, LogWindow_Deactivate);
             FormClosing += new FormClosingEventHandler(LogWindow_FormClosing);
 
             // The menu items and the toolbar buttons share handlers, so both paths behave the
@@ -233,20 +228,6 @@ namespace PELMEDEX.LogViewer
             SetupSearchOnMsgTypeMenus();
             SetupFilterOnTraceLevelMenus();
             SetupBankAdHocFiltersMenus();
-        }
-
-        private void ListView_FocusChangedSyncToolbar(object sender, EventArgs e)
-        {
-            BeginInvoke(new MethodInvoker(delegate
-            {
-                MDIMainForm parentForm = MdiParent as MDIMainForm;
-                if (parentForm == null || (parentForm.ActiveMdiChild == this) == (refreshLogToolStripButton.Owner == parentForm.toolStrip))
-                    return;
-                if (parentForm.ActiveMdiChild == this)
-                    LogWindow_Activated(this, EventArgs.Empty);
-                else
-                    LogWindow_Deactivate(this, EventArgs.Empty);
-            }));
         }
 
         private void LogWindow_Deactivate(object sender, EventArgs e)

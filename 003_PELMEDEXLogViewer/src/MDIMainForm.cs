@@ -2340,6 +2340,36 @@ namespace PELMEDEX.LogViewer
         }
 
         /// <summary>
+        /// Keeps an MDI child's buttons on the toolbar exactly while it is the active child. Mono
+        /// raises no Activated for an MDI child that still has a focused control from before
+        /// (focusing it makes the child the main form's ActiveControl, which Mono's MdiClient takes
+        /// for "already active"), nor always Deactivate, nor any Deactivate for a child that is
+        /// closed. The child's list gains or loses the focus in each switch, so once the switch is
+        /// over the child's own handlers put its buttons on or take them off, as the given button
+        /// shows them to be; a closed child takes them off.
+        /// </summary>
+        internal static void SyncToolbarWithActiveChild(Form child, Control list, ToolStripItem button, EventHandler activated, EventHandler deactivate)
+        {
+            Action<bool> sync = delegate(bool active)
+            {
+                MDIMainForm parentForm = child.MdiParent as MDIMainForm;
+                if (parentForm == null || active == (button.Owner == parentForm.toolStrip))
+                    return;
+                if (active)
+                    activated(child, EventArgs.Empty);
+                else
+                    deactivate(child, EventArgs.Empty);
+            };
+            EventHandler focusChanged = delegate
+            {
+                child.BeginInvoke(new MethodInvoker(delegate { sync(child.MdiParent != null && child.MdiParent.ActiveMdiChild == child); }));
+            };
+            list.GotFocus += focusChanged;
+            list.LostFocus += focusChanged;
+            child.FormClosed += delegate { sync(false); };
+        }
+
+        /// <summary>
         /// Scan and act on basic usage options only before we create the main Windows UI
         /// </summary>
         /// <param name="Args">command line arguments</param>

@@ -20,6 +20,10 @@ namespace PELMEDEX.LogViewer
             this.FormClosed    += new FormClosedEventHandler(ProfileWindow_FormClosed);
             this.Deactivate    += new EventHandler(OnDeactivate);
             this.Activated     += new EventHandler(OnActivated);
+            MDIMainForm.SyncToolbarWithActiveChild(this, listView1, jumpToolStripButton, OnActivated, OnDeactivate);
+            // Mono's RevertMerge leaves the main menu marked as merged after a merge that moved no
+            // item, as this hidden menu's empty View does, and then merges no log window's menu.
+            menuStrip1.AllowMerge = false;
 
             // Add the columns to the profile report
             listView1.Columns.Clear();
@@ -113,9 +117,9 @@ namespace PELMEDEX.LogViewer
             if (MdiParent is MDIMainForm)
             {
                 var parent = MdiParent as MDIMainForm;
-                // Removal is by Name, so it undoes the insert made in OnActivated each time the
-                // window loses focus.
-                parent.toolStrip.Items.RemoveByKey(this.jumpToolStripButton.Name);
+                // Removal is of the instance, so it undoes the insert made in OnActivated each
+                // time the window loses focus.
+                parent.toolStrip.Items.Remove(this.jumpToolStripButton);
             }
         }
 

@@ -643,6 +643,7 @@ namespace PELMEDEX.LogViewer
             this.FormClosed += new FormClosedEventHandler(OnFormClosed);
             this.Deactivate += new EventHandler(OnDeactivate);
             this.Activated += new EventHandler(OnActivated);
+            MDIMainForm.SyncToolbarWithActiveChild(this, listView1, jumpFirstToolStripButton, OnActivated, OnDeactivate);
 
             // add event handlers that aren't done graphically
             refreshReportToolStripMenuItem.Click += new EventHandler(refreshReportToolStripMenuItem_Click);
@@ -718,8 +719,8 @@ namespace PELMEDEX.LogViewer
                 jumpFirstToolStripButton.Checked = false;
                 jumpLastToolStripButton.Checked = false;
                 // The same button instances move onto the MDI toolbar when the form is activated.
-                // OnDeactivate removes them by name, so the names must stay unique on that
-                // toolbar.
+                // OnDeactivate removes these instances, as other windows' buttons can bear the
+                // same names.
                 MDIparent.toolStrip.Items.Insert(i, jumpFirstToolStripButton);
                 MDIparent.toolStrip.Items.Insert(i + 1, jumpLastToolStripButton);
                 MDIparent.toolStrip.Items.Insert(i + 2, refreshLogToolStripButton);
@@ -733,9 +734,9 @@ namespace PELMEDEX.LogViewer
 
             if (MDIparent != null)
             {
-                MDIparent.toolStrip.Items.RemoveByKey(refreshLogToolStripButton.Name);
-                MDIparent.toolStrip.Items.RemoveByKey(jumpFirstToolStripButton.Name);
-                MDIparent.toolStrip.Items.RemoveByKey(jumpLastToolStripButton.Name);
+                MDIparent.toolStrip.Items.Remove(refreshLogToolStripButton);
+                MDIparent.toolStrip.Items.Remove(jumpFirstToolStripButton);
+                MDIparent.toolStrip.Items.Remove(jumpLastToolStripButton);
             }
         }
 
