@@ -466,6 +466,44 @@ public class NavigationTests
     }
 
     [Fact]
+    public void MergedWindowWritesEachLogItsOwnBookmarks()
+    {
+        using (Viewer v = new Viewer("-m", "sample.ininlog", "sample_b.ininlog"))
+        {
+            // A row of sample.ininlog, then one of sample_b.ininlog (log source 2 in the merge).
+            foreach (string t in new[] { "14:00:00.2500000_0000", "14:00:00.6100000_0000" })
+            {
+                Jump(v.Window, t);
+                UntilFocused(v.Window, "2026-12-01 " + t);
+                Handler(v.Window, "searchToggleBookmarkToolStripMenuItem_Click");
+            }
+            v.Window.Close();
+            Func<string[], string> shown = logs =>
+            {
+                v.Open(logs);
+                return string.Join(",", v.Window.m_userBookmarks.Select(b => Helpers.timestamp_as_string(b.timestamp(), 0, true).Substring(11) + "@" + b.log_source_id()));
+            };
+            Assert.Equal("14:00:00.2500000_0000@0,14:00:00.6000000_0000@0", shown(new[] { "sample.ininlog" }));
+            Assert.Equal("14:00:00.6100000_0000@0", shown(new[] { "sample_b.ininlog" }));
+            Assert.Equal("14:00:00.2500000_0000@0,14:00:00.6000000_0000@0,14:00:00.6100000_0000@2", shown(new[] { "-m", "sample.ininlog", "sample_b.ininlog" }));
+        }
+    }
+
+    [Fact]
+    public void BookmarkFileEntryWithoutItsSequenceIsSkippedAtOpenAndRescan()
+    {
+        using (ToolsTests.CloseMessageBoxes())
+        using (Viewer v = new Viewer(dir => File.WriteAllText(Path.Combine(dir, "sample.ininlog.ininlog_bkmk"), "<BookmarkData>"
+            + "<Bookmark><Timestamp><Time>1796133600250000000</Time><Sequence>0</Sequence></Timestamp></Bookmark>"
+            + "<Bookmark><Timestamp><Time>1796133600700000000</Time></Timestamp></Bookmark></BookmarkData>"), "sample.ininlog"))
+        {
+            Assert.Equal("<HTML><BODY>success</BODY></HTML>", Request(v, "rescanbookmarks"));
+            Assert.Equal(1796133600250000000UL, v.Window.m_userBookmarks.Single().timestamp().m_time.m_TimeValue);
+            Assert.Equal(0, ToolsTests.s_messageBoxes);
+        }
+    }
+
+    [Fact]
     public void AutoRefreshShowsRecordsAppendedToTheLog()
     {
         using (Viewer v = new Viewer("sample.ininlog"))

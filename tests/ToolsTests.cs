@@ -64,9 +64,9 @@ public class ToolsTests
         return timer;
     }
 
-    static int s_messageBoxes;
+    internal static int s_messageBoxes;
 
-    static Timer CloseMessageBoxes()
+    internal static Timer CloseMessageBoxes()
     {
         s_messageBoxes = 0;
         Timer timer = new Timer();

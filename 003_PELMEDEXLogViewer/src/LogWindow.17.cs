@@ -688,7 +688,9 @@ namespace PELMEDEX.LogViewer
         }
 
         /// <summary>
-        /// Writes the window's bookmarks to the .ininlog_bkmk file of each of its logs.
+        /// Writes the .ininlog_bkmk file of each of the window's logs with that log's own bookmarks:
+        /// those its reader keeps, where flush_memory_bookmarks_to_sources put each bookmark by its
+        /// log source.
         /// </summary>
         private void write_bookmark_file()
         {
@@ -696,9 +698,13 @@ namespace PELMEDEX.LogViewer
                 return;
             try
             {
-                foreach (FileWithData fnwd in m_strFileNamesWithData)
+                for (int i = 0; i < m_strFileNamesWithData.Count; i++)
                 {
-                    show_bookmarks_dialog.write_bookmarks(fnwd.filename + ".ininlog_bkmk", m_userBookmarks);
+                    ILogReader log = (m_underlyingMergedSources == null) ? m_rawLogFile : m_underlyingMergedSources[i];
+                    BookmarkCabinet own = new BookmarkCabinet();
+                    for (uint j = 0; j < log.persisted_bookmark_count(); ++j)
+                        own.Add(log.persisted_bookmark_at_idx(j));
+                    show_bookmarks_dialog.write_bookmarks(m_strFileNamesWithData[i].filename + ".ininlog_bkmk", own);
                 }
                 m_bookmarksDirtyDisk = false;
             }

@@ -284,11 +284,14 @@ internal static partial class norsavio_interopPINVOKE {
     /// <summary>
     /// Reads the persisted bookmarks from disk again: the log's .ininlog_bkmk file (the viewer's
     /// BookmarkData XML) where it exists, else its B lines. True when they differ from those held.
+    /// As Import Bookmarks does, an entry without its Time and Sequence, or whose values don't
+    /// parse, is skipped.
     /// </summary>
     internal bool ReloadBookmarks() {
       string bkmk = Path + ".ininlog_bkmk";
-      List<NPersistedBookmark> fresh = !File.Exists(bkmk) ? new NLogFile(Path).Bookmarks : XDocument.Load(bkmk).Root.Elements("Bookmark").Select(b => new NPersistedBookmark {
-        Time = (ulong)b.Element("Timestamp").Element("Time"), Seq = (uint)b.Element("Timestamp").Element("Sequence"), Label = (string)b.Element("Message") ?? string.Empty }).ToList();
+      List<NPersistedBookmark> fresh = !File.Exists(bkmk) ? new NLogFile(Path).Bookmarks : XDocument.Load(bkmk).Root.Elements("Bookmark").Select(b => { try { return new NPersistedBookmark {
+        Time = (ulong)b.Element("Timestamp").Element("Time"), Seq = (uint)b.Element("Timestamp").Element("Sequence"), Label = (string)b.Element("Message") ?? string.Empty }; }
+        catch (Exception) { return null; } }).Where(b => b != null).ToList();
       Func<NPersistedBookmark, string> key = b => string.Join("|", b.Time, b.Seq, b.Source, b.Label);
       bool changed = !new HashSet<string>(fresh.Select(key)).SetEquals(Bookmarks.Select(key));
       Bookmarks = fresh;
