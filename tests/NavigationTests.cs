@@ -257,6 +257,21 @@ public class NavigationTests
     }
 
     [Fact]
+    public void DetailPaneShowsANegativeInt32AttributeSigned()
+    {
+        using (Viewer v = new Viewer(dir => File.WriteAllLines(Path.Combine(dir, "fuel.ininlog"), new[] { "ININLOG 1",
+            "H|2026-12-01T14:00:00Z|0|TZOFFSET|0", "H|2026-12-01T14:00:00Z|0|UUID|1f1c2a7e-3b4d-4e8f-9a10-5c2d7e8f9a20",
+            "A|2026-12-01T14:00:00Z|0|1|FuelDelta|int32|%d|Fuel Delta", "M|2026-12-01T14:00:01Z|0|note|0x10|0|60|0|0|f.cpp|1|fn|-|1=-15|low" }),
+            "fuel.ininlog"))
+        {
+            Jump(v.Window, "14:00:01");
+            TextBox detail = (TextBox)Field(v.Main, "textMessageDetail");
+            Until(() => detail.Text.Contains("Fuel Delta"));
+            Assert.Contains("[Context Attribute 'Fuel Delta']: -15", detail.Text);
+        }
+    }
+
+    [Fact]
     public void ThreadAndScopeJumpsFollowTheFocusedMessage()
     {
         using (Viewer v = new Viewer("sample.ininlog"))

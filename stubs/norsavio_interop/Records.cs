@@ -172,10 +172,11 @@ internal static partial class norsavio_interopPINVOKE {
     return New(Guid.TryParse(Get<NValue>(self).Raw, out g) ? g : Guid.Empty);
   }
 
-  // Text kinds as they are, numbers in decimal.
+  // Text kinds as they are, numbers in decimal: int8 to int64 signed, the others unsigned.
   internal static string BinLogContextValue_to_string(HandleRef self) {
     NValue v = Get<NValue>(self);
-    return IsTextAttribute(v.Type) ? v.Raw : v.Number.ToString(CultureInfo.InvariantCulture);
+    bool signed = v.Type >= EContextAttributeType.eContextAttrType_Int8 && v.Type <= EContextAttributeType.eContextAttrType_Int64;
+    return IsTextAttribute(v.Type) ? v.Raw : signed ? ((long)v.Number).ToString(CultureInfo.InvariantCulture) : v.Number.ToString(CultureInfo.InvariantCulture);
   }
 
   internal static void delete_BinLogSourceDefinition(HandleRef self) { Delete(self); }
