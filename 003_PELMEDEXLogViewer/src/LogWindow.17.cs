@@ -656,11 +656,7 @@ namespace PELMEDEX.LogViewer
             {
                 m_userBookmarks.Clear();
                 m_rawLogFile.refresh_persisted_bookmarks();
-                uint uBookmarkCount = m_rawLogFile.persisted_bookmark_count();
-                for (uint i = 0; i < uBookmarkCount; ++i)
-                {
-                    m_userBookmarks.Add(m_rawLogFile.persisted_bookmark_at_idx(i));
-                }
+                add_persisted_bookmarks(m_rawLogFile, m_userBookmarks);
                 m_bookmarksDirtyMemory = false;
                 m_bookmarksDirtyDisk = false;
                 InvalidateAllItems();
@@ -668,6 +664,18 @@ namespace PELMEDEX.LogViewer
             catch (Exception ex)
             {
                 ShowStandardException(ex, "An error occurred while reading the bookmarks.");
+            }
+        }
+
+        /// <summary>
+        /// Adds the bookmarks a reader keeps for its logs to the cabinet.
+        /// </summary>
+        private static void add_persisted_bookmarks(ILogReader log, BookmarkCabinet bookmarks)
+        {
+            uint uBookmarkCount = log.persisted_bookmark_count();
+            for (uint i = 0; i < uBookmarkCount; ++i)
+            {
+                bookmarks.Add(log.persisted_bookmark_at_idx(i));
             }
         }
 
@@ -702,8 +710,7 @@ namespace PELMEDEX.LogViewer
                 {
                     ILogReader log = (m_underlyingMergedSources == null) ? m_rawLogFile : m_underlyingMergedSources[i];
                     BookmarkCabinet own = new BookmarkCabinet();
-                    for (uint j = 0; j < log.persisted_bookmark_count(); ++j)
-                        own.Add(log.persisted_bookmark_at_idx(j));
+                    add_persisted_bookmarks(log, own);
                     show_bookmarks_dialog.write_bookmarks(m_strFileNamesWithData[i].filename + ".ininlog_bkmk", own);
                 }
                 m_bookmarksDirtyDisk = false;

@@ -859,12 +859,7 @@ namespace PELMEDEX.LogViewer
                     m_userBookmarks.Clear();
                     // The bookmarks are copied one by one into the user list, which was cleared
                     // first so none are listed twice.
-                    uint uBookmarkCount = m_rawLogFile.persisted_bookmark_count();
-                    for (uint i = 0; i < uBookmarkCount; ++i)
-                    {
-                        PersistedBookmark bookmark = m_rawLogFile.persisted_bookmark_at_idx(i);
-                        m_userBookmarks.Add(bookmark);
-                    }
+                    add_persisted_bookmarks(m_rawLogFile, m_userBookmarks);
 
                     // Force redraw (without cache)
                     InvalidateAllItems();
