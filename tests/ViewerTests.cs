@@ -193,6 +193,14 @@ public class ViewerTests
         Assert.Equal("Call Id", again.get_visible_column_at(1).m_name);
         Assert.Equal(250u, again.get_visible_column_at(2).m_width);
         Assert.Equal(3u, again.num_visible_cols());
+
+        // A column name with an apostrophe is saved so that the layout reads back.
+        ColumnManagement quoted = new ColumnManagement();
+        quoted.load_from_xml("<Columns><Column name=\"Owner's Id\" width='60'/></Columns>", 1);
+        quoted.initialize_for_log(attributes);
+        quoted.update_xml_representation();
+        quoted.initialize_for_log(attributes);
+        Assert.Equal("Owner's Id", ((ColumnDef)quoted.col_definitions()[0]).m_name);
     }
 
     [Fact]

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Xml;
 using System.IO;
+using System.Security;
 
 namespace PELMEDEX.LogViewer
 {
@@ -151,7 +152,7 @@ namespace PELMEDEX.LogViewer
 				// Only the name and width are stored, for example " <Column name='Message'
 				// width='400'/>". Type, alignment and format are worked out again from the name
 				// when the text is read back.
-				sw.WriteLine( " <Column name='{0}' width='{1}'/>", def.m_name, def.m_width );
+				sw.WriteLine( " <Column name='{0}' width='{1}'/>", SecurityElement.Escape(def.m_name), def.m_width );
 			}
 			sw.WriteLine("</Columns>");
 			return sw.ToString();
