@@ -53,6 +53,19 @@ public class ViewerFormsTests
     }
 
     [Fact]
+    public void ContextAttributeNodeTakesANegativeValue()
+    {
+        object node = NewFilterNode("TreeNodeContextAttribute", (object)new BinLogContextAttribute[0]);
+        Load(node, new LogFilterOnValueContextAttribute("FuelDelta", new UInt64Vector_t()));
+        object form = node.GetType().GetField("m_editForm").GetValue(node);
+        ((ListBox)form.GetType().GetField("listSearchStrings", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form)).Items.Add("-15");
+
+        UInt64Vector_t values = new UInt64Vector_t();
+        ((LogFilterOnValueContextAttribute)Build(node)).get_attribute_values(values);
+        Assert.Equal(unchecked((ulong)-15L), values[0]);
+    }
+
+    [Fact]
     public void TimestampRangeNodeRoundTripsThroughTheLogCreatorsZone()
     {
         // 2026-12-13 10:00:00.123456789 UTC; the node shows it in a zone 300 minutes off.

@@ -425,12 +425,21 @@ namespace PELMEDEX.LogViewer
                     else
                     {
                         UInt64Vector_t contextValues = new UInt64Vector_t();
-                        // Every list entry is parsed as an unsigned decimal, so text that is not a
-                        // number throws FormatException, and a negative or too-large value throws
-                        // OverflowException. Nothing here catches either exception.
+                        // Every list entry is parsed as a decimal. A negative value is stored as
+                        // its 64-bit two's complement, as signed attribute values are compared.
+                        // Text that is not a number, or a too-large value, is skipped.
                         foreach (string s in (editForm).contextValuesString)
                         {
-                            contextValues.Add(System.Convert.ToUInt64(s));
+                            UInt64 parsedValue;
+                            Int64 signedValue;
+                            if (UInt64.TryParse(s, out parsedValue))
+                            {
+                                contextValues.Add(parsedValue);
+                            }
+                            else if (Int64.TryParse(s, out signedValue))
+                            {
+                                contextValues.Add(unchecked((UInt64)signedValue));
+                            }
                         }
 
                         filterCriteria = new LogFilterOnValueContextAttribute(editForm.contextAttributeName, contextValues) { enabled = editForm.m_EnableThisFilter.Checked };
