@@ -148,6 +148,13 @@ public class FilterViewTests
             + "<LogFilterOnCallLevel enabled=\"true\"><Value>2</Value></LogFilterOnCallLevel>"
             + "<LogFilterOnInException enabled=\"true\" /></LogFilterOperatorAnd>", Xml(Helpers.filter_optimize(tree)));
         Assert.Null(Helpers.filter_optimize(ILogFilter.create_from_xml("<LogFilterOperatorOr enabled=\"true\" />")));
+
+        // Two ORs under an AND stay two: (a or b) and (c or d).
+        string andOfOrs = "<LogFilterOperatorAnd enabled=\"true\">"
+            + "<LogFilterOperatorOr enabled=\"true\"><LogFilterOnThreadId enabled=\"true\"><Value>1</Value></LogFilterOnThreadId><LogFilterOnInException enabled=\"true\" /></LogFilterOperatorOr>"
+            + "<LogFilterOperatorOr enabled=\"true\"><LogFilterOnCallLevel enabled=\"true\"><Value>2</Value></LogFilterOnCallLevel><LogFilterOnBookmarks enabled=\"true\" /></LogFilterOperatorOr>"
+            + "</LogFilterOperatorAnd>";
+        Assert.Equal(Xml(ILogFilter.create_from_xml(andOfOrs)), Xml(Helpers.filter_optimize(ILogFilter.create_from_xml(andOfOrs))));
     }
 
     [Fact]

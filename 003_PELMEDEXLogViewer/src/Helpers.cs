@@ -1526,7 +1526,7 @@ namespace PELMEDEX.LogViewer
                 if (newSubOps.Count < 1)
                     return null;
 
-                if (orCount > 1)
+                if ((source is LogFilterOperatorOr) && orCount > 1)
                 {
                     filter_optimize_combine_container(newSubOps, typeof(LogFilterOperatorOr));
                 }
