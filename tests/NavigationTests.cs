@@ -257,6 +257,24 @@ public class NavigationTests
     }
 
     [Fact]
+    public void ClickingARowWithNoMessageFocusedFocusesIt()
+    {
+        using (Viewer v = new Viewer("sample.ininlog"))
+        {
+            LogListView list = (LogListView)Field(v.Window, "listView1");
+            System.Drawing.Point firstRow = new System.Drawing.Point(5, list.m_headerCtrl.Height + 2);
+            v.Window.m_focusedMessage = null;
+            v.Window.GetType().GetMethod("ListView_MouseClickLeftButton", Any).Invoke(v.Window, new object[] { null, new MouseEventArgs(MouseButtons.Left, 1, firstRow.X, firstRow.Y, 0) });
+            Assert.NotNull(Focused(v.Window));
+
+            // The row menu, opened with no message focused, focuses the row under the pointer.
+            v.Window.m_focusedMessage = null;
+            v.Window.GetType().GetMethod("build_log_window_context_menu", Any).Invoke(v.Window, new object[] { new ContextMenuStrip(), firstRow });
+            Assert.NotNull(Focused(v.Window));
+        }
+    }
+
+    [Fact]
     public void DetailPaneShowsANegativeInt32AttributeSigned()
     {
         using (Viewer v = new Viewer(dir => File.WriteAllLines(Path.Combine(dir, "fuel.ininlog"), new[] { "ININLOG 1",

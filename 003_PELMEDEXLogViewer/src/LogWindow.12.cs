@@ -583,7 +583,7 @@ namespace PELMEDEX.LogViewer
 
 			// Focus and anchor change only when the focused row really changes. A Shift-click
 			// keeps the old anchor.
-			if( !m_focusedMessage.equals( item ) )
+			if( m_focusedMessage == null ? item != null : !m_focusedMessage.equals( item ) )
 			{
 				// Unfocus the old focused
 				InvalidateItem( m_focusedMessage );
