@@ -93,7 +93,7 @@ namespace PELMEDEX.LogViewer
                 }
 
                 // if the clicked on item isn't focuses, make it so
-                if (false == m_focusedMessage.equals(clickedOn))
+                if (m_focusedMessage == null || false == m_focusedMessage.equals(clickedOn))
                 {
                     m_focusedMessage = clickedOn;
                     // The anchor moves with the focus, so a later range selection starts from the
