@@ -277,8 +277,8 @@ namespace PELMEDEX.LogViewer
 
         /// <summary>
         /// Tests one piece of message text for a smart tag under the point. In info mode the hit
-        /// area is the whole tag text, and the tag counts only when its replacement box,
-        /// replacement width plus 8, is at least as wide as the tag text. Otherwise the hit area is
+        /// area is the replacement box, replacement width plus 8, placed as draw_smart_tags places
+        /// it over the tag text. Otherwise the hit area is
         /// a square at the tag's bottom-right corner matching the red triangle from
         /// draw_smart_tags.
         /// </summary>
@@ -303,7 +303,9 @@ namespace PELMEDEX.LogViewer
                         int w = DoMeasureText(g, font, layoutRect, smartTagRepl, fmt);
                         w += 8;
 
-                        if (w >= r2.Width) {
+                        float x = (w < r2.Width) ? ((r2.Width - ((float)w)) / 2.0f) + r2.Left : r2.Left;
+
+                        if ((location.X >= x) && (location.X <= x + w) && (location.Y >= r2.Top) && (location.Y <= r2.Bottom)) {
                             return true;
                         }
                     }
