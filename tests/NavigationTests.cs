@@ -254,6 +254,12 @@ public class NavigationTests
         Assert.True(searcher.search(FilteredReader.EScanDirection.eScanForward));
         Assert.Equal(19, box.SelectionStart);
         Assert.Equal(6, box.SelectionLength);
+
+        // A regular expression that matches empty text, searched upwards from the start, finds nothing.
+        box.Select(0, 0);
+        OnNextDialog(dlg => { dlg.GetType().GetProperty("searchText").SetValue(dlg, "x*");
+            dlg.GetType().GetProperty("modeFlags").SetValue(dlg, SimpleTextSearcher.SearchFlags.eRegularExpression); dlg.DialogResult = DialogResult.OK; });
+        Assert.False(searcher.search(FilteredReader.EScanDirection.eSearchUp));
     }
 
     [Fact]

@@ -134,9 +134,10 @@ namespace PELMEDEX.LogViewer
                         var regexIncrement = direction == FilteredReader.EScanDirection.eSearchUp ? -m_searchLastText.Length : 1;
                         
                         index = -1;
-                        // A negative start + regexIncrement, such as a backward search at 0, makes
-                        // Match throw, because only the regex construction is guarded.
-                        m = regExp.Match(text, start + regexIncrement);
+                        // A retry start outside the text, such as a backward search at 0, means
+                        // there is nothing further to search, so the result is "not found".
+                        var retryStart = start + regexIncrement;
+                        m = (retryStart >= 0 && retryStart <= text.Length) ? regExp.Match(text, retryStart) : System.Text.RegularExpressions.Match.Empty;
                         if (m.Success)
                         {
                             index = m.Index;
