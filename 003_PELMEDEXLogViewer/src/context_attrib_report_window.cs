@@ -1069,9 +1069,9 @@ namespace PELMEDEX.LogViewer
                 // put up a warning too
                 try
                 {
-                    // This passes four arguments to a delegate that takes two. The call then
-                    // throws, and the exception is swallowed by the handlers below.
-                    this.BeginInvoke(m_InterfaceMessage, new Object[] { this, LogWindow.GetTimeOutOfOrderWarning(), MessageBoxIcon.Error, MessageBoxButtons.OK });
+                    // Posts the out-of-order warning to the UI thread with the two arguments the
+                    // delegate takes.
+                    this.BeginInvoke(m_InterfaceMessage, new Object[] { this, LogWindow.GetTimeOutOfOrderWarning() });
                 }
                 catch (System.ObjectDisposedException)
                 {
