@@ -17,8 +17,8 @@ namespace PELMEDEX.LogViewer
         private const int RIGHT_PIXEL_BOUNDRY = 8;
         private HistogramSettings m_settings;
         private Thread m_WorkThread;
-        private static List<NumberedBucketData> s_savedDataList = new List<NumberedBucketData>();
-        private static DateTime s_lastTimeInterfaceUpdated = DateTime.Now;
+        private List<NumberedBucketData> m_savedDataList = new List<NumberedBucketData>();
+        private DateTime m_lastTimeInterfaceUpdated = DateTime.Now;
         private event HistUpdateCounts2Handler m_HistUpdateCounts2;
         private event HistDisplayStringHandler m_HistDisplayString;
         private event HistLoadingFinishedHandler m_HistLoadingFinished;
@@ -461,8 +461,8 @@ namespace PELMEDEX.LogViewer
         {
             if (data == null)
             {
-                s_savedDataList = new List<NumberedBucketData>();
-                s_lastTimeInterfaceUpdated = DateTime.Now;
+                m_savedDataList = new List<NumberedBucketData>();
+                m_lastTimeInterfaceUpdated = DateTime.Now;
             }
             else
             {
@@ -472,14 +472,14 @@ namespace PELMEDEX.LogViewer
                     bucketNum = bucketNum,
                     data = data
                 };
-                s_savedDataList.Add(item);
-                if ((forceSendingToInterface || (s_savedDataList.Count > 0x7d0)) || ((DateTime.Now - s_lastTimeInterfaceUpdated).TotalMilliseconds >= 1300.0))
+                m_savedDataList.Add(item);
+                if ((forceSendingToInterface || (m_savedDataList.Count > 0x7d0)) || ((DateTime.Now - m_lastTimeInterfaceUpdated).TotalMilliseconds >= 1300.0))
                 {
-                    base.BeginInvoke(this.m_HistUpdateCounts2, new object[] { this, s_savedDataList });
+                    base.BeginInvoke(this.m_HistUpdateCounts2, new object[] { this, m_savedDataList });
                     // After BeginInvoke, a new list is created instead of clearing the old one.
                     // The UI thread still holds the sent list and reads it later.
-                    s_savedDataList = new List<NumberedBucketData>();
-                    s_lastTimeInterfaceUpdated = DateTime.Now;
+                    m_savedDataList = new List<NumberedBucketData>();
+                    m_lastTimeInterfaceUpdated = DateTime.Now;
                 }
             }
         }
