@@ -197,9 +197,10 @@ namespace PELMEDEX.LogViewer
 
             foreach (DataGridViewRow row in dataGridView1.Rows)
             {
-                // Throws if a Name cell holds null, such as on the blank new row reached before a
-                // match; only the first row whose name matches exactly is put into edit mode.
-                if (row.Cells["ColName"].Value.ToString() == m_startingTagKey)
+                // Rows whose Name cell holds null, such as the blank new row, are skipped; only the
+                // first row whose name matches exactly is put into edit mode.
+                if (row.Cells["ColName"].Value != null &&
+                    row.Cells["ColName"].Value.ToString() == m_startingTagKey)
                 {
                     dataGridView1.CurrentCell = row.Cells["ColValue"];
                     dataGridView1.BeginEdit(true);
