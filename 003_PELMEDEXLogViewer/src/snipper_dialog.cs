@@ -13,7 +13,6 @@ namespace PELMEDEX.LogViewer {
     public class snipper_dialog : System.Windows.Forms.Form {
         MessageTimestamp m_prepopulatedTimeLo = null; 
         MessageTimestamp m_prepopulatedTimeHi = null;
-        int m_localZoneOffset = 0; // minutes west of greenwich
         System.ComponentModel.IContainer components = null;
         private System.Windows.Forms.Button buttonCancel;
         private System.Windows.Forms.Button buttonSnip;
@@ -42,19 +41,26 @@ namespace PELMEDEX.LogViewer {
         
         private string m_snipperBinary = string.Empty;
 
+        // minutes west of greenwich in effect at the given local day and time of day
+        private static int zone_offset_at(DateTime day, string time) {
+            DateTime local = day.Date;
+            TimeSpan tod;
+            if (TimeSpan.TryParse(time, out tod)) {
+                local = local + tod;
+            }
+            return (int) (local.ToUniversalTime() - local).TotalMinutes;
+        }
+
+        // minutes west of greenwich in effect at the given timestamp
+        private static int zone_offset_of(MessageTimestamp timestamp) {
+            return (int) -TimeZoneInfo.Local.GetUtcOffset(DateTime.FromFileTimeUtc((long) timestamp.m_time.as_filetime_value())).TotalMinutes;
+        }
+
         // called when our handle is created.  this is a good point to do activities that could fail.  it wasn't
         // a great idea to have put this stuff in the constructor, because if it failed MDI parent got confused
         // and crashed.  our dumb exception handling was clever enough to open a modal dialog using a null parent :)
         void on_handle_created(object sender, EventArgs e) {
             try {
-                // determine the zone offset when we were created
-                DateTime now = DateTime.Now;
-                // UTC minus local time in whole minutes, so zones west of Greenwich are positive:
-                // at UTC-5 this is 300 and at UTC+1 it is -60. It is taken once, when the handle
-                // is created, so a daylight-saving change while the dialog stays open is not
-                // picked up.
-                m_localZoneOffset = (int) (now.ToUniversalTime() - now).TotalMinutes; // minutes west of greenwich
-
                 // default to local timezone
                 startRangeMode.SelectedIndex = 0;
                 stopRangeMode.SelectedIndex = 0;
@@ -68,7 +74,7 @@ namespace PELMEDEX.LogViewer {
                 else {
                     // The formatted timestamp is "date time..."; the text before the first space
                     // fills the date picker.
-                    string start = Helpers.timestamp_as_string(m_prepopulatedTimeLo, m_localZoneOffset, true);
+                    string start = Helpers.timestamp_as_string(m_prepopulatedTimeLo, zone_offset_of(m_prepopulatedTimeLo), true);
                     int posOfSpace = start.IndexOf(' ');
                     dateStartDay.Text = start.Substring(0, posOfSpace); // we end up setting the date to the selection board info since there is no function:  timestamp_to_date()
                     // Only the first 12 chars of the time part are kept, matching the
@@ -79,7 +85,7 @@ namespace PELMEDEX.LogViewer {
                     textStopTime.Text = "23:59:59.999";
                 }
                 else {
-                    string stop = Helpers.timestamp_as_string(m_prepopulatedTimeHi, m_localZoneOffset, true);
+                    string stop = Helpers.timestamp_as_string(m_prepopulatedTimeHi, zone_offset_of(m_prepopulatedTimeHi), true);
                     int posOfSpace = stop.IndexOf(' ');
                     dateStopDay.Text = stop.Substring(0, posOfSpace); // we end up setting the date to the selection board info since there is no function:  timestamp_to_date()
                     textStopTime.Text = stop.Substring(posOfSpace + 1).Substring(0, 12);
@@ -179,10 +185,10 @@ namespace PELMEDEX.LogViewer {
                         // falls into the bit bucket (ex is Local, spring-forward, and creating a date in the missing hour)
                         MessageTimestamp ts = new MessageTimestamp();
                         // Converts the entered local date@time to a timestamp using the offset
-                        // captured at handle creation, then formats it back with a zero offset.
+                        // in effect at that date and time, then formats it back with a zero offset.
                         // The result is the same instant in UTC, and the tool only receives UTC
                         // values.
-                        Helpers.string_as_timestamp(actualTime, m_localZoneOffset, ref ts);
+                        Helpers.string_as_timestamp(actualTime, zone_offset_at(dateStartDay.Value, Helpers.massage_time_string(textStartTime.Text)), ref ts);
                         actualTime = Helpers.timestamp_as_string(ts.m_time.m_TimeValue, 0, true);
                         // The formatted string is "yyyy-MM-dd" (10 chars), one separator, then the
                         // time. The separator at index 10 is swapped for '@' to match the tool's
@@ -203,7 +209,7 @@ namespace PELMEDEX.LogViewer {
                         MessageTimestamp ts = new MessageTimestamp();
                         // Same local-to-UTC conversion as for the start time; keep both branches
                         // in step if the format changes.
-                        Helpers.string_as_timestamp(actualTime, m_localZoneOffset, ref ts);
+                        Helpers.string_as_timestamp(actualTime, zone_offset_at(dateStopDay.Value, Helpers.massage_time_string(textStopTime.Text)), ref ts);
                         actualTime = Helpers.timestamp_as_string(ts.m_time.m_TimeValue, 0, true);
                         actualTime = actualTime.Substring(0, 10) + "@" + actualTime.Substring(11);
                     }
