@@ -613,16 +613,16 @@ namespace PELMEDEX.LogViewer
                             }
                             else if (m_currentState == FileLoadState.FileLoadStateFileLoaded)
                             {
-                                break;
+                                continue;
                             }
                             else if (m_currentState == FileLoadState.FileLoadStateLoadError)
                             {
-                                break;
+                                continue;
                             }
                             else if (m_currentState == FileLoadState.FileLoadStateNoop)
                             {
                                 // there's nothing to do. We're probably exiting the app.
-                                break;
+                                continue;
                             }
                             else
                             {
