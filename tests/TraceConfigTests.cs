@@ -269,6 +269,15 @@ public class TraceConfigTests : IDisposable
         Assert.True(form.IsDisposed);
         Assert.Equal("80", Level("CallManager/Timers"));
         Assert.Equal("ops", Stored()["CallManager/Timers"].GetAttribute("owner"));
+
+        // An attribute value holding an ampersand is exported as well-formed XML.
+        Seed(Sample.Replace("owner=\"ops\"", "owner=\"ops &amp; qa\""));
+        form = Open();
+        string ampersand = Path.Combine(root, "ampersand.inintopic");
+        try { Answering(() => Menu(form, "&File", "&Export All Topic Configurations...").PerformClick(), "Save", FileName(ampersand)); }
+        finally { form.Close(); }
+        doc.Load(ampersand);
+        Assert.Equal("ops & qa", ((XmlElement)doc.SelectSingleNode("//*[@owner]")).GetAttribute("owner"));
     }
 
     [Fact]
