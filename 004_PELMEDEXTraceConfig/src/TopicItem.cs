@@ -3,6 +3,7 @@ using System.Text;
 using System.Windows.Forms;
 using System.Xml;
 using System.Collections.Generic;
+using System.Security;
 
 namespace PELMEDEX.TraceConfig
 {
@@ -149,14 +150,14 @@ namespace PELMEDEX.TraceConfig
             {
                 StringBuilder sb = new StringBuilder("<PELMEDEXTraceTopics>\n");
                 sb.Append(" <Topic ");
-                sb.Append(String.Format("subsystem=\"{0}\"", subsystem));
-                sb.Append(String.Format(" name=\"{0}\"", name));
+                sb.Append(String.Format("subsystem=\"{0}\"", SecurityElement.Escape(subsystem)));
+                sb.Append(String.Format(" name=\"{0}\"", SecurityElement.Escape(name)));
                 sb.Append(String.Format(" level=\"{0}\"", level));
                 sb.Append(String.Format(" initialLevel=\"{0}\"", initialLevel));
 
                 foreach (KeyValuePair<string, string> kvp in m_extraAttributes)
                 {
-                    sb.Append(String.Format(" {0}=\"{1}\"", kvp.Key, kvp.Value));
+                    sb.Append(String.Format(" {0}=\"{1}\"", kvp.Key, SecurityElement.Escape(kvp.Value)));
                 }
 
                 sb.AppendLine("/>");
