@@ -57,8 +57,8 @@ public class LogFilterOnString : ILogFilter {
     eMatchModeFlag_Default = 0x00,
     eMatchModeFlag_UseRegexp = 0x01,
     eMatchModeFlag_CaseInsensitive = 0x02,
-    // The viewer's names for the same bits. filterConfigDlg.3 reads the Regex and Case columns of
-    // its list as CASE_SENSITIVE and HONOR_SEQUENCES. SameThread is the viewer's own bit, which
+    // The viewer's names for the same bits. FilterConfigDlg.Conversion.cs reads the Regex and Case
+    // columns of its list as CASE_SENSITIVE and HONOR_SEQUENCES. SameThread is the viewer's own bit, which
     // the native filter ignores; the find dialog disables its box for Exclude and HideMode.
     eMatchModeNone_SearchDefaults = 0x00,
     UseRegEx = 0x01, EREGEXP = 0x01, PATTERN_IS_REGEX_TAG = 0x01, eMatchModeRegExp = 0x01, eMatchModeRegex = 0x01,

@@ -1,808 +1,940 @@
 using System;
+using System.Runtime.InteropServices;
+
 using System.Drawing;
-using System.Text;
+using System.ComponentModel;
 using System.Windows.Forms;
 
-namespace PELMEDEX.LogViewer{
-    partial class LogWindow
-    {
-        /// <summary>
-        /// For copying to the clipboard
-        /// registers the HTML clipboard
-        /// format.
-        /// </summary>
-        private static uint HTML_CLIPBARD_FORMAT = RegisterClipboardFormatA("HTML Format");
-
-        /// <summary>
-        /// For copying to the clipboard
-        /// registers the log-viewer
-        /// custom time target format.
-        /// </summary>
-        private static uint TIMEJUMP_CLIPBARD_FORMAT = RegisterClipboardFormatA("PELMEDEX Log Viewer Time Target");
-
-        /// <summary>
-        /// Definition of message stream bookmarks.
-        /// </summary>
-        internal abstract class SpecialLogMessage
-        {
-            public abstract bool is_loaded(MessageCache loadedEntries);
-            public abstract bool needs_leading_entry(MessageCache loadedEntries);
-            public abstract bool needs_trailing_entry(MessageCache loadedEntries);
-        }
-
-        /// <summary>
-        /// An object that has been forced
-        /// load relative to some anchor.
-        /// </summary>
-        internal class SpecialLogMessageRelativeLoaded : SpecialLogMessage
-        {
-            int m_relativeOffest;
-            LogMessage m_relativeMsg;
-            public SpecialLogMessageRelativeLoaded(LogMessage relativeMessage, int relativeOffset = 0)
-            {
-                // construct from an anchor message and an optional offset around it.
-                m_relativeMsg = relativeMessage;
-                m_relativeOffest = relativeOffset;
-            }
-            public override bool is_loaded(MessageCache loadedItems)
-            {
-                // just the relative message, only need to check inclusion.
-                if (m_relativeOffest == 0)
-                    return loadedItems.ContainsKey(m_relativeMsg);
-
-                // for -less: check if we've loaded the beginning of the log, or
-                // enough stuff below the anchor
-                if (m_relativeOffest < 0)
-                {
-                    if (loadedItems.IsLoadedBOD)
-                        return true;
-                    int nBelow = loadedItems.count_below(m_relativeMsg);
-                    return nBelow >= -m_relativeOffest;
-                }
-
-                // for +more: check if we've loaded the end of the log, or
-                // enough stuff above the anchor.
-                else
-                {
-                    if (loadedItems.IsLoadedEOD)
-                        return true;
-                    int nAbove = loadedItems.count_above(m_relativeMsg);
-                    return nAbove >= m_relativeOffest;
-                }
-            }
-
-            /// <summary>
-            /// Determines if we need to load below the current block to satisy our
-            /// bookmarking contract.
-            /// </summary>
-            /// <param name="loadedEntries">the currently loaded cache</param>
-            public override bool needs_leading_entry(MessageCache loadedEntries)
-            {
-                if (!loadedEntries.ContainsKey(m_relativeMsg))
-                {
-                    // anchor is below what we have loaded
-                    MessageTimestamp startOfLoaded = loadedEntries.front().timestamp();
-
-                    // doesn't matter if we have load on either side of anchor, all that
-                    // matters is that we need to walk forward into the loaded space to 
-                    // see [possibly] relative messages.
-                    return !startOfLoaded.is_less_than(m_relativeMsg.timestamp());
-                }
-                else if (m_relativeOffest < 0)
-                {
-                    // +less N, beyond the end of what's loaded?
-                    if (loadedEntries.IsLoadedBOD)
-                        return false;
-
-                    // need to make sure that we can count back enough messages.
-                    int nBelow = loadedEntries.count_below(m_relativeMsg);
-                    return nBelow < -m_relativeOffest;
-                }
-                return false;
-            }
-
-            /// <summary>
-            /// Determines if we need to load after the current block to satisy our
-            /// bookmarking contract.
-            /// </summary>
-            /// <param name="loadedEntries">the currently loaded cache</param>
-            public override bool needs_trailing_entry(MessageCache loadedEntries)
-            {
-                if (!loadedEntries.ContainsKey(m_relativeMsg))
-                {
-                    // anchor is beyond the upper sie of what we have loaded
-                    MessageTimestamp endOfLoaded = loadedEntries.back().timestamp();
-
-                    // doesn't matter if we have load on either side of anchor, all that
-                    // matters is that we need to walk forward into the loaded space to 
-                    // see [possibly] relative messages.
-                    return !endOfLoaded.is_greater_than(m_relativeMsg.timestamp());
-                }
-                else if (m_relativeOffest > 0)
-                {
-                    // +less N, beyond the end of what's loaded?
-                    if (loadedEntries.IsLoadedEOD)
-                        return false;
-
-                    // need to make sure that we can count back enough messages.
-                    int nAbove = loadedEntries.count_above(m_relativeMsg);
-                    return nAbove < m_relativeOffest;
-                }
-                return false;
-            }
-            public override string ToString()
-            {
-                return string.Format("relative: {0} {1}",
-                    m_relativeMsg.expand_format_message(),
-                    (m_relativeOffest == 0)?string.Empty : m_relativeOffest.ToString()
-                    );
-            }
-        };
-        
-        /// <summary>
-        /// Special case bookmark object for "load to the end of the log only".
-        /// </summary>
-        internal class SpecialLogMessageEndLoaded : SpecialLogMessage
-        {
-            public override bool is_loaded(MessageCache loadedItems)
-            {
-                return loadedItems.IsLoadedEOD;
-            }
-            /// <summary>
-            /// Reports if loading from the beginning of the log is required; for this
-            /// type of bookmark object, the answer is never.
-            /// </summary>
-            public override bool needs_leading_entry(MessageCache loadedEntries)
-            {
-                return false;
-            }
-            public override bool needs_trailing_entry(MessageCache loadedEntries)
-            {
-                return !loadedEntries.IsLoadedEOD;
-            }
-            public override string ToString()
-            {
-                return "end-of-log";
-            }
-        };
-
-        /// <summary>
-        /// Special case bookmark object for load to the beginning of the log only.
-        /// </summary>
-        internal class SpecialLogMessageBeginLoaded : SpecialLogMessage
-        {
-            public override bool is_loaded(MessageCache loadedItems)
-            {
-                return loadedItems.IsLoadedBOD;
-            }
-            public override bool needs_leading_entry(MessageCache loadedEntries)
-            {
-                return !loadedEntries.IsLoadedBOD;
-            }
-            public override bool needs_trailing_entry(MessageCache loadedEntries)
-            {
-                return false;
-            }
-            public override string ToString()
-            {
-                return "begin-of-log";
-            }
-        };
-        
-        /// <summary>
-        /// Ensures that a particular timestamp is loaded
-        /// in the log viewer.
-        /// </summary>
-        internal class SpecialLogMessageTimeLoaded : SpecialLogMessage
-        {
-            MessageTimestamp m_timestamp;
-            public SpecialLogMessageTimeLoaded(MessageTimestamp timestamp)
-            {
-                m_timestamp = timestamp;
-            }
-            public override bool is_loaded(MessageCache loadedItems)
-            {
-                return (!needs_leading_entry(loadedItems)) &&
-                    (!needs_trailing_entry(loadedItems));
-            }
-            public override bool needs_leading_entry(MessageCache loadedEntries)
-            {
-                // if nothing is loaded, just say yes
-                if (loadedEntries.Count == 0)
-                    return true;
-
-                // if we've already loaded all the way to the bottom
-                // we're done
-                if (loadedEntries.IsLoadedBOD)
-                    return false;
-
-                // otherwise, need to make sure we've loaded to a point
-                // below where our target is.
-                if (m_timestamp.is_less_than(loadedEntries.front().timestamp()))
-                    return true;
-                return false;
-            }
-            public override bool needs_trailing_entry(MessageCache loadedEntries)
-            {
-                // if nothing is loaded, just say yes
-                if (loadedEntries.Count == 0)
-                    return true;
-
-                // if we've already loaded all the way to end, we're done
-                if (loadedEntries.IsLoadedEOD)
-                    return false;
-
-                // otherwise, need to make sure we've loaded to a point
-                // beyond where our target is.
-                if (m_timestamp.is_greater_than(loadedEntries.back().timestamp()))
-                    return true;
-                return false;
-            }
-            public override string ToString()
-            {
-                return string.Format("timestamp: {0}", Helpers.timestamp_as_string(m_timestamp, 0, true));
-            }
-        };
-
-
-
-        [System.Flags]
-        private enum CopyClipboardFlags
-        {
-            TypeSimple = 0x1,
-            TypeRich = 0x2,
-            TypeHTML = 0x4,
-            TypeCSV = 0x8,
-            TypeTimeTarget = 0x10,
-            TypeFormatText = 0x20
-        }
-
-        private void CopySelectedItemsToClipboard(CopyClipboardFlags flags)
-        {
-            if (m_SelectedItems.is_empty())
-                return;
-            Exception copyException = null;
-            for (int n = 0; n < 3; ++n)
-            {
-                try
-                {
-                    DataObject data = new DataObject();
-                    if((int)(flags & CopyClipboardFlags.TypeSimple) > 0)
-                        CopySelectedItemsToClipboardInFormat(data, CopyClipboardFlags.TypeSimple);
-                    if((int)(flags & CopyClipboardFlags.TypeRich) >  0)
-                        CopySelectedItemsToClipboardInFormat(data, CopyClipboardFlags.TypeRich);
-                    if((int)(flags & CopyClipboardFlags.TypeHTML) >  0)
-                        CopySelectedItemsToClipboardInFormat(data, CopyClipboardFlags.TypeHTML);
-                    if((int)(flags & CopyClipboardFlags.TypeCSV) >  0)
-                        CopySelectedItemsToClipboardInFormat(data, CopyClipboardFlags.TypeCSV);
-                    if ((int)(flags & CopyClipboardFlags.TypeFormatText) > 0)
-                        CopySelectedItemsToClipboardInFormat(data, CopyClipboardFlags.TypeFormatText);
-                    CopySelectedItemsToClipboardInFormat(data, CopyClipboardFlags.TypeTimeTarget);
-                    if (data.GetDataPresent(DataFormats.Html))
-                        HackedSetClipboardData(data);
-                    else
-                        Clipboard.SetDataObject(data, true);
-                }
-                catch (Exception ex)
-                {
-                    copyException = ex;
-                    // ignore and try again
-                    continue;
-                }
-                return;
-            }
-            if (copyException != null)
-                ShowStandardException(copyException, "There was a problem accessing the clipboard.");
-
-        }
-
-        private void HackedSetClipboardData(DataObject data)
-        {
-            if (OpenClipboard(Handle))
-            {
-                EmptyClipboard();
-                foreach (string f in data.GetFormats())
-                {
-                    byte[] rawbytes = null;
-                    uint clipFormat = 0;
-                    if (f == DataFormats.Text)
-                    {
-                        rawbytes = System.Text.Encoding.ASCII.GetBytes(data.GetData(f) as string);
-                        clipFormat = 1;
-                    }
-                    else if (f == DataFormats.UnicodeText)
-                    {
-                        rawbytes = System.Text.Encoding.Unicode.GetBytes(data.GetData(f) as string);
-                        clipFormat = CF_UNICODETEXT; 
-                    }
-                    else if (f == DataFormats.Html)
-                    {
-                        rawbytes = System.Text.Encoding.UTF8.GetBytes(data.GetData(f) as string);
-                        clipFormat = HTML_CLIPBARD_FORMAT;
-                    }
-                    else if (f == ClipBoardDataFormat_TimestampJumpTarget)
-                    {
-                        rawbytes = System.Text.Encoding.Unicode.GetBytes(
-                            data.GetData(f) as string);
-                        clipFormat = TIMEJUMP_CLIPBARD_FORMAT;
-                    }
-                    if (rawbytes != null)
-                    {
-                        // this required for setting to the clipboard
-                        const uint GMEM_MOVABLE = 0x0002;
-                        IntPtr hGlobal = GlobalAlloc(GMEM_MOVABLE, rawbytes.Length + 2);/*+2 to null term the result*/
-                        if (hGlobal != IntPtr.Zero)
-                        {
-                            IntPtr ptr = GlobalLock(hGlobal);
-                            System.Runtime.InteropServices.Marshal.Copy(rawbytes, 0, ptr, rawbytes.Length);
-                            System.Runtime.InteropServices.Marshal.WriteByte(ptr, rawbytes.Length, 0);
-                            System.Runtime.InteropServices.Marshal.WriteByte(ptr, rawbytes.Length + 1, 0);
-                            GlobalUnlock(hGlobal);
-                            SetClipboardData(clipFormat, hGlobal);
-                        }
-                    }
-                }
-
-                
-                CloseClipboard();
-            }
-        }
-
-        private void CopySelectedItemsToClipboardInFormat(DataObject data, CopyClipboardFlags format)
-        {
-            StringBuilder sb = new StringBuilder();
-            if (format == CopyClipboardFlags.TypeRich)
-            {
-                // header of rtf
-                int fontSize = (int)this.listView1.Font.SizeInPoints;
-                sb.Append(@"{\rtf1\ansi\ansicpg1252\deff0\deflang1033\deflangfe1033" + "\r\n");
-                sb.Append(generate_rtf_font_table(listView1.Font));
-                sb.Append(@"{\colortbl ;\red255\green255\blue255;\red235\green234\blue219;\red215\green255\blue215;\red236\green236\blue0;\red193\green0\blue0;}" + "\r\n");
-                sb.Append(@"\uc1");
-
-                // create an extra header to identify source and context for pasting.
-                sb.Append(string.Format(@"\pard\qc\f0\fs{0} Snippet from ", fontSize * 2));
-                sb.Append(Helpers.escape_rtf(Helpers.log_file_name_string(m_strFileNamesWithData)));
-                sb.Append(@" \par" + "\r\n");
-
-                // create a single row table [for column header emulation]
-                sb.Append(@"\trowd\trgaph10\trpaddl10\trpaddr10\trpaddfl3\trpaddfr3" + "\r\n");
-                {
-                    uint totalWidth = 0;
-                    foreach (ColumnDef c in m_colInfo.col_definitions())
-                    {
-                        if ((c.m_type != 12u) && c.m_usedInCurrentLog)
-                        {
-                            sb.Append(string.Format(@"\clcbpat2\cellx{0}", (totalWidth + c.m_width) * 15));
-                            totalWidth += c.m_width;
-                        }
-                    }
-                }
-                sb.Append(@"\pard\intbl\qc\b");
-
-                // fill in with column headers
-                foreach (ColumnDef c in m_colInfo.col_definitions())
-                {
-                    if ((c.m_type != 12u) && c.m_usedInCurrentLog)
-                    {
-                        string strHdrName = c.m_name;
-                        
-                        // special case for timestamp column, we'll display our effective
-                        // time zone next to it.
-                        if(c.m_type == 4u)
-                            strHdrName = strHdrName + " "+ displayable_utc_offset(m_EffectiveZoneOffset);
-
-                        sb.Append(string.Format(@"\fs{1} {0}\cell ", strHdrName, fontSize * 2));
-                    }
-                }
-                sb.Append(@"\row" + "\r\n");
-
-
-                // dump all the selected stuff as raw rich text next
-                foreach (LogMessage msg in m_SelectedItems)
-                {
-                    CopyItemToStringBuilderRichText(msg, sb, fontSize);
-                }
-
-                // trailer of rtf
-                sb.Append(@"\pard\bgdkfdiag\cfpat2\shading55295\par" + "\r\n");
-                sb.Append("\r\n}");
-                
-
-                data.SetData(DataFormats.Rtf, true, sb.ToString());
-                return;
-            } // end of rtf stuff
-            else if (format == CopyClipboardFlags.TypeHTML)
-            {
-                // html clipboard format needs a bunch of stuff on front
-                // 81 is exactly the size of all the header stuff preceeding the fragment.
-                // don't change this
-                int htmlFontSize = font_points_to_html_size((int)this.listView1.Font.SizeInPoints);
-                sb.Append("Version:0.9\r\n");
-                sb.Append("StartHTML:-1\r\n");
-                sb.Append("EndHTML:-1\r\n");
-                sb.Append("StartFragment:81\r\n");
-                sb.Append("EndFragment:0000000000\r\n");
-                sb.Append("<!--StartFragment-->\r\n");
-
-                // build the preamble, legitimate html, excluding the header crap
-                sb.Append("<html><head><title>Snippet from ");
-                sb.Append(Helpers.escape_html(Helpers.log_file_name_string(m_strFileNamesWithData)));
-                sb.Append("</title>\r\n");
-                sb.Append("<meta name='GENERATOR' content='text/html; charset=UTF-16'>\r\n</head>\r\n");
-                sb.Append("<body>\r\n<table border='0' cellspacing='1' cellpadding='1' bgColor='#ece9d8'>\r\n<caption>Snippet from ");
-                sb.Append(Helpers.escape_html(Helpers.log_file_name_string(m_strFileNamesWithData)));
-                sb.Append("</caption>\r\n");
-
-                // column headers first
-                sb.Append("<tr bgColor='#ebeadb'>");
-                foreach (ColumnDef c in m_colInfo.col_definitions())
-                {
-                    if ((c.m_type != 12u) && c.m_usedInCurrentLog)
-                    {
-                        string strHdrName = c.m_name;
-                        if(c.m_type == 4u)
-                            strHdrName = strHdrName + " "+ displayable_utc_offset(m_EffectiveZoneOffset);
-                        sb.Append(string.Format("<th align='center'><font size='{1}' face='{2}'>{0}</font></th>", strHdrName, htmlFontSize, listView1.Font.Name.ToLowerInvariant()));
-                    }
-                }
-                sb.Append("</tr>");
-
-                // now do html stuff.
-                foreach (LogMessage msg in m_SelectedItems)
-                {
-                    CopyItemToStringBuilderHtmlTable(msg, sb, htmlFontSize, listView1.Font.Name.ToLowerInvariant());
-                }
-
-                // build trailing
-                sb.Append("\r\n\t\t</table><br/>\r\n\t</body>\r\n</html>\r\n");
-                sb.Append("<!--EndFragment-->\r\n");
-
-                // now go back and fix up the ending offset (in utf-8 bytes)..
-                sb.Replace("0000000000", (System.Text.Encoding.UTF8.GetByteCount(sb.ToString()) - 20).ToString("0000000000"), 69, 15);
-
-                data.SetData(DataFormats.Html, true, sb.ToString());
-                return;
-            } // end of html stuff
-            else if (format == CopyClipboardFlags.TypeSimple)
-            {
-                foreach (LogMessage msg in m_SelectedItems)
-                {
-                    CopyItemToStringBuilderSimpleText(msg, sb);
-                }
-                data.SetData(DataFormats.UnicodeText, true, sb.ToString());
-                return;
-            } // end of simple text stuff
-            else if (format == CopyClipboardFlags.TypeCSV)
-            {
-                bool bFirstHdr = true;
-                foreach (ColumnDef c in m_colInfo.col_definitions())
-                {
-                    if (c.m_usedInCurrentLog)
-                    {
-                        if (!bFirstHdr)
-                            sb.Append(",");
-                        bFirstHdr = false;
-                        string strHdrName = c.m_name;
-                        if(c.m_type == 4u)
-                            strHdrName = strHdrName + " "+ displayable_utc_offset(m_EffectiveZoneOffset);
-                        sb.Append(strHdrName);
-                    }
-                }
-                sb.Append("\r\n");
-                foreach (LogMessage msg in m_SelectedItems)
-                {
-                    CopyItemToStringBuilderCsvText(msg, sb);
-                }
-                data.SetData(DataFormats.UnicodeText, true, sb.ToString());
-                return;
-            } // end of csv stuff
-            else if (format == CopyClipboardFlags.TypeFormatText)
-            {
-                bool bFirst = true;
-                foreach(LogMessage msg in m_SelectedItems)
-                {
-                    if(!bFirst)
-                        sb.Append("\r\n");
-                    bFirst = false;
-                    CopyItemToStringBuilderFormatText(msg, sb);
-                }
-                data.SetData(DataFormats.UnicodeText, true, sb.ToString());
-
-            }
-            else if ((format == CopyClipboardFlags.TypeTimeTarget) &&
-                     (m_SelectedItems.Count > 0))
-            {
-                // put into appropriate text format..
-                MessageTimestamp t = m_SelectedItems[0].timestamp();
-                sb.Append(Helpers.timestamp_as_string(t, 0, true));
-                data.SetData(ClipBoardDataFormat_TimestampJumpTarget, false, sb.ToString());
-            }
-        }
-
-        /// <summary>
-        /// Maps a font size in points onto the html font size scale (1-7).
-        /// </summary>
-        private int font_points_to_html_size(int fontSizeInPoints)
-        {
-            if (fontSizeInPoints <= 8)
-                return 1;
-            if (fontSizeInPoints <= 9)
-                return 2;
-            if (fontSizeInPoints <= 10)
-                return 3;
-            if (fontSizeInPoints <= 12)
-                return 4;
-            if (fontSizeInPoints <= 16)
-                return 5;
-            if (fontSizeInPoints <= 28)
-                return 6;
-            return 7;
-        }
-
-        /// <summary>
-        /// Formats a zone offset (minutes behind utc) for display in a column header.
-        /// </summary>
-        private string displayable_utc_offset(int offset)
-        {
-            if (offset == 0)
-                return "(UTC)";
-            if (offset >= 0)
-            {
-                TimeSpan behind = new TimeSpan(0, offset, 0);
-                return string.Format("(UTC-{0}:{1})", behind.Hours.ToString("D2"), behind.Minutes.ToString("D2"));
-            }
-            TimeSpan ahead = new TimeSpan(0, -offset, 0);
-            return string.Format("(UTC+{0}:{1})", ahead.Hours.ToString("D2"), ahead.Minutes.ToString("D2"));
-        }
-
-        /// <summary>
-        /// Builds the rtf font table for the given font, using the
-        /// pitch and family reported by the font's outline metrics.
-        /// </summary>
-        private string generate_rtf_font_table(Font font)
-        {
-            string strFamily, strPitch, strName, strCharset;
-            byte pitchAndFamily = 0;
-            using (Graphics g = Graphics.FromHwnd(listView1.Handle))
-            {
-                IntPtr hdc = g.GetHdc();
-                IntPtr hFont = font.ToHfont();
-                IntPtr hOldFont = SelectObject(hdc, hFont);
-                int cbSize = GetOutlineTextMetrics(hdc, 0, IntPtr.Zero);
-                if (cbSize > 0)
-                {
-                    IntPtr pMetrics = System.Runtime.InteropServices.Marshal.AllocCoTaskMem(cbSize);
-                    System.Runtime.InteropServices.Marshal.WriteInt32(pMetrics, cbSize);
-                    cbSize = GetOutlineTextMetrics(hdc, cbSize, pMetrics);
-                    if (cbSize != 0)
-                    {
-                        TEXTMETRIC_PLUS_CB metrics = (TEXTMETRIC_PLUS_CB)System.Runtime.InteropServices.Marshal.PtrToStructure(pMetrics, typeof(TEXTMETRIC_PLUS_CB));
-                        pitchAndFamily = metrics.tmPitchAndFamily;
-                    }
-                    System.Runtime.InteropServices.Marshal.FreeCoTaskMem(pMetrics);
-                }
-                SelectObject(hdc, hOldFont);
-                DeleteObject(hFont);
-                g.ReleaseHdc();
-            }
-
-            // font family lives in the high nibble
-            switch (pitchAndFamily & 0xF0)
-            {
-                case 0x10:
-                    strFamily = @"\froman";
-                    break;
-                case 0x20:
-                    strFamily = @"\fswiss";
-                    break;
-                case 0x30:
-                    strFamily = @"\fmodern";
-                    break;
-                case 0x40:
-                    strFamily = @"\fscript";
-                    break;
-                case 0x50:
-                    strFamily = @"\fdecor";
-                    break;
-                default:
-                    strFamily = string.Empty;
-                    break;
-            }
-
-            // low bit set means a variable pitch font
-            if ((pitchAndFamily & 0x01) > 0)
-                strPitch = @"\fprq2";
-            else
-                strPitch = @"\fprq1";
-
-            strName = string.Format(" {0};", font.Name);
-            strCharset = string.Format(@"\fcharset{0}", font.GdiCharSet);
-
-            StringBuilder sb = new StringBuilder();
-            sb.Append(@"{\fonttbl{\f0");
-            sb.Append(strFamily);
-            sb.Append(strPitch);
-            sb.Append(strCharset);
-            sb.Append(strName);
-            sb.Append("}}\r\n");
-            return sb.ToString();
-        }
-
-        /// <summary>
-        /// Suspends or resumes repainting of the window; on resume
-        /// the window and list are repainted.
-        /// </summary>
-        private void LockWindowUpdate(bool lockIt)
-        {
-            m_lockWindowUpdate = lockIt;
-            if (!m_lockWindowUpdate)
-            {
-                this.Invalidate();
-                listView1.Invalidate();
-                this.Update();
-            }
-        }
-
-        private delegate void ApplySavedSnapshotHandler(LogWindowSnapshot snapshot);
-
-        private delegate void LogLookupReaderThreadInfoHandler(object sender, LogReaderThreadInfo info);
-        private delegate void LogDisplayStringHandler(object sender, string message, MessageBoxIcon icon, MessageBoxButtons buttons);
-        private delegate void WindowsActivatedHelperHandler(int index);
-
-        private delegate void LogSeekDataEmptyHandler(object sender, uint uNumberingSchema);
-
-        private delegate void LogSeekDataReady3Handler(
-                                    object sender,
-                                    LogReaderThreadInfo threadInfo,
-                                    LogMessage Msg);
-
-        private delegate void LogSeekDataBoundsHandler(
-                                    object sender,
-                                    LogReaderThreadInfo threadInfo);
-
-        private class OpenLogParams
-        {
-            public MDIMainForm mainForm = null;
-            public Exception exception = null;
-        }
-
-
-        private delegate void HeaderColumnReorderdHandler(int oldIndex, int newIndex);
-
-        private class WorkerThreadThreadParams
-        {
-            public ILogReader logReader;
-            public System.Threading.ManualResetEvent hWakeUp, hExitThread;
-            public ReaderControl readerControl;
-        }
-
-        /// <summary>
-        /// structure used to returned outline text, contains textmetrics
-        /// </summary>
-        [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
-        public struct TEXTMETRIC_PLUS_CB
-        {
-            public int cb;
-            //have to duplicate TEXTMETRIC struc
-            public int tmHeight;
-            public int tmAscent;
-            public int tmDescent;
-            public int tmInternalLeading;
-            public int tmExternalLeading;
-            public int tmAveCharWidth;
-            public int tmMaxCharWidth;
-            public int tmWeight;
-            public int tmOverhang;
-            public int tmDigitizedAspectX;
-            public int tmDigitizedAspectY;
-            public char tmFirstChar;
-            public char tmLastChar;
-            public char tmDefaultChar;
-            public char tmBreakChar;
-            public byte tmItalic;
-            public byte tmUnderlined;
-            public byte tmStruckOut;
-            public byte tmPitchAndFamily;
-            public byte tmCharSet;
-        }
-
-        [System.Flags]
-        internal enum InvalidateFlags
-        {
-            /// <summary>
-            /// none
-            /// </summary>
-            FLAG_NO_INVALIDATE = 0,
-            /// <summary>
-            /// invalidate
-            /// </summary>
-            FLAG_INVALIDATE = 0x1,
-        };
-
-        internal class AddFilterMenuItem : ToolStripMenuItem
-        {
-            public ILogFilter filterCriteria;
-        }
-
-        private class SearchMsgTypeToolStripMenuItem : ToolStripMenuItem
-        {
-            public EUserMsgSubtype m_msgType;
-            public FilteredReader.EScanDirection m_direction;
-
-            /// <summary>
-            /// Creates the thing!
-            /// </summary>
-            /// <param name="text">text to display on item</param>
-            /// <param name="image">the image to draw in an edit region</param>
-            /// <param name="onClick">the event handler to attach to click</param>
-            public SearchMsgTypeToolStripMenuItem(string text, Image image, EventHandler onClick, EUserMsgSubtype msgType, FilteredReader.EScanDirection direction)
-                : base(text, image, onClick)
-            {
-                m_msgType = msgType;
-                m_direction = direction;
-                ImageTransparentColor = Color.Cyan;
-                this.Name = msgType.ToString();
-            }
-            /// <summary>
-            /// Creates the thing!
-            /// </summary>
-            /// <param name="text">text to display on item</param>
-            /// <param name="image">the image to draw in an edit region</param>
-            /// <param name="onClick">the event handler to attach to click</param>
-            public SearchMsgTypeToolStripMenuItem(string text, Image image, EventHandler onClick, EUserMsgSubtype msgType, FilteredReader.EScanDirection direction, bool checkOn)
-                : base(text, image, onClick)
-            {
-                m_msgType = msgType;
-                m_direction = direction;
-                ImageTransparentColor = Color.Cyan;
-                this.Name = msgType.ToString();
-                Checked = checkOn;
-            }
-        };
-
-        internal class ForceRangeLoad : IDisposable
-        {
-            LogWindow m_ownerWindow;
-            public ForceRangeLoad(LogWindow ownerWindow, SpecialLogMessage firstBookmark)
-                : this(ownerWindow, firstBookmark, null, null)
-            {
-            }
-            public ForceRangeLoad(LogWindow ownerWindow,
-                                  SpecialLogMessage firstBookmark,
-                                  SpecialLogMessage secondBookmark)
-                : this(ownerWindow, firstBookmark, secondBookmark, null)
-            {
-            }
-            public ForceRangeLoad(LogWindow ownerWindow,
-                                  SpecialLogMessage firstBookmark,
-                                  SpecialLogMessage secondBookmark,
-                                  SpecialLogMessage thirdBookmark)
-            {
-                m_ownerWindow = ownerWindow;
-                if (firstBookmark != null)
-                    m_ownerWindow.m_forcedItems.Add(firstBookmark);
-                if (secondBookmark != null)
-                    m_ownerWindow.m_forcedItems.Add(secondBookmark);
-                if (thirdBookmark != null)
-                    m_ownerWindow.m_forcedItems.Add(thirdBookmark);
-
-                // wake up the background thread if its asleep
-                m_ownerWindow.m_workerThreadWakeUp.Set();
-            }
-            public bool WaitForRangeToLoad()
-            {
-                range_wait_dialog rw = new range_wait_dialog();
-                rw.set_cache(m_ownerWindow.m_LoadedEntries);
-                rw.set_range(m_ownerWindow.m_forcedItems);
-                DialogResult dr = rw.ShowDialog(m_ownerWindow);
-                return dr == DialogResult.OK;
-            }
-            public void Dispose()
-            {
-                // release the lock
-                m_ownerWindow.m_forcedItems.Clear();
-            }
-        };
-    }
+namespace PELMEDEX.LogViewer {
+	public partial class LogWindow: Form {
+		/// <summary>
+		/// Menu items merge into a parent strip via MergeAction/MergeIndex, and the menu strip
+		/// itself starts hidden.
+		/// </summary>
+		private void InitializeComponent() {
+			this.components = new System.ComponentModel.Container();
+			this.resources = new System.ComponentModel.ComponentResourceManager(typeof(LogWindow));
+			this.listView1 = new LogListView(this);
+			this.menuStrip1 = new System.Windows.Forms.MenuStrip();
+			this.fileToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.fileNewWindowToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.fileOpenNextToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.fileOpenLatestToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.fileReplaceNextToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.fileReplaceLatestToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.fileDeleteLogToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.fileExportToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.editToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.copyAsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.copyAsSimpleTextToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.copyAsRichTextToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.copyAsHtmlToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.copyAsCsvToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.copyAsFormatTextToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.editPasteToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.viewToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.timeJitterToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.logHeaderToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.showFunctionNamesToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.showContextInDetailToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.manageColumnsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.refreshLogToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.autoRefreshLogToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.showBookmarksToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.colorColumnToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.timeSynchroNowToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.timeSynchroAllToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.decryptMessageToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.manageSmartTagsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.manageSmartTagsDrawEmToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.filterToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.filterUndoToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.filterRedoToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.filterSeparator90 = new System.Windows.Forms.ToolStripSeparator();
+			this.filterGlobalTimeRangeSet = new System.Windows.Forms.ToolStripMenuItem();
+			this.filterGlobalTimeRangeSetBegin = new System.Windows.Forms.ToolStripMenuItem();
+			this.filterGlobalTimeRangeSetEnd = new System.Windows.Forms.ToolStripMenuItem();
+			this.filterGlobalTimeRangeUnset = new System.Windows.Forms.ToolStripMenuItem();
+			this.filterSeparator91 = new System.Windows.Forms.ToolStripSeparator();
+			this.filterQuickStringToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.filterAddToCurrentToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.filterSetTraceLevelToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.filterSetTraceLevelAllToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.filterSetTraceLevelVerboseToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.filterSetTraceLevelNotesToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.filterSetTraceLevelStatusToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.filterSetTraceLevelWarningToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.filterSetTraceLevelErrorToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.filterSetTraceLevelCriticalToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.filterConfigToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.filterClearAllToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.filterSavedFiltersToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.searchToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.searchForwardOnNamedFilterToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.searchBackwardOnNamedFilterToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.searchForwardOnMsgTypeFilterToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.searchBackwardOnMsgTypeFilterToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.searchForwardOnColorFilterToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.searchBackwardOnColorFilterToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripSeparator80 = new System.Windows.Forms.ToolStripSeparator();
+			this.searchMatchingScopeToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.searchTimestampJumpToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.searchNextSameThreadToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.searchPrevSameThreadToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.searchLastSameThreadToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.searchStepOutForwardCallLevelToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.searchStepOutBackwardCallLevelToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.searchStepOverForwardCallLevelToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.searchStepOverBackwardCallLevelToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.searchStepIntoForwardCallLevelToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.searchStepIntoBackwardCallLevelToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripSeparator82 = new System.Windows.Forms.ToolStripSeparator();
+			this.searchToggleBookmarkToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.searchNextBookmarkToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.searchPrevBookmarkToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.searchMatchingScopeToolStripButton = new System.Windows.Forms.ToolStripButton();
+			this.searchTimestampJumpToolStripButton = new System.Windows.Forms.ToolStripButton();
+			this.refreshLogToolStripButton = new System.Windows.Forms.ToolStripButton();
+			this.autoRefreshLogToolStripButton = new System.Windows.Forms.ToolStripButton();
+			this.bookmarkToolStripSeparator = new System.Windows.Forms.ToolStripSeparator();
+			this.bookmarkToggleToolStripButton = new System.Windows.Forms.ToolStripButton();
+			this.bookmarkJumpNextToolStripButton = new System.Windows.Forms.ToolStripButton();
+			this.bookmarkJumpPrevToolStripButton = new System.Windows.Forms.ToolStripButton();
+			this.filteringToolStripSeparator = new System.Windows.Forms.ToolStripSeparator();
+			this.filterConfigDropDownToolStripButton = new System.Windows.Forms.ToolStripDropDownButton();
+			this.filterConfigDropDown = new System.Windows.Forms.ToolStripDropDown();
+			this.filterUndoToolStripButton = new System.Windows.Forms.ToolStripButton();
+			this.filterRedoToolStripButton = new System.Windows.Forms.ToolStripButton();
+			this.filterClearAllToolStripButton = new System.Windows.Forms.ToolStripButton();
+			this.afterFilteringToolStripSeparator = new System.Windows.Forms.ToolStripSeparator();
+			this.searchFirstMsgTypeToolStripButton = new System.Windows.Forms.ToolStripButton();
+			this.searchPrevMsgTypeToolStripButton = new System.Windows.Forms.ToolStripButton();
+			this.searchMsgTypeToolStripButton = new System.Windows.Forms.ToolStripDropDownButton();
+			this.searchMsgTypeToolStripDropDown = new System.Windows.Forms.ToolStripDropDown();
+			this.searchNextMsgTypeToolStripButton = new System.Windows.Forms.ToolStripButton();
+			this.searchLastMsgTypeToolStripButton = new System.Windows.Forms.ToolStripButton();
+			this.afterSearchMsgTypeStripSeparator = new System.Windows.Forms.ToolStripSeparator();
+			this.buttonGlobalRimeRangeSet = new System.Windows.Forms.ToolStripButton();
+			this.buttonGlobalRimeRangeSetBegin = new System.Windows.Forms.ToolStripButton();
+			this.buttonGlobalRimeRangeSetEnd = new System.Windows.Forms.ToolStripButton();
+			this.buttonGlobalRimeRangeUnset = new System.Windows.Forms.ToolStripButton();
+			this.buttonGlobalRimeRangeSep = new System.Windows.Forms.ToolStripSeparator();
+			this.timeSynchroNowToolStripButton = new System.Windows.Forms.ToolStripButton();
+			this.showFunctionNameToolStripButton = new System.Windows.Forms.ToolStripButton();
+			this.showContextInDetailToolStripButton = new System.Windows.Forms.ToolStripButton();
+			this.filterSetTraceLevelToolStripButton = new System.Windows.Forms.ToolStripDropDownButton();
+			this.filterSetTraceLevelToolStripDropDown = new System.Windows.Forms.ToolStripDropDown();
+			this.buttonBankAdHocPreSep = new System.Windows.Forms.ToolStripSeparator();
+			this.buttonBankAdHoc1ToolStripButton = new System.Windows.Forms.ToolStripDropDownButton();
+			this.buttonBankAdHoc1ToolStripDropDown = new System.Windows.Forms.ToolStripDropDown();
+			this.buttonBankAdHoc2ToolStripButton = new System.Windows.Forms.ToolStripDropDownButton();
+			this.buttonBankAdHoc2ToolStripDropDown = new System.Windows.Forms.ToolStripDropDown();
+			this.buttonBankAdHoc3ToolStripButton = new System.Windows.Forms.ToolStripDropDownButton();
+			this.buttonBankAdHoc3ToolStripDropDown = new System.Windows.Forms.ToolStripDropDown();
+			this.buttonBankAdHocPostSep = new System.Windows.Forms.ToolStripSeparator();
+			this.toolsMenu = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolsAnaylzeContextAttribs = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolsAnaylzeDanglingObjects = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolsProfile = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolsTakeSnapshot = new System.Windows.Forms.ToolStripMenuItem();
+			this.menuStrip1.SuspendLayout();
+			this.SuspendLayout();
+			this.listView1.Dock = System.Windows.Forms.DockStyle.Fill;
+			this.listView1.Location = new System.Drawing.Point(0, 24);
+			this.listView1.Name = "listView1";
+			this.listView1.Size = new System.Drawing.Size(706, 446);
+			this.listView1.TabIndex = 1;
+			this.menuStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+						this.fileToolStripMenuItem,
+						this.editToolStripMenuItem,
+						this.viewToolStripMenuItem,
+						this.toolsMenu,
+						this.filterToolStripMenuItem,
+						this.searchToolStripMenuItem});
+			this.menuStrip1.Location = new System.Drawing.Point(0, 0);
+			this.menuStrip1.Name = "menuStrip1";
+			this.menuStrip1.Size = new System.Drawing.Size(706, 24);
+			this.menuStrip1.TabIndex = 2;
+			this.menuStrip1.Text = "menuStrip1";
+			this.menuStrip1.Visible = false;
+			this.fileToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
+						this.fileNewWindowToolStripMenuItem,
+						this.fileOpenNextToolStripMenuItem,
+						this.fileOpenLatestToolStripMenuItem,
+						this.fileReplaceNextToolStripMenuItem,
+						this.fileReplaceLatestToolStripMenuItem,
+						this.fileDeleteLogToolStripMenuItem,
+						this.fileExportToolStripMenuItem});
+			this.fileToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.MatchOnly;
+			this.fileToolStripMenuItem.MergeIndex = -1;
+			this.fileToolStripMenuItem.Name = "fileToolStripMenuItem";
+			this.fileToolStripMenuItem.Size = new System.Drawing.Size(41, 20);
+			this.fileToolStripMenuItem.Text = "&File";
+			this.fileNewWindowToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Insert;
+			this.fileNewWindowToolStripMenuItem.MergeIndex = 0;
+			this.fileNewWindowToolStripMenuItem.Name = "fileNewWindowToolStripMenuItem";
+			this.fileNewWindowToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.fileNewWindowToolStripMenuItem.Text = "Clone Log &Window";
+			this.fileNewWindowToolStripMenuItem.ShortcutKeyDisplayString = "Ctrl+N";
+			this.fileNewWindowToolStripMenuItem.ShowShortcutKeys = true;
+			this.fileNewWindowToolStripMenuItem.ShortcutKeys = ((System.Windows.Forms.Keys)((System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.N)));
+			this.fileOpenNextToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Insert;
+			this.fileOpenNextToolStripMenuItem.MergeIndex = 1;
+			this.fileOpenNextToolStripMenuItem.Name = "fileOpenNextToolStripMenuItem";
+			this.fileOpenNextToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.fileOpenNextToolStripMenuItem.Text = "Open &Next in Series";
+			this.fileOpenNextToolStripMenuItem.ShortcutKeyDisplayString = "Ctrl+Shift+T";
+			this.fileOpenNextToolStripMenuItem.ShowShortcutKeys = true;
+			this.fileOpenNextToolStripMenuItem.ShortcutKeys = ((System.Windows.Forms.Keys)((System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.Shift
+								| System.Windows.Forms.Keys.T)));
+			this.fileOpenLatestToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Insert;
+			this.fileOpenLatestToolStripMenuItem.MergeIndex = 2;
+			this.fileOpenLatestToolStripMenuItem.Name = "fileOpenLatestToolStripMenuItem";
+			this.fileOpenLatestToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.fileOpenLatestToolStripMenuItem.Text = "Open &Latest in Series";
+			this.fileOpenLatestToolStripMenuItem.ShortcutKeyDisplayString = "Ctrl+Shift+N";
+			this.fileOpenLatestToolStripMenuItem.ShowShortcutKeys = true;
+			this.fileOpenLatestToolStripMenuItem.ShortcutKeys = ((System.Windows.Forms.Keys)((System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.Shift
+								| System.Windows.Forms.Keys.N)));
+			this.fileReplaceNextToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Insert;
+			this.fileReplaceNextToolStripMenuItem.MergeIndex = 3;
+			this.fileReplaceNextToolStripMenuItem.Name = "fileReplaceNextToolStripMenuItem";
+			this.fileReplaceNextToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.fileReplaceNextToolStripMenuItem.Text = "Re&place with Next in Series";
+			this.fileReplaceNextToolStripMenuItem.ShortcutKeyDisplayString = "Ctrl+Alt+T";
+			this.fileReplaceNextToolStripMenuItem.ShowShortcutKeys = true;
+			this.fileReplaceNextToolStripMenuItem.ShortcutKeys = ((System.Windows.Forms.Keys)((System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.Alt
+								| System.Windows.Forms.Keys.T)));
+			this.fileReplaceLatestToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Insert;
+			this.fileReplaceLatestToolStripMenuItem.MergeIndex = 4;
+			this.fileReplaceLatestToolStripMenuItem.Name = "fileReplaceLatestToolStripMenuItem";
+			this.fileReplaceLatestToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.fileReplaceLatestToolStripMenuItem.Text = "R&eplace with Latest in Series";
+			this.fileReplaceLatestToolStripMenuItem.ShortcutKeyDisplayString = "Ctrl+Alt+N";
+			this.fileReplaceLatestToolStripMenuItem.ShowShortcutKeys = true;
+			this.fileReplaceLatestToolStripMenuItem.ShortcutKeys = ((System.Windows.Forms.Keys)((System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.Alt
+								| System.Windows.Forms.Keys.N)));
+			this.fileDeleteLogToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Insert;
+			this.fileDeleteLogToolStripMenuItem.MergeIndex = 5;
+			this.fileDeleteLogToolStripMenuItem.Name = "fileDeleteLogToolStripMenuItem";
+			this.fileDeleteLogToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.fileDeleteLogToolStripMenuItem.Text = "&Delete Log";
+			this.fileDeleteLogToolStripMenuItem.ShowShortcutKeys = false;
+			this.fileExportToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Insert;
+			this.fileExportToolStripMenuItem.MergeIndex = 8;
+			this.fileExportToolStripMenuItem.Name = "fileExportToolStripMenuItem";
+			this.fileExportToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.fileExportToolStripMenuItem.Text = "Ex&port to File...";
+			this.fileExportToolStripMenuItem.ShowShortcutKeys = false;
+			this.editToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
+						this.copyAsToolStripMenuItem,
+						this.editPasteToolStripMenuItem});
+			this.editToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.MatchOnly;
+			this.editToolStripMenuItem.MergeIndex = -1;
+			this.editToolStripMenuItem.Name = "editToolStripMenuItem";
+			this.editToolStripMenuItem.Size = new System.Drawing.Size(41, 20);
+			this.editToolStripMenuItem.Text = "&Edit";
+			this.copyAsToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
+						this.copyAsSimpleTextToolStripMenuItem,
+						this.copyAsRichTextToolStripMenuItem,
+						this.copyAsHtmlToolStripMenuItem,
+						this.copyAsCsvToolStripMenuItem,
+						this.copyAsFormatTextToolStripMenuItem});
+			this.copyAsToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Insert;
+			this.copyAsToolStripMenuItem.MergeIndex = 1;
+			this.copyAsToolStripMenuItem.Name = "copyAsToolStripMenuItem";
+			this.copyAsToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.copyAsToolStripMenuItem.Text = "C&opy As";
+			this.copyAsToolStripMenuItem.ShowShortcutKeys = false;
+			this.copyAsSimpleTextToolStripMenuItem.Name = "copyAsSimpleTextToolStripMenuItem";
+			this.copyAsSimpleTextToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.copyAsSimpleTextToolStripMenuItem.Text = "&Simple Text";
+			this.copyAsRichTextToolStripMenuItem.Name = "copyAsRichTextToolStripMenuItem";
+			this.copyAsRichTextToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.copyAsRichTextToolStripMenuItem.Text = "&Rich Text";
+			this.copyAsHtmlToolStripMenuItem.Name = "copyAsHtmlToolStripMenuItem";
+			this.copyAsHtmlToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.copyAsHtmlToolStripMenuItem.Text = "&HTML Table";
+			this.copyAsCsvToolStripMenuItem.Name = "copyAsCsvToolStripMenuItem";
+			this.copyAsCsvToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.copyAsCsvToolStripMenuItem.Text = "&CSV Text";
+			this.copyAsFormatTextToolStripMenuItem.Name = "copyAsFormatTextToolStripMenuItem";
+			this.copyAsFormatTextToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.copyAsFormatTextToolStripMenuItem.Text = "&Format in Simple Text";
+			this.editPasteToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Insert;
+			this.editPasteToolStripMenuItem.MergeIndex = 1;
+			this.editPasteToolStripMenuItem.Name = "editPasteToolStripMenuItem";
+			this.editPasteToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.editPasteToolStripMenuItem.Visible = false;
+			this.editPasteToolStripMenuItem.Text = "&Paste";
+			this.editPasteToolStripMenuItem.ShortcutKeys = ((System.Windows.Forms.Keys)((System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.V)));
+			this.editPasteToolStripMenuItem.ShortcutKeyDisplayString = "Ctrl+V";
+			this.viewToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
+						this.timeJitterToolStripMenuItem,
+						this.logHeaderToolStripMenuItem,
+						this.showFunctionNamesToolStripMenuItem,
+						this.showContextInDetailToolStripMenuItem,
+						this.manageColumnsToolStripMenuItem,
+						this.showBookmarksToolStripMenuItem,
+						this.autoRefreshLogToolStripMenuItem,
+						this.refreshLogToolStripMenuItem,
+						this.colorColumnToolStripMenuItem,
+						this.timeSynchroNowToolStripMenuItem,
+						this.timeSynchroAllToolStripMenuItem,
+						this.decryptMessageToolStripMenuItem,
+						this.manageSmartTagsToolStripMenuItem,
+						this.manageSmartTagsDrawEmToolStripMenuItem});
+			this.viewToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.MatchOnly;
+			this.viewToolStripMenuItem.MergeIndex = -1;
+			this.viewToolStripMenuItem.Name = "viewToolStripMenuItem";
+			this.viewToolStripMenuItem.Size = new System.Drawing.Size(41, 20);
+			this.viewToolStripMenuItem.Text = "&View";
+			this.timeJitterToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Append;
+			this.timeJitterToolStripMenuItem.MergeIndex = 3;
+			this.timeJitterToolStripMenuItem.Name = "timeJitterToolStripMenuItem";
+			this.timeJitterToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.timeJitterToolStripMenuItem.Text = "Set &Manual Time Offset...";
+			this.timeJitterToolStripMenuItem.Image = ((System.Drawing.Image)(resources.GetObject("searchTimestampJumpToolStripButton.Image")));
+			this.timeJitterToolStripMenuItem.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.logHeaderToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Append;
+			this.logHeaderToolStripMenuItem.MergeIndex = 3;
+			this.logHeaderToolStripMenuItem.Name = "logHeaderToolStripMenuItem";
+			this.logHeaderToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.logHeaderToolStripMenuItem.Text = "Log &Header...";
+			this.showFunctionNamesToolStripMenuItem.Checked = true;
+			this.showFunctionNamesToolStripMenuItem.CheckState = System.Windows.Forms.CheckState.Checked;
+			this.showFunctionNamesToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Append;
+			this.showFunctionNamesToolStripMenuItem.MergeIndex = 4;
+			this.showFunctionNamesToolStripMenuItem.Name = "showFunctionNamesToolStripMenuItem";
+			this.showFunctionNamesToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.showFunctionNamesToolStripMenuItem.Text = "Show &Function Names";
+			this.showFunctionNamesToolStripMenuItem.Image = ((System.Drawing.Image)(resources.GetObject("function.Image")));
+			this.showFunctionNamesToolStripMenuItem.ImageTransparentColor = System.Drawing.Color.White;
+			this.showContextInDetailToolStripMenuItem.CheckOnClick = true;
+			this.showContextInDetailToolStripMenuItem.Checked = true;
+			this.showContextInDetailToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Append;
+			this.showContextInDetailToolStripMenuItem.MergeIndex = 5;
+			this.showContextInDetailToolStripMenuItem.Name = "showContextInDetailToolStripMenuItem";
+			this.showContextInDetailToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.showContextInDetailToolStripMenuItem.Text = "Show Context Attributes in Message &Detail";
+			this.showContextInDetailToolStripMenuItem.Image = ((System.Drawing.Image)(resources.GetObject("context_attribute.Image")));
+			this.showContextInDetailToolStripMenuItem.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.manageColumnsToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Append;
+			this.manageColumnsToolStripMenuItem.MergeIndex = 6;
+			this.manageColumnsToolStripMenuItem.Name = "manageColumnsToolStripMenuItem";
+			this.manageColumnsToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.manageColumnsToolStripMenuItem.Text = "Manage &Columns...";
+			this.refreshLogToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Append;
+			this.refreshLogToolStripMenuItem.MergeIndex = 9;
+			this.refreshLogToolStripMenuItem.Name = "refreshLogToolStripMenuItem";
+			this.refreshLogToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.refreshLogToolStripMenuItem.Text = "&Refresh Log!";
+			this.refreshLogToolStripMenuItem.ShortcutKeys = ((System.Windows.Forms.Keys)(System.Windows.Forms.Keys.F5));
+			this.refreshLogToolStripMenuItem.ShowShortcutKeys = true;
+			this.refreshLogToolStripMenuItem.ShortcutKeyDisplayString = "F5";
+			this.refreshLogToolStripMenuItem.Image = ((System.Drawing.Image)(resources.GetObject("refreshLogToolStripButton.Image")));
+			this.refreshLogToolStripMenuItem.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.autoRefreshLogToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Append;
+			this.autoRefreshLogToolStripMenuItem.MergeIndex = 8;
+			this.autoRefreshLogToolStripMenuItem.Name = "autoRefreshLogToolStripMenuItem";
+			this.autoRefreshLogToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.autoRefreshLogToolStripMenuItem.Text = "&Auto Refresh Log";
+			this.autoRefreshLogToolStripMenuItem.CheckOnClick = true;
+			this.autoRefreshLogToolStripMenuItem.Image = ((System.Drawing.Image)(resources.GetObject("autoRefreshLogToolStripButton.Image")));
+			this.autoRefreshLogToolStripMenuItem.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.showBookmarksToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Append;
+			this.showBookmarksToolStripMenuItem.MergeIndex = 7;
+			this.showBookmarksToolStripMenuItem.Name = "showBookmarksToolStripMenuItem";
+			this.showBookmarksToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.showBookmarksToolStripMenuItem.Text = "Show &Bookmarks...";
+			this.showBookmarksToolStripMenuItem.Image = ((System.Drawing.Image)(resources.GetObject("showBookmarksToolStripMenuItem.Image")));
+			this.showBookmarksToolStripMenuItem.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.showBookmarksToolStripMenuItem.ShowShortcutKeys = true;
+			this.showBookmarksToolStripMenuItem.ShortcutKeyDisplayString = "Alt+F2";
+			this.showBookmarksToolStripMenuItem.ShortcutKeys = ((System.Windows.Forms.Keys)((System.Windows.Forms.Keys.F2 | System.Windows.Forms.Keys.Alt)));
+			this.colorColumnToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Append;
+			this.colorColumnToolStripMenuItem.MergeIndex = 19;
+			this.colorColumnToolStripMenuItem.Name = "colorColumnToolStripMenuItem";
+			this.colorColumnToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.colorColumnToolStripMenuItem.Text = "C&olor Column";
+			this.colorColumnToolStripMenuItem.ShowShortcutKeys = false;
+			this.timeSynchroNowToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Append;
+			this.timeSynchroNowToolStripMenuItem.MergeIndex = 20;
+			this.timeSynchroNowToolStripMenuItem.Name = "timeSynchroNowToolStripMenuItem";
+			this.timeSynchroNowToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.timeSynchroNowToolStripMenuItem.Text = "Synchron&ize Now With Other Logs";
+			this.timeSynchroNowToolStripMenuItem.ShowShortcutKeys = false;
+			this.timeSynchroNowToolStripMenuItem.Image = ((System.Drawing.Image)(resources.GetObject("synchronize_now.Image")));
+			this.timeSynchroNowToolStripMenuItem.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.timeSynchroAllToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Append;
+			this.timeSynchroAllToolStripMenuItem.MergeIndex = 20;
+			this.timeSynchroAllToolStripMenuItem.Name = "timeSynchroAllToolStripMenuItem";
+			this.timeSynchroAllToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.timeSynchroAllToolStripMenuItem.Text = "Synchronize All App Instances";
+			this.timeSynchroAllToolStripMenuItem.ShowShortcutKeys = true;
+			this.timeSynchroAllToolStripMenuItem.ShortcutKeyDisplayString = "Ctrl+Shift+S";
+			this.timeSynchroAllToolStripMenuItem.ShortcutKeys = ((System.Windows.Forms.Keys)((System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.Shift
+								| System.Windows.Forms.Keys.S)));
+			this.timeSynchroAllToolStripMenuItem.Image = ((System.Drawing.Image)(resources.GetObject("synchronize_now.Image")));
+			this.timeSynchroAllToolStripMenuItem.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.decryptMessageToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Append;
+			this.decryptMessageToolStripMenuItem.MergeIndex = 21;
+			this.decryptMessageToolStripMenuItem.Name = "decryptMessageToolStripMenuItem";
+			this.decryptMessageToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.decryptMessageToolStripMenuItem.Text = "Decr&ypt Message";
+			this.decryptMessageToolStripMenuItem.ShowShortcutKeys = false;
+			this.decryptMessageToolStripMenuItem.Image = ((System.Drawing.Image)(resources.GetObject("unlocked.Image")));
+			this.decryptMessageToolStripMenuItem.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.manageSmartTagsToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Append;
+			this.manageSmartTagsToolStripMenuItem.MergeIndex = 22;
+			this.manageSmartTagsToolStripMenuItem.Name = "manageSmartTagsToolStripMenuItem";
+			this.manageSmartTagsToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.manageSmartTagsToolStripMenuItem.Text = "Manage Smart Ta&gs...";
+			this.manageSmartTagsDrawEmToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Append;
+			this.manageSmartTagsDrawEmToolStripMenuItem.MergeIndex = 23;
+			this.manageSmartTagsDrawEmToolStripMenuItem.Name = "manageSmartTagsDrawEmToolStripMenuItem";
+			this.manageSmartTagsDrawEmToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.manageSmartTagsDrawEmToolStripMenuItem.Text = "Overlay Smart Tags as Info Tips";
+			this.filterToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
+						this.filterUndoToolStripMenuItem,
+						this.filterRedoToolStripMenuItem,
+						this.filterSeparator90,
+						this.filterGlobalTimeRangeSet,
+						this.filterGlobalTimeRangeSetBegin,
+						this.filterGlobalTimeRangeSetEnd,
+						this.filterGlobalTimeRangeUnset,
+						this.filterSeparator91,
+						this.filterQuickStringToolStripMenuItem,
+						this.filterAddToCurrentToolStripMenuItem,
+						this.filterSetTraceLevelToolStripMenuItem,
+						this.filterConfigToolStripMenuItem,
+						this.filterClearAllToolStripMenuItem,
+						this.filterSavedFiltersToolStripMenuItem});
+			this.filterToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Insert;
+			this.filterToolStripMenuItem.MergeIndex = 3;
+			this.filterToolStripMenuItem.Name = "filterToolStripMenuItem";
+			this.filterToolStripMenuItem.Size = new System.Drawing.Size(41, 20);
+			this.filterToolStripMenuItem.Text = "F&ilter";
+			this.filterUndoToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Insert;
+			this.filterUndoToolStripMenuItem.Name = "filterUndoToolStripMenuItem";
+			this.filterUndoToolStripMenuItem.Image = ((System.Drawing.Image)(resources.GetObject("filterUndo.Image")));
+			this.filterUndoToolStripMenuItem.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.filterUndoToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.filterUndoToolStripMenuItem.Text = "&Undo Filter Change";
+			this.filterUndoToolStripMenuItem.ShortcutKeys = ((System.Windows.Forms.Keys)((System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.Z)));
+			this.filterUndoToolStripMenuItem.ShowShortcutKeys = true;
+			this.filterUndoToolStripMenuItem.ShortcutKeyDisplayString = "Ctrl+Z";
+			this.filterRedoToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Insert;
+			this.filterRedoToolStripMenuItem.Name = "filterRedoToolStripMenuItem";
+			this.filterRedoToolStripMenuItem.Image = ((System.Drawing.Image)(resources.GetObject("filterRedo.Image")));
+			this.filterRedoToolStripMenuItem.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.filterRedoToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.filterRedoToolStripMenuItem.Text = "&Redo Filter Change";
+			this.filterRedoToolStripMenuItem.ShortcutKeys = ((System.Windows.Forms.Keys)((System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.Y)));
+			this.filterRedoToolStripMenuItem.ShowShortcutKeys = true;
+			this.filterRedoToolStripMenuItem.ShortcutKeyDisplayString = "Ctrl+Y";
+			this.filterSeparator90.Name = "filterSeparator90";
+			this.filterSeparator90.Size = new System.Drawing.Size(148, 6);
+			this.filterSeparator90.MergeAction = System.Windows.Forms.MergeAction.Insert;
+			this.filterGlobalTimeRangeSet.Name = "filterGlobalTimeRangeSet";
+			this.filterGlobalTimeRangeSet.Image = ((System.Drawing.Image)(resources.GetObject("time_range.Image")));
+			this.filterGlobalTimeRangeSet.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.filterGlobalTimeRangeSet.Size = new System.Drawing.Size(190, 22);
+			this.filterGlobalTimeRangeSet.Text = "Set &Global Time Range Filter";
+			this.filterGlobalTimeRangeSetBegin.Name = "filterGlobalTimeRangeSetBegin";
+			this.filterGlobalTimeRangeSetBegin.Image = ((System.Drawing.Image)(resources.GetObject("time_range_open.Image")));
+			this.filterGlobalTimeRangeSetBegin.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.filterGlobalTimeRangeSetBegin.Size = new System.Drawing.Size(190, 22);
+			this.filterGlobalTimeRangeSetBegin.Text = "Set Global Time Range Filter &Begin";
+			this.filterGlobalTimeRangeSetEnd.Name = "filterGlobalTimeRangeSetEnd";
+			this.filterGlobalTimeRangeSetEnd.Image = ((System.Drawing.Image)(resources.GetObject("time_range_close.Image")));
+			this.filterGlobalTimeRangeSetEnd.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.filterGlobalTimeRangeSetEnd.Size = new System.Drawing.Size(190, 22);
+			this.filterGlobalTimeRangeSetEnd.Text = "Set Global Time Range Filter &End";
+			this.filterGlobalTimeRangeUnset.Name = "filterGlobalTimeRangeUnset";
+			this.filterGlobalTimeRangeUnset.Image = ((System.Drawing.Image)(resources.GetObject("time_range_clear.Image")));
+			this.filterGlobalTimeRangeUnset.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.filterGlobalTimeRangeUnset.Size = new System.Drawing.Size(190, 22);
+			this.filterGlobalTimeRangeUnset.Text = "&Clear Global Time Range Filter";
+			this.filterSeparator91.Name = "filterSeparator91";
+			this.filterSeparator91.Size = new System.Drawing.Size(148, 6);
+			this.filterQuickStringToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Insert;
+			this.filterQuickStringToolStripMenuItem.Name = "filterQuickStringToolStripMenuItem";
+			this.filterQuickStringToolStripMenuItem.Image = ((System.Drawing.Image)(resources.GetObject("filter.Image")));
+			this.filterQuickStringToolStripMenuItem.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.filterQuickStringToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.filterQuickStringToolStripMenuItem.Text = "&Quick String Filter...";
+			this.filterQuickStringToolStripMenuItem.ShortcutKeyDisplayString = "Ctrl+Alt+F";
+			this.filterQuickStringToolStripMenuItem.ShortcutKeys = ((System.Windows.Forms.Keys)((System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.Alt
+								| System.Windows.Forms.Keys.F)));
+			this.filterQuickStringToolStripMenuItem.ShowShortcutKeys = true;
+			this.filterAddToCurrentToolStripMenuItem.Name = "filterAddToCurrentToolStripMenuItem";
+			this.filterAddToCurrentToolStripMenuItem.Text = "Add to Filter";
+			this.filterSetTraceLevelToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
+						this.filterSetTraceLevelAllToolStripMenuItem,
+						this.filterSetTraceLevelVerboseToolStripMenuItem,
+						this.filterSetTraceLevelNotesToolStripMenuItem,
+						this.filterSetTraceLevelStatusToolStripMenuItem,
+						this.filterSetTraceLevelWarningToolStripMenuItem,
+						this.filterSetTraceLevelErrorToolStripMenuItem,
+						this.filterSetTraceLevelCriticalToolStripMenuItem});
+			this.filterSetTraceLevelToolStripMenuItem.Name = "filterSetTraceLevelToolStripMenuItem";
+			this.filterSetTraceLevelToolStripMenuItem.Text = "Set Trace &Level Filter";
+			this.filterSetTraceLevelAllToolStripMenuItem.Name = "filterSetTraceLevelAllToolStripMenuItem";
+			this.filterSetTraceLevelAllToolStripMenuItem.Text = "&All";
+			this.filterSetTraceLevelVerboseToolStripMenuItem.Name = "filterSetTraceLevelVerboseToolStripMenuItem";
+			this.filterSetTraceLevelVerboseToolStripMenuItem.Text = "&Verbose Notes";
+			this.filterSetTraceLevelNotesToolStripMenuItem.Name = "filterSetTraceLevelNotesToolStripMenuItem";
+			this.filterSetTraceLevelNotesToolStripMenuItem.Text = "&Notes";
+			this.filterSetTraceLevelStatusToolStripMenuItem.Name = "filterSetTraceLevelStatusToolStripMenuItem";
+			this.filterSetTraceLevelStatusToolStripMenuItem.Text = "&Status";
+			this.filterSetTraceLevelWarningToolStripMenuItem.Name = "filterSetTraceLevelWarningToolStripMenuItem";
+			this.filterSetTraceLevelWarningToolStripMenuItem.Text = "&Warning";
+			this.filterSetTraceLevelErrorToolStripMenuItem.Name = "filterSetTraceLevelErrorToolStripMenuItem";
+			this.filterSetTraceLevelErrorToolStripMenuItem.Text = "&Error";
+			this.filterSetTraceLevelCriticalToolStripMenuItem.Name = "filterSetTraceLevelCriticalToolStripMenuItem";
+			this.filterSetTraceLevelCriticalToolStripMenuItem.Text = "&Critical Error";
+			this.filterConfigToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Insert;
+			this.filterConfigToolStripMenuItem.Name = "filterConfigToolStripMenuItem";
+			this.filterConfigToolStripMenuItem.Image = ((System.Drawing.Image)(resources.GetObject("filter.Image")));
+			this.filterConfigToolStripMenuItem.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.filterConfigToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.filterConfigToolStripMenuItem.Text = "&Filter Configuration...";
+			this.filterClearAllToolStripMenuItem.Image = ((System.Drawing.Image)(resources.GetObject("filterClearAllToolStripMenuItem.Image")));
+			this.filterClearAllToolStripMenuItem.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.filterClearAllToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Insert;
+			this.filterClearAllToolStripMenuItem.Name = "filterClearAllToolStripMenuItem";
+			this.filterClearAllToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.filterClearAllToolStripMenuItem.Text = "Clear &All Filters";
+			this.filterSavedFiltersToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Insert;
+			this.filterSavedFiltersToolStripMenuItem.Name = "filterSavedFiltersToolStripMenuItem";
+			this.filterSavedFiltersToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.filterSavedFiltersToolStripMenuItem.Text = "&Saved Filters";
+			this.filterSavedFiltersToolStripMenuItem.DropDownItems.Add("(none)");
+			this.searchToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
+						this.searchForwardOnNamedFilterToolStripMenuItem,
+						this.searchBackwardOnNamedFilterToolStripMenuItem,
+						this.searchForwardOnMsgTypeFilterToolStripMenuItem,
+						this.searchBackwardOnMsgTypeFilterToolStripMenuItem,
+						this.searchForwardOnColorFilterToolStripMenuItem,
+						this.searchBackwardOnColorFilterToolStripMenuItem,
+						this.toolStripSeparator80,
+						this.searchMatchingScopeToolStripMenuItem,
+						this.searchTimestampJumpToolStripMenuItem,
+						this.searchNextSameThreadToolStripMenuItem,
+						this.searchPrevSameThreadToolStripMenuItem,
+						this.searchLastSameThreadToolStripMenuItem,
+						this.searchStepOutForwardCallLevelToolStripMenuItem,
+						this.searchStepOutBackwardCallLevelToolStripMenuItem,
+						this.searchStepOverForwardCallLevelToolStripMenuItem,
+						this.searchStepOverBackwardCallLevelToolStripMenuItem,
+						this.searchStepIntoForwardCallLevelToolStripMenuItem,
+						this.searchStepIntoBackwardCallLevelToolStripMenuItem,
+						this.toolStripSeparator82,
+						this.searchToggleBookmarkToolStripMenuItem,
+						this.searchPrevBookmarkToolStripMenuItem,
+						this.searchNextBookmarkToolStripMenuItem});
+			this.searchToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Insert;
+			this.searchToolStripMenuItem.MergeIndex = 4;
+			this.searchToolStripMenuItem.Name = "searchToolStripMenuItem";
+			this.searchToolStripMenuItem.Size = new System.Drawing.Size(41, 20);
+			this.searchToolStripMenuItem.Text = "&Search";
+			this.searchForwardOnNamedFilterToolStripMenuItem.DropDownItems.Add("(none)");
+			this.searchForwardOnNamedFilterToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Insert;
+			this.searchForwardOnNamedFilterToolStripMenuItem.Name = "searchForwardOnNamedFilterToolStripMenuItem";
+			this.searchForwardOnNamedFilterToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.searchForwardOnNamedFilterToolStripMenuItem.Text = "Search Forward on Named Expression";
+			this.searchBackwardOnNamedFilterToolStripMenuItem.DropDownItems.Add("(none)");
+			this.searchBackwardOnNamedFilterToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Insert;
+			this.searchBackwardOnNamedFilterToolStripMenuItem.Name = "searchBackwardOnNamedFilterToolStripMenuItem";
+			this.searchBackwardOnNamedFilterToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.searchBackwardOnNamedFilterToolStripMenuItem.Text = "Search Backward on Named Expression";
+			this.searchForwardOnMsgTypeFilterToolStripMenuItem.Name = "searchForwardOnMsgTypeFilterToolStripMenuItem";
+			this.searchForwardOnMsgTypeFilterToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.searchForwardOnMsgTypeFilterToolStripMenuItem.Text = "Search Forward on Message Type";
+			this.searchBackwardOnMsgTypeFilterToolStripMenuItem.Name = "searchBackwardOnMsgTypeFilterToolStripMenuItem";
+			this.searchBackwardOnMsgTypeFilterToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.searchBackwardOnMsgTypeFilterToolStripMenuItem.Text = "Search Backward on Message Type";
+			this.searchForwardOnColorFilterToolStripMenuItem.Name = "searchForwardOnColorFilterToolStripMenuItem";
+			this.searchForwardOnColorFilterToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.searchForwardOnColorFilterToolStripMenuItem.Text = "Search Forward on Message Color";
+			this.searchForwardOnColorFilterToolStripMenuItem.ShortcutKeyDisplayString = "Ctrl+Shift+Down";
+			this.searchForwardOnColorFilterToolStripMenuItem.ShowShortcutKeys = true;
+			this.searchForwardOnColorFilterToolStripMenuItem.ShortcutKeys = ((System.Windows.Forms.Keys)((((System.Windows.Forms.Keys.Back | System.Windows.Forms.Keys.Space)
+								| System.Windows.Forms.Keys.Shift)
+								| System.Windows.Forms.Keys.Control)));
+			this.searchBackwardOnColorFilterToolStripMenuItem.Name = "searchBackwardOnColorFilterToolStripMenuItem";
+			this.searchBackwardOnColorFilterToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.searchBackwardOnColorFilterToolStripMenuItem.Text = "Search Backward on Message Color";
+			this.searchBackwardOnColorFilterToolStripMenuItem.ShortcutKeyDisplayString = "Ctrl+Shift+Up";
+			this.searchBackwardOnColorFilterToolStripMenuItem.ShowShortcutKeys = true;
+			this.searchBackwardOnColorFilterToolStripMenuItem.ShortcutKeys = ((System.Windows.Forms.Keys)((((System.Windows.Forms.Keys.RButton | System.Windows.Forms.Keys.MButton)
+								| System.Windows.Forms.Keys.Space)
+								| System.Windows.Forms.Keys.Control)));
+			this.toolStripSeparator80.Name = "toolStripSeparator80";
+			this.toolStripSeparator80.Size = new System.Drawing.Size(148, 6);
+			this.toolStripSeparator80.MergeAction = System.Windows.Forms.MergeAction.Insert;
+			this.searchMatchingScopeToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Insert;
+			this.searchMatchingScopeToolStripMenuItem.Name = "searchMatchingScopeToolStripMenuItem";
+			this.searchMatchingScopeToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.searchMatchingScopeToolStripMenuItem.Text = "Jump to Matching Scope/Create";
+			this.searchMatchingScopeToolStripMenuItem.Image = ((System.Drawing.Image)(resources.GetObject("searchMatchingScopeToolStripButton.Image")));
+			this.searchMatchingScopeToolStripMenuItem.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.searchMatchingScopeToolStripMenuItem.ShortcutKeyDisplayString = "Ctrl+E";
+			this.searchMatchingScopeToolStripMenuItem.ShowShortcutKeys = true;
+			this.searchMatchingScopeToolStripMenuItem.ShortcutKeys = ((System.Windows.Forms.Keys)((System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.E)));
+			this.searchTimestampJumpToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Insert;
+			this.searchTimestampJumpToolStripMenuItem.Name = "searchTimestampJumpToolStripMenuItem";
+			this.searchTimestampJumpToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.searchTimestampJumpToolStripMenuItem.Text = "Jump to Specific Timestamp";
+			this.searchTimestampJumpToolStripMenuItem.Image = ((System.Drawing.Image)(resources.GetObject("searchTimestampJumpToolStripButton.Image")));
+			this.searchTimestampJumpToolStripMenuItem.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.searchTimestampJumpToolStripMenuItem.ShortcutKeyDisplayString = "Ctrl+T";
+			this.searchTimestampJumpToolStripMenuItem.ShowShortcutKeys = true;
+			this.searchTimestampJumpToolStripMenuItem.ShortcutKeys = ((System.Windows.Forms.Keys)((System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.T)));
+			this.searchNextSameThreadToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Insert;
+			this.searchNextSameThreadToolStripMenuItem.Name = "searchNextSameThreadToolStripMenuItem";
+			this.searchNextSameThreadToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.searchNextSameThreadToolStripMenuItem.Text = "Jump to Next Thread Message";
+			this.searchNextSameThreadToolStripMenuItem.Image = ((System.Drawing.Image)(resources.GetObject("threads.Image")));
+			this.searchNextSameThreadToolStripMenuItem.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.searchNextSameThreadToolStripMenuItem.ShortcutKeyDisplayString = "F4";
+			this.searchNextSameThreadToolStripMenuItem.ShowShortcutKeys = true;
+			this.searchNextSameThreadToolStripMenuItem.ShortcutKeys = ((System.Windows.Forms.Keys)(System.Windows.Forms.Keys.F4));
+			this.searchPrevSameThreadToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Insert;
+			this.searchPrevSameThreadToolStripMenuItem.Name = "searchPrevSameThreadToolStripMenuItem";
+			this.searchPrevSameThreadToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.searchPrevSameThreadToolStripMenuItem.Text = "Jump to Previous Thread Message";
+			this.searchPrevSameThreadToolStripMenuItem.Image = ((System.Drawing.Image)(resources.GetObject("threads.Image")));
+			this.searchPrevSameThreadToolStripMenuItem.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.searchPrevSameThreadToolStripMenuItem.ShortcutKeyDisplayString = "Shift+F4";
+			this.searchPrevSameThreadToolStripMenuItem.ShowShortcutKeys = true;
+			this.searchPrevSameThreadToolStripMenuItem.ShortcutKeys = ((System.Windows.Forms.Keys)((System.Windows.Forms.Keys.F4 | System.Windows.Forms.Keys.Shift)));
+			this.searchLastSameThreadToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Insert;
+			this.searchLastSameThreadToolStripMenuItem.Name = "searchLastSameThreadToolStripMenuItem";
+			this.searchLastSameThreadToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.searchLastSameThreadToolStripMenuItem.Text = "Jump to Last Thread Message";
+			this.searchLastSameThreadToolStripMenuItem.Image = ((System.Drawing.Image)(resources.GetObject("threads.Image")));
+			this.searchLastSameThreadToolStripMenuItem.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.searchLastSameThreadToolStripMenuItem.ShortcutKeyDisplayString = "Ctrl+Shift+F4";
+			this.searchLastSameThreadToolStripMenuItem.ShowShortcutKeys = true;
+			this.searchLastSameThreadToolStripMenuItem.ShortcutKeys = ((System.Windows.Forms.Keys)(((System.Windows.Forms.Keys.F4 | System.Windows.Forms.Keys.Shift)
+								| System.Windows.Forms.Keys.Control)));
+			this.searchStepOutForwardCallLevelToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Insert;
+			this.searchStepOutForwardCallLevelToolStripMenuItem.Name = "searchStepOutForwardCallLevelToolStripMenuItem";
+			this.searchStepOutForwardCallLevelToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.searchStepOutForwardCallLevelToolStripMenuItem.Text = "Jump Out of Current Call Level";
+			this.searchStepOutForwardCallLevelToolStripMenuItem.Image = ((System.Drawing.Image)(resources.GetObject("callstack.Image")));
+			this.searchStepOutForwardCallLevelToolStripMenuItem.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.searchStepOutForwardCallLevelToolStripMenuItem.ShortcutKeyDisplayString = "F12";
+			this.searchStepOutForwardCallLevelToolStripMenuItem.ShowShortcutKeys = true;
+			this.searchStepOutForwardCallLevelToolStripMenuItem.ShortcutKeys = ((System.Windows.Forms.Keys)(System.Windows.Forms.Keys.F12));
+			this.searchStepOutBackwardCallLevelToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Insert;
+			this.searchStepOutBackwardCallLevelToolStripMenuItem.Name = "searchStepOutBackwardCallLevelToolStripMenuItem";
+			this.searchStepOutBackwardCallLevelToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.searchStepOutBackwardCallLevelToolStripMenuItem.Text = "Back Out of Current Call Level";
+			this.searchStepOutBackwardCallLevelToolStripMenuItem.Image = ((System.Drawing.Image)(resources.GetObject("callstack2.Image")));
+			this.searchStepOutBackwardCallLevelToolStripMenuItem.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.searchStepOutBackwardCallLevelToolStripMenuItem.ShortcutKeyDisplayString = "Shift+F12";
+			this.searchStepOutBackwardCallLevelToolStripMenuItem.ShowShortcutKeys = true;
+			this.searchStepOutBackwardCallLevelToolStripMenuItem.ShortcutKeys = ((System.Windows.Forms.Keys)((System.Windows.Forms.Keys.F12 | System.Windows.Forms.Keys.Shift)));
+			this.searchStepOverForwardCallLevelToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Insert;
+			this.searchStepOverForwardCallLevelToolStripMenuItem.Name = "searchStepOverForwardCallLevelToolStripMenuItem";
+			this.searchStepOverForwardCallLevelToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.searchStepOverForwardCallLevelToolStripMenuItem.Text = "Step Over Next Call Level";
+			this.searchStepOverForwardCallLevelToolStripMenuItem.Image = ((System.Drawing.Image)(resources.GetObject("callstack3.Image")));
+			this.searchStepOverForwardCallLevelToolStripMenuItem.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.searchStepOverForwardCallLevelToolStripMenuItem.ShortcutKeyDisplayString = "F10";
+			this.searchStepOverForwardCallLevelToolStripMenuItem.ShowShortcutKeys = true;
+			this.searchStepOverForwardCallLevelToolStripMenuItem.ShortcutKeys = ((System.Windows.Forms.Keys)(System.Windows.Forms.Keys.F10));
+			this.searchStepOverBackwardCallLevelToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Insert;
+			this.searchStepOverBackwardCallLevelToolStripMenuItem.Name = "searchStepOverBackwardCallLevelToolStripMenuItem";
+			this.searchStepOverBackwardCallLevelToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.searchStepOverBackwardCallLevelToolStripMenuItem.Text = "Back Over Next Call Level";
+			this.searchStepOverBackwardCallLevelToolStripMenuItem.Image = ((System.Drawing.Image)(resources.GetObject("callstack4.Image")));
+			this.searchStepOverBackwardCallLevelToolStripMenuItem.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.searchStepOverBackwardCallLevelToolStripMenuItem.ShortcutKeyDisplayString = "Shift+F10";
+			this.searchStepOverBackwardCallLevelToolStripMenuItem.ShowShortcutKeys = true;
+			this.searchStepOverBackwardCallLevelToolStripMenuItem.ShortcutKeys = ((System.Windows.Forms.Keys)((System.Windows.Forms.Keys.F10 | System.Windows.Forms.Keys.Shift)));
+			this.searchStepIntoForwardCallLevelToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Insert;
+			this.searchStepIntoForwardCallLevelToolStripMenuItem.Name = "searchStepIntoForwardCallLevelToolStripMenuItem";
+			this.searchStepIntoForwardCallLevelToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.searchStepIntoForwardCallLevelToolStripMenuItem.Text = "Step Into Next Call Level";
+			this.searchStepIntoForwardCallLevelToolStripMenuItem.Image = ((System.Drawing.Image)(resources.GetObject("callstack5.Image")));
+			this.searchStepIntoForwardCallLevelToolStripMenuItem.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.searchStepIntoForwardCallLevelToolStripMenuItem.ShortcutKeyDisplayString = "F11";
+			this.searchStepIntoForwardCallLevelToolStripMenuItem.ShowShortcutKeys = true;
+			this.searchStepIntoForwardCallLevelToolStripMenuItem.ShortcutKeys = ((System.Windows.Forms.Keys)(System.Windows.Forms.Keys.F11));
+			this.searchStepIntoBackwardCallLevelToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Insert;
+			this.searchStepIntoBackwardCallLevelToolStripMenuItem.Name = "searchStepIntoBackwardCallLevelToolStripMenuItem";
+			this.searchStepIntoBackwardCallLevelToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.searchStepIntoBackwardCallLevelToolStripMenuItem.Text = "Back Into Next Call Level";
+			this.searchStepIntoBackwardCallLevelToolStripMenuItem.Image = ((System.Drawing.Image)(resources.GetObject("callstack6.Image")));
+			this.searchStepIntoBackwardCallLevelToolStripMenuItem.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.searchStepIntoBackwardCallLevelToolStripMenuItem.ShortcutKeyDisplayString = "Shift+F11";
+			this.searchStepIntoBackwardCallLevelToolStripMenuItem.ShowShortcutKeys = true;
+			this.searchStepIntoBackwardCallLevelToolStripMenuItem.ShortcutKeys = ((System.Windows.Forms.Keys)((System.Windows.Forms.Keys.F11 | System.Windows.Forms.Keys.Shift)));
+			this.toolStripSeparator82.Name = "toolStripSeparator82";
+			this.toolStripSeparator82.Size = new System.Drawing.Size(148, 6);
+			this.toolStripSeparator82.MergeAction = System.Windows.Forms.MergeAction.Insert;
+			this.searchToggleBookmarkToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Insert;
+			this.searchToggleBookmarkToolStripMenuItem.Name = "searchToggleBookmarkToolStripMenuItem";
+			this.searchToggleBookmarkToolStripMenuItem.Image = ((System.Drawing.Image)(resources.GetObject("bookmarkToggleToolStripButton.Image")));
+			this.searchToggleBookmarkToolStripMenuItem.ImageTransparentColor = System.Drawing.Color.FromArgb(((System.Byte)(255)), ((System.Byte)(0)), ((System.Byte)(255)), ((System.Byte)(0)));
+			this.searchToggleBookmarkToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.searchToggleBookmarkToolStripMenuItem.Text = "Toggle Bookmark";
+			this.searchToggleBookmarkToolStripMenuItem.ShortcutKeyDisplayString = "Ctrl+F2";
+			this.searchToggleBookmarkToolStripMenuItem.ShowShortcutKeys = true;
+			this.searchToggleBookmarkToolStripMenuItem.ShortcutKeys = ((System.Windows.Forms.Keys)((System.Windows.Forms.Keys.F2 | System.Windows.Forms.Keys.Control)));
+			this.searchNextBookmarkToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Insert;
+			this.searchNextBookmarkToolStripMenuItem.Name = "searchNextBookmarkToolStripMenuItem";
+			this.searchNextBookmarkToolStripMenuItem.Image = ((System.Drawing.Image)(resources.GetObject("bookmarkJumpNextToolStripButton.Image")));
+			this.searchNextBookmarkToolStripMenuItem.ImageTransparentColor = System.Drawing.Color.FromArgb(((System.Byte)(255)), ((System.Byte)(0)), ((System.Byte)(255)), ((System.Byte)(0)));
+			this.searchNextBookmarkToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.searchNextBookmarkToolStripMenuItem.Text = "Jump to Next Bookmark";
+			this.searchNextBookmarkToolStripMenuItem.ShortcutKeyDisplayString = "F2";
+			this.searchNextBookmarkToolStripMenuItem.ShowShortcutKeys = true;
+			this.searchNextBookmarkToolStripMenuItem.ShortcutKeys = ((System.Windows.Forms.Keys)(System.Windows.Forms.Keys.F2));
+			this.searchPrevBookmarkToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Insert;
+			this.searchPrevBookmarkToolStripMenuItem.Name = "searchPrevBookmarkToolStripMenuItem";
+			this.searchPrevBookmarkToolStripMenuItem.Image = ((System.Drawing.Image)(resources.GetObject("bookmarkJumpPrevToolStripButton.Image")));
+			this.searchPrevBookmarkToolStripMenuItem.ImageTransparentColor = System.Drawing.Color.FromArgb(((System.Byte)(255)), ((System.Byte)(0)), ((System.Byte)(255)), ((System.Byte)(0)));
+			this.searchPrevBookmarkToolStripMenuItem.Size = new System.Drawing.Size(190, 22);
+			this.searchPrevBookmarkToolStripMenuItem.Text = "Jump to Previous Bookmark";
+			this.searchPrevBookmarkToolStripMenuItem.ShortcutKeyDisplayString = "Shift+F2";
+			this.searchPrevBookmarkToolStripMenuItem.ShowShortcutKeys = true;
+			this.searchPrevBookmarkToolStripMenuItem.ShortcutKeys = ((System.Windows.Forms.Keys)((System.Windows.Forms.Keys.F2 | System.Windows.Forms.Keys.Shift)));
+			this.searchMatchingScopeToolStripButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+			this.searchMatchingScopeToolStripButton.Image = ((System.Drawing.Image)(resources.GetObject("searchMatchingScopeToolStripButton.Image")));
+			this.searchMatchingScopeToolStripButton.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.searchMatchingScopeToolStripButton.Name = "searchMatchingScopeToolStripButton";
+			this.searchMatchingScopeToolStripButton.Size = new System.Drawing.Size(23, 22);
+			this.searchMatchingScopeToolStripButton.Text = "Jump to Matching Scope Message";
+			this.refreshLogToolStripButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+			this.refreshLogToolStripButton.Image = ((System.Drawing.Image)(resources.GetObject("refreshLogToolStripButton.Image")));
+			this.refreshLogToolStripButton.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.refreshLogToolStripButton.Name = "refreshLogToolStripButton";
+			this.refreshLogToolStripButton.Size = new System.Drawing.Size(23, 22);
+			this.refreshLogToolStripButton.Text = "Refresh Log (F5)";
+			this.autoRefreshLogToolStripButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+			this.autoRefreshLogToolStripButton.Image = ((System.Drawing.Image)(resources.GetObject("autoRefreshLogToolStripButton.Image")));
+			this.autoRefreshLogToolStripButton.ImageTransparentColor = System.Drawing.Color.Black;
+			this.autoRefreshLogToolStripButton.Name = "autoRefreshLogToolStripButton";
+			this.autoRefreshLogToolStripButton.Size = new System.Drawing.Size(23, 22);
+			this.autoRefreshLogToolStripButton.Text = "Auto Refresh Log";
+			this.autoRefreshLogToolStripButton.CheckOnClick = true;
+			this.searchTimestampJumpToolStripButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+			this.searchTimestampJumpToolStripButton.Image = ((System.Drawing.Image)(resources.GetObject("searchTimestampJumpToolStripButton.Image")));
+			this.searchTimestampJumpToolStripButton.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.searchTimestampJumpToolStripButton.Name = "searchTimestampJumpToolStripButton";
+			this.searchTimestampJumpToolStripButton.Size = new System.Drawing.Size(23, 22);
+			this.searchTimestampJumpToolStripButton.Text = "Jump to (or near) a Specific Timestamp (Ctrl+T)";
+			this.bookmarkToolStripSeparator.Name = "bookmarkToolStripSeparator";
+			this.bookmarkToolStripSeparator.Size = new System.Drawing.Size(6, 25);
+			this.bookmarkToggleToolStripButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+			this.bookmarkToggleToolStripButton.Image = ((System.Drawing.Image)(resources.GetObject("bookmarkToggleToolStripButton.Image")));
+			this.bookmarkToggleToolStripButton.ImageTransparentColor = System.Drawing.Color.FromArgb(((System.Byte)(255)), ((System.Byte)(0)), ((System.Byte)(255)), ((System.Byte)(0)));
+			this.bookmarkToggleToolStripButton.Name = "bookmarkToggleToolStripButton";
+			this.bookmarkToggleToolStripButton.Size = new System.Drawing.Size(23, 22);
+			this.bookmarkToggleToolStripButton.Text = "Toggle Bookmark (Ctrl+F2)";
+			this.bookmarkJumpNextToolStripButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+			this.bookmarkJumpNextToolStripButton.Image = ((System.Drawing.Image)(resources.GetObject("bookmarkJumpNextToolStripButton.Image")));
+			this.bookmarkJumpNextToolStripButton.ImageTransparentColor = System.Drawing.Color.FromArgb(((System.Byte)(255)), ((System.Byte)(0)), ((System.Byte)(255)), ((System.Byte)(0)));
+			this.bookmarkJumpNextToolStripButton.Name = "bookmarkJumpNextToolStripButton";
+			this.bookmarkJumpNextToolStripButton.Size = new System.Drawing.Size(23, 22);
+			this.bookmarkJumpNextToolStripButton.Text = "Jump to Next Bookmark (F2)";
+			this.bookmarkJumpPrevToolStripButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+			this.bookmarkJumpPrevToolStripButton.Image = ((System.Drawing.Image)(resources.GetObject("bookmarkJumpPrevToolStripButton.Image")));
+			this.bookmarkJumpPrevToolStripButton.ImageTransparentColor = System.Drawing.Color.FromArgb(((System.Byte)(255)), ((System.Byte)(0)), ((System.Byte)(255)), ((System.Byte)(0)));
+			this.bookmarkJumpPrevToolStripButton.Name = "bookmarkJumpPrevToolStripButton";
+			this.bookmarkJumpPrevToolStripButton.Size = new System.Drawing.Size(23, 22);
+			this.bookmarkJumpPrevToolStripButton.Text = "Jump to Previous Bookmark (Shift+F2)";
+			this.filteringToolStripSeparator.Name = "filteringToolStripSeparator";
+			this.filteringToolStripSeparator.Size = new System.Drawing.Size(6, 25);
+			this.filterConfigDropDownToolStripButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+			this.filterConfigDropDownToolStripButton.Image = ((System.Drawing.Image)(resources.GetObject("filter.Image")));
+			this.filterConfigDropDownToolStripButton.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.filterConfigDropDownToolStripButton.Name = "filterConfigDropDownToolStripButton";
+			this.filterConfigDropDownToolStripButton.Size = new System.Drawing.Size(23, 22);
+			this.filterConfigDropDownToolStripButton.DropDown = this.filterConfigDropDown;
+			this.filterConfigDropDownToolStripButton.ToolTipText = "Filter Configuration";
+			this.filterConfigDropDown.Name = "filterConfigDropDown";
+			this.filterUndoToolStripButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+			this.filterUndoToolStripButton.Image = ((System.Drawing.Image)(resources.GetObject("filterUndo.Image")));
+			this.filterUndoToolStripButton.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.filterUndoToolStripButton.Name = "filterUndoToolStripButton";
+			this.filterUndoToolStripButton.Size = new System.Drawing.Size(23, 22);
+			this.filterUndoToolStripButton.Text = "Undo Filter Change (Ctrl+Z)";
+			this.filterRedoToolStripButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+			this.filterRedoToolStripButton.Image = ((System.Drawing.Image)(resources.GetObject("filterRedo.Image")));
+			this.filterRedoToolStripButton.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.filterRedoToolStripButton.Name = "filterRedoToolStripButton";
+			this.filterRedoToolStripButton.Size = new System.Drawing.Size(23, 22);
+			this.filterRedoToolStripButton.Text = "Redo Filter Change (Ctrl+Y)";
+			this.filterClearAllToolStripButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+			this.filterClearAllToolStripButton.Image = ((System.Drawing.Image)(resources.GetObject("filterClearAllToolStripMenuItem.Image")));
+			this.filterClearAllToolStripButton.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.filterClearAllToolStripButton.Name = "filterClearAllToolStripButton";
+			this.filterClearAllToolStripButton.Size = new System.Drawing.Size(23, 22);
+			this.filterClearAllToolStripButton.Text = "Clear All Filters";
+			this.afterFilteringToolStripSeparator.Name = "afterFilteringToolStripSeparator";
+			this.afterFilteringToolStripSeparator.Size = new System.Drawing.Size(6, 25);
+			this.searchFirstMsgTypeToolStripButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+			this.searchFirstMsgTypeToolStripButton.Image = ((System.Drawing.Image)(resources.GetObject("media_beginning.Image")));
+			this.searchFirstMsgTypeToolStripButton.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.searchFirstMsgTypeToolStripButton.Name = "searchFirstMsgTypeToolStripButton";
+			this.searchFirstMsgTypeToolStripButton.Size = new System.Drawing.Size(23, 22);
+			this.searchFirstMsgTypeToolStripButton.Text = "First of Message Type";
+			this.searchPrevMsgTypeToolStripButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+			this.searchPrevMsgTypeToolStripButton.Image = ((System.Drawing.Image)(resources.GetObject("media_step_back.Image")));
+			this.searchPrevMsgTypeToolStripButton.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.searchPrevMsgTypeToolStripButton.Name = "searchPrevMsgTypeToolStripButton";
+			this.searchPrevMsgTypeToolStripButton.Size = new System.Drawing.Size(23, 22);
+			this.searchPrevMsgTypeToolStripButton.Text = "Previous Message Type";
+			this.searchMsgTypeToolStripButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+			this.searchMsgTypeToolStripButton.Image = ((System.Drawing.Image)(resources.GetObject("filterClearAllToolStripMenuItem.Image")));
+			this.searchMsgTypeToolStripButton.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.searchMsgTypeToolStripButton.Name = "searchMsgTypeToolStripButton";
+			this.searchMsgTypeToolStripButton.Size = new System.Drawing.Size(23, 22);
+			this.searchMsgTypeToolStripButton.DropDown = this.searchMsgTypeToolStripDropDown;
+			this.searchMsgTypeToolStripDropDown.Name = "searchMsgTypeToolStripDropDown";
+			this.searchNextMsgTypeToolStripButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+			this.searchNextMsgTypeToolStripButton.Image = ((System.Drawing.Image)(resources.GetObject("media_step_forward.Image")));
+			this.searchNextMsgTypeToolStripButton.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.searchNextMsgTypeToolStripButton.Name = "searchNextMsgTypeToolStripButton";
+			this.searchNextMsgTypeToolStripButton.Size = new System.Drawing.Size(23, 22);
+			this.searchNextMsgTypeToolStripButton.Text = "Next Message Type";
+			this.searchLastMsgTypeToolStripButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+			this.searchLastMsgTypeToolStripButton.Image = ((System.Drawing.Image)(resources.GetObject("media_end.Image")));
+			this.searchLastMsgTypeToolStripButton.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.searchLastMsgTypeToolStripButton.Name = "searchLastMsgTypeToolStripButton";
+			this.searchLastMsgTypeToolStripButton.Size = new System.Drawing.Size(23, 22);
+			this.searchLastMsgTypeToolStripButton.Text = "Last of Message Type";
+			this.afterSearchMsgTypeStripSeparator.Name = "afterSearchMsgTypeStripSeparator";
+			this.afterSearchMsgTypeStripSeparator.Size = new System.Drawing.Size(6, 25);
+			this.buttonGlobalRimeRangeSet.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+			this.buttonGlobalRimeRangeSet.Image = ((System.Drawing.Image)(resources.GetObject("time_range.Image")));
+			this.buttonGlobalRimeRangeSet.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.buttonGlobalRimeRangeSet.Name = "buttonGlobalRimeRangeSet";
+			this.buttonGlobalRimeRangeSet.Size = new System.Drawing.Size(23, 22);
+			this.buttonGlobalRimeRangeSet.Text = "Set Global Time Range Filter";
+			this.buttonGlobalRimeRangeSetBegin.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+			this.buttonGlobalRimeRangeSetBegin.Image = ((System.Drawing.Image)(resources.GetObject("time_range_open.Image")));
+			this.buttonGlobalRimeRangeSetBegin.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.buttonGlobalRimeRangeSetBegin.Name = "buttonGlobalRimeRangeSetBegin";
+			this.buttonGlobalRimeRangeSetBegin.Size = new System.Drawing.Size(23, 22);
+			this.buttonGlobalRimeRangeSetBegin.Text = "Set Global Time Range Filter Begin";
+			this.buttonGlobalRimeRangeSetBegin.Enabled = false;
+			this.buttonGlobalRimeRangeSetEnd.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+			this.buttonGlobalRimeRangeSetEnd.Image = ((System.Drawing.Image)(resources.GetObject("time_range_close.Image")));
+			this.buttonGlobalRimeRangeSetEnd.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.buttonGlobalRimeRangeSetEnd.Name = "buttonGlobalRimeRangeSetEnd";
+			this.buttonGlobalRimeRangeSetEnd.Size = new System.Drawing.Size(23, 22);
+			this.buttonGlobalRimeRangeSetEnd.Text = "Set Global Time Range Filter End";
+			this.buttonGlobalRimeRangeSetEnd.Enabled = false;
+			this.buttonGlobalRimeRangeUnset.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+			this.buttonGlobalRimeRangeUnset.Image = ((System.Drawing.Image)(resources.GetObject("time_range_clear.Image")));
+			this.buttonGlobalRimeRangeUnset.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.buttonGlobalRimeRangeUnset.Name = "buttonGlobalRimeRangeUnset";
+			this.buttonGlobalRimeRangeUnset.Size = new System.Drawing.Size(23, 22);
+			this.buttonGlobalRimeRangeUnset.Text = "Clear Global Time Range Filter";
+			this.buttonGlobalRimeRangeUnset.Enabled = false;
+			this.buttonGlobalRimeRangeSep.Name = "buttonGlobalRimeRangeSep";
+			this.buttonGlobalRimeRangeSep.Size = new System.Drawing.Size(6, 25);
+			this.timeSynchroNowToolStripButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+			this.timeSynchroNowToolStripButton.Image = ((System.Drawing.Image)(resources.GetObject("synchronize_now.Image")));
+			this.timeSynchroNowToolStripButton.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.timeSynchroNowToolStripButton.Name = "timeSynchroNowToolStripButton";
+			this.timeSynchroNowToolStripButton.Size = new System.Drawing.Size(23, 22);
+			this.timeSynchroNowToolStripButton.Text = "Synchronize Now With Other Logs";
+			this.showFunctionNameToolStripButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+			this.showFunctionNameToolStripButton.Image = ((System.Drawing.Image)(resources.GetObject("function.Image")));
+			this.showFunctionNameToolStripButton.ImageTransparentColor = System.Drawing.Color.White;
+			this.showFunctionNameToolStripButton.Name = "showFunctionNameToolStripButton";
+			this.showFunctionNameToolStripButton.Size = new System.Drawing.Size(23, 22);
+			this.showFunctionNameToolStripButton.Text = "Toggle Show Function Name";
+			this.showFunctionNameToolStripButton.CheckOnClick = true;
+			this.showContextInDetailToolStripButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+			this.showContextInDetailToolStripButton.Image = ((System.Drawing.Image)(resources.GetObject("context_attribute.Image")));
+			this.showContextInDetailToolStripButton.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.showContextInDetailToolStripButton.Name = "showContextInDetailToolStripButton";
+			this.showContextInDetailToolStripButton.Size = new System.Drawing.Size(23, 22);
+			this.showContextInDetailToolStripButton.Text = "Show Context Attributes in Message Detail";
+			this.showContextInDetailToolStripButton.CheckOnClick = true;
+			this.filterSetTraceLevelToolStripButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+			this.filterSetTraceLevelToolStripButton.Image = ((System.Drawing.Image)(resources.GetObject("filter_level.Image")));
+			this.filterSetTraceLevelToolStripButton.ImageTransparentColor = System.Drawing.Color.Cyan;
+			this.filterSetTraceLevelToolStripButton.Name = "filterSetTraceLevelToolStripButton";
+			this.filterSetTraceLevelToolStripButton.Size = new System.Drawing.Size(23, 22);
+			this.filterSetTraceLevelToolStripButton.DropDown = this.filterSetTraceLevelToolStripDropDown;
+			this.filterSetTraceLevelToolStripButton.Text = "Set Global Trace Level Filter";
+			this.filterSetTraceLevelToolStripDropDown.Name = "filterSetTraceLevelToolStripDropDown";
+			this.buttonBankAdHocPreSep.Name = "buttonBankAdHocPreSep";
+			this.buttonBankAdHocPreSep.Size = new System.Drawing.Size(6, 25);
+			this.buttonBankAdHoc1ToolStripButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+			this.buttonBankAdHoc1ToolStripButton.Image = ((System.Drawing.Image)(resources.GetObject("briefcase_empty.Image")));
+			this.buttonBankAdHoc1ToolStripButton.ImageTransparentColor = System.Drawing.Color.Black;
+			this.buttonBankAdHoc1ToolStripButton.Name = "buttonBankAdHoc1ToolStripButton";
+			this.buttonBankAdHoc1ToolStripButton.Size = new System.Drawing.Size(23, 22);
+			this.buttonBankAdHoc1ToolStripButton.DropDown = this.buttonBankAdHoc1ToolStripDropDown;
+			this.buttonBankAdHoc1ToolStripButton.Text = "Stored Filter 1 (Empty)";
+			this.buttonBankAdHoc1ToolStripButton.Tag = (object)string.Empty;
+			this.buttonBankAdHoc1ToolStripDropDown.Name = "buttonBankAdHoc1ToolStripDropDown";
+			this.buttonBankAdHoc2ToolStripButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+			this.buttonBankAdHoc2ToolStripButton.Image = ((System.Drawing.Image)(resources.GetObject("briefcase_empty.Image")));
+			this.buttonBankAdHoc2ToolStripButton.ImageTransparentColor = System.Drawing.Color.Black;
+			this.buttonBankAdHoc2ToolStripButton.Name = "buttonBankAdHoc2ToolStripButton";
+			this.buttonBankAdHoc2ToolStripButton.Size = new System.Drawing.Size(23, 22);
+			this.buttonBankAdHoc2ToolStripButton.DropDown = this.buttonBankAdHoc2ToolStripDropDown;
+			this.buttonBankAdHoc2ToolStripButton.Text = "Stored Filter 2 (Empty)";
+			this.buttonBankAdHoc2ToolStripButton.Tag = (object)string.Empty;
+			this.buttonBankAdHoc2ToolStripDropDown.Name = "buttonBankAdHoc2ToolStripDropDown";
+			this.buttonBankAdHoc3ToolStripButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+			this.buttonBankAdHoc3ToolStripButton.Image = ((System.Drawing.Image)(resources.GetObject("briefcase_empty.Image")));
+			this.buttonBankAdHoc3ToolStripButton.ImageTransparentColor = System.Drawing.Color.Black;
+			this.buttonBankAdHoc3ToolStripButton.Name = "buttonBankAdHoc3ToolStripButton";
+			this.buttonBankAdHoc3ToolStripButton.Size = new System.Drawing.Size(23, 22);
+			this.buttonBankAdHoc3ToolStripButton.DropDown = this.buttonBankAdHoc3ToolStripDropDown;
+			this.buttonBankAdHoc3ToolStripButton.Text = "Stored Filter 3 (Empty)";
+			this.buttonBankAdHoc3ToolStripButton.Tag = (object)string.Empty;
+			this.buttonBankAdHoc3ToolStripDropDown.Name = "buttonBankAdHoc3ToolStripDropDown";
+			this.buttonBankAdHocPostSep.Name = "buttonBankAdHocPostSep";
+			this.buttonBankAdHocPostSep.Size = new System.Drawing.Size(6, 25);
+			this.toolsMenu.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
+						this.toolsAnaylzeContextAttribs,
+						this.toolsAnaylzeDanglingObjects,
+						this.toolsProfile,
+						this.toolsTakeSnapshot});
+			this.toolsMenu.MergeAction = System.Windows.Forms.MergeAction.MatchOnly;
+			this.toolsMenu.MergeIndex = -1;
+			this.toolsMenu.Name = "toolsMenu";
+			this.toolsMenu.Size = new System.Drawing.Size(41, 20);
+			this.toolsMenu.Text = "&Tools";
+			this.toolsAnaylzeContextAttribs.Name = "toolsAnaylzeContextAttribs";
+			this.toolsAnaylzeContextAttribs.Size = new System.Drawing.Size(23, 22);
+			this.toolsAnaylzeContextAttribs.Text = "Analyze &Distinct Context Attribute Values";
+			this.toolsAnaylzeDanglingObjects.Name = "toolsAnaylzeDanglingObjects";
+			this.toolsAnaylzeDanglingObjects.Size = new System.Drawing.Size(23, 22);
+			this.toolsAnaylzeDanglingObjects.Text = "Analyze Dangling Ob&jects";
+			this.toolsProfile.Name = "toolsProfile";
+			this.toolsProfile.Size = new System.Drawing.Size(23, 22);
+			this.toolsProfile.Text = "&Profile";
+			this.toolsTakeSnapshot.Name = "toolsTakeSnapshot";
+			this.toolsTakeSnapshot.Size = new System.Drawing.Size(23, 22);
+			this.toolsTakeSnapshot.Text = "Take Log &Snapshot";
+			this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+			this.ClientSize = new System.Drawing.Size(706, 470);
+			this.Controls.Add(this.listView1);
+			this.Controls.Add(this.menuStrip1);
+			this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
+			this.MainMenuStrip = this.menuStrip1;
+			this.Name = "LogWindow";
+			this.Text = "PELMEDEX Log";
+			this.menuStrip1.ResumeLayout(false);
+			this.menuStrip1.PerformLayout();
+			this.ResumeLayout(false);
+			this.PerformLayout();
+		}
+	}
 }

@@ -14,8 +14,9 @@ namespace PELMEDEX.LogViewer
         private const ulong NS_IN_ONE_DAY = NS_IN_ONE_HR * 24;
 
         /// <summary>
-        /// Backing fields of the reader events declared in LogWindow.9 (m_LogSeekDataReady3 ...
-        /// m_LogDisplayString); the reader thread raises them through BeginInvoke/Invoke.
+        /// Backing fields of the reader events declared in LogWindow.OpeningAndReaderEvents.cs
+        /// (m_LogSeekDataReady3 ... m_LogDisplayString); the reader thread raises them through
+        /// BeginInvoke/Invoke.
         /// </summary>
         private LogSeekDataReady3Handler ag;
         private LogSeekDataBoundsHandler ah;
