@@ -39,11 +39,11 @@ public class LogFilterOnString : ILogFilter {
     eMatchFormatFlag_IncludeFuncName = 0x400,
     eMatchFormatFlag_IgnoreInvalidSeq = 0x800,
     // The viewer's names for the same bits. In the context attribute report's find dialog the
-    // function-name box is "within content" and the invalid-sequence box is "whole word".
+    // invalid-sequence box is "whole word".
     // AlwaysIncludeParentNamespace is a bit of its own, which the native filter ignores.
     ETextOptions_None = 0x00, eMatchFormatNever = 0x00, eMatchFormatNone_SearchDefaults = 0x00,
     ETextOptions_IncludeFunctionNames = 0x400, MatchFunctionName = 0x400, SEARCH_VS_FUNCTION_NAME_TAG = 0x400,
-    USE_FUNCTION_NAME = 0x400, eMatchFormatShowFuncName = 0x400, NoFuncName = 0x400, eMatchFormatWithinContent = 0x400,
+    USE_FUNCTION_NAME = 0x400, eMatchFormatShowFuncName = 0x400,
     IgnoreInvalidSeq = 0x800, IGNORE_INVALID_SEQ = 0x800, IGNORE_INVALID_SEQUENCES = 0x800,
     HARDCODED__IGNORE_SEQUENCE_ERRORS = 0x800, eMatchFormatIgnoreSeq = 0x800, eMatchFormatWholeWord = 0x800,
     ETextOptions_AlwaysIncludeParentNamespace = 0x1000
@@ -57,15 +57,14 @@ public class LogFilterOnString : ILogFilter {
     eMatchModeFlag_Default = 0x00,
     eMatchModeFlag_UseRegexp = 0x01,
     eMatchModeFlag_CaseInsensitive = 0x02,
-    // The viewer's names for the same bits. FilterConfigDlg.Conversion.cs reads the Regex and Case
-    // columns of its list as CASE_SENSITIVE and HONOR_SEQUENCES. SameThread is the viewer's own bit, which
-    // the native filter ignores; the find dialog disables its box for Exclude and HideMode.
+    // The viewer's names for the same bits. SameThread is the viewer's own bit, which the native
+    // filter ignores; the context attribute report and the quick filter disable its box in the find
+    // dialog.
     eMatchModeNone_SearchDefaults = 0x00,
     UseRegEx = 0x01, EREGEXP = 0x01, PATTERN_IS_REGEX_TAG = 0x01, eMatchModeRegExp = 0x01, eMatchModeRegex = 0x01,
-    EMatchMode_FormattedOutputRegex = 0x01, CASE_SENSITIVE = 0x01,
+    EMatchMode_FormattedOutputRegex = 0x01,
     CaseInsensitive = 0x02, IgnoreCase = 0x02, ICASE = 0x02, IGNORE_TAG_CASE = 0x02, eMatchModeIgnoreCase = 0x02,
-    HONOR_SEQUENCES = 0x02,
-    SameThread = 0x04, HARDCODED__RESTRICT_TO_THREAD = 0x04, eMatchModeExclude = 0x04, eMatchModeHideMode = 0x04
+    SameThread = 0x04, HARDCODED__RESTRICT_TO_THREAD = 0x04
   }
 
   public LogFilterOnString() : this(norsavio_interopPINVOKE.new_LogFilterOnString__SWIG_0(), true) {

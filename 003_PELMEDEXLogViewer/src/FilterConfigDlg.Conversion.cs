@@ -74,19 +74,19 @@ namespace PELMEDEX.LogViewer
                             (!m.Text.Equals("")))
                         {
                             LogFilterOnString.EMatchModeFlag mode = 0;
-                            // Columns are read by fixed index: 1 is case sensitivity, 2 is the
-                            // sequence setting; every list item must carry at least three subitems
-                            // or this throws.
+                            // Columns are read by fixed index: 1 is the Regex column, 2 is the Case
+                            // column; every list item must carry at least three subitems or this
+                            // throws.
                             if (m.SubItems[1].Text.Equals("Yes"))
                             {
-                                mode |= LogFilterOnString.EMatchModeFlag.CASE_SENSITIVE;
+                                mode |= LogFilterOnString.EMatchModeFlag.eMatchModeFlag_UseRegexp;
                             }
-                            // "No" in the third column turns on HONOR_SEQUENCES, so this column is
-                            // read with the opposite sense to the case-sensitivity column above
+                            // "No" in the third column turns on case-insensitive matching, so this
+                            // column is read with the opposite sense to the regex column above
                             // it.
                             if (m.SubItems[2].Text.Equals("No"))
                             {
-                                mode |= LogFilterOnString.EMatchModeFlag.HONOR_SEQUENCES;
+                                mode |= LogFilterOnString.EMatchModeFlag.eMatchModeFlag_CaseInsensitive;
                             }
                             StringFilterSpec entry = new StringFilterSpec(m.Text, mode, m.Checked);
                             strings.Add(entry);

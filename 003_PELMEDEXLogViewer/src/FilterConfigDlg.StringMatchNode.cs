@@ -555,7 +555,7 @@ namespace PELMEDEX.LogViewer
           eForm.listSearchStrings1.Items[0].Selected = true;
         {
           LogFilterOnString.EMatchFormatFlag fFlags = filter.format_flags;
-          eForm.checkUseFunctionName.Checked = (fFlags & LogFilterOnString.EMatchFormatFlag.NoFuncName) > 0;
+          eForm.checkUseFunctionName.Checked = (fFlags & LogFilterOnString.EMatchFormatFlag.eMatchFormatFlag_IncludeFuncName) > 0;
           eForm.checkIgnoreInvalidSeq.Checked = (fFlags & LogFilterOnString.EMatchFormatFlag.IgnoreInvalidSeq) > 0;
           eForm.SetNodeText();
         }

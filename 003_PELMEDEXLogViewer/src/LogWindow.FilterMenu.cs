@@ -488,8 +488,8 @@ namespace PELMEDEX.LogViewer
                 dlg.DisableDirectionControls();
                 dlg.SearchText = m_SearchDlgLastText;
                 dlg.filterModeFlags = m_SearchDlgLastFlags;
-                // Hide mode is disabled because a quick filter always narrows the view here.
-                dlg.DisableControls(LogFilterOnString.EMatchModeFlag.eMatchModeHideMode);
+                // The same-thread box is disabled: a quick filter is not tied to the current thread.
+                dlg.DisableControls(LogFilterOnString.EMatchModeFlag.SameThread);
                 dlg.filterFormatFlags = (m_bShowFunctionName != false) ? LogFilterOnString.EMatchFormatFlag.eMatchFormatShowFuncName : LogFilterOnString.EMatchFormatFlag.eMatchFormatNever;
                 // The ignore-sequence choice carries over from the last run, while the
                 // function-name format follows the current column setting.

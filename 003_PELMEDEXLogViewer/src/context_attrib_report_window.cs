@@ -1370,8 +1370,8 @@ namespace PELMEDEX.LogViewer
                 dlg.filterModeFlags = m_SearchDlgLastFlags;
                 dlg.filterFormatFlags = m_SearchDlgLastFlags2;
 
-                dlg.DisableControls(LogFilterOnString.EMatchFormatFlag.eMatchFormatWithinContent);
-                dlg.DisableControls(LogFilterOnString.EMatchModeFlag.eMatchModeExclude);
+                dlg.DisableControls(LogFilterOnString.EMatchFormatFlag.eMatchFormatFlag_IncludeFuncName);
+                dlg.DisableControls(LogFilterOnString.EMatchModeFlag.SameThread);
                 dlg.UpdateControlText(LogFilterOnString.EMatchFormatFlag.eMatchFormatWholeWord, "match &whole word");
 
                 if (dlg.ShowDialog(this) == DialogResult.OK)
