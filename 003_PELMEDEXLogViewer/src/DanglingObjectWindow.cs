@@ -788,11 +788,10 @@ namespace PELMEDEX.LogViewer
 
                     if (msg.msg_type() == EMsgType.eMsgType_User)
                     {
-                        // FunctionEntryInternal counts as a construct and FunctionInternalExit as
-                        // a destruct. That mapping is the isConstruct flag passed at the
-                        // BeginInvoke below.
-                        if (msg.user_msg_type() == EUserMsgSubtype.eUserMsg_Subtype_FunctionInternalExit ||
-                            msg.user_msg_type() == EUserMsgSubtype.eUserMsg_Subtype_FunctionEntryInternal)
+                        // Constructor counts as a construct and Destructor as a destruct. That
+                        // mapping is the isConstruct flag passed at the BeginInvoke below.
+                        if (msg.user_msg_type() == EUserMsgSubtype.eUserMsgSubtype_Destructor ||
+                            msg.user_msg_type() == EUserMsgSubtype.eUserMsgSubtype_Constructor)
                         {
                             try
                             {
@@ -820,7 +819,7 @@ namespace PELMEDEX.LogViewer
                                         // The timestamp is wrapped in a new MessageTimestamp
                                         // before being queued, because msg is reused by next() on
                                         // each pass of the loop.
-                                        this.BeginInvoke(this.m_ObjectConstructDestruct, new object[] { this, msg.user_msg_type() == EUserMsgSubtype.eUserMsg_Subtype_FunctionEntryInternal, thisPointer, new MessageTimestamp(msg.timestamp()) });
+                                        this.BeginInvoke(this.m_ObjectConstructDestruct, new object[] { this, msg.user_msg_type() == EUserMsgSubtype.eUserMsgSubtype_Constructor, thisPointer, new MessageTimestamp(msg.timestamp()) });
                                         break;
                                     }
                                 }

@@ -109,7 +109,7 @@ namespace PELMEDEX.LogViewer
         /// <summary>
         /// When all three types are shown, only the time range is sent. Otherwise the time range is
         /// ANDed with the message subtypes behind each visible group. The groups follow the same
-        /// split as the worker: error and fatal are errors, warning is a warning, and every other
+        /// split as the worker: error and assert are errors, warning is a warning, and every other
         /// listed subtype counts as a note.
         /// </summary>
         private void histogramAddTimeRangeTypeFilter_Click(object sender, System.EventArgs e)
@@ -142,7 +142,7 @@ namespace PELMEDEX.LogViewer
                             if (this.m_settings.showErrors)
                             {
                                 item.Add(EUserMsgSubtype.E_UserMsgSubTypeError);
-                                item.Add(EUserMsgSubtype.E_UserMsgSubTypeFatal);
+                                item.Add(EUserMsgSubtype.eUserMsgSubtype_Assert);
                             }
                             if (this.m_settings.showWarnings)
                             {
@@ -150,13 +150,13 @@ namespace PELMEDEX.LogViewer
                             }
                             if (this.m_settings.showNotes)
                             {
-                                item.Add(EUserMsgSubtype.E_UserMsgSubTypeInfo);
-                                item.Add(EUserMsgSubtype.E_UserMsgSubTypePerformance);
-                                item.Add(EUserMsgSubtype.E_UserMsgSubTypeSynchError);
-                                item.Add(EUserMsgSubtype.E_UserMsgSubTypeSynchWarning);
-                                item.Add(EUserMsgSubtype.E_UserMsgSubTypeTrace);
-                                item.Add(EUserMsgSubtype.E_UserMsgSubTypeException);
-                                item.Add(EUserMsgSubtype.E_UserMsgSubTypeProfiling);
+                                item.Add(EUserMsgSubtype.eUserMsgSubtype_Note);
+                                item.Add(EUserMsgSubtype.eUserMsgSubtype_MsgStartTrace);
+                                item.Add(EUserMsgSubtype.eUserMsgSubtype_MsgStopTrace);
+                                item.Add(EUserMsgSubtype.eUserMsgSubtype_EnterScope);
+                                item.Add(EUserMsgSubtype.eUserMsgSubtype_ExitScope);
+                                item.Add(EUserMsgSubtype.eUserMsgSubtype_Constructor);
+                                item.Add(EUserMsgSubtype.eUserMsgSubtype_Destructor);
                             }
                             filter.user_msgtypes = item;
                             this.m_OwnerLogWindow.add_current_message_to_filter_common(new LogFilterOperatorAnd(userSelectedTimeRange, filter));
@@ -356,7 +356,7 @@ namespace PELMEDEX.LogViewer
                             switch (cur_msg.user_msg_type())
                             {
                                 case EUserMsgSubtype.E_UserMsgSubTypeError:
-                                case EUserMsgSubtype.E_UserMsgSubTypeFatal:
+                                case EUserMsgSubtype.eUserMsgSubtype_Assert:
                                     {
                                         numErrors++;
                                         break;
