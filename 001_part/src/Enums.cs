@@ -77,12 +77,10 @@ public enum EContextAttributeType {
   kString = 1,
   // A literal string kept apart from the record.
   kStringIndirect = 2,
-  eCATypePice = 2,
   // The name of one of an enum's values.
   kStringIndirectData = 3,
   eCATypeConvEntryType = 3,
   BIN_LOG_CONTEXT_ATTRIBUTE_UUID = 4,
-  STRUID = 4,
   BIN_LOG_CONTEXT_ATTRIBUTE_LABELED_UUID = 5,
   BIN_LOG_CONTEXT_ATTRIBUTE_POINTER = 6,
   CONTEXT_VALUE_VOID_POINTER = 6,

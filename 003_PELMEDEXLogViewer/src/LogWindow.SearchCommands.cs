@@ -908,13 +908,13 @@ namespace PELMEDEX.LogViewer
 
 
 				ILogFilter fltrTargetAttribData = null;
-				// STRING and STRUID attributes are both matched by their string form, and every
+				// STRING and UUID attributes are both matched by their string form, and every
 				// other type is matched by its 64-bit value.
 				if (attribObj.type() == EContextAttributeType.STRING)
 				{
 					fltrTargetAttribData = new LogFilterOnStringContextAttribute(attribObj.name(), targAttribDataObj.string_value());
 				}
-				else if (attribObj.type() == EContextAttributeType.STRUID)
+				else if (attribObj.type() == EContextAttributeType.BIN_LOG_CONTEXT_ATTRIBUTE_UUID)
 				{
 					// The result of uuid_value is discarded; the filter uses string_value.
 					targAttribDataObj.uuid_value();

@@ -1591,7 +1591,7 @@ namespace PELMEDEX.LogViewer
                     switch (m_contextAttribute.type())
                     {
                         case EContextAttributeType.eCATypeConvEntryType:  // one of the enums
-                        case EContextAttributeType.eCATypePice:           // literal string
+                        case EContextAttributeType.kStringIndirect:       // literal string
                         case EContextAttributeType.eCATypeString:         // same
                             StringVector_t attributeValues = new StringVector_t();
                             foreach (DataListViewItem lvi in listView1.SelectedItems)
