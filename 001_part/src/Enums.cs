@@ -12,7 +12,6 @@ public enum EMsgType {
   eMsgType_User = 2,
   eMsg_User = 2,
   E_MsgTypeUser = 2,
-  kLog = 2,
 }
 
 /// <summary>

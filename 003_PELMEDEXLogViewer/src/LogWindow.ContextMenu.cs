@@ -147,9 +147,9 @@ namespace PELMEDEX.LogViewer
                 var ctxtAttribValuesSB = new Dictionary<System.UInt16, StringBuilder>();
                 foreach (LogMessage msg in m_SelectedItems)
                 {
-                    // Only kLog messages feed the filter lists. Null entries and other message
+                    // Only user messages feed the filter lists. Null entries and other message
                     // types are skipped.
-                    if (msg != null && msg.msg_type() == EMsgType.kLog)
+                    if (msg != null && msg.msg_type() == EMsgType.eMsgType_BinLogUserMsg)
                     {
                         // thread id
                         if (msg.thread_id() != 0 && !uniqThreadIDs.Contains(msg.thread_id()))
