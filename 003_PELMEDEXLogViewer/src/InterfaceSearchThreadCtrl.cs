@@ -516,9 +516,9 @@ namespace PELMEDEX.LogViewer
                             // Check color
                             if (m_ownerWindow.m_colToColor == -999)
                             {
-                                // Column id 11u is used to render the message text, which the
+                                // The message column is used to render the message text, which the
                                 // regex rules are matched against.
-                                string strToColor = m_ownerWindow.RenderLogColumnTextForColoring(new ColumnDef(11u, "Message", "Message", string.Empty, 100, HorizontalAlignment.Left, true), m_searchMessage);
+                                string strToColor = m_ownerWindow.RenderLogColumnTextForColoring(new ColumnDef((uint)ColumnManagement.EColType.eColType_Message, "Message", "Message", string.Empty, 100, HorizontalAlignment.Left, true), m_searchMessage);
 
                                 for (int i = 0; i < m_ownerWindow.m_ColoringRegexs.Count; i++)
                                 {

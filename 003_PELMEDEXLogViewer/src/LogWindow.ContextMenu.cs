@@ -223,11 +223,11 @@ namespace PELMEDEX.LogViewer
                                 BinLogContextAttribute attrDef = LookupContextAttributeForId(attrVal.attrib_id());
                                 if (attrDef != null)
                                 {
-                                    // A temporary column definition, with id 50 plus the attribute
+                                    // A temporary column definition, with id eColType_LAST plus the attribute
                                     // id, is built only to render this attribute's value as
                                     // display text. Attributes that render to null or empty text
                                     // are skipped.
-                                    string val = RenderLogColumnTextDefault(new ColumnDef(50u + attrDef.id(), attrDef.name(), attrDef.description(), attrDef.display_format(), 100, HorizontalAlignment.Left, true), msg);
+                                    string val = RenderLogColumnTextDefault(new ColumnDef((uint)ColumnManagement.EColType.eColType_LAST + attrDef.id(), attrDef.name(), attrDef.description(), attrDef.display_format(), 100, HorizontalAlignment.Left, true), msg);
                                     if (val != null && val != string.Empty)
                                     {
                                         // unify the attribute value and the string type/format version

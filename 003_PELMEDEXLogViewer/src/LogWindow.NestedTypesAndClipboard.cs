@@ -371,7 +371,7 @@ namespace PELMEDEX.LogViewer{
                     uint totalWidth = 0;
                     foreach (ColumnDef c in m_colInfo.col_definitions())
                     {
-                        if ((c.m_type != 12u) && c.m_usedInCurrentLog)
+                        if ((c.m_type != (uint)ColumnManagement.EColType.eColType_Icon) && c.m_usedInCurrentLog)
                         {
                             sb.Append(string.Format(@"\clcbpat2\cellx{0}", (totalWidth + c.m_width) * 15));
                             totalWidth += c.m_width;
@@ -383,13 +383,13 @@ namespace PELMEDEX.LogViewer{
                 // fill in with column headers
                 foreach (ColumnDef c in m_colInfo.col_definitions())
                 {
-                    if ((c.m_type != 12u) && c.m_usedInCurrentLog)
+                    if ((c.m_type != (uint)ColumnManagement.EColType.eColType_Icon) && c.m_usedInCurrentLog)
                     {
                         string strHdrName = c.m_name;
                         
                         // special case for timestamp column, we'll display our effective
                         // time zone next to it.
-                        if(c.m_type == 4u)
+                        if(c.m_type == (uint)ColumnManagement.EColType.eColType_Timestamp)
                             strHdrName = strHdrName + " "+ displayable_utc_offset(m_EffectiveZoneOffset);
 
                         sb.Append(string.Format(@"\fs{1} {0}\cell ", strHdrName, fontSize * 2));
@@ -438,10 +438,10 @@ namespace PELMEDEX.LogViewer{
                 sb.Append("<tr bgColor='#ebeadb'>");
                 foreach (ColumnDef c in m_colInfo.col_definitions())
                 {
-                    if ((c.m_type != 12u) && c.m_usedInCurrentLog)
+                    if ((c.m_type != (uint)ColumnManagement.EColType.eColType_Icon) && c.m_usedInCurrentLog)
                     {
                         string strHdrName = c.m_name;
-                        if(c.m_type == 4u)
+                        if(c.m_type == (uint)ColumnManagement.EColType.eColType_Timestamp)
                             strHdrName = strHdrName + " "+ displayable_utc_offset(m_EffectiveZoneOffset);
                         sb.Append(string.Format("<th align='center'><font size='{1}' face='{2}'>{0}</font></th>", strHdrName, htmlFontSize, listView1.Font.Name.ToLowerInvariant()));
                     }
@@ -484,7 +484,7 @@ namespace PELMEDEX.LogViewer{
                             sb.Append(",");
                         bFirstHdr = false;
                         string strHdrName = c.m_name;
-                        if(c.m_type == 4u)
+                        if(c.m_type == (uint)ColumnManagement.EColType.eColType_Timestamp)
                             strHdrName = strHdrName + " "+ displayable_utc_offset(m_EffectiveZoneOffset);
                         sb.Append(strHdrName);
                     }

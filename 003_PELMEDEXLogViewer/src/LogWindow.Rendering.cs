@@ -231,7 +231,7 @@ namespace PELMEDEX.LogViewer
 			else if (m_colToColor == COLUMN_COLOR_ON_REGEX_INDEX && msg != null)
 			{
 				//this takes the message body and gets an index
-				string cellValue = RenderLogColumnTextForColoring(new ColumnDef(0xb, "Message", "Message", "", 100, HorizontalAlignment.Left, true), msg);
+				string cellValue = RenderLogColumnTextForColoring(new ColumnDef((uint)ColumnManagement.EColType.eColType_Message, "Message", "Message", "", 100, HorizontalAlignment.Left, true), msg);
 				string key = string.Empty;
 				for (int i = 0; i < m_ColoringRegexs.Count; i++)
 				{

@@ -48,7 +48,7 @@ namespace PELMEDEX.LogViewer
 
                 if (m_colToColor == COLUMN_COLOR_ON_REGEX_INDEX)
                 {
-                    string strMsgPayload = RenderLogColumnTextForColoring(new ColumnDef(11/*message*/, "Message", "Message", string.Empty, 100, HorizontalAlignment.Left, true), startPoint);
+                    string strMsgPayload = RenderLogColumnTextForColoring(new ColumnDef((uint)ColumnManagement.EColType.eColType_Message, "Message", "Message", string.Empty, 100, HorizontalAlignment.Left, true), startPoint);
                     for (int k = 0; k < m_ColoringRegexs.Count; k++)
                     {
                         Regex regex = m_ColoringRegexs[k];
@@ -102,7 +102,7 @@ namespace PELMEDEX.LogViewer
 
                             if (m_colToColor == COLUMN_COLOR_ON_REGEX_INDEX)
                             {
-                                string strMsgPayload = RenderLogColumnTextForColoring(new ColumnDef(11/*message*/, "Message", "Message", string.Empty, 100, HorizontalAlignment.Left, true), candidate);
+                                string strMsgPayload = RenderLogColumnTextForColoring(new ColumnDef((uint)ColumnManagement.EColType.eColType_Message, "Message", "Message", string.Empty, 100, HorizontalAlignment.Left, true), candidate);
                                 for (int k = 0; k < m_ColoringRegexs.Count; k++)
                                 {
                                     Regex regex = m_ColoringRegexs[k];

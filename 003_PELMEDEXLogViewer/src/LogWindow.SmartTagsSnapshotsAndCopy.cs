@@ -631,8 +631,8 @@ namespace PELMEDEX.LogViewer
             // Start with zero width, and try to expand it.
             int iMaxWidth = 0;
 
-            // Column type 12 gets a fixed width of 18 instead of a measured one.
-            if (m_cdef.m_type == 12u) {
+            // The icon column gets a fixed width of 18 instead of a measured one.
+            if (m_cdef.m_type == (uint)ColumnManagement.EColType.eColType_Icon) {
                 iMaxWidth = 18;
             }
             else {
