@@ -488,9 +488,9 @@ namespace PELMEDEX.LogViewer
                         result = this.m_searchReader.seek_bookmark(this.m_searchStart, this.m_searchMessage,
                                                                     this.m_readerControl);
 
-                        // The colour key is built the same way as in the owner window. -999 means
-                        // regex colouring and -998 means named-filter colouring; any other value
-                        // means the text of one column.
+                        // The colour key is built the same way as in the owner window.
+                        // COLUMN_COLOR_ON_REGEX_INDEX means regex colouring and COLUMN_COLOR_ON_FILTER_INDX means
+                        // named-filter colouring; any other value means the text of one column.
                         string msgColor;
 
                         // Loop through messages until we find a match
@@ -514,7 +514,7 @@ namespace PELMEDEX.LogViewer
                             msgColor = string.Empty;
 
                             // Check color
-                            if (m_ownerWindow.m_colToColor == -999)
+                            if (m_ownerWindow.m_colToColor == LogWindow.COLUMN_COLOR_ON_REGEX_INDEX)
                             {
                                 // The message column is used to render the message text, which the
                                 // regex rules are matched against.
@@ -535,7 +535,7 @@ namespace PELMEDEX.LogViewer
                                     }
                                 }
                             }
-                            else if( m_ownerWindow.m_colToColor == -998 )
+                            else if( m_ownerWindow.m_colToColor == LogWindow.COLUMN_COLOR_ON_FILTER_INDX )
                             {
                                 foreach ( NamedLogFilter item in m_ownerWindow.m_ColoringFilters)
                                 {
