@@ -1,6 +1,6 @@
 /// <summary>
 /// Kind of a record. The callers spell each kind several ways; the names of one kind share its
-/// value. User messages are 2, which the viewer relies on ((EMsgType)2).
+/// value. User messages are 2.
 /// </summary>
 public enum EMsgType {
   eMsgType_BinLogCtrlMsg = 0,

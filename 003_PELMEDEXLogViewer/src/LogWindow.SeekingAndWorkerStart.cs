@@ -37,7 +37,7 @@ namespace PELMEDEX.LogViewer
                 LogMessage startPoint = m_focusedMessage;
                 // Only messages of this type can take part in a colour search; any other type
                 // beeps and stops.
-                if (startPoint.msg_type() != (EMsgType)2)
+                if (startPoint.msg_type() != EMsgType.eMsgType_BinLogUserMsg)
                 {
                     System.Media.SystemSounds.Beep.Play();
                     return;
