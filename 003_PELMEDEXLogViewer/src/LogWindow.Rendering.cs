@@ -854,8 +854,8 @@ namespace PELMEDEX.LogViewer
 							iIconToUse = IMAGE_CTRL_ADDTOPIC;
 							break;
 						case (ECtrlMsgType.eCMTYPE_ADD_CONTEXT_ATTRIB):
-							// The context attribute definition icon is index 9 in the image list.
-							iIconToUse = 0x9;
+							// The context attribute definition icon in the image list.
+							iIconToUse = IMAGE_CTRL_ADDCONTEXTATTRIB;
 							break;
 					}
 					break;
@@ -866,35 +866,35 @@ namespace PELMEDEX.LogViewer
 					switch (msg.user_msg_type())
 					{
 						case (EUserMsgSubtype.eUserMsgSubtype_MsgStartTrace):
-							iIconToUse = 0;
+							iIconToUse = IMAGE_USER_STARTTRACING;
 							break;
 						case (EUserMsgSubtype.eUserMsgSubtype_MsgStopTrace):
-							iIconToUse = 1;
+							iIconToUse = IMAGE_USER_STOPTRACING;
 							break;
 						case (EUserMsgSubtype.eUserMsgSubtype_Note):
-							iIconToUse = 2;
+							iIconToUse = IMAGE_USER_NOTE;
 							break;
 						case (EUserMsgSubtype.eUserMsgSubtype_Warning):
-							iIconToUse = 3;
+							iIconToUse = IMAGE_USER_WARNING;
 							break;
 						case (EUserMsgSubtype.eUserMsgSubtype_Error):
-							iIconToUse = 4;
+							iIconToUse = IMAGE_USER_ERROR;
 							break;
 						case (EUserMsgSubtype.eUserMsgSubtype_Assert):
 							// Asserts reuse the error icon.
-							iIconToUse = 4;
+							iIconToUse = IMAGE_USER_ERROR;
 							break;
 						case (EUserMsgSubtype.eUserMsgSubtype_EnterScope):
-							iIconToUse = 5;
+							iIconToUse = IMAGE_USER_ENTERSCOPE;
 							break;
 						case (EUserMsgSubtype.eUserMsgSubtype_ExitScope):
-							iIconToUse = 6;
+							iIconToUse = IMAGE_USER_EXITSCOPE;
 							break;
 						case (EUserMsgSubtype.eUserMsgSubtype_Constructor):
-							iIconToUse = 7;
+							iIconToUse = IMAGE_USER_CTOR;
 							break;
 						case (EUserMsgSubtype.eUserMsgSubtype_Destructor):
-							iIconToUse = 8;
+							iIconToUse = IMAGE_USER_DTOR;
 							break;
 					}
 					break;
