@@ -329,8 +329,7 @@ namespace PELMEDEX.LogViewer{
                     if (rawbytes != null)
                     {
                         // this required for setting to the clipboard
-                        const uint GMEM_MOVABLE = 0x0002;
-                        IntPtr hGlobal = GlobalAlloc(GMEM_MOVABLE, rawbytes.Length + 2);/*+2 to null term the result*/
+                        IntPtr hGlobal = GlobalAlloc(GMEM_MOVEABLE, rawbytes.Length + 2);/*+2 to null term the result*/
                         if (hGlobal != IntPtr.Zero)
                         {
                             IntPtr ptr = GlobalLock(hGlobal);
