@@ -37,7 +37,7 @@ namespace PELMEDEX.LogViewer
             {
                 this.Text = "String Match";
 
-                m_editForm = (FilterConfigDlg.IDisplayEditBase)new TreeNodeStringMatch.EditForm(this);
+                m_editForm = new TreeNodeStringMatch.EditForm(this);
             }
 
             //
@@ -63,7 +63,7 @@ namespace PELMEDEX.LogViewer
                     }
 
                     LogFilterOnString filter = new LogFilterOnString();
-                    ((ILogFilter)filter).enabled = thisEditForm.m_EnableThisFilter.Checked;
+                    filter.enabled = thisEditForm.m_EnableThisFilter.Checked;
 
                     StringFilterSpecVector_t strings = new StringFilterSpecVector_t();
                     foreach (ListViewItem m in thisEditForm.listSearchStrings1.Items)
@@ -162,11 +162,11 @@ namespace PELMEDEX.LogViewer
             {
                 // The cast matches the operator type chosen above, so it never yields null here; a
                 // mismatch between these two branches would silently return null.
-                namedFilterObject = (filterGroup as ILogFilter) as LogFilterOperatorOr;
+                namedFilterObject = filterGroup as LogFilterOperatorOr;
             }
             else
             {
-                namedFilterObject = (filterGroup as ILogFilter) as LogFilterOperatorAnd;
+                namedFilterObject = filterGroup as LogFilterOperatorAnd;
             }
 
             // The same variable is reused for the ad-hoc group, so the named group must be

@@ -931,12 +931,12 @@ namespace PELMEDEX.LogViewer
 					uint iRemainder = iStart;
 					// Splits milliseconds into h:m:s.ms. For example, 3,723,004 becomes 1 h, 2
 					// min, 3 s and 4 ms, shown as "01:02:03.004".
-					iHours = iRemainder / (uint)(60 * 60 * 1000);
-					iRemainder = iRemainder - (iHours * (uint)(60 * 60 * 1000));
-					iMinutes = iRemainder / (uint)(60 * 1000);
-					iRemainder = iRemainder - (iMinutes * (uint)(60 * 1000));
-					iSeconds = iRemainder / (uint)(1000);
-					iRemainder = iRemainder - (iSeconds * (uint)(1000));
+					iHours = iRemainder / (60 * 60 * 1000);
+					iRemainder = iRemainder - (iHours * (60 * 60 * 1000));
+					iMinutes = iRemainder / (60 * 1000);
+					iRemainder = iRemainder - (iMinutes * (60 * 1000));
+					iSeconds = iRemainder / 1000;
+					iRemainder = iRemainder - (iSeconds * 1000);
 
 					iMilliseconds = iRemainder;
 					// UI-controlled format is hh:mm:ss.fff
@@ -947,12 +947,12 @@ namespace PELMEDEX.LogViewer
 					if (editFrm.textStopTime.Enabled == true)
 					{
 						iRemainder = iStop;
-						iHours = iRemainder / (uint)(60 * 60 * 1000);
-						iRemainder = iRemainder - (iHours * (uint)(60 * 60 * 1000));
-						iMinutes = iRemainder / (uint)(60 * 1000);
-						iRemainder = iRemainder - (iMinutes * (uint)(60 * 1000));
-						iSeconds = iRemainder / (uint)(1000);
-						iRemainder = iRemainder - (iSeconds * (uint)(1000));
+						iHours = iRemainder / (60 * 60 * 1000);
+						iRemainder = iRemainder - (iHours * (60 * 60 * 1000));
+						iMinutes = iRemainder / (60 * 1000);
+						iRemainder = iRemainder - (iMinutes * (60 * 1000));
+						iSeconds = iRemainder / 1000;
+						iRemainder = iRemainder - (iSeconds * 1000);
 
 						iMilliseconds = iRemainder;
 						// UI-controlled format is hh:mm:ss.fff

@@ -878,7 +878,7 @@ namespace PELMEDEX.LogViewer {
 			this.buttonBankAdHoc1ToolStripButton.Size = new System.Drawing.Size(23, 22);
 			this.buttonBankAdHoc1ToolStripButton.DropDown = this.buttonBankAdHoc1ToolStripDropDown;
 			this.buttonBankAdHoc1ToolStripButton.Text = "Stored Filter 1 (Empty)";
-			this.buttonBankAdHoc1ToolStripButton.Tag = (object)string.Empty;
+			this.buttonBankAdHoc1ToolStripButton.Tag = string.Empty;
 			this.buttonBankAdHoc1ToolStripDropDown.Name = "buttonBankAdHoc1ToolStripDropDown";
 			this.buttonBankAdHoc2ToolStripButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
 			this.buttonBankAdHoc2ToolStripButton.Image = ((System.Drawing.Image)(resources.GetObject("briefcase_empty.Image")));
@@ -887,7 +887,7 @@ namespace PELMEDEX.LogViewer {
 			this.buttonBankAdHoc2ToolStripButton.Size = new System.Drawing.Size(23, 22);
 			this.buttonBankAdHoc2ToolStripButton.DropDown = this.buttonBankAdHoc2ToolStripDropDown;
 			this.buttonBankAdHoc2ToolStripButton.Text = "Stored Filter 2 (Empty)";
-			this.buttonBankAdHoc2ToolStripButton.Tag = (object)string.Empty;
+			this.buttonBankAdHoc2ToolStripButton.Tag = string.Empty;
 			this.buttonBankAdHoc2ToolStripDropDown.Name = "buttonBankAdHoc2ToolStripDropDown";
 			this.buttonBankAdHoc3ToolStripButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
 			this.buttonBankAdHoc3ToolStripButton.Image = ((System.Drawing.Image)(resources.GetObject("briefcase_empty.Image")));
@@ -896,7 +896,7 @@ namespace PELMEDEX.LogViewer {
 			this.buttonBankAdHoc3ToolStripButton.Size = new System.Drawing.Size(23, 22);
 			this.buttonBankAdHoc3ToolStripButton.DropDown = this.buttonBankAdHoc3ToolStripDropDown;
 			this.buttonBankAdHoc3ToolStripButton.Text = "Stored Filter 3 (Empty)";
-			this.buttonBankAdHoc3ToolStripButton.Tag = (object)string.Empty;
+			this.buttonBankAdHoc3ToolStripButton.Tag = string.Empty;
 			this.buttonBankAdHoc3ToolStripDropDown.Name = "buttonBankAdHoc3ToolStripDropDown";
 			this.buttonBankAdHocPostSep.Name = "buttonBankAdHocPostSep";
 			this.buttonBankAdHocPostSep.Size = new System.Drawing.Size(6, 25);

@@ -181,8 +181,8 @@ namespace PELMEDEX.LogViewer
                 }
                 // This bit is copied from the last search dialog's flags, so quick filters follow
                 // the most recent search setting.
-                if ((((uint)m_SearchDlgLastFlags2) &
-                    ((uint)LogFilterOnString.EMatchFormatFlag.ETextOptions_AlwaysIncludeParentNamespace)) > 0)
+                if ((m_SearchDlgLastFlags2 &
+                    LogFilterOnString.EMatchFormatFlag.ETextOptions_AlwaysIncludeParentNamespace) > 0)
                 {
                     options |= LogFilterOnString.EMatchFormatFlag.ETextOptions_AlwaysIncludeParentNamespace;
                 }
@@ -258,7 +258,7 @@ namespace PELMEDEX.LogViewer
                                 histogram_window.HistogramSettings.BucketDisplayUnit.Hours;
                             break;
                         default:
-                            startupSettings.millisecondsPerBar = (long)(5 * 60 * 1000);
+                            startupSettings.millisecondsPerBar = 5 * 60 * 1000;
                             startupSettings.bucketDisplayUnit =
                                 histogram_window.HistogramSettings.BucketDisplayUnit.Minutes;
                             break;

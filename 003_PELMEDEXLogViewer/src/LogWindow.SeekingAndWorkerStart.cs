@@ -1057,14 +1057,14 @@ namespace PELMEDEX.LogViewer
             // The span is in nanoseconds and is split into hours, minutes, seconds and a
             // 9-digit fraction. For example, 3723500000000 ns gives 01:02:03.5000000. If the
             // fraction ends in "00" it is cut to 7 digits.
-            int numHours = (int)((ulong)candidate / NS_IN_ONE_HR);
-            candidate = (ulong)((ulong)candidate % NS_IN_ONE_HR);
+            int numHours = (int)(candidate / NS_IN_ONE_HR);
+            candidate = candidate % NS_IN_ONE_HR;
 
-            int numMins = (int)((ulong)candidate / (ulong)60000000000L);
-            candidate = (ulong)((ulong)candidate % (ulong)60000000000L);
+            int numMins = (int)(candidate / (ulong)60000000000L);
+            candidate = candidate % (ulong)60000000000L;
 
-            int numSecs = (int)((ulong)candidate / (ulong)1000000000L);
-            candidate = (ulong)((ulong)candidate % (ulong)1000000000L);
+            int numSecs = (int)(candidate / (ulong)1000000000L);
+            candidate = candidate % (ulong)1000000000L;
 
             int numNanos = (int)candidate;
             string nanosStr = "000000000" + numNanos.ToString();

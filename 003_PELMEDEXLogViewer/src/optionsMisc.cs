@@ -388,15 +388,15 @@ namespace PELMEDEX.LogViewer
             comboTimeColoringInterval.Items.Add(new ComboTimeFactor("seconds", 1000));
             // The product is computed in int and then widened to long. 3,600,000 for hours still
             // fits in int.
-            comboTimeColoringInterval.Items.Add(new ComboTimeFactor("minutes", (long)(60 * 1000)));
-            comboTimeColoringInterval.Items.Add(new ComboTimeFactor("hours", (long)(60 * 60 * 1000)));
+            comboTimeColoringInterval.Items.Add(new ComboTimeFactor("minutes", 60 * 1000));
+            comboTimeColoringInterval.Items.Add(new ComboTimeFactor("hours", 60 * 60 * 1000));
             // Minutes is selected by default until LoadConfig picks the stored unit.
             comboTimeColoringInterval.SelectedIndex = 2;
 
             comboHistogramBucketTimeUnits.Items.Add(new ComboTimeFactor("milliseconds", 1));
             comboHistogramBucketTimeUnits.Items.Add(new ComboTimeFactor("seconds", 1000));
-            comboHistogramBucketTimeUnits.Items.Add(new ComboTimeFactor("minutes", (long)(60 * 1000)));
-            comboHistogramBucketTimeUnits.Items.Add(new ComboTimeFactor("hours", (long)(60 * 60 * 1000)));
+            comboHistogramBucketTimeUnits.Items.Add(new ComboTimeFactor("minutes", 60 * 1000));
+            comboHistogramBucketTimeUnits.Items.Add(new ComboTimeFactor("hours", 60 * 60 * 1000));
             // The histogram unit list must keep the same order as the time-coloring list, because
             // both use the same switch indexes.
             comboHistogramBucketTimeUnits.SelectedIndex = 2;
