@@ -14,8 +14,7 @@ public class ILogFilter : global::System.IDisposable {
       return null;
     }
     ILogFilter retVal = norsavio_interop.internal_get_filter_from_xml(strXml);
-    ILogFilter proper_retVal = translate_log_filter_objects_to_proper_object_types(retVal);
-    return proper_retVal;
+    return translate_log_filter_objects_to_proper_object_types(retVal);
   }
 
   /// <summary>

@@ -991,8 +991,7 @@ namespace PELMEDEX.LogViewer
 
 			override public bool validate(ref string strCustomMessage)
 			{
-				bool retval = true;
-				return retval;
+				return true;
 			}
 		}
 

@@ -459,8 +459,7 @@ namespace PELMEDEX.LogViewer
 				{
 					functionNames.Add(item);
 				}
-				LogFilterOnFunctionName logFilterOnFunctionName = new LogFilterOnFunctionName(functionNames);				
-				return logFilterOnFunctionName;
+				return new LogFilterOnFunctionName(functionNames);
 			}
 
 			/// <summary>
