@@ -293,8 +293,8 @@ internal static partial class norsavio_interopPINVOKE {
     internal void SetSpecs(IEnumerable<StringFilterSpec> specs) {
       List<StringFilterSpec> copy = specs.Select(s => new StringFilterSpec(s.searchString ?? string.Empty, s.flags, s.enabled)).ToList();
       // A bad pattern throws here, before anything is replaced.
-      List<Regex> compiled = copy.Select(s => ((int)s.flags & 0x1) == 0 ? null
-        : new Regex(s.searchString, ((int)s.flags & 0x2) != 0 ? RegexOptions.IgnoreCase : RegexOptions.None)).ToList();
+      List<Regex> compiled = copy.Select(s => (s.flags & LogFilterOnString.EMatchModeFlag.eMatchModeFlag_UseRegexp) == 0 ? null
+        : new Regex(s.searchString, (s.flags & LogFilterOnString.EMatchModeFlag.eMatchModeFlag_CaseInsensitive) != 0 ? RegexOptions.IgnoreCase : RegexOptions.None)).ToList();
       Specs = copy;
       regexes = compiled;
     }
@@ -315,7 +315,7 @@ internal static partial class norsavio_interopPINVOKE {
         StringFilterSpec s = Specs[i];
         if(!s.enabled) continue;
         if(regexes[i] != null ? regexes[i].IsMatch(text)
-           : text.IndexOf(s.searchString, ((int)s.flags & 0x2) != 0 ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal) >= 0) return true;
+           : text.IndexOf(s.searchString, (s.flags & LogFilterOnString.EMatchModeFlag.eMatchModeFlag_CaseInsensitive) != 0 ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal) >= 0) return true;
       }
       return false;
     }
