@@ -18,11 +18,11 @@ namespace PELMEDEX.LogViewer
         /// (m_LogSeekDataReady3 ... m_LogDisplayString); the reader thread raises them through
         /// BeginInvoke/Invoke.
         /// </summary>
-        private LogSeekDataReady3Handler ag;
-        private LogSeekDataBoundsHandler ah;
-        private LogSeekDataEmptyHandler ai;
-        private LogLookupReaderThreadInfoHandler aj;
-        private LogDisplayStringHandler ak;
+        private LogSeekDataReady3Handler m_LogSeekDataReady3Handlers;
+        private LogSeekDataBoundsHandler m_LogSeekDataBoundsHandlers;
+        private LogSeekDataEmptyHandler m_LogSeekDataEmptyHandlers;
+        private LogLookupReaderThreadInfoHandler m_LogLookupReaderThreadInfoHandlers;
+        private LogDisplayStringHandler m_LogDisplayStringHandlers;
 
         /// <summary>
         /// Visible index of the header column the header context menu was opened over, -1 when
@@ -97,7 +97,7 @@ namespace PELMEDEX.LogViewer
                 LogReaderThreadInfo info = new LogReaderThreadInfo();
                 try
                 {
-                    Invoke(aj, new object[] { this, info });
+                    Invoke(m_LogLookupReaderThreadInfoHandlers, new object[] { this, info });
                 }
                 catch (Exception)
                 {
@@ -144,11 +144,11 @@ namespace PELMEDEX.LogViewer
                     }
 
                     if (found)
-                        BeginInvoke(ag, new object[] { this, info, msg });
+                        BeginInvoke(m_LogSeekDataReady3Handlers, new object[] { this, info, msg });
                     else if (info.eTask == LogReaderThreadInfo.ETask.eTaskNormal)
-                        BeginInvoke(ah, new object[] { this, info });
+                        BeginInvoke(m_LogSeekDataBoundsHandlers, new object[] { this, info });
                     else
-                        BeginInvoke(ai, new object[] { this, info.uNumberingSchema });
+                        BeginInvoke(m_LogSeekDataEmptyHandlers, new object[] { this, info.uNumberingSchema });
 
                     // Keep reading until the GUI answers with a noop.
                     parms.hWakeUp.Set();
@@ -160,7 +160,7 @@ namespace PELMEDEX.LogViewer
                     // Reported once; the thread then sleeps until the GUI wakes it again.
                     try
                     {
-                        BeginInvoke(ak, new object[] { this, "An error occurred while reading the log:\n" + ex.Message,
+                        BeginInvoke(m_LogDisplayStringHandlers, new object[] { this, "An error occurred while reading the log:\n" + ex.Message,
                             MessageBoxIcon.Error, MessageBoxButtons.OK });
                     }
                     catch (Exception)

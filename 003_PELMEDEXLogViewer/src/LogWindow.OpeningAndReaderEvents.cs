@@ -183,18 +183,18 @@ namespace PELMEDEX.LogViewer
 				LogWindow.LogSeekDataReady3Handler /* Nullable */ compare, newI;
 				do
 				{
-					compare = this.ag;
+					compare = this.m_LogSeekDataReady3Handlers;
 					newI = (LogWindow.LogSeekDataReady3Handler) Delegate.Combine(compare, value);
-				} while (compare != System.Threading.Interlocked.CompareExchange<LogWindow.LogSeekDataReady3Handler>(ref this.ag, newI, compare));
+				} while (compare != System.Threading.Interlocked.CompareExchange<LogWindow.LogSeekDataReady3Handler>(ref this.m_LogSeekDataReady3Handlers, newI, compare));
 			}
 			remove
 			{
 				LogWindow.LogSeekDataReady3Handler /* Nullable */ compare, newI;
 				do
 				{
-					compare = this.ag;
+					compare = this.m_LogSeekDataReady3Handlers;
 					newI = (LogWindow.LogSeekDataReady3Handler) Delegate.Remove(compare, value);
-				} while (compare != System.Threading.Interlocked.CompareExchange<LogWindow.LogSeekDataReady3Handler>(ref this.ag, newI, compare));
+				} while (compare != System.Threading.Interlocked.CompareExchange<LogWindow.LogSeekDataReady3Handler>(ref this.m_LogSeekDataReady3Handlers, newI, compare));
 			}
 		}
 
@@ -206,18 +206,18 @@ namespace PELMEDEX.LogViewer
 				LogWindow.LogSeekDataBoundsHandler /* Nullable */ compare, newI;
 				do
 				{
-					compare = this.ah;
+					compare = this.m_LogSeekDataBoundsHandlers;
 					newI = (LogWindow.LogSeekDataBoundsHandler) Delegate.Combine(compare, value);
-				} while (compare != System.Threading.Interlocked.CompareExchange<LogWindow.LogSeekDataBoundsHandler>(ref this.ah, newI, compare));
+				} while (compare != System.Threading.Interlocked.CompareExchange<LogWindow.LogSeekDataBoundsHandler>(ref this.m_LogSeekDataBoundsHandlers, newI, compare));
 			}
 			remove
 			{
 				LogWindow.LogSeekDataBoundsHandler /* Nullable */ compare, newI;
 				do
 				{
-					compare = this.ah;
+					compare = this.m_LogSeekDataBoundsHandlers;
 					newI = (LogWindow.LogSeekDataBoundsHandler) Delegate.Remove(compare, value);
-				} while (compare != System.Threading.Interlocked.CompareExchange<LogWindow.LogSeekDataBoundsHandler>(ref this.ah, newI, compare));
+				} while (compare != System.Threading.Interlocked.CompareExchange<LogWindow.LogSeekDataBoundsHandler>(ref this.m_LogSeekDataBoundsHandlers, newI, compare));
 			}
 		}
 
@@ -229,18 +229,18 @@ namespace PELMEDEX.LogViewer
 				LogWindow.LogSeekDataEmptyHandler /* Nullable */ compare, newI;
 				do
 				{
-					compare = this.ai;
+					compare = this.m_LogSeekDataEmptyHandlers;
 					newI = (LogWindow.LogSeekDataEmptyHandler) Delegate.Combine(compare, value);
-				} while (compare != System.Threading.Interlocked.CompareExchange<LogWindow.LogSeekDataEmptyHandler>(ref this.ai, newI, compare));
+				} while (compare != System.Threading.Interlocked.CompareExchange<LogWindow.LogSeekDataEmptyHandler>(ref this.m_LogSeekDataEmptyHandlers, newI, compare));
 			}
 			remove
 			{
 				LogWindow.LogSeekDataEmptyHandler /* Nullable */ compare, newI;
 				do
 				{
-					compare = this.ai;
+					compare = this.m_LogSeekDataEmptyHandlers;
 					newI = (LogWindow.LogSeekDataEmptyHandler) Delegate.Remove(compare, value);
-				} while (compare != System.Threading.Interlocked.CompareExchange<LogWindow.LogSeekDataEmptyHandler>(ref this.ai, newI, compare));
+				} while (compare != System.Threading.Interlocked.CompareExchange<LogWindow.LogSeekDataEmptyHandler>(ref this.m_LogSeekDataEmptyHandlers, newI, compare));
 			}
 		}
 
@@ -252,18 +252,18 @@ namespace PELMEDEX.LogViewer
 				LogWindow.LogLookupReaderThreadInfoHandler /* Nullable */ compare, newI;
 				do
 				{
-					compare = this.aj;
+					compare = this.m_LogLookupReaderThreadInfoHandlers;
 					newI = (LogWindow.LogLookupReaderThreadInfoHandler) Delegate.Combine(compare, value);
-				} while (compare != System.Threading.Interlocked.CompareExchange<LogWindow.LogLookupReaderThreadInfoHandler>(ref this.aj, newI, compare));
+				} while (compare != System.Threading.Interlocked.CompareExchange<LogWindow.LogLookupReaderThreadInfoHandler>(ref this.m_LogLookupReaderThreadInfoHandlers, newI, compare));
 			}
 			remove
 			{
 				LogWindow.LogLookupReaderThreadInfoHandler /* Nullable */ compare, newI;
 				do
 				{
-					compare = this.aj;
+					compare = this.m_LogLookupReaderThreadInfoHandlers;
 					newI = (LogWindow.LogLookupReaderThreadInfoHandler) Delegate.Remove(compare, value);
-				} while (compare != System.Threading.Interlocked.CompareExchange<LogWindow.LogLookupReaderThreadInfoHandler>(ref this.aj, newI, compare));
+				} while (compare != System.Threading.Interlocked.CompareExchange<LogWindow.LogLookupReaderThreadInfoHandler>(ref this.m_LogLookupReaderThreadInfoHandlers, newI, compare));
 			}
 		}
 
@@ -275,18 +275,18 @@ namespace PELMEDEX.LogViewer
 				LogWindow.LogDisplayStringHandler /* Nullable */ compare, newI;
 				do
 				{
-					compare = this.ak;
+					compare = this.m_LogDisplayStringHandlers;
 					newI = (LogWindow.LogDisplayStringHandler) Delegate.Combine(compare, value);
-				} while (compare != System.Threading.Interlocked.CompareExchange<LogWindow.LogDisplayStringHandler>(ref this.ak, newI, compare));
+				} while (compare != System.Threading.Interlocked.CompareExchange<LogWindow.LogDisplayStringHandler>(ref this.m_LogDisplayStringHandlers, newI, compare));
 			}
 			remove
 			{
 				LogWindow.LogDisplayStringHandler /* Nullable */ compare, newI;
 				do
 				{
-					compare = this.ak;
+					compare = this.m_LogDisplayStringHandlers;
 					newI = (LogWindow.LogDisplayStringHandler) Delegate.Remove(compare, value);
-				} while (compare != System.Threading.Interlocked.CompareExchange<LogWindow.LogDisplayStringHandler>(ref this.ak, newI, compare));
+				} while (compare != System.Threading.Interlocked.CompareExchange<LogWindow.LogDisplayStringHandler>(ref this.m_LogDisplayStringHandlers, newI, compare));
 			}
 		}
 
