@@ -527,8 +527,8 @@ namespace PELMEDEX.LogViewer
 				// or you could glean search parameters jus down reader activity
 
 				// construct a filter for this
-				ILogFilter foo = new LogFilterOnThreadId(currentMessageCopy.thread_id());
-				if (foo == null)
+				ILogFilter searchFilter = new LogFilterOnThreadId(currentMessageCopy.thread_id());
+				if (searchFilter == null)
 				{
 					// this shouldnt be possible, i dont think, but...
 					return;
@@ -537,7 +537,7 @@ namespace PELMEDEX.LogViewer
 				// reader the last search left in m_interfaceSearchReader.
 				m_interfaceSearchReader = new FilteredReader();
 				m_interfaceSearchReader.source = m_interfaceLogCursor;
-				m_interfaceSearchReader.filter = foo;
+				m_interfaceSearchReader.filter = searchFilter;
 
 				// execute the search
 				if (!(this.searchInInterfaceThread(m_interfaceSearchReader, null, true, eDirection)))
@@ -673,15 +673,15 @@ namespace PELMEDEX.LogViewer
 					return;
 				}
 
-				ILogFilter foo = new LogFilterOnTopicName(subsysKeyStr, topicKeyStr);
-				if (foo == null)
+				ILogFilter searchFilter = new LogFilterOnTopicName(subsysKeyStr, topicKeyStr);
+				if (searchFilter == null)
 				{
 					// this shouldnt be possible, i dont think, but...
 					return;
 				}
 				m_interfaceSearchReader = new FilteredReader();
 				m_interfaceSearchReader.source = m_interfaceLogCursor;
-				m_interfaceSearchReader.filter = foo;
+				m_interfaceSearchReader.filter = searchFilter;
 
 				// execute the search
 				if (!this.searchInInterfaceThread(m_interfaceSearchReader, null, true, eDirection))
@@ -742,15 +742,15 @@ namespace PELMEDEX.LogViewer
 					return;
 				}
 
-				ILogFilter foo = new LogFilterOnFunctionName(fnCopy);
-				if (foo == null)
+				ILogFilter searchFilter = new LogFilterOnFunctionName(fnCopy);
+				if (searchFilter == null)
 				{
 					// this shouldnt be possible, i dont think, but...
 					return;
 				}
 				m_interfaceSearchReader = new FilteredReader();
 				m_interfaceSearchReader.source = m_interfaceLogCursor;
-				m_interfaceSearchReader.filter = foo;
+				m_interfaceSearchReader.filter = searchFilter;
 
 				// execute the search
 				if (!this.searchInInterfaceThread(m_interfaceSearchReader, null, true, eDirection))
@@ -810,15 +810,15 @@ namespace PELMEDEX.LogViewer
 					return;
 				}
 
-				ILogFilter foo = new LogFilterOnFileAndLine(fnCopy, currentMessageCopy.line_number());
-				if (foo == null)
+				ILogFilter searchFilter = new LogFilterOnFileAndLine(fnCopy, currentMessageCopy.line_number());
+				if (searchFilter == null)
 				{
 					// this shouldnt be possible, i dont think, but...
 					return;
 				}
 				m_interfaceSearchReader = new FilteredReader();
 				m_interfaceSearchReader.source = m_interfaceLogCursor;
-				m_interfaceSearchReader.filter = foo;
+				m_interfaceSearchReader.filter = searchFilter;
 
 				// execute the search
 				if (!this.searchInInterfaceThread(m_interfaceSearchReader, null, true, eDirection))
@@ -979,18 +979,18 @@ namespace PELMEDEX.LogViewer
 					return;
 				}
 
-				ILogFilter foo = new LogFilterOperatorAnd(
+				ILogFilter searchFilter = new LogFilterOperatorAnd(
 					new LogFilterOnUserMsgType(EUserMsgSubtype.OBJECT_CONSTRUCT),
 					new LogFilterOnThisPointer(pointerVal)
 				);
-				if (foo == null)
+				if (searchFilter == null)
 				{
 					// this shouldnt be possible, i dont think, but...
 					return;
 				}
 				m_interfaceSearchReader = new FilteredReader();
 				m_interfaceSearchReader.source = m_interfaceLogCursor;
-				m_interfaceSearchReader.filter = foo;
+				m_interfaceSearchReader.filter = searchFilter;
 				// since we're just seeking to the start of the range, we dont really
 				// need to worry about a running view timestamp constraint - really
 				// all we're doing is making user access more expedient.
@@ -1030,18 +1030,18 @@ namespace PELMEDEX.LogViewer
 					return;
 				}
 
-				ILogFilter foo = new LogFilterOperatorAnd(
+				ILogFilter searchFilter = new LogFilterOperatorAnd(
 					new LogFilterOnUserMsgType(EUserMsgSubtype.OBJECT_DESTRUCT),
 					new LogFilterOnThisPointer(pointerVal)
 				);
-				if (foo == null)
+				if (searchFilter == null)
 				{
 					// this shouldnt be possible, i dont think, but...
 					return;
 				}
 				m_interfaceSearchReader = new FilteredReader();
 				m_interfaceSearchReader.source = m_interfaceLogCursor;
-				m_interfaceSearchReader.filter = foo;
+				m_interfaceSearchReader.filter = searchFilter;
 				// since the destruct action can occur after the log has closed, we don't
 				// want to be constrained by the timestamp zone we are currently viewing.
 				if (!this.searchInInterfaceThread(m_interfaceSearchReader, null, false, FilteredReader.EScanDirection.EFRD_FORWARD))
@@ -1093,11 +1093,11 @@ namespace PELMEDEX.LogViewer
 					callLevelSet.Add(iii);
 				}
 
-				ILogFilter foo = new LogFilterOperatorAnd(
+				ILogFilter searchFilter = new LogFilterOperatorAnd(
 					new LogFilterOnCallLevel(callLevelSet),
 					new LogFilterOnThreadId(currentMessage.thread_id())
 				);
-				this.searchJumpCommonCallLevelToolStripMenuItem_Click(foo, eDirection);
+				this.searchJumpCommonCallLevelToolStripMenuItem_Click(searchFilter, eDirection);
 			}
 			catch (System.Exception x)
 			{
@@ -1153,11 +1153,11 @@ namespace PELMEDEX.LogViewer
 
 				// Step out: the nearest entry on the same thread exactly one level up, for example
 				// level 3 looks for level 2.
-				ILogFilter foo = new LogFilterOperatorAnd(
+				ILogFilter searchFilter = new LogFilterOperatorAnd(
 					new LogFilterOnCallLevel(currentMessage.call_level() - 1u),
 					new LogFilterOnThreadId(currentMessage.thread_id())
 				);
-				this.searchJumpCommonCallLevelToolStripMenuItem_Click(foo, eDirection);
+				this.searchJumpCommonCallLevelToolStripMenuItem_Click(searchFilter, eDirection);
 			}
 			catch (System.Exception x)
 			{
