@@ -23,50 +23,50 @@ namespace PELMEDEX.LogViewer
 			{
 				searchForwardOnMsgTypeFilterToolStripMenuItem.DropDownItems.Add(new SearchMsgTypeToolStripMenuItem("Start Tracing", listView1.imagesMessageTypes.Images[IMAGE_USER_STARTTRACING], new System.EventHandler(this.searchOnMsgTypeToolStripMenuItem_Click), EUserMsgSubtype.eUserMsgSubtype_MsgStartTrace, FilteredReader.EScanDirection.ScanForward));
 				searchBackwardOnMsgTypeFilterToolStripMenuItem.DropDownItems.Add(new SearchMsgTypeToolStripMenuItem("Start Tracing", listView1.imagesMessageTypes.Images[IMAGE_USER_STARTTRACING], new System.EventHandler(this.searchOnMsgTypeToolStripMenuItem_Click), EUserMsgSubtype.eUserMsgSubtype_MsgStartTrace, FilteredReader.EScanDirection.ScanBackward));
-                int topicInfoPageToolStripComboBox_index = this.searchMsgTypeToolStripDropDown.Items.Add(new System.Windows.Forms.ToolStripMenuItem("Start Tracing", listView1.imagesMessageTypes.Images[IMAGE_USER_STARTTRACING], new System.EventHandler(this.searchOnMsgTypeSetTypeToolStripMenuItem_Click)));
-                this.searchMsgTypeToolStripDropDown.Items[topicInfoPageToolStripComboBox_index].Tag = EUserMsgSubtype.eUserMsgSubtype_MsgStartTrace.ToString();
+                int addedItemIndex = this.searchMsgTypeToolStripDropDown.Items.Add(new System.Windows.Forms.ToolStripMenuItem("Start Tracing", listView1.imagesMessageTypes.Images[IMAGE_USER_STARTTRACING], new System.EventHandler(this.searchOnMsgTypeSetTypeToolStripMenuItem_Click)));
+                this.searchMsgTypeToolStripDropDown.Items[addedItemIndex].Tag = EUserMsgSubtype.eUserMsgSubtype_MsgStartTrace.ToString();
 
 				searchForwardOnMsgTypeFilterToolStripMenuItem.DropDownItems.Add(new SearchMsgTypeToolStripMenuItem("Stop Tracing", listView1.imagesMessageTypes.Images[IMAGE_USER_STOPTRACING], new System.EventHandler(this.searchOnMsgTypeToolStripMenuItem_Click), EUserMsgSubtype.eUserMsgSubtype_MsgStopTrace, FilteredReader.EScanDirection.ScanForward));
 				searchBackwardOnMsgTypeFilterToolStripMenuItem.DropDownItems.Add(new SearchMsgTypeToolStripMenuItem("Stop Tracing", listView1.imagesMessageTypes.Images[IMAGE_USER_STOPTRACING], new System.EventHandler(this.searchOnMsgTypeToolStripMenuItem_Click), EUserMsgSubtype.eUserMsgSubtype_MsgStopTrace, FilteredReader.EScanDirection.ScanBackward));
-                topicInfoPageToolStripComboBox_index = this.searchMsgTypeToolStripDropDown.Items.Add(new System.Windows.Forms.ToolStripMenuItem("Stop Tracing", listView1.imagesMessageTypes.Images[IMAGE_USER_STOPTRACING], new System.EventHandler(this.searchOnMsgTypeSetTypeToolStripMenuItem_Click)));
-                this.searchMsgTypeToolStripDropDown.Items[topicInfoPageToolStripComboBox_index].Tag = EUserMsgSubtype.eUserMsgSubtype_MsgStopTrace.ToString();
+                addedItemIndex = this.searchMsgTypeToolStripDropDown.Items.Add(new System.Windows.Forms.ToolStripMenuItem("Stop Tracing", listView1.imagesMessageTypes.Images[IMAGE_USER_STOPTRACING], new System.EventHandler(this.searchOnMsgTypeSetTypeToolStripMenuItem_Click)));
+                this.searchMsgTypeToolStripDropDown.Items[addedItemIndex].Tag = EUserMsgSubtype.eUserMsgSubtype_MsgStopTrace.ToString();
 
 				searchForwardOnMsgTypeFilterToolStripMenuItem.DropDownItems.Add(new SearchMsgTypeToolStripMenuItem("Note", listView1.imagesMessageTypes.Images[IMAGE_USER_NOTE], new System.EventHandler(this.searchOnMsgTypeToolStripMenuItem_Click), EUserMsgSubtype.eUserMsgSubtype_Note, FilteredReader.EScanDirection.ScanForward));
 				searchBackwardOnMsgTypeFilterToolStripMenuItem.DropDownItems.Add(new SearchMsgTypeToolStripMenuItem("Note", listView1.imagesMessageTypes.Images[IMAGE_USER_NOTE], new System.EventHandler(this.searchOnMsgTypeToolStripMenuItem_Click), EUserMsgSubtype.eUserMsgSubtype_Note, FilteredReader.EScanDirection.ScanBackward));
-                topicInfoPageToolStripComboBox_index = this.searchMsgTypeToolStripDropDown.Items.Add(new System.Windows.Forms.ToolStripMenuItem("Note", listView1.imagesMessageTypes.Images[IMAGE_USER_NOTE], new System.EventHandler(this.searchOnMsgTypeSetTypeToolStripMenuItem_Click)));
-                this.searchMsgTypeToolStripDropDown.Items[topicInfoPageToolStripComboBox_index].Tag = EUserMsgSubtype.eUserMsgSubtype_Note.ToString();
+                addedItemIndex = this.searchMsgTypeToolStripDropDown.Items.Add(new System.Windows.Forms.ToolStripMenuItem("Note", listView1.imagesMessageTypes.Images[IMAGE_USER_NOTE], new System.EventHandler(this.searchOnMsgTypeSetTypeToolStripMenuItem_Click)));
+                this.searchMsgTypeToolStripDropDown.Items[addedItemIndex].Tag = EUserMsgSubtype.eUserMsgSubtype_Note.ToString();
 
 				searchForwardOnMsgTypeFilterToolStripMenuItem.DropDownItems.Add(new SearchMsgTypeToolStripMenuItem("Warning", listView1.imagesMessageTypes.Images[IMAGE_USER_WARNING], new System.EventHandler(this.searchOnMsgTypeToolStripMenuItem_Click), EUserMsgSubtype.eUserMsgSubtype_Warning, FilteredReader.EScanDirection.ScanForward));
 				searchBackwardOnMsgTypeFilterToolStripMenuItem.DropDownItems.Add(new SearchMsgTypeToolStripMenuItem("Warning", listView1.imagesMessageTypes.Images[IMAGE_USER_WARNING], new System.EventHandler(this.searchOnMsgTypeToolStripMenuItem_Click), EUserMsgSubtype.eUserMsgSubtype_Warning, FilteredReader.EScanDirection.ScanBackward));
-                topicInfoPageToolStripComboBox_index = this.searchMsgTypeToolStripDropDown.Items.Add(new System.Windows.Forms.ToolStripMenuItem("Warning", listView1.imagesMessageTypes.Images[IMAGE_USER_WARNING], new System.EventHandler(this.searchOnMsgTypeSetTypeToolStripMenuItem_Click)));
-                this.searchMsgTypeToolStripDropDown.Items[topicInfoPageToolStripComboBox_index].Tag = EUserMsgSubtype.eUserMsgSubtype_Warning.ToString();
+                addedItemIndex = this.searchMsgTypeToolStripDropDown.Items.Add(new System.Windows.Forms.ToolStripMenuItem("Warning", listView1.imagesMessageTypes.Images[IMAGE_USER_WARNING], new System.EventHandler(this.searchOnMsgTypeSetTypeToolStripMenuItem_Click)));
+                this.searchMsgTypeToolStripDropDown.Items[addedItemIndex].Tag = EUserMsgSubtype.eUserMsgSubtype_Warning.ToString();
 
 				// The extra true argument is passed only for Error; the toolbar button below uses
 				// the same image, IMAGE_USER_ERROR.
 				searchForwardOnMsgTypeFilterToolStripMenuItem.DropDownItems.Add(new SearchMsgTypeToolStripMenuItem("Error", listView1.imagesMessageTypes.Images[IMAGE_USER_ERROR], new System.EventHandler(this.searchOnMsgTypeToolStripMenuItem_Click), EUserMsgSubtype.eUserMsgSubtype_Error, FilteredReader.EScanDirection.ScanForward, true));
 				searchBackwardOnMsgTypeFilterToolStripMenuItem.DropDownItems.Add(new SearchMsgTypeToolStripMenuItem("Error", listView1.imagesMessageTypes.Images[IMAGE_USER_ERROR], new System.EventHandler(this.searchOnMsgTypeToolStripMenuItem_Click), EUserMsgSubtype.eUserMsgSubtype_Error, FilteredReader.EScanDirection.ScanBackward, true));
-                topicInfoPageToolStripComboBox_index = this.searchMsgTypeToolStripDropDown.Items.Add(new System.Windows.Forms.ToolStripMenuItem("Error", listView1.imagesMessageTypes.Images[IMAGE_USER_ERROR], new System.EventHandler(this.searchOnMsgTypeSetTypeToolStripMenuItem_Click)));
-                this.searchMsgTypeToolStripDropDown.Items[topicInfoPageToolStripComboBox_index].Tag = EUserMsgSubtype.eUserMsgSubtype_Error.ToString();
+                addedItemIndex = this.searchMsgTypeToolStripDropDown.Items.Add(new System.Windows.Forms.ToolStripMenuItem("Error", listView1.imagesMessageTypes.Images[IMAGE_USER_ERROR], new System.EventHandler(this.searchOnMsgTypeSetTypeToolStripMenuItem_Click)));
+                this.searchMsgTypeToolStripDropDown.Items[addedItemIndex].Tag = EUserMsgSubtype.eUserMsgSubtype_Error.ToString();
 
                 searchForwardOnMsgTypeFilterToolStripMenuItem.DropDownItems.Add(new SearchMsgTypeToolStripMenuItem("Enter Scope", listView1.imagesMessageTypes.Images[IMAGE_USER_ENTERSCOPE], new System.EventHandler(this.searchOnMsgTypeToolStripMenuItem_Click), EUserMsgSubtype.eUserMsgSubtype_EnterScope, FilteredReader.EScanDirection.ScanForward));
 				searchBackwardOnMsgTypeFilterToolStripMenuItem.DropDownItems.Add(new SearchMsgTypeToolStripMenuItem("Enter Scope", listView1.imagesMessageTypes.Images[IMAGE_USER_ENTERSCOPE], new System.EventHandler(this.searchOnMsgTypeToolStripMenuItem_Click), EUserMsgSubtype.eUserMsgSubtype_EnterScope, FilteredReader.EScanDirection.ScanBackward));
-                topicInfoPageToolStripComboBox_index = this.searchMsgTypeToolStripDropDown.Items.Add(new System.Windows.Forms.ToolStripMenuItem("Enter Scope", listView1.imagesMessageTypes.Images[IMAGE_USER_ENTERSCOPE], new System.EventHandler(this.searchOnMsgTypeSetTypeToolStripMenuItem_Click)));
-                this.searchMsgTypeToolStripDropDown.Items[topicInfoPageToolStripComboBox_index].Tag = EUserMsgSubtype.eUserMsgSubtype_EnterScope.ToString();
+                addedItemIndex = this.searchMsgTypeToolStripDropDown.Items.Add(new System.Windows.Forms.ToolStripMenuItem("Enter Scope", listView1.imagesMessageTypes.Images[IMAGE_USER_ENTERSCOPE], new System.EventHandler(this.searchOnMsgTypeSetTypeToolStripMenuItem_Click)));
+                this.searchMsgTypeToolStripDropDown.Items[addedItemIndex].Tag = EUserMsgSubtype.eUserMsgSubtype_EnterScope.ToString();
                 
 				searchForwardOnMsgTypeFilterToolStripMenuItem.DropDownItems.Add(new SearchMsgTypeToolStripMenuItem("Exit Scope", listView1.imagesMessageTypes.Images[IMAGE_USER_EXITSCOPE], new System.EventHandler(this.searchOnMsgTypeToolStripMenuItem_Click), EUserMsgSubtype.eUserMsgSubtype_ExitScope, FilteredReader.EScanDirection.ScanForward));
 				searchBackwardOnMsgTypeFilterToolStripMenuItem.DropDownItems.Add(new SearchMsgTypeToolStripMenuItem("Exit Scope", listView1.imagesMessageTypes.Images[IMAGE_USER_EXITSCOPE], new System.EventHandler(this.searchOnMsgTypeToolStripMenuItem_Click), EUserMsgSubtype.eUserMsgSubtype_ExitScope, FilteredReader.EScanDirection.ScanBackward));
-                topicInfoPageToolStripComboBox_index = this.searchMsgTypeToolStripDropDown.Items.Add(new System.Windows.Forms.ToolStripMenuItem("Exit Scope", listView1.imagesMessageTypes.Images[IMAGE_USER_EXITSCOPE], new System.EventHandler(this.searchOnMsgTypeSetTypeToolStripMenuItem_Click)));
-                this.searchMsgTypeToolStripDropDown.Items[topicInfoPageToolStripComboBox_index].Tag = EUserMsgSubtype.eUserMsgSubtype_ExitScope.ToString();
+                addedItemIndex = this.searchMsgTypeToolStripDropDown.Items.Add(new System.Windows.Forms.ToolStripMenuItem("Exit Scope", listView1.imagesMessageTypes.Images[IMAGE_USER_EXITSCOPE], new System.EventHandler(this.searchOnMsgTypeSetTypeToolStripMenuItem_Click)));
+                this.searchMsgTypeToolStripDropDown.Items[addedItemIndex].Tag = EUserMsgSubtype.eUserMsgSubtype_ExitScope.ToString();
                 
 				searchForwardOnMsgTypeFilterToolStripMenuItem.DropDownItems.Add(new SearchMsgTypeToolStripMenuItem("Object Construction", listView1.imagesMessageTypes.Images[IMAGE_USER_CTOR], new System.EventHandler(this.searchOnMsgTypeToolStripMenuItem_Click), EUserMsgSubtype.eUserMsgSubtype_Constructor, FilteredReader.EScanDirection.ScanForward));
 				searchBackwardOnMsgTypeFilterToolStripMenuItem.DropDownItems.Add(new SearchMsgTypeToolStripMenuItem("Object Construction", listView1.imagesMessageTypes.Images[IMAGE_USER_CTOR], new System.EventHandler(this.searchOnMsgTypeToolStripMenuItem_Click), EUserMsgSubtype.eUserMsgSubtype_Constructor, FilteredReader.EScanDirection.ScanBackward));
-                topicInfoPageToolStripComboBox_index = this.searchMsgTypeToolStripDropDown.Items.Add(new System.Windows.Forms.ToolStripMenuItem("Object Construction", listView1.imagesMessageTypes.Images[IMAGE_USER_CTOR], new System.EventHandler(this.searchOnMsgTypeSetTypeToolStripMenuItem_Click)));
-                this.searchMsgTypeToolStripDropDown.Items[topicInfoPageToolStripComboBox_index].Tag = EUserMsgSubtype.eUserMsgSubtype_Constructor.ToString();
+                addedItemIndex = this.searchMsgTypeToolStripDropDown.Items.Add(new System.Windows.Forms.ToolStripMenuItem("Object Construction", listView1.imagesMessageTypes.Images[IMAGE_USER_CTOR], new System.EventHandler(this.searchOnMsgTypeSetTypeToolStripMenuItem_Click)));
+                this.searchMsgTypeToolStripDropDown.Items[addedItemIndex].Tag = EUserMsgSubtype.eUserMsgSubtype_Constructor.ToString();
 
 				searchForwardOnMsgTypeFilterToolStripMenuItem.DropDownItems.Add(new SearchMsgTypeToolStripMenuItem("Object Destruction", listView1.imagesMessageTypes.Images[IMAGE_USER_DTOR], new System.EventHandler(this.searchOnMsgTypeToolStripMenuItem_Click), EUserMsgSubtype.eUserMsgSubtype_Destructor, FilteredReader.EScanDirection.ScanForward));
 				searchBackwardOnMsgTypeFilterToolStripMenuItem.DropDownItems.Add(new SearchMsgTypeToolStripMenuItem("Object Destruction", listView1.imagesMessageTypes.Images[IMAGE_USER_DTOR], new System.EventHandler(this.searchOnMsgTypeToolStripMenuItem_Click), EUserMsgSubtype.eUserMsgSubtype_Destructor, FilteredReader.EScanDirection.ScanBackward));
-                topicInfoPageToolStripComboBox_index = this.searchMsgTypeToolStripDropDown.Items.Add(new System.Windows.Forms.ToolStripMenuItem("Object Destruction", listView1.imagesMessageTypes.Images[IMAGE_USER_DTOR], new System.EventHandler(this.searchOnMsgTypeSetTypeToolStripMenuItem_Click)));
-                this.searchMsgTypeToolStripDropDown.Items[topicInfoPageToolStripComboBox_index].Tag = EUserMsgSubtype.eUserMsgSubtype_Destructor.ToString();
+                addedItemIndex = this.searchMsgTypeToolStripDropDown.Items.Add(new System.Windows.Forms.ToolStripMenuItem("Object Destruction", listView1.imagesMessageTypes.Images[IMAGE_USER_DTOR], new System.EventHandler(this.searchOnMsgTypeSetTypeToolStripMenuItem_Click)));
+                this.searchMsgTypeToolStripDropDown.Items[addedItemIndex].Tag = EUserMsgSubtype.eUserMsgSubtype_Destructor.ToString();
                 
                 // Uses the Error icon as the default picture on the search button.
                 this.searchMsgTypeToolStripButton.Image = listView1.imagesMessageTypes.Images[IMAGE_USER_ERROR]; 
@@ -85,20 +85,20 @@ namespace PELMEDEX.LogViewer
 		{
 			try
 			{
-				int topicInfoPageToolStripComboBox_index = this.filterSetTraceLevelToolStripDropDown.Items.Add(new System.Windows.Forms.ToolStripMenuItem("All", null, new System.EventHandler(this.filterSetTraceLevel_Click)));
-                this.filterSetTraceLevelToolStripDropDown.Items[topicInfoPageToolStripComboBox_index].Tag = 100;
-                topicInfoPageToolStripComboBox_index = this.filterSetTraceLevelToolStripDropDown.Items.Add(new System.Windows.Forms.ToolStripMenuItem("Verbose Notes", null, new System.EventHandler(this.filterSetTraceLevel_Click)));
-                this.filterSetTraceLevelToolStripDropDown.Items[topicInfoPageToolStripComboBox_index].Tag = 99;
-                topicInfoPageToolStripComboBox_index = this.filterSetTraceLevelToolStripDropDown.Items.Add(new System.Windows.Forms.ToolStripMenuItem("Notes", null, new System.EventHandler(this.filterSetTraceLevel_Click)));
-                this.filterSetTraceLevelToolStripDropDown.Items[topicInfoPageToolStripComboBox_index].Tag = 80;
-                topicInfoPageToolStripComboBox_index = this.filterSetTraceLevelToolStripDropDown.Items.Add(new System.Windows.Forms.ToolStripMenuItem("Status", null, new System.EventHandler(this.filterSetTraceLevel_Click)));
-                this.filterSetTraceLevelToolStripDropDown.Items[topicInfoPageToolStripComboBox_index].Tag = 60;
-                topicInfoPageToolStripComboBox_index = this.filterSetTraceLevelToolStripDropDown.Items.Add(new System.Windows.Forms.ToolStripMenuItem("Warning", null, new System.EventHandler(this.filterSetTraceLevel_Click)));
-                this.filterSetTraceLevelToolStripDropDown.Items[topicInfoPageToolStripComboBox_index].Tag = 40;
-                topicInfoPageToolStripComboBox_index = this.filterSetTraceLevelToolStripDropDown.Items.Add(new System.Windows.Forms.ToolStripMenuItem("Error", null, new System.EventHandler(this.filterSetTraceLevel_Click)));
-                this.filterSetTraceLevelToolStripDropDown.Items[topicInfoPageToolStripComboBox_index].Tag = 20;
-                topicInfoPageToolStripComboBox_index = this.filterSetTraceLevelToolStripDropDown.Items.Add(new System.Windows.Forms.ToolStripMenuItem("Critical Error", null, new System.EventHandler(this.filterSetTraceLevel_Click)));
-                this.filterSetTraceLevelToolStripDropDown.Items[topicInfoPageToolStripComboBox_index].Tag = 10;
+				int addedItemIndex = this.filterSetTraceLevelToolStripDropDown.Items.Add(new System.Windows.Forms.ToolStripMenuItem("All", null, new System.EventHandler(this.filterSetTraceLevel_Click)));
+                this.filterSetTraceLevelToolStripDropDown.Items[addedItemIndex].Tag = 100;
+                addedItemIndex = this.filterSetTraceLevelToolStripDropDown.Items.Add(new System.Windows.Forms.ToolStripMenuItem("Verbose Notes", null, new System.EventHandler(this.filterSetTraceLevel_Click)));
+                this.filterSetTraceLevelToolStripDropDown.Items[addedItemIndex].Tag = 99;
+                addedItemIndex = this.filterSetTraceLevelToolStripDropDown.Items.Add(new System.Windows.Forms.ToolStripMenuItem("Notes", null, new System.EventHandler(this.filterSetTraceLevel_Click)));
+                this.filterSetTraceLevelToolStripDropDown.Items[addedItemIndex].Tag = 80;
+                addedItemIndex = this.filterSetTraceLevelToolStripDropDown.Items.Add(new System.Windows.Forms.ToolStripMenuItem("Status", null, new System.EventHandler(this.filterSetTraceLevel_Click)));
+                this.filterSetTraceLevelToolStripDropDown.Items[addedItemIndex].Tag = 60;
+                addedItemIndex = this.filterSetTraceLevelToolStripDropDown.Items.Add(new System.Windows.Forms.ToolStripMenuItem("Warning", null, new System.EventHandler(this.filterSetTraceLevel_Click)));
+                this.filterSetTraceLevelToolStripDropDown.Items[addedItemIndex].Tag = 40;
+                addedItemIndex = this.filterSetTraceLevelToolStripDropDown.Items.Add(new System.Windows.Forms.ToolStripMenuItem("Error", null, new System.EventHandler(this.filterSetTraceLevel_Click)));
+                this.filterSetTraceLevelToolStripDropDown.Items[addedItemIndex].Tag = 20;
+                addedItemIndex = this.filterSetTraceLevelToolStripDropDown.Items.Add(new System.Windows.Forms.ToolStripMenuItem("Critical Error", null, new System.EventHandler(this.filterSetTraceLevel_Click)));
+                this.filterSetTraceLevelToolStripDropDown.Items[addedItemIndex].Tag = 10;
             }
 			catch(Exception)
 			{
