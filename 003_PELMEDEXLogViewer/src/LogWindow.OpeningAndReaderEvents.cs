@@ -67,9 +67,9 @@ namespace PELMEDEX.LogViewer
 						// For merge readers, give a guid for each of the underlying logs.
 						m_LogInternalUuids.Add(DiscoverLogsUuid(log));
 					}
-					MergingLogReader log2 = new MergingLogReader();
-					log2.sources = sources;
-					m_rawLogFile = log2;
+					MergingLogReader mergedLog = new MergingLogReader();
+					mergedLog.sources = sources;
+					m_rawLogFile = mergedLog;
 				}
 				else
 				{
@@ -134,12 +134,12 @@ namespace PELMEDEX.LogViewer
 						// start is not known yet, the date stays empty and no seek is requested.
 						if (m_tmWholeLogStart != null)
 						{
-							string tmp = Helpers.timestamp_as_string(this.m_tmWholeLogStart.m_time, this.LogTimeZoneOffset, true);
+							string wholeLogStartText = Helpers.timestamp_as_string(this.m_tmWholeLogStart.m_time, this.LogTimeZoneOffset, true);
 							// The first 10 characters of the formatted start time are used as the
 							// date part. A shorter string leaves the date empty.
-							if (tmp.Length >= 10)
+							if (wholeLogStartText.Length >= 10)
 							{
-								initialDate = tmp.Substring(0, 10);
+								initialDate = wholeLogStartText.Substring(0, 10);
 							}
 						}
 					}

@@ -71,15 +71,15 @@ namespace PELMEDEX.LogViewer
 					}
 
 					BinLogBookmark lastBookmark = null;
-					IEnumerator<LogMessage> eple = m_LoadedEntries.GetEnumeratorAt(m_firstVisibleMsg, FilteredReader.EScanDirection.kScanDirection_Forwards);
-					if (eple.MoveNext())
+					IEnumerator<LogMessage> rowEnumerator = m_LoadedEntries.GetEnumeratorAt(m_firstVisibleMsg, FilteredReader.EScanDirection.kScanDirection_Forwards);
+					if (rowEnumerator.MoveNext())
 					{
 						// One row past the visible count is drawn so a partly visible last row is
 						// painted; the loop also stops once y reaches the horizontal scrollbar.
 						for (int i = 0; i < m_iNumberOfVisibleRows + 1; i++)
 						{
 							// Loop through all the stuffs at the current depth, drawing them.
-							LogMessage msg = eple.Current;
+							LogMessage msg = rowEnumerator.Current;
 
 							lastBookmark = msg.bookmark();
 
@@ -100,7 +100,7 @@ namespace PELMEDEX.LogViewer
 
 							y += m_iFontHeight + 1;
 
-							if ((!eple.MoveNext()) || (y >= MSVertBarTop))
+							if ((!rowEnumerator.MoveNext()) || (y >= MSVertBarTop))
 							{
 								break; // break out of the for.
 							}
@@ -160,15 +160,15 @@ namespace PELMEDEX.LogViewer
 			else
 			{
 				int totalOffset = (IsShowingLeadingLoadingItem() ? 1 : 0);
-				IEnumerator<LogMessage> eple = m_LoadedEntries.GetEnumeratorAt(m_firstVisibleMsg, FilteredReader.EScanDirection.kScanDirection_Forwards);
-				if (eple.MoveNext())
+				IEnumerator<LogMessage> rowEnumerator = m_LoadedEntries.GetEnumeratorAt(m_firstVisibleMsg, FilteredReader.EScanDirection.kScanDirection_Forwards);
+				if (rowEnumerator.MoveNext())
 				{
 					// Searches the same rows ListView_OnPaint draws, including the one past the
 					// visible count; a message not on screen invalidates nothing.
 					for (int i = 0; i <= m_iNumberOfVisibleRows; i++)
 					{
 						// we go one past the end
-						LogMessage tmp_msg = eple.Current;
+						LogMessage tmp_msg = rowEnumerator.Current;
 
 						if (msg.equals(tmp_msg))
 						{
@@ -176,7 +176,7 @@ namespace PELMEDEX.LogViewer
 							return;
 						}
 
-						if (!eple.MoveNext())
+						if (!rowEnumerator.MoveNext())
 						{
 							// off the end, break out
 							return;

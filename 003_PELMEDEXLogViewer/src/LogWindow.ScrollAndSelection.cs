@@ -27,11 +27,11 @@ namespace PELMEDEX.LogViewer
                 ILogFilterContainer logExposedCurrentFilterTree = ILogFilter.create_from_xml(sCurrent) as ILogFilterContainer;
                 if (logExposedCurrentFilterTree != null)
                 {
-                    List<ILogFilter> tmp_1 = new List<ILogFilter>();
-                    logExposedCurrentFilterTree.get_sub_operations(tmp_1);
-                    for (int index = 0; index < tmp_1.Count; index++)
+                    List<ILogFilter> subOperations = new List<ILogFilter>();
+                    logExposedCurrentFilterTree.get_sub_operations(subOperations);
+                    for (int index = 0; index < subOperations.Count; index++)
                     {
-                        ILogFilter item = tmp_1[index];
+                        ILogFilter item = subOperations[index];
                         if (item != null)
                         {
                             if (item is ILogFilterContainer)
@@ -82,11 +82,11 @@ namespace PELMEDEX.LogViewer
                 logExposedCurrentFilterTree = ILogFilter.create_from_xml(sAdhoc) as ILogFilterContainer;
                 if (logExposedCurrentFilterTree != null)
                 {
-                    List<ILogFilter> tmp_2 = new List<ILogFilter>();
-                    logExposedCurrentFilterTree.get_sub_operations(tmp_2);
-                    for (int index = 0; index < tmp_2.Count; index++)
+                    List<ILogFilter> subOperations = new List<ILogFilter>();
+                    logExposedCurrentFilterTree.get_sub_operations(subOperations);
+                    for (int index = 0; index < subOperations.Count; index++)
                     {
-                        ILogFilter item = tmp_2[index];
+                        ILogFilter item = subOperations[index];
                         if (item != null)
                         {
                             if (item is ILogFilterContainer)
@@ -296,15 +296,15 @@ namespace PELMEDEX.LogViewer
                 // Match the array index against the order of the columns actually being used.
                 ColumnDef columnDef = null;
                 {
-                    int tmp = -1;
+                    int usedColumnIndex = -1;
                     // Header column indexes count only the columns used in the current log. Unused
                     // definitions are skipped so that the counts line up.
                     foreach (ColumnDef colIt in m_colInfo.col_definitions())
                     {
                         if (colIt.m_usedInCurrentLog)
                         {
-                            ++tmp;
-                            if (tmp == colArrayIndex)
+                            ++usedColumnIndex;
+                            if (usedColumnIndex == colArrayIndex)
                             {
                                 columnDef = colIt;
                                 break;
