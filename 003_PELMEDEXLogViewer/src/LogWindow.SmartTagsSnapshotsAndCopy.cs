@@ -283,9 +283,9 @@ namespace PELMEDEX.LogViewer
         /// draw_smart_tags.
         /// </summary>
         private bool get_smart_tag_for_location_aux(PointF location, System.String textString, Graphics g, Font font, RectangleF layoutRect, StringFormat fmt, System.String smartTag, System.String smartTagRepl) {
-            bool b1 = ((location.X >= layoutRect.Left) && (location.X <= layoutRect.Right) && (location.Y >= layoutRect.Top) && (location.Y <= layoutRect.Bottom));
+            bool inLayout = ((location.X >= layoutRect.Left) && (location.X <= layoutRect.Right) && (location.Y >= layoutRect.Top) && (location.Y <= layoutRect.Bottom));
 
-            if (b1) {
+            if (inLayout) {
                 // Every occurrence is tested; the next search starts one character later so
                 // overlapping occurrences are found too.
                 for (int charindex = textString.IndexOf(smartTag); charindex != -1; charindex = textString.IndexOf(smartTag, charindex + 1)) {
@@ -297,28 +297,28 @@ namespace PELMEDEX.LogViewer
 
                     regions = g.MeasureCharacterRanges(textString, font, layoutRect, fmt);
 
-                    RectangleF r2 = regions[0].GetBounds(g);
+                    RectangleF tagBounds = regions[0].GetBounds(g);
 
                     if (m_smartTagDrawnAsInfo) {
                         int w = DoMeasureText(g, font, layoutRect, smartTagRepl, fmt);
                         w += 8;
 
-                        float x = (w < r2.Width) ? ((r2.Width - ((float)w)) / 2.0f) + r2.Left : r2.Left;
+                        float x = (w < tagBounds.Width) ? ((tagBounds.Width - ((float)w)) / 2.0f) + tagBounds.Left : tagBounds.Left;
 
-                        if ((location.X >= x) && (location.X <= x + w) && (location.Y >= r2.Top) && (location.Y <= r2.Bottom)) {
+                        if ((location.X >= x) && (location.X <= x + w) && (location.Y >= tagBounds.Top) && (location.Y <= tagBounds.Bottom)) {
                             return true;
                         }
                     }
                     else {
-                        int s = ((int)6);
-                        int d = ((int)1);
+                        int triangleSize = 6;
+                        int triangleInset = 1;
 
-                        // With s = 6 and d = 1 the accepted area is 10 pixels wide and 9 tall at
-                        // the bottom-right of the tag, a bit larger than the 6-pixel triangle to
-                        // make it easier to hit.
-                        bool b2 = ((location.X >= r2.Right - s - 4) && (location.X <= r2.Right) && (location.Y >= r2.Bottom - d - s - 2) && (location.Y <= r2.Bottom));
+                        // With triangleSize = 6 and triangleInset = 1 the accepted area is 10 pixels
+                        // wide and 9 tall at the bottom-right of the tag, a bit larger than the
+                        // 6-pixel triangle to make it easier to hit.
+                        bool inTagCorner = ((location.X >= tagBounds.Right - triangleSize - 4) && (location.X <= tagBounds.Right) && (location.Y >= tagBounds.Bottom - triangleInset - triangleSize - 2) && (location.Y <= tagBounds.Bottom));
 
-                        if (b2) {
+                        if (inTagCorner) {
                             return true;
                         }
                     }
@@ -347,12 +347,12 @@ namespace PELMEDEX.LogViewer
 
                         regions = g.MeasureCharacterRanges(textString, font, layoutRect, fmt);
 
-                        RectangleF r2 = regions[0].GetBounds(g);
+                        RectangleF tagBounds = regions[0].GetBounds(g);
 
                         if (m_smartTagDrawnAsInfo) {
-                            RectangleF r3 = r2;
+                            RectangleF replacementLayout = tagBounds;
 
-                            int w = DoMeasureText(g, font, r3, kvp.Value, fmt);
+                            int w = DoMeasureText(g, font, replacementLayout, kvp.Value, fmt);
                             w += 8;
 
                             float x;
@@ -360,24 +360,24 @@ namespace PELMEDEX.LogViewer
                             // starts at the tag's left edge and overhangs to the right. For a tag
                             // 60 wide and a replacement 30 wide plus 8, the box is 38 wide and
                             // starts 11 pixels in.
-                            if (w < r2.Width) {
-                                x = ((r2.Width - ((float)w)) / 2.0f) + r2.Left;
+                            if (w < tagBounds.Width) {
+                                x = ((tagBounds.Width - ((float)w)) / 2.0f) + tagBounds.Left;
                             }
                             else {
-                                x = r2.Left;
+                                x = tagBounds.Left;
                             }
 
-                            g.FillRectangle(SystemBrushes.Info, x, r2.Top, ((float)w), r2.Height);
-                            g.DrawRectangle(SystemPens.InfoText, x, r2.Top, ((float)w), r2.Height);
-                            g.DrawString(kvp.Value, font, SystemBrushes.InfoText, new RectangleF(x + 2.0f, r2.Top, ((float)(w - 2)), r2.Height), fmt);
+                            g.FillRectangle(SystemBrushes.Info, x, tagBounds.Top, ((float)w), tagBounds.Height);
+                            g.DrawRectangle(SystemPens.InfoText, x, tagBounds.Top, ((float)w), tagBounds.Height);
+                            g.DrawString(kvp.Value, font, SystemBrushes.InfoText, new RectangleF(x + 2.0f, tagBounds.Top, ((float)(w - 2)), tagBounds.Height), fmt);
                         }
                         else {
-                            int s = ((int)6);
-                            int d = ((int)1);
+                            int triangleSize = 6;
+                            int triangleInset = 1;
 
-                            // A right triangle with sides of s = 6 pixels, lifted d = 1 pixel off
-                            // the bottom of the tag text.
-                            g.FillPolygon(Brushes.Red, new PointF[] {new PointF(r2.Right, r2.Bottom - d), new PointF(r2.Right, r2.Bottom - s - d), new PointF(r2.Right - s, r2.Bottom - d), new PointF(r2.Right, r2.Bottom - d)});
+                            // A right triangle with sides of triangleSize = 6 pixels, lifted
+                            // triangleInset = 1 pixel off the bottom of the tag text.
+                            g.FillPolygon(Brushes.Red, new PointF[] {new PointF(tagBounds.Right, tagBounds.Bottom - triangleInset), new PointF(tagBounds.Right, tagBounds.Bottom - triangleSize - triangleInset), new PointF(tagBounds.Right - triangleSize, tagBounds.Bottom - triangleInset), new PointF(tagBounds.Right, tagBounds.Bottom - triangleInset)});
                         }
                     }
                 }
@@ -403,16 +403,16 @@ namespace PELMEDEX.LogViewer
 
                         regions = g.MeasureCharacterRanges(textString, font, layoutRect, fmt);
 
-                        RectangleF r2 = regions[0].GetBounds(g);
+                        RectangleF matchBounds = regions[0].GetBounds(g);
 
                         // useInverseColor is true for rows that are not selected; those get a
                         // highlight-coloured underline on the bottom edge, while selected rows get
                         // highlight-text colour one pixel higher so it shows against the
                         // selection.
                         Pen p = useInverseColor ? SystemPens.Highlight : SystemPens.HighlightText;
-                        float y = useInverseColor ? r2.Bottom : r2.Bottom - 1;
+                        float y = useInverseColor ? matchBounds.Bottom : matchBounds.Bottom - 1;
 
-                        g.DrawLine(p, r2.Left, y, r2.Right, y);
+                        g.DrawLine(p, matchBounds.Left, y, matchBounds.Right, y);
 
                         index = (charindex + 1);
                     }
