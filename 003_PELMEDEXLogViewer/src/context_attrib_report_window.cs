@@ -164,13 +164,13 @@ namespace PELMEDEX.LogViewer
 
                         // Null values are skipped. Contains keeps each value only once, though its
                         // cost grows linearly with the list size.
-                        foreach (String dupesomething in data.relatedAttributesValues[i])
+                        foreach (String relatedValue in data.relatedAttributesValues[i])
                         {
-                            if (dupesomething != null)
+                            if (relatedValue != null)
                             {
-                                if (!UniqueValuesForThisAttribute.Contains(dupesomething))
+                                if (!UniqueValuesForThisAttribute.Contains(relatedValue))
                                 {
-                                    UniqueValuesForThisAttribute.Add(dupesomething);
+                                    UniqueValuesForThisAttribute.Add(relatedValue);
                                 }
                             }
                         }
