@@ -132,22 +132,21 @@ namespace PELMEDEX.LogViewer
 
 		private static int BinarySearch(List<LogMessage> array, MessageTimestamp value)
 		{
-			Int32 index2;
 			Int32 i = 0;
 			Int32 len = array.Count;
-			Int32 index = i;
+			Int32 lo = i;
 			// Upper bound is inclusive; an empty list gives -1, so the loop is skipped and ~0 is
 			// returned, meaning insert at the front.
-			Int32 num3 = ((i + len) - 1);
-			while (index <= num3)
+			Int32 hi = ((i + len) - 1);
+			while (lo <= hi)
 			{
-				Int32 num1;
+				Int32 cmp;
 				// Midpoint computed as low plus half the span, so low plus high never has to be
 				// summed directly.
-				Int32 num4 = (index + ((num3 - index) >> 1));
+				Int32 mid = (lo + ((hi - lo) >> 1));
 				try
 				{
-					num1 = array[num4].timestamp().compare(value);
+					cmp = array[mid].timestamp().compare(value);
 				}
 				catch (Exception ex)
 				{
@@ -155,27 +154,26 @@ namespace PELMEDEX.LogViewer
 					// exception type, with the cause kept as the inner exception.
 					throw new InvalidOperationException("InvalidOperation_IComparerFailed", ex);
 				}
-				if (num1 == 0)
+				if (cmp == 0)
 				{
 					// With duplicate timestamps this may be any of the equal entries, not the
 					// first one.
-					return num4;
+					return mid;
 				}
-				if (num1 < 0)
+				if (cmp < 0)
 				{
-					index = (num4 + 1);
+					lo = (mid + 1);
 				}
 				else
 				{
-					num3 = (num4 - 1);
+					hi = (mid - 1);
 				}
 			}
 			// if we do find a value exactly like this, we could have duplicates in both forward and backward directions
 			// and it's possible we don't find ourselves -- we can find another which has the same key
-			index2 = ~index;
 			// Negative result is the bitwise complement of the insertion point; for example,
 			// inserting before index 2 returns ~2 = -3.
-			return index2;
+			return ~lo;
 		} // BinarySearch
 
 		// given the request location, scan for an exact match that has our bookmark
