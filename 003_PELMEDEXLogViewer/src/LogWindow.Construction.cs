@@ -204,14 +204,14 @@ namespace PELMEDEX.LogViewer
             searchNextMsgTypeToolStripButton.Click += new EventHandler(searchNextMsgTypeToolStripButton_Click);
             searchLastMsgTypeToolStripButton.Click += new EventHandler(searchLastMsgTypeToolStripButton_Click);
 
-            buttonGlobalRimeRangeSet.Click += new EventHandler(buttonGlobalRimeRangeSet_Click);
-            buttonGlobalRimeRangeSetBegin.Click += new EventHandler(buttonGlobalRimeRangeSetBegin_Click);
-            buttonGlobalRimeRangeSetEnd.Click += new EventHandler(buttonGlobalRimeRangeSetEnd_Click);
-            buttonGlobalRimeRangeUnset.Click += new EventHandler(buttonGlobalRimeRangeUnset_Click);
-            filterGlobalTimeRangeSet.Click += new EventHandler(buttonGlobalRimeRangeSet_Click);
-            filterGlobalTimeRangeSetBegin.Click += new EventHandler(buttonGlobalRimeRangeSetBegin_Click);
-            filterGlobalTimeRangeSetEnd.Click += new EventHandler(buttonGlobalRimeRangeSetEnd_Click);
-            filterGlobalTimeRangeUnset.Click += new EventHandler(buttonGlobalRimeRangeUnset_Click);
+            buttonGlobalTimeRangeSet.Click += new EventHandler(buttonGlobalTimeRangeSet_Click);
+            buttonGlobalTimeRangeSetBegin.Click += new EventHandler(buttonGlobalTimeRangeSetBegin_Click);
+            buttonGlobalTimeRangeSetEnd.Click += new EventHandler(buttonGlobalTimeRangeSetEnd_Click);
+            buttonGlobalTimeRangeUnset.Click += new EventHandler(buttonGlobalTimeRangeUnset_Click);
+            filterGlobalTimeRangeSet.Click += new EventHandler(buttonGlobalTimeRangeSet_Click);
+            filterGlobalTimeRangeSetBegin.Click += new EventHandler(buttonGlobalTimeRangeSetBegin_Click);
+            filterGlobalTimeRangeSetEnd.Click += new EventHandler(buttonGlobalTimeRangeSetEnd_Click);
+            filterGlobalTimeRangeUnset.Click += new EventHandler(buttonGlobalTimeRangeUnset_Click);
 
             timeSynchroNowToolStripButton.Click += new EventHandler(timeSynchroNowToolStripButton_Click);
             showFunctionNameToolStripButton.Click += new EventHandler(showFunctionNamesToolStripMenuItem_Click);
@@ -258,11 +258,11 @@ namespace PELMEDEX.LogViewer
                 parentForm.toolStrip.Items.RemoveByKey(this.searchNextMsgTypeToolStripButton.Name);
                 parentForm.toolStrip.Items.RemoveByKey(this.searchLastMsgTypeToolStripButton.Name);
                 parentForm.toolStrip.Items.RemoveByKey(this.afterSearchMsgTypeStripSeparator.Name);
-                parentForm.toolStrip.Items.RemoveByKey(this.buttonGlobalRimeRangeSet.Name);
-                parentForm.toolStrip.Items.RemoveByKey(this.buttonGlobalRimeRangeSetBegin.Name);
-                parentForm.toolStrip.Items.RemoveByKey(this.buttonGlobalRimeRangeSetEnd.Name);
-                parentForm.toolStrip.Items.RemoveByKey(this.buttonGlobalRimeRangeUnset.Name);
-                parentForm.toolStrip.Items.RemoveByKey(this.buttonGlobalRimeRangeSep.Name);
+                parentForm.toolStrip.Items.RemoveByKey(this.buttonGlobalTimeRangeSet.Name);
+                parentForm.toolStrip.Items.RemoveByKey(this.buttonGlobalTimeRangeSetBegin.Name);
+                parentForm.toolStrip.Items.RemoveByKey(this.buttonGlobalTimeRangeSetEnd.Name);
+                parentForm.toolStrip.Items.RemoveByKey(this.buttonGlobalTimeRangeUnset.Name);
+                parentForm.toolStrip.Items.RemoveByKey(this.buttonGlobalTimeRangeSep.Name);
                 parentForm.toolStrip.Items.RemoveByKey("timeSynchroNowToolStripButton");
                 parentForm.toolStrip.Items.RemoveByKey("showFunctionNameToolStripButton");
                 parentForm.toolStrip.Items.RemoveByKey(this.showContextInDetailToolStripButton.Name);
@@ -332,11 +332,11 @@ namespace PELMEDEX.LogViewer
                 parentForm.toolStrip.Items.Insert(insertIndex + 14, this.searchNextMsgTypeToolStripButton);
                 parentForm.toolStrip.Items.Insert(insertIndex + 15, this.searchLastMsgTypeToolStripButton);
                 parentForm.toolStrip.Items.Insert(insertIndex + 16, this.afterSearchMsgTypeStripSeparator);
-                parentForm.toolStrip.Items.Insert(insertIndex + 17, this.buttonGlobalRimeRangeSet);
-                parentForm.toolStrip.Items.Insert(insertIndex + 18, this.buttonGlobalRimeRangeSetBegin);
-                parentForm.toolStrip.Items.Insert(insertIndex + 19, this.buttonGlobalRimeRangeSetEnd);
-                parentForm.toolStrip.Items.Insert(insertIndex + 20, this.buttonGlobalRimeRangeUnset);
-                parentForm.toolStrip.Items.Insert(insertIndex + 21, this.buttonGlobalRimeRangeSep);
+                parentForm.toolStrip.Items.Insert(insertIndex + 17, this.buttonGlobalTimeRangeSet);
+                parentForm.toolStrip.Items.Insert(insertIndex + 18, this.buttonGlobalTimeRangeSetBegin);
+                parentForm.toolStrip.Items.Insert(insertIndex + 19, this.buttonGlobalTimeRangeSetEnd);
+                parentForm.toolStrip.Items.Insert(insertIndex + 20, this.buttonGlobalTimeRangeUnset);
+                parentForm.toolStrip.Items.Insert(insertIndex + 21, this.buttonGlobalTimeRangeSep);
                 parentForm.toolStrip.Items.Insert(insertIndex + 22, this.timeSynchroNowToolStripButton);
                 parentForm.toolStrip.Items.Insert(insertIndex + 23, this.showFunctionNameToolStripButton);
                 parentForm.toolStrip.Items.Insert(insertIndex + 24, this.showContextInDetailToolStripButton);

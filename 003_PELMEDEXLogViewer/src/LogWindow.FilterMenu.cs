@@ -327,9 +327,9 @@ namespace PELMEDEX.LogViewer
 
                 // The menu's time-range items follow the enabled state of the matching toolbar
                 // buttons.
-                filterGlobalTimeRangeSetBegin.Enabled = buttonGlobalRimeRangeSetBegin.Enabled;
-                filterGlobalTimeRangeSetEnd.Enabled = buttonGlobalRimeRangeSetEnd.Enabled;
-                filterGlobalTimeRangeUnset.Enabled = buttonGlobalRimeRangeUnset.Enabled;
+                filterGlobalTimeRangeSetBegin.Enabled = buttonGlobalTimeRangeSetBegin.Enabled;
+                filterGlobalTimeRangeSetEnd.Enabled = buttonGlobalTimeRangeSetEnd.Enabled;
+                filterGlobalTimeRangeUnset.Enabled = buttonGlobalTimeRangeUnset.Enabled;
             }
             catch (Exception)
             {

@@ -733,7 +733,7 @@ namespace PELMEDEX.LogViewer
                 bool loClear = m_tmGlobalTimeClampLo.m_TimeValue == m_tmWholeLogStart.m_time.m_TimeValue;
                 // The unset button stays enabled unless the low clamp equals the log start and the
                 // high clamp is at its maximum value.
-                buttonGlobalRimeRangeUnset.Enabled = loClear && m_tmGlobalTimeClampHi.m_TimeValue == REALLY_HIGH_TIME_VALUE ? false : true;
+                buttonGlobalTimeRangeUnset.Enabled = loClear && m_tmGlobalTimeClampHi.m_TimeValue == REALLY_HIGH_TIME_VALUE ? false : true;
             }
             catch (Exception tx)
             {

@@ -538,8 +538,8 @@ namespace PELMEDEX.LogViewer
                 SetStatusBarLabel(GetElapsedTimeString());
             }
 
-            buttonGlobalRimeRangeSetBegin.Enabled = (m_SelectedItems.Count > 0);
-            buttonGlobalRimeRangeSetEnd.Enabled = (m_SelectedItems.Count > 0);
+            buttonGlobalTimeRangeSetBegin.Enabled = (m_SelectedItems.Count > 0);
+            buttonGlobalTimeRangeSetEnd.Enabled = (m_SelectedItems.Count > 0);
         }
 
         internal void ScrollSeekBounds(bool bBegin)

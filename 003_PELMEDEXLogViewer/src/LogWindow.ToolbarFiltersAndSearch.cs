@@ -559,7 +559,7 @@ namespace PELMEDEX.LogViewer
 
         #region Toolstrip Global Time Range Handlers
 
-        private void buttonGlobalRimeRangeSet_Click(object sender, System.EventArgs e)
+        private void buttonGlobalTimeRangeSet_Click(object sender, System.EventArgs e)
         {
             try
             {
@@ -602,7 +602,7 @@ namespace PELMEDEX.LogViewer
             }
         }
 
-        private void buttonGlobalRimeRangeSetBegin_Click(object sender, System.EventArgs e)
+        private void buttonGlobalTimeRangeSetBegin_Click(object sender, System.EventArgs e)
         {
             try
             {
@@ -627,7 +627,7 @@ namespace PELMEDEX.LogViewer
             }
         }
 
-        private void buttonGlobalRimeRangeSetEnd_Click(object sender, System.EventArgs e)
+        private void buttonGlobalTimeRangeSetEnd_Click(object sender, System.EventArgs e)
         {
             try
             {
@@ -650,7 +650,7 @@ namespace PELMEDEX.LogViewer
             }
         }
 
-        private void buttonGlobalRimeRangeUnset_Click(object sender, System.EventArgs e)
+        private void buttonGlobalTimeRangeUnset_Click(object sender, System.EventArgs e)
         {
             try
             {

@@ -307,11 +307,11 @@ namespace PELMEDEX.LogViewer
         private ToolStripDropDownButton buttonBankAdHoc3ToolStripButton;
         private ToolStripDropDown buttonBankAdHoc3ToolStripDropDown;
         private ToolStripSeparator buttonBankAdHocPostSep;
-        private ToolStripButton buttonGlobalRimeRangeSet;
-        private ToolStripButton buttonGlobalRimeRangeSetBegin;
-        private ToolStripButton buttonGlobalRimeRangeSetEnd;
-        private ToolStripButton buttonGlobalRimeRangeUnset;
-        private ToolStripSeparator buttonGlobalRimeRangeSep;
+        private ToolStripButton buttonGlobalTimeRangeSet;
+        private ToolStripButton buttonGlobalTimeRangeSetBegin;
+        private ToolStripButton buttonGlobalTimeRangeSetEnd;
+        private ToolStripButton buttonGlobalTimeRangeUnset;
+        private ToolStripSeparator buttonGlobalTimeRangeSep;
 
         /// <summary>
         /// Row display state: no rows at all, and placeholder rows shown above or below while more
