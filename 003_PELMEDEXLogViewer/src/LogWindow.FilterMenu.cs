@@ -487,13 +487,13 @@ namespace PELMEDEX.LogViewer
                 dlg.Icon = this.Icon;
                 dlg.DisableDirectionControls();
                 dlg.SearchText = m_SearchDlgLastText;
-                dlg.filterModeFlags = m_SearchDlgLastFlags;
+                dlg.filterModeFlags = m_SearchDlgLastModeFlags;
                 // The same-thread box is disabled: a quick filter is not tied to the current thread.
                 dlg.DisableControls(LogFilterOnString.EMatchModeFlag.SameThread);
                 dlg.filterFormatFlags = (m_bShowFunctionName != false) ? LogFilterOnString.EMatchFormatFlag.eMatchFormatShowFuncName : LogFilterOnString.EMatchFormatFlag.eMatchFormatNever;
                 // The ignore-sequence choice carries over from the last run, while the
                 // function-name format follows the current column setting.
-                if ((m_SearchDlgLastFlags2 & LogFilterOnString.EMatchFormatFlag.eMatchFormatIgnoreSeq) > 0)
+                if ((m_SearchDlgLastFormatFlags & LogFilterOnString.EMatchFormatFlag.eMatchFormatIgnoreSeq) > 0)
                     dlg.filterFormatFlags |= LogFilterOnString.EMatchFormatFlag.eMatchFormatIgnoreSeq;
                 // Empty or null search text is treated as a cancel, and the filter stays
                 // unchanged.
@@ -501,15 +501,15 @@ namespace PELMEDEX.LogViewer
                 {
                     // Stash new search specification...
                     m_SearchDlgLastText = dlg.SearchText;
-                    m_SearchDlgLastFlags = dlg.filterModeFlags;
-                    m_SearchDlgLastFlags2 = dlg.filterFormatFlags;
+                    m_SearchDlgLastModeFlags = dlg.filterModeFlags;
+                    m_SearchDlgLastFormatFlags = dlg.filterFormatFlags;
                     // Saving the search options to the main configuration is best effort; a
                     // failure does not block the filter.
                     try
                     {
-                        (this.MdiParent as MDIMainForm).Config.logWindowConfig.FindDlgICase = ((m_SearchDlgLastFlags & LogFilterOnString.EMatchModeFlag.eMatchModeIgnoreCase) > 0);
-                        (this.MdiParent as MDIMainForm).Config.logWindowConfig.FindDlgRegExp = ((m_SearchDlgLastFlags & LogFilterOnString.EMatchModeFlag.eMatchModeRegExp) > 0);
-                        (this.MdiParent as MDIMainForm).Config.logWindowConfig.FindDlgIgnoreInvalidSeq = ((m_SearchDlgLastFlags2 & LogFilterOnString.EMatchFormatFlag.eMatchFormatIgnoreSeq) > 0);
+                        (this.MdiParent as MDIMainForm).Config.logWindowConfig.FindDlgICase = ((m_SearchDlgLastModeFlags & LogFilterOnString.EMatchModeFlag.eMatchModeIgnoreCase) > 0);
+                        (this.MdiParent as MDIMainForm).Config.logWindowConfig.FindDlgRegExp = ((m_SearchDlgLastModeFlags & LogFilterOnString.EMatchModeFlag.eMatchModeRegExp) > 0);
+                        (this.MdiParent as MDIMainForm).Config.logWindowConfig.FindDlgIgnoreInvalidSeq = ((m_SearchDlgLastFormatFlags & LogFilterOnString.EMatchFormatFlag.eMatchFormatIgnoreSeq) > 0);
                     }
                     catch (Exception) { }
 

@@ -181,7 +181,7 @@ namespace PELMEDEX.LogViewer
                 }
                 // This bit is copied from the last search dialog's flags, so quick filters follow
                 // the most recent search setting.
-                if ((m_SearchDlgLastFlags2 &
+                if ((m_SearchDlgLastFormatFlags &
                     LogFilterOnString.EMatchFormatFlag.ETextOptions_AlwaysIncludeParentNamespace) > 0)
                 {
                     options |= LogFilterOnString.EMatchFormatFlag.ETextOptions_AlwaysIncludeParentNamespace;

@@ -672,11 +672,11 @@ namespace PELMEDEX.LogViewer
                     if (mainParent.Config.logWindowConfig.Maximized == true)
                         WindowState = FormWindowState.Maximized;
                     if (mainParent.Config.logWindowConfig.FindDlgICase)
-                        m_SearchDlgLastFlags |= LogFilterOnString.EMatchModeFlag.ICASE;
+                        m_SearchDlgLastModeFlags |= LogFilterOnString.EMatchModeFlag.ICASE;
                     if (mainParent.Config.logWindowConfig.FindDlgRegExp)
-                        m_SearchDlgLastFlags |= LogFilterOnString.EMatchModeFlag.EREGEXP;
+                        m_SearchDlgLastModeFlags |= LogFilterOnString.EMatchModeFlag.EREGEXP;
                     if (mainParent.Config.logWindowConfig.FindDlgIgnoreInvalidSeq)
-                        m_SearchDlgLastFlags2 |= LogFilterOnString.EMatchFormatFlag.IGNORE_INVALID_SEQ;
+                        m_SearchDlgLastFormatFlags |= LogFilterOnString.EMatchFormatFlag.IGNORE_INVALID_SEQ;
                 }
 
                 // set log window item font from values are in xml-configuration.

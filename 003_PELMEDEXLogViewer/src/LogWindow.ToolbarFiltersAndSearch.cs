@@ -476,11 +476,11 @@ namespace PELMEDEX.LogViewer
 
                 frmDlg.SearchDirection = eDirection;
                 frmDlg.SearchText = m_SearchDlgLastText;
-                frmDlg.filterModeFlags = m_SearchDlgLastFlags;
+                frmDlg.filterModeFlags = m_SearchDlgLastModeFlags;
                 frmDlg.filterFormatFlags = m_bShowFunctionName ? LogFilterOnString.EMatchFormatFlag.SEARCH_VS_FUNCTION_NAME_TAG : 0;
                 // The ignore-invalid-sequence choice is carried over between searches, while the
                 // function-name flag follows the current display setting.
-                if ((LogFilterOnString.EMatchFormatFlag.HARDCODED__IGNORE_SEQUENCE_ERRORS & m_SearchDlgLastFlags2) > 0)
+                if ((LogFilterOnString.EMatchFormatFlag.HARDCODED__IGNORE_SEQUENCE_ERRORS & m_SearchDlgLastFormatFlags) > 0)
                     frmDlg.filterFormatFlags |= LogFilterOnString.EMatchFormatFlag.HARDCODED__IGNORE_SEQUENCE_ERRORS;
                 if (uCurrentThreadId == 0)
                     frmDlg.DisableControls(LogFilterOnString.EMatchModeFlag.HARDCODED__RESTRICT_TO_THREAD);
@@ -492,15 +492,15 @@ namespace PELMEDEX.LogViewer
                 {
                     eDirection = frmDlg.SearchDirection;
                     m_SearchDlgLastText = frmDlg.SearchText;
-                    m_SearchDlgLastFlags = frmDlg.filterModeFlags;
-                    m_SearchDlgLastFlags2 = frmDlg.filterFormatFlags;
+                    m_SearchDlgLastModeFlags = frmDlg.filterModeFlags;
+                    m_SearchDlgLastFormatFlags = frmDlg.filterFormatFlags;
 
                     // Saving the find options to config is best effort; a missing or different MDI
                     // parent must not stop the search.
                     try {
-                        (MdiParent as MDIMainForm).Config.logWindowConfig.FindDlgICase = (LogFilterOnString.EMatchModeFlag.IGNORE_TAG_CASE & m_SearchDlgLastFlags) > 0;
-                        (MdiParent as MDIMainForm).Config.logWindowConfig.FindDlgRegExp = (LogFilterOnString.EMatchModeFlag.PATTERN_IS_REGEX_TAG & m_SearchDlgLastFlags) > 0;
-                        (MdiParent as MDIMainForm).Config.logWindowConfig.FindDlgIgnoreInvalidSeq = (LogFilterOnString.EMatchFormatFlag.HARDCODED__IGNORE_SEQUENCE_ERRORS & m_SearchDlgLastFlags2) > 0;
+                        (MdiParent as MDIMainForm).Config.logWindowConfig.FindDlgICase = (LogFilterOnString.EMatchModeFlag.IGNORE_TAG_CASE & m_SearchDlgLastModeFlags) > 0;
+                        (MdiParent as MDIMainForm).Config.logWindowConfig.FindDlgRegExp = (LogFilterOnString.EMatchModeFlag.PATTERN_IS_REGEX_TAG & m_SearchDlgLastModeFlags) > 0;
+                        (MdiParent as MDIMainForm).Config.logWindowConfig.FindDlgIgnoreInvalidSeq = (LogFilterOnString.EMatchFormatFlag.HARDCODED__IGNORE_SEQUENCE_ERRORS & m_SearchDlgLastFormatFlags) > 0;
                     }
                     catch (Exception)
                     { }
@@ -511,7 +511,7 @@ namespace PELMEDEX.LogViewer
                     ILogFilter new_filter = null;
                     // Restricting to a thread combines the text match with the focused message's
                     // thread id under And.
-                    if ((LogFilterOnString.EMatchModeFlag.HARDCODED__RESTRICT_TO_THREAD & m_SearchDlgLastFlags) > 0
+                    if ((LogFilterOnString.EMatchModeFlag.HARDCODED__RESTRICT_TO_THREAD & m_SearchDlgLastModeFlags) > 0
                         && uCurrentThreadId > 0)
                     {
                         new_filter = new LogFilterOperatorAnd(

@@ -155,8 +155,8 @@ namespace PELMEDEX.LogViewer
         /// Last match options chosen in the search dialog, reused as the defaults the next time it
         /// opens.
         /// </summary>
-        LogFilterOnString.EMatchModeFlag m_SearchDlgLastFlags;
-        LogFilterOnString.EMatchFormatFlag m_SearchDlgLastFlags2;
+        LogFilterOnString.EMatchModeFlag m_SearchDlgLastModeFlags;
+        LogFilterOnString.EMatchFormatFlag m_SearchDlgLastFormatFlags;
 
         /// <summary>
         /// Decryption keys entered earlier, kept so later encrypted messages can be tried without

@@ -626,8 +626,8 @@ namespace PELMEDEX.LogViewer
 
         private String m_SearchDlgLastText = String.Empty;
         private System.Text.RegularExpressions.Regex m_SearchDlgLastRegex = null;
-        LogFilterOnString.EMatchModeFlag m_SearchDlgLastFlags = LogFilterOnString.EMatchModeFlag.eMatchModeNone_SearchDefaults;
-        LogFilterOnString.EMatchFormatFlag m_SearchDlgLastFlags2 = LogFilterOnString.EMatchFormatFlag.eMatchFormatNone_SearchDefaults;
+        LogFilterOnString.EMatchModeFlag m_SearchDlgLastModeFlags = LogFilterOnString.EMatchModeFlag.eMatchModeNone_SearchDefaults;
+        LogFilterOnString.EMatchFormatFlag m_SearchDlgLastFormatFlags = LogFilterOnString.EMatchFormatFlag.eMatchFormatNone_SearchDefaults;
 
         // cached list view items to reduce cost of repeated insertions
         SortedDictionary<string, ListViewItem> m_lviCache = new SortedDictionary<string, ListViewItem>();
@@ -1367,8 +1367,8 @@ namespace PELMEDEX.LogViewer
                 dlg.Text = "Find Context Attribute Value";
                 dlg.SearchText = m_SearchDlgLastText;
                 dlg.SearchDirection = direction;
-                dlg.filterModeFlags = m_SearchDlgLastFlags;
-                dlg.filterFormatFlags = m_SearchDlgLastFlags2;
+                dlg.filterModeFlags = m_SearchDlgLastModeFlags;
+                dlg.filterFormatFlags = m_SearchDlgLastFormatFlags;
 
                 dlg.DisableControls(LogFilterOnString.EMatchFormatFlag.eMatchFormatFlag_IncludeFuncName);
                 dlg.DisableControls(LogFilterOnString.EMatchModeFlag.SameThread);
@@ -1381,19 +1381,19 @@ namespace PELMEDEX.LogViewer
                     {
                         // save options for next search
                         m_SearchDlgLastText = dlg.SearchText;
-                        m_SearchDlgLastFlags = dlg.filterModeFlags;
-                        m_SearchDlgLastFlags2 = dlg.filterFormatFlags;
+                        m_SearchDlgLastModeFlags = dlg.filterModeFlags;
+                        m_SearchDlgLastFormatFlags = dlg.filterFormatFlags;
                         // regular expression search
-                        if (((m_SearchDlgLastFlags & LogFilterOnString.EMatchModeFlag.eMatchModeRegex) > 0))
+                        if (((m_SearchDlgLastModeFlags & LogFilterOnString.EMatchModeFlag.eMatchModeRegex) > 0))
                         {
                             RegexOptions ro = RegexOptions.Compiled | RegexOptions.Singleline;
-                            if ((m_SearchDlgLastFlags & LogFilterOnString.EMatchModeFlag.eMatchModeIgnoreCase) > 0)
+                            if ((m_SearchDlgLastModeFlags & LogFilterOnString.EMatchModeFlag.eMatchModeIgnoreCase) > 0)
                             {
                                 ro |= RegexOptions.IgnoreCase;
                             }
                             String SearchTextSource = m_SearchDlgLastText;
                             // if match whole word, anchor the expression
-                            if ((m_SearchDlgLastFlags2 & LogFilterOnString.EMatchFormatFlag.eMatchFormatWholeWord) > 0)
+                            if ((m_SearchDlgLastFormatFlags & LogFilterOnString.EMatchFormatFlag.eMatchFormatWholeWord) > 0)
                             {
                                 // Whole word with regex turns into full-value anchoring. Example:
                                 // abc becomes ^abc$, while an expression already anchored is left
@@ -1498,15 +1498,15 @@ namespace PELMEDEX.LogViewer
             String ourText = listView1.Items[indx].Text;
 
             bool is_matched = false;
-            if ((m_SearchDlgLastFlags & LogFilterOnString.EMatchModeFlag.eMatchModeRegex) > 0)
+            if ((m_SearchDlgLastModeFlags & LogFilterOnString.EMatchModeFlag.eMatchModeRegex) > 0)
             {
                 is_matched = m_SearchDlgLastRegex.IsMatch(ourText);
             }
             else
             {
-                if ((m_SearchDlgLastFlags2 & LogFilterOnString.EMatchFormatFlag.eMatchFormatWholeWord) > 0)
+                if ((m_SearchDlgLastFormatFlags & LogFilterOnString.EMatchFormatFlag.eMatchFormatWholeWord) > 0)
                 {
-                    bool bCaseInsens = ((m_SearchDlgLastFlags & LogFilterOnString.EMatchModeFlag.eMatchModeIgnoreCase) > 0);
+                    bool bCaseInsens = ((m_SearchDlgLastModeFlags & LogFilterOnString.EMatchModeFlag.eMatchModeIgnoreCase) > 0);
                     // Whole word outside regex means the whole value must equal the search text.
                     // Case sensitivity follows the ignore-case flag.
                     is_matched = (String.Compare(m_SearchDlgLastText, ourText, bCaseInsens) == 0);
@@ -1514,7 +1514,7 @@ namespace PELMEDEX.LogViewer
                 else
                 {
                     StringComparison sc = StringComparison.CurrentCulture ;
-                    if ((m_SearchDlgLastFlags & LogFilterOnString.EMatchModeFlag.eMatchModeIgnoreCase) > 0)
+                    if ((m_SearchDlgLastModeFlags & LogFilterOnString.EMatchModeFlag.eMatchModeIgnoreCase) > 0)
                     {
                         sc = StringComparison.CurrentCultureIgnoreCase;
                     }
