@@ -143,7 +143,7 @@ namespace PELMEDEX.LogViewer
                 StringBuilder fileNamesAndLinesSB = new StringBuilder();
                 var uniqCtxtAttribNames = new Dictionary<System.UInt16, string>();
                 var uniqCtxtAttribValues = new Dictionary<System.UInt16, StringVector_t>();
-                var uniqCtxtAttribValues2 = new Dictionary<System.UInt16, UInt64Vector_t>();
+                var uniqCtxtAttribNumericValues = new Dictionary<System.UInt16, UInt64Vector_t>();
                 var ctxtAttribValuesSB = new Dictionary<System.UInt16, StringBuilder>();
                 foreach (LogMessage msg in m_SelectedItems)
                 {
@@ -249,7 +249,7 @@ namespace PELMEDEX.LogViewer
                                             uniqCtxtAttribNames.Add(((ushort)(attrDef.id())), attrDef.name());
                                             ctxtAttribValuesSB.Add(((ushort)(attrDef.id())), new StringBuilder());
                                             uniqCtxtAttribValues.Add(((ushort)(attrDef.id())), new StringVector_t());
-                                            uniqCtxtAttribValues2.Add(((ushort)(attrDef.id())), new UInt64Vector_t());
+                                            uniqCtxtAttribNumericValues.Add(((ushort)(attrDef.id())), new UInt64Vector_t());
                                         }
 
                                         // The text list and the numeric list are de-duplicated
@@ -265,9 +265,9 @@ namespace PELMEDEX.LogViewer
                                             ctxtAttribValuesSB[((ushort)(attrDef.id()))].Append(val);
                                         }
 
-                                        if (false == uniqCtxtAttribValues2[((ushort)(attrDef.id()))].Contains(value64))
+                                        if (false == uniqCtxtAttribNumericValues[((ushort)(attrDef.id()))].Contains(value64))
                                         {
-                                            uniqCtxtAttribValues2[((ushort)(attrDef.id()))].Add(value64);
+                                            uniqCtxtAttribNumericValues[((ushort)(attrDef.id()))].Add(value64);
                                         }
                                     }
                                 }
@@ -480,8 +480,8 @@ namespace PELMEDEX.LogViewer
                         }
                         else
                         {
-                            adt.filterCriteria = new LogFilterOnValueContextAttribute(uniqCtxtAttribNames[t], uniqCtxtAttribValues2[t]);
-                            adt.Text = string.Format("Add Context Attribute \"{0}\" Value{1} '{2}' to Current Filter", uniqCtxtAttribNames[t], (uniqCtxtAttribValues2[t].Count > 1 ? "s" : ""), Helpers.Ellipsesify(ctxtAttribValuesSB[t].ToString(), true, 80));
+                            adt.filterCriteria = new LogFilterOnValueContextAttribute(uniqCtxtAttribNames[t], uniqCtxtAttribNumericValues[t]);
+                            adt.Text = string.Format("Add Context Attribute \"{0}\" Value{1} '{2}' to Current Filter", uniqCtxtAttribNames[t], (uniqCtxtAttribNumericValues[t].Count > 1 ? "s" : ""), Helpers.Ellipsesify(ctxtAttribValuesSB[t].ToString(), true, 80));
                         }
                         adt.Image = (Image)resources.GetObject("context_attribute.Image");
                         adt.ImageTransparentColor = Color.Cyan;
@@ -497,8 +497,8 @@ namespace PELMEDEX.LogViewer
                         }
                         else
                         {
-                            adt.filterCriteria = new LogFilterOperatorNot(new LogFilterOnValueContextAttribute(uniqCtxtAttribNames[t], uniqCtxtAttribValues2[t]));
-                            adt.Text = string.Format("Exclude Context Attribute \"{0}\" Value{1} '{2}' to Current Filter", uniqCtxtAttribNames[t], (uniqCtxtAttribValues2[t].Count > 1 ? "s" : ""), Helpers.Ellipsesify(ctxtAttribValuesSB[t].ToString(), true, 80));
+                            adt.filterCriteria = new LogFilterOperatorNot(new LogFilterOnValueContextAttribute(uniqCtxtAttribNames[t], uniqCtxtAttribNumericValues[t]));
+                            adt.Text = string.Format("Exclude Context Attribute \"{0}\" Value{1} '{2}' to Current Filter", uniqCtxtAttribNames[t], (uniqCtxtAttribNumericValues[t].Count > 1 ? "s" : ""), Helpers.Ellipsesify(ctxtAttribValuesSB[t].ToString(), true, 80));
                         }
                         adt.Image = (Image)resources.GetObject("context_attribute.Image");
                         adt.ImageTransparentColor = Color.Cyan;
