@@ -261,19 +261,19 @@ namespace PELMEDEX.LogViewer
             if (this.m_WorkThread != null)
             {
                 this.m_WorkThreadParams.readerControl.cancel_operation();
-                int num = 10;
+                int retriesLeft = 10;
                 for (int i = 0; i < 5; i++)
                 {
                     if (!this.m_WorkThread.IsAlive)
                     {
-                        num = 0;
+                        retriesLeft = 0;
                         break;
                     }
                     Thread.Sleep(1);
                 }
-                while ((num > 0) && this.m_WorkThread.IsAlive)
+                while ((retriesLeft > 0) && this.m_WorkThread.IsAlive)
                 {
-                    num--;
+                    retriesLeft--;
                     Thread.Sleep(0x3e8);
                 }
                 this.m_WorkThread = null;
@@ -298,7 +298,7 @@ namespace PELMEDEX.LogViewer
                 {
                     DateTime now = DateTime.Now;
                     ulong normalizedStartTime = this.m_WorkThreadParams.normalizedStartTime;
-                    int num3 = 0;
+                    int currentBucket = 0;
                     int numWarnings = 0;
                     int numErrors = 0;
                     int numNotes = 0;
@@ -313,12 +313,12 @@ namespace PELMEDEX.LogViewer
                             // value, and Convert.ToInt32 then throws OverflowException. That
                             // exception is caught below and reported as a time-out-of-order
                             // warning.
-                            int num9 = System.Convert.ToInt32((ulong)((ulong)((long)(timeValue - normalizedStartTime)) / (ulong)(this.m_WorkThreadParams.millisecondsPerVirtualBucket * NS_IN_ONE_MS)));
+                            int msgBucket = System.Convert.ToInt32((ulong)((ulong)((long)(timeValue - normalizedStartTime)) / (ulong)(this.m_WorkThreadParams.millisecondsPerVirtualBucket * NS_IN_ONE_MS)));
                             // A message whose bucket is lower than the current one is not moved
                             // backwards. It is counted in the bucket still being filled.
-                            if (num9 != num3)
+                            if (msgBucket != currentBucket)
                             {
-                                if (num9 > num3)
+                                if (msgBucket > currentBucket)
                                 {
                                     BucketData data2 = new BucketData
                                     {
@@ -331,12 +331,12 @@ namespace PELMEDEX.LogViewer
                                     // skipped buckets that follow are then sent as finalized zero
                                     // buckets, so the UI can tell "empty" apart from "still
                                     // loading".
-                                    this.LogWorkerThreadThowBucketToInterface(schemaNum, num3, data2, false);
-                                    num3++;
+                                    this.LogWorkerThreadThowBucketToInterface(schemaNum, currentBucket, data2, false);
+                                    currentBucket++;
                                     numWarnings = 0;
                                     numErrors = 0;
                                     numNotes = 0;
-                                    while (num3 < num9)
+                                    while (currentBucket < msgBucket)
                                     {
                                         data2 = new BucketData
                                         {
@@ -345,12 +345,12 @@ namespace PELMEDEX.LogViewer
                                             numNotes = numNotes,
                                             finalized = true
                                         };
-                                        this.LogWorkerThreadThowBucketToInterface(schemaNum, num3, data2, false);
-                                        num3++;
+                                        this.LogWorkerThreadThowBucketToInterface(schemaNum, currentBucket, data2, false);
+                                        currentBucket++;
                                     }
                                     // After the gap loop the current bucket is the message's own
                                     // bucket, and the counters start from zero for it.
-                                    num3 = num9;
+                                    currentBucket = msgBucket;
                                 }
                             }
                             switch (cur_msg.user_msg_type())
@@ -394,9 +394,9 @@ namespace PELMEDEX.LogViewer
                     };
                     // The last bucket is forced through to the UI even if the batching limits were
                     // not reached, so the tail of the log always shows.
-                    this.LogWorkerThreadThowBucketToInterface(schemaNum, num3, data3, true);
-                    DateTime time2 = DateTime.Now;
-                    TimeSpan span = (TimeSpan)(time2 - now);
+                    this.LogWorkerThreadThowBucketToInterface(schemaNum, currentBucket, data3, true);
+                    DateTime finished = DateTime.Now;
+                    TimeSpan span = (TimeSpan)(finished - now);
                     System.Console.WriteLine(string.Format("Total seconds to display hist = {0}", span.TotalSeconds));
                 }
             }
@@ -862,26 +862,26 @@ namespace PELMEDEX.LogViewer
         {
             try
             {
-                double num = this.m_settings.YAxisMessagesPerPixel * 40.0;
-                double num2 = num * 0.75;
-                if (num2 > 1000.0)
+                double messagesPerStep = this.m_settings.YAxisMessagesPerPixel * 40.0;
+                double newMessagesPerStep = messagesPerStep * 0.75;
+                if (newMessagesPerStep > 1000.0)
                 {
-                    num2 = ((int)(num2 / 100.0)) * 100.0;
+                    newMessagesPerStep = ((int)(newMessagesPerStep / 100.0)) * 100.0;
                 }
-                else if (num2 > 100.0)
+                else if (newMessagesPerStep > 100.0)
                 {
-                    num2 = ((int)(num2 / 10.0)) * 10.0;
+                    newMessagesPerStep = ((int)(newMessagesPerStep / 10.0)) * 10.0;
                 }
-                else if (num2 > 10.0)
+                else if (newMessagesPerStep > 10.0)
                 {
-                    num2 = ((int)(num2 / 5.0)) * 5.0;
+                    newMessagesPerStep = ((int)(newMessagesPerStep / 5.0)) * 5.0;
                 }
                 else
                 {
-                    num2 = ((int)(num2 / 1.0)) * 1.0;
+                    newMessagesPerStep = ((int)(newMessagesPerStep / 1.0)) * 1.0;
                 }
-                num2 = System.Math.Max(num2, 1);
-                this.m_settings.YAxisMessagesPerPixel = num2 / 40.0;
+                newMessagesPerStep = System.Math.Max(newMessagesPerStep, 1);
+                this.m_settings.YAxisMessagesPerPixel = newMessagesPerStep / 40.0;
                 this.RelabelVerticalAxis();
                 this.barGraph.Invalidate();
             }
@@ -899,26 +899,26 @@ namespace PELMEDEX.LogViewer
         {
             try
             {
-                double num = this.m_settings.YAxisMessagesPerPixel * 40.0;
-                double num2 = num / 0.75;
-                if (num2 > 1000.0)
+                double messagesPerStep = this.m_settings.YAxisMessagesPerPixel * 40.0;
+                double newMessagesPerStep = messagesPerStep / 0.75;
+                if (newMessagesPerStep > 1000.0)
                 {
-                    num2 = System.Math.Ceiling((double)(num2 / 100.0)) * 100.0;
+                    newMessagesPerStep = System.Math.Ceiling((double)(newMessagesPerStep / 100.0)) * 100.0;
                 }
-                else if (num2 > 100.0)
+                else if (newMessagesPerStep > 100.0)
                 {
-                    num2 = System.Math.Ceiling((double)(num2 / 10.0)) * 10.0;
+                    newMessagesPerStep = System.Math.Ceiling((double)(newMessagesPerStep / 10.0)) * 10.0;
                 }
-                else if (num2 > 10.0)
+                else if (newMessagesPerStep > 10.0)
                 {
-                    num2 = System.Math.Ceiling((double)(num2 / 5.0)) * 5.0;
+                    newMessagesPerStep = System.Math.Ceiling((double)(newMessagesPerStep / 5.0)) * 5.0;
                 }
                 else
                 {
-                    num2 = System.Math.Ceiling((double)(num2 / 1.0)) * 1.0;
+                    newMessagesPerStep = System.Math.Ceiling((double)(newMessagesPerStep / 1.0)) * 1.0;
                 }
-                num2 = System.Math.Max(num2, 1);
-                this.m_settings.YAxisMessagesPerPixel = num2 / 40.0;
+                newMessagesPerStep = System.Math.Max(newMessagesPerStep, 1);
+                this.m_settings.YAxisMessagesPerPixel = newMessagesPerStep / 40.0;
                 this.RelabelVerticalAxis();
                 this.barGraph.Invalidate();
             }
@@ -1493,21 +1493,21 @@ namespace PELMEDEX.LogViewer
                 if (this.barGraph.GetSelectionRangeBars(ref barStart, ref barStop))
                 {
                     // The selection bounds are inclusive, so the bar count is stop - start + 1.
-                    int num3 = (barStop - barStart) + 1;
-                    int num4 = (this.barGraph.ClientSize.Width - 11) - 8;
-                    double num5 = ((double)num4) / ((double)num3);
-                    ulong num6 = (this.m_settings.stopTimeBar - this.m_settings.startTimeBar) / NS_IN_ONE_MS;
-                    int num7 = (int)System.Math.Ceiling((double)(((double)num6) / ((double)this.m_settings.millisecondsPerBar)));
-                    num7 = System.Math.Max(num7, 1);
-                    int num8 = (int)(num5 * ((double)num7));
-                    this.m_zoomFactor = System.Math.Max((double)(((double)num8) / ((double)num4)), (double)1);
+                    int selectedBarCount = (barStop - barStart) + 1;
+                    int usableWidth = (this.barGraph.ClientSize.Width - 11) - 8;
+                    double pixelsPerBar = ((double)usableWidth) / ((double)selectedBarCount);
+                    ulong rangeMs = (this.m_settings.stopTimeBar - this.m_settings.startTimeBar) / NS_IN_ONE_MS;
+                    int totalBars = (int)System.Math.Ceiling((double)(((double)rangeMs) / ((double)this.m_settings.millisecondsPerBar)));
+                    totalBars = System.Math.Max(totalBars, 1);
+                    int neededWidth = (int)(pixelsPerBar * ((double)totalBars));
+                    this.m_zoomFactor = System.Math.Max((double)(((double)neededWidth) / ((double)usableWidth)), (double)1);
                     this.m_zoomPixelOffset = 0;
                     // Bar widths must be recomputed at the new zoom before the offset of the
                     // starting bar can be worked out. The offset was reset to 0 above, so this
                     // gives the bar's absolute logical position.
                     this.barGraph.OnUpdateNumberOfBuckets();
-                    int num9 = (11 + ((int)(barStart * this.barGraph.m_logicalBarWidth))) - this.m_zoomPixelOffset;
-                    this.m_zoomPixelOffset = num9 - 11;
+                    int startBarLeft = (11 + ((int)(barStart * this.barGraph.m_logicalBarWidth))) - this.m_zoomPixelOffset;
+                    this.m_zoomPixelOffset = startBarLeft - 11;
                     this.hScrollBar1.Enabled = true;
                     this.hScrollBar1.SmallChange = 10;
                     this.hScrollBar1.LargeChange = 50;
@@ -1535,9 +1535,9 @@ namespace PELMEDEX.LogViewer
             {
                 // Passes the graph height rounded down to a multiple of 40, the pixel spacing of
                 // the vertical labels. For example, 358 becomes 320.
-                int num = (this.barGraph.Height / 40) * 40;
+                int numPixelsInDisplayHint = (this.barGraph.Height / 40) * 40;
                 var dialog = new histogram_settings();
-                dialog.loadSettings(this.m_settings, num);
+                dialog.loadSettings(this.m_settings, numPixelsInDisplayHint);
                 if (dialog.ShowDialog(this) == System.Windows.Forms.DialogResult.OK)
                 {
                     HistogramSettings settings = this.m_settings.Clone();
@@ -1548,8 +1548,8 @@ namespace PELMEDEX.LogViewer
                     // Any change to the bucket size or the time range means the existing bucket
                     // counts no longer fit, so the log is read again. A change to bar width alone
                     // only regroups the existing buckets.
-                    bool flag = (((this.m_settings.virtualBucketTimeInMs != settings.virtualBucketTimeInMs) || (this.m_settings.startTimeBar != settings.startTimeBar)) || (this.m_settings.stopTimeBar != settings.stopTimeBar));
-                    bool flag2 = this.m_settings.millisecondsPerBar != settings.millisecondsPerBar;
+                    bool reloadNeeded = (((this.m_settings.virtualBucketTimeInMs != settings.virtualBucketTimeInMs) || (this.m_settings.startTimeBar != settings.startTimeBar)) || (this.m_settings.stopTimeBar != settings.stopTimeBar));
+                    bool barWidthChanged = this.m_settings.millisecondsPerBar != settings.millisecondsPerBar;
                     this.m_settings = settings;
                     this.RelabelVerticalAxis();
                     this.m_zoomPixelOffset = 0;
@@ -1557,11 +1557,11 @@ namespace PELMEDEX.LogViewer
                     this.hScrollBar1.Enabled = false;
                     // The autoscale refit is skipped when the data is about to be recounted,
                     // because the buckets are reset and empty at that point.
-                    if (((!flag && (this.m_settings != null)) && this.m_settings.YAxisAutoScale))
+                    if (((!reloadNeeded && (this.m_settings != null)) && this.m_settings.YAxisAutoScale))
                     {
                         this.contextMenu_OnRecalibrateVerticalAxis(this, new System.EventArgs());
                     }
-                    if (flag)
+                    if (reloadNeeded)
                     {
                         this.cancel_histogram_loading_thread();
                         this.m_WorkThreadParams.readerControl.reset_cancel_operation();
@@ -1579,7 +1579,7 @@ namespace PELMEDEX.LogViewer
                         Thread.Sleep(0);
                         this.loadingSpinner.Visible = true;
                     }
-                    else if (flag2)
+                    else if (barWidthChanged)
                     {
                         this.m_numberOfBucketsPerBar = (uint)System.Math.Ceiling((double)(((double)this.m_settings.millisecondsPerBar) / ((double)this.m_settings.virtualBucketTimeInMs)));
                         this.m_numberOfBucketsPerBar = System.Math.Max(this.m_numberOfBucketsPerBar, 1);
@@ -1605,37 +1605,37 @@ namespace PELMEDEX.LogViewer
         {
             try
             {
-                int num = 11;
-                int num2 = (this.barGraph.ClientSize.Width - 11) - 8;
-                int num3 = 0;
+                int visibleLeft = 11;
+                int visibleRight = (this.barGraph.ClientSize.Width - 11) - 8;
+                int maxBarCount = 0;
 
                 var bucketRecalcCounts = new BucketData();
-                int num4 = -1;
+                int lastBar = -1;
                 for (int i = 0; i < this.m_virtualBuckets.Count; i++)
                 {
-                    int num6 = i / ((int)this.m_numberOfBucketsPerBar);
-                    int num7 = (11 + ((int)(num6 * this.barGraph.m_logicalBarWidth))) - this.m_zoomPixelOffset;
-                    int num8 = ((11 + ((int)((num6 + 1) * this.barGraph.m_logicalBarWidth))) - 1) - this.m_zoomPixelOffset;
-                    if (((this.m_settings != null) && this.m_settings.YAxisAutoScale) || ((num8 >= num) && (num7 <= num2)))
+                    int bar = i / ((int)this.m_numberOfBucketsPerBar);
+                    int barLeft = (11 + ((int)(bar * this.barGraph.m_logicalBarWidth))) - this.m_zoomPixelOffset;
+                    int barRight = ((11 + ((int)((bar + 1) * this.barGraph.m_logicalBarWidth))) - 1) - this.m_zoomPixelOffset;
+                    if (((this.m_settings != null) && this.m_settings.YAxisAutoScale) || ((barRight >= visibleLeft) && (barLeft <= visibleRight)))
                     {
-                        if (num6 > num4)
+                        if (bar > lastBar)
                         {
-                            int num9 = 0;
+                            int barCount = 0;
                             if (this.m_settings.showErrors)
                             {
-                                num9 += bucketRecalcCounts.numErrors;
+                                barCount += bucketRecalcCounts.numErrors;
                             }
                             if (this.m_settings.showWarnings)
                             {
-                                num9 += bucketRecalcCounts.numWarnings;
+                                barCount += bucketRecalcCounts.numWarnings;
                             }
                             if (this.m_settings.showNotes)
                             {
-                                num9 += bucketRecalcCounts.numNotes;
+                                barCount += bucketRecalcCounts.numNotes;
                             }
-                            num3 = System.Math.Max(num3, num9);
+                            maxBarCount = System.Math.Max(maxBarCount, barCount);
                             bucketRecalcCounts.reset();
-                            num4 = num6;
+                            lastBar = bar;
                         }
                         BucketData data2 = this.m_virtualBuckets[i];
                         bucketRecalcCounts.numNotes += data2.numNotes;
@@ -1644,41 +1644,41 @@ namespace PELMEDEX.LogViewer
                         bucketRecalcCounts.finalized = data2.finalized;
                     }
                 }
-                int num10 = 0;
+                int lastBarCount = 0;
                 if (this.m_settings.showErrors)
                 {
-                    num10 += bucketRecalcCounts.numErrors;
+                    lastBarCount += bucketRecalcCounts.numErrors;
                 }
                 if (this.m_settings.showWarnings)
                 {
-                    num10 += bucketRecalcCounts.numWarnings;
+                    lastBarCount += bucketRecalcCounts.numWarnings;
                 }
                 if (this.m_settings.showNotes)
                 {
-                    num10 += bucketRecalcCounts.numNotes;
+                    lastBarCount += bucketRecalcCounts.numNotes;
                 }
-                num3 = System.Math.Max(num3, num10);
+                maxBarCount = System.Math.Max(maxBarCount, lastBarCount);
                 // Adds 10% headroom, with a floor of 9 messages. The scale is then rounded up so
                 // that one 40-pixel label step is a round number: a multiple of 100 above 100
                 // messages, otherwise a multiple of 10. For example, a maximum of 90 becomes 99;
                 // on a 400-pixel graph that is 0.2475 messages per pixel, or 9.9 per step, which
                 // rounds up to 10 per step, or 0.25 messages per pixel.
-                num3 = (int)(num3 * 1.1);
-                num3 = System.Math.Max(num3, 9);
-                double num11 = ((double)num3) / ((double)this.barGraph.ClientRectangle.Height);
-                if ((num11 * 40.0) > 100.0)
+                maxBarCount = (int)(maxBarCount * 1.1);
+                maxBarCount = System.Math.Max(maxBarCount, 9);
+                double messagesPerPixel = ((double)maxBarCount) / ((double)this.barGraph.ClientRectangle.Height);
+                if ((messagesPerPixel * 40.0) > 100.0)
                 {
-                    num11 = (System.Math.Ceiling((double)((num11 * 40.0) / 100.0)) * 100.0) / 40.0;
+                    messagesPerPixel = (System.Math.Ceiling((double)((messagesPerPixel * 40.0) / 100.0)) * 100.0) / 40.0;
                 }
                 else
                 {
-                    num11 = (System.Math.Ceiling((double)((num11 * 40.0) / 10.0)) * 10.0) / 40.0;
+                    messagesPerPixel = (System.Math.Ceiling((double)((messagesPerPixel * 40.0) / 10.0)) * 10.0) / 40.0;
                 }
                 // The labels and graph are refreshed only when the scale really changed, since
                 // this runs after every batch during loading.
-                if (num11 != this.m_settings.YAxisMessagesPerPixel)
+                if (messagesPerPixel != this.m_settings.YAxisMessagesPerPixel)
                 {
-                    this.m_settings.YAxisMessagesPerPixel = num11;
+                    this.m_settings.YAxisMessagesPerPixel = messagesPerPixel;
                     this.RelabelVerticalAxis();
                     this.barGraph.Invalidate();
                 }
