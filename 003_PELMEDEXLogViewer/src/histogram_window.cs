@@ -1758,7 +1758,7 @@ namespace PELMEDEX.LogViewer
         {
             try
             {
-                int num = this.buttonJoinBars.Left - 4;
+                int labelsRight = this.buttonJoinBars.Left - 4;
                 int bucketDisplayStringWidth;
                 switch (this.m_settings.bucketDisplayUnit)
                 {
@@ -1788,17 +1788,17 @@ namespace PELMEDEX.LogViewer
                             break;
                         }
                 }
-                int num3 = (int)System.Math.Ceiling((double)(((double)this.m_virtualBuckets.Count) / ((double)this.m_numberOfBucketsPerBar)));
+                int barCount = (int)System.Math.Ceiling((double)(((double)this.m_virtualBuckets.Count) / ((double)this.m_numberOfBucketsPerBar)));
                 if ((bucketDisplayStringWidth * 2) <= (int)this.barGraph.m_logicalBarWidth)
                 {
                     int index = 0;
                     // When zoomed, labelling starts at the first bar visible at the left margin
                     // and not at bar 0.
-                    int num5 = (this.m_zoomFactor > 1.0) ? this.barGraph.BarFromPosition(11) : 0;
-                    while (num5 < num3)
+                    int bar = (this.m_zoomFactor > 1.0) ? this.barGraph.BarFromPosition(11) : 0;
+                    while (bar < barCount)
                     {
-                        int x = this.barGraph.Left + this.barGraph.LeftPositionOfBar(num5);
-                        if ((x + bucketDisplayStringWidth) > num)
+                        int x = this.barGraph.Left + this.barGraph.LeftPositionOfBar(bar);
+                        if ((x + bucketDisplayStringWidth) > labelsRight)
                         {
                             break;
                         }
@@ -1819,13 +1819,13 @@ namespace PELMEDEX.LogViewer
                                 this.m_horzTimeLabels.Add(label);
                                 this.panelMain.Controls.Add(label);
                             }
-                            ulong timestamp = this.barGraph.ComputeStartTimeForBar(num5);
+                            ulong timestamp = this.barGraph.ComputeStartTimeForBar(bar);
                             label.Location = new Point(x - (bucketDisplayStringWidth / 2), this.buttonJoinBars.Top + 7);
                             label.Name = "lableTime" + x.ToString();
                             label.Text = this.trim_time_to(Helpers.timestamp_as_string(timestamp, this.m_settings.offsetFromUTC, false), this.m_settings.bucketDisplayUnit);
                             index++;
                         }
-                        num5++;
+                        bar++;
                     }
                     while (index < this.m_horzTimeLabels.Count)
                     {
@@ -1836,7 +1836,7 @@ namespace PELMEDEX.LogViewer
                 else
                 {
                     int index = 0;
-                    for (int x = this.barGraph.Left + 11; (x + bucketDisplayStringWidth) < num; x += bucketDisplayStringWidth * 3)
+                    for (int x = this.barGraph.Left + 11; (x + bucketDisplayStringWidth) < labelsRight; x += bucketDisplayStringWidth * 3)
                     {
                         Label label;
                         if (index < this.m_horzTimeLabels.Count)
@@ -1861,8 +1861,8 @@ namespace PELMEDEX.LogViewer
                         if (x >= (this.barGraph.Left + 11))
                         {
                             ulong barStart = this.barGraph.ComputeStartTimeForBar(barNum);
-                            string str2 = Helpers.timestamp_as_string(barStart, this.m_settings.offsetFromUTC, false);
-                            label.Text = this.trim_time_to(str2, this.m_settings.bucketDisplayUnit);
+                            string barStartText = Helpers.timestamp_as_string(barStart, this.m_settings.offsetFromUTC, false);
+                            label.Text = this.trim_time_to(barStartText, this.m_settings.bucketDisplayUnit);
                             label.Name = "lableTime" + x.ToString();
                             label.Location = new Point(x - (bucketDisplayStringWidth / 2), this.buttonJoinBars.Top + 7);
                             index++;
@@ -1889,11 +1889,11 @@ namespace PELMEDEX.LogViewer
         {
             try
             {
-                double num = this.m_settings.YAxisMessagesPerPixel;
+                double messagesPerPixel = this.m_settings.YAxisMessagesPerPixel;
                 for (int i = 0; i < this.m_verticalAxisLabels.Count; i++)
                 {
-                    int num3 = (int)((i * 40) * num);
-                    this.m_verticalAxisLabels[i].Text = num3.ToString();
+                    int labelValue = (int)((i * 40) * messagesPerPixel);
+                    this.m_verticalAxisLabels[i].Text = labelValue.ToString();
                 }
             }
             catch (Exception exception)
@@ -1912,8 +1912,8 @@ namespace PELMEDEX.LogViewer
         {
             try
             {
-                ulong num = ((this.m_settings.stopTimeBar - this.m_settings.startTimeBar) / NS_IN_ONE_MS);
-                int count = (int)System.Math.Ceiling((double)(((double)num) / ((double)this.m_settings.virtualBucketTimeInMs)));
+                ulong rangeMs = ((this.m_settings.stopTimeBar - this.m_settings.startTimeBar) / NS_IN_ONE_MS);
+                int count = (int)System.Math.Ceiling((double)(((double)rangeMs) / ((double)this.m_settings.virtualBucketTimeInMs)));
                 count = System.Math.Max(count, 1);
                 if (this.m_virtualBuckets.Count < count)
                 {
@@ -1924,8 +1924,8 @@ namespace PELMEDEX.LogViewer
                 }
                 else
                 {
-                    int num3 = this.m_virtualBuckets.Count - count;
-                    this.m_virtualBuckets.RemoveRange(this.m_virtualBuckets.Count - num3, num3);
+                    int excessCount = this.m_virtualBuckets.Count - count;
+                    this.m_virtualBuckets.RemoveRange(this.m_virtualBuckets.Count - excessCount, excessCount);
                 }
                 for (int j = 0; j < this.m_virtualBuckets.Count; j++)
                 {
@@ -2066,9 +2066,9 @@ namespace PELMEDEX.LogViewer
                 }
                 else
                 {
-                    int num3 = (11 + ((int)(iBarStop * this.m_logicalBarWidth))) - this.m_Owner.m_zoomPixelOffset;
-                    int num4 = ((11 + ((int)((iBarStart + 1) * this.m_logicalBarWidth))) - 1) - this.m_Owner.m_zoomPixelOffset;
-                    invalidRect = new Rectangle(num3, 0, (num4 - num3) + 1, base.ClientSize.Height);
+                    int left = (11 + ((int)(iBarStop * this.m_logicalBarWidth))) - this.m_Owner.m_zoomPixelOffset;
+                    int right = ((11 + ((int)((iBarStart + 1) * this.m_logicalBarWidth))) - 1) - this.m_Owner.m_zoomPixelOffset;
+                    invalidRect = new Rectangle(left, 0, (right - left) + 1, base.ClientSize.Height);
                 }
                 base.Invalidate(invalidRect);
             }
@@ -2102,26 +2102,26 @@ namespace PELMEDEX.LogViewer
                 {
                     if (e.Button == MouseButtons.Left)
                     {
-                        bool flag = (System.Windows.Forms.Control.ModifierKeys & Keys.Control) != Keys.None;
-                        bool flag2 = (System.Windows.Forms.Control.ModifierKeys & Keys.Shift) != Keys.None;
-                        int num = this.BarFromPosition(e.Location);
-                        if (flag2 || flag)
+                        bool ctrlHeld = (System.Windows.Forms.Control.ModifierKeys & Keys.Control) != Keys.None;
+                        bool shiftHeld = (System.Windows.Forms.Control.ModifierKeys & Keys.Shift) != Keys.None;
+                        int clickedBar = this.BarFromPosition(e.Location);
+                        if (shiftHeld || ctrlHeld)
                         {
                             if (this.m_SelectionStartBar == -1)
                             {
-                                this.m_SelectionStartBar = num;
-                                this.InvalidateBars(num, num);
+                                this.m_SelectionStartBar = clickedBar;
+                                this.InvalidateBars(clickedBar, clickedBar);
                             }
                             else
                             {
                                 // The repainted area covers the old and new extents together, so
                                 // the highlight is removed from bars the selection no longer
                                 // includes.
-                                int num2 = System.Math.Min(num, System.Math.Min(this.m_SelectionStartBar, this.m_SelectionStopBar));
-                                int num3 = System.Math.Max(num, System.Math.Max(this.m_SelectionStartBar, this.m_SelectionStopBar));
-                                this.InvalidateBars(num2, num3);
+                                int firstBar = System.Math.Min(clickedBar, System.Math.Min(this.m_SelectionStartBar, this.m_SelectionStopBar));
+                                int lastBar = System.Math.Max(clickedBar, System.Math.Max(this.m_SelectionStartBar, this.m_SelectionStopBar));
+                                this.InvalidateBars(firstBar, lastBar);
                             }
-                            this.m_SelectionStopBar = num;
+                            this.m_SelectionStopBar = clickedBar;
                             this.m_SelectionActive = true;
                             base.Capture = true;
                             this.m_tip.Hide(this);
@@ -2130,11 +2130,11 @@ namespace PELMEDEX.LogViewer
                         {
                             this.ClearSelectionWithInvalidate();
                             this.m_SelectionActive = true;
-                            this.m_SelectionStartBar = num;
-                            this.m_SelectionStopBar = num;
+                            this.m_SelectionStartBar = clickedBar;
+                            this.m_SelectionStopBar = clickedBar;
                             base.Capture = true;
                             this.m_tip.Hide(this);
-                            this.InvalidateBars(num, num);
+                            this.InvalidateBars(clickedBar, clickedBar);
                         }
                     }
                 }
@@ -2157,87 +2157,87 @@ namespace PELMEDEX.LogViewer
             {
                 try
                 {
-                    int num;
+                    int hoveredBar;
                     // Tooltips are skipped during a drag. A bar's tooltip shows only while the
                     // pointer is over its stacked height or within 10 pixels of the bottom. The
                     // text is rebuilt only when the bar changes.
                     if (((this.m_tip != null) && this.m_tip.Active) && ((this.m_Owner != null) && !this.m_SelectionActive))
                     {
-                        num = -1;
-                        num = this.BarFromPosition(e.Location);
-                        if (num >= 0)
+                        hoveredBar = -1;
+                        hoveredBar = this.BarFromPosition(e.Location);
+                        if (hoveredBar >= 0)
                         {
-                            BucketData data = this.ComputeBucketDataForBar(num);
-                            bool flag = false;
+                            BucketData data = this.ComputeBucketDataForBar(hoveredBar);
+                            bool pointerOnBar = false;
                             // The bottom 10 pixels count as a hit, so bars that are very short or
                             // empty can still be inspected.
                             if (e.Location.Y > (base.ClientRectangle.Bottom - 10))
                             {
-                                flag = true;
+                                pointerOnBar = true;
                             }
                             else
                             {
-                                int num2 = 0;
+                                int stackHeight = 0;
                                 if ((data.numErrors > 0) && this.m_Owner.m_settings.showErrors)
                                 {
-                                    num2 += (int)(data.numErrors / this.m_Owner.m_settings.YAxisMessagesPerPixel);
+                                    stackHeight += (int)(data.numErrors / this.m_Owner.m_settings.YAxisMessagesPerPixel);
                                 }
                                 if ((data.numWarnings > 0) && this.m_Owner.m_settings.showWarnings)
                                 {
-                                    num2 += (int)(data.numWarnings / this.m_Owner.m_settings.YAxisMessagesPerPixel);
+                                    stackHeight += (int)(data.numWarnings / this.m_Owner.m_settings.YAxisMessagesPerPixel);
                                 }
                                 if ((data.numNotes > 0) && this.m_Owner.m_settings.showNotes)
                                 {
-                                    num2 += (int)(data.numNotes / this.m_Owner.m_settings.YAxisMessagesPerPixel);
+                                    stackHeight += (int)(data.numNotes / this.m_Owner.m_settings.YAxisMessagesPerPixel);
                                 }
-                                if (e.Location.Y > (base.ClientRectangle.Bottom - num2))
+                                if (e.Location.Y > (base.ClientRectangle.Bottom - stackHeight))
                                 {
-                                    flag = true;
+                                    pointerOnBar = true;
                                 }
                             }
-                            if (flag)
+                            if (pointerOnBar)
                             {
-                                if (num != this.m_tipBarNum)
+                                if (hoveredBar != this.m_tipBarNum)
                                 {
-                                    var builder = new StringBuilder();
-                                    var builder2 = new StringBuilder();
-                                    builder.Append("Bar ");
-                                    builder.Append(num);
-                                    builder.Append(" [");
-                                    builder.Append(Helpers.timestamp_as_string(this.ComputeStartTimeForBar(num), this.m_offsetFromUTC, false));
-                                    builder.Append("-");
-                                    builder.Append(Helpers.timestamp_as_string(this.ComputeStopTimeForBar(num), this.m_offsetFromUTC, false));
-                                    builder.Append(")");
+                                    var tipTitleBuilder = new StringBuilder();
+                                    var tipTextBuilder = new StringBuilder();
+                                    tipTitleBuilder.Append("Bar ");
+                                    tipTitleBuilder.Append(hoveredBar);
+                                    tipTitleBuilder.Append(" [");
+                                    tipTitleBuilder.Append(Helpers.timestamp_as_string(this.ComputeStartTimeForBar(hoveredBar), this.m_offsetFromUTC, false));
+                                    tipTitleBuilder.Append("-");
+                                    tipTitleBuilder.Append(Helpers.timestamp_as_string(this.ComputeStopTimeForBar(hoveredBar), this.m_offsetFromUTC, false));
+                                    tipTitleBuilder.Append(")");
                                     if (data.finalized)
                                     {
-                                        builder2.Append("Error:\t");
-                                        builder2.Append(data.numErrors);
-                                        builder2.Append("\nWarn:\t");
-                                        builder2.Append(data.numWarnings);
-                                        builder2.Append("\nNote:\t");
-                                        builder2.Append(data.numNotes);
-                                        builder2.Append("\nTotal:\t");
-                                        builder2.Append((long)((data.numNotes + data.numErrors) + data.numWarnings));
+                                        tipTextBuilder.Append("Error:\t");
+                                        tipTextBuilder.Append(data.numErrors);
+                                        tipTextBuilder.Append("\nWarn:\t");
+                                        tipTextBuilder.Append(data.numWarnings);
+                                        tipTextBuilder.Append("\nNote:\t");
+                                        tipTextBuilder.Append(data.numNotes);
+                                        tipTextBuilder.Append("\nTotal:\t");
+                                        tipTextBuilder.Append((long)((data.numNotes + data.numErrors) + data.numWarnings));
                                     }
                                     else
                                     {
-                                        builder2.Append("\nError:\t(loading)");
-                                        builder2.Append("\nWarn:\t(loading)");
-                                        builder2.Append("\nNote:\t(loading)");
-                                        builder2.Append("\nTotal:\t(loading)");
+                                        tipTextBuilder.Append("\nError:\t(loading)");
+                                        tipTextBuilder.Append("\nWarn:\t(loading)");
+                                        tipTextBuilder.Append("\nNote:\t(loading)");
+                                        tipTextBuilder.Append("\nTotal:\t(loading)");
                                     }
-                                    string str = this.BuildToolTipTextForSelectionIf(num);
-                                    if (str != string.Empty)
+                                    string selectionText = this.BuildToolTipTextForSelectionIf(hoveredBar);
+                                    if (selectionText != string.Empty)
                                     {
-                                        builder2.Append("\n\n");
-                                        builder2.Append(str);
+                                        tipTextBuilder.Append("\n\n");
+                                        tipTextBuilder.Append(selectionText);
                                     }
-                                    this.m_tip.ToolTipTitle = builder.ToString();
-                                    this.m_tip.SetToolTip(this, builder2.ToString());
-                                    this.m_tipBarNum = num;
+                                    this.m_tip.ToolTipTitle = tipTitleBuilder.ToString();
+                                    this.m_tip.SetToolTip(this, tipTextBuilder.ToString());
+                                    this.m_tipBarNum = hoveredBar;
                                 }
                             }
-                            else if (this.m_tipBarNum != num)
+                            else if (this.m_tipBarNum != hoveredBar)
                             {
                                 this.m_tip.Hide(this);
                             }
@@ -2247,44 +2247,44 @@ namespace PELMEDEX.LogViewer
                     // spans, so bars that shrink out of the selection repaint too.
                     if (this.m_SelectionActive)
                     {
-                        int num3 = this.m_SelectionStopBar;
-                        int num4 = this.BarFromPosition(e.Location);
-                        if (num4 != -1)
+                        int oldStopBar = this.m_SelectionStopBar;
+                        int newStopBar = this.BarFromPosition(e.Location);
+                        if (newStopBar != -1)
                         {
-                            int num5;
-                            int num6;
-                            Rectangle rectangle2;
-                            this.m_SelectionStopBar = num4;
-                            if (num3 == -1)
+                            int oldLeft;
+                            int oldRight;
+                            Rectangle oldSpan;
+                            this.m_SelectionStopBar = newStopBar;
+                            if (oldStopBar == -1)
                             {
-                                num3 = num4;
+                                oldStopBar = newStopBar;
                             }
-                            if (this.m_SelectionStartBar <= num3)
+                            if (this.m_SelectionStartBar <= oldStopBar)
                             {
-                                num5 = (11 + ((int)(this.m_SelectionStartBar * this.m_logicalBarWidth))) - this.m_Owner.m_zoomPixelOffset;
-                                num6 = ((11 + ((int)((num3 + 1) * this.m_logicalBarWidth))) - 1) - this.m_Owner.m_zoomPixelOffset;
-                                rectangle2 = new Rectangle(num5, 0, (num6 - num5) + 1, base.ClientSize.Height);
+                                oldLeft = (11 + ((int)(this.m_SelectionStartBar * this.m_logicalBarWidth))) - this.m_Owner.m_zoomPixelOffset;
+                                oldRight = ((11 + ((int)((oldStopBar + 1) * this.m_logicalBarWidth))) - 1) - this.m_Owner.m_zoomPixelOffset;
+                                oldSpan = new Rectangle(oldLeft, 0, (oldRight - oldLeft) + 1, base.ClientSize.Height);
                             }
                             else
                             {
-                                num5 = (11 + ((int)(num3 * this.m_logicalBarWidth))) - this.m_Owner.m_zoomPixelOffset;
-                                num6 = ((11 + ((int)((this.m_SelectionStartBar + 1) * this.m_logicalBarWidth))) - 1) - this.m_Owner.m_zoomPixelOffset;
-                                rectangle2 = new Rectangle(num5, 0, (num6 - num5) + 1, base.ClientSize.Height);
+                                oldLeft = (11 + ((int)(oldStopBar * this.m_logicalBarWidth))) - this.m_Owner.m_zoomPixelOffset;
+                                oldRight = ((11 + ((int)((this.m_SelectionStartBar + 1) * this.m_logicalBarWidth))) - 1) - this.m_Owner.m_zoomPixelOffset;
+                                oldSpan = new Rectangle(oldLeft, 0, (oldRight - oldLeft) + 1, base.ClientSize.Height);
                             }
-                            Rectangle rectangle;
+                            Rectangle newSpan;
                             if (this.m_SelectionStartBar <= this.m_SelectionStopBar)
                             {
                                 int left = (11 + ((int)(this.m_SelectionStartBar * this.m_logicalBarWidth))) - this.m_Owner.m_zoomPixelOffset;
                                 int right = ((11 + ((int)((this.m_SelectionStopBar + 1) * this.m_logicalBarWidth))) - 1) - this.m_Owner.m_zoomPixelOffset;
-                                rectangle = new Rectangle(left, 0, (right - left) + 1, base.ClientSize.Height);
+                                newSpan = new Rectangle(left, 0, (right - left) + 1, base.ClientSize.Height);
                             }
                             else
                             {
-                                int num9 = (11 + ((int)(this.m_SelectionStopBar * this.m_logicalBarWidth))) - this.m_Owner.m_zoomPixelOffset;
-                                int num10 = ((11 + ((int)((this.m_SelectionStartBar + 1) * this.m_logicalBarWidth))) - 1) - this.m_Owner.m_zoomPixelOffset;
-                                rectangle = new Rectangle(num9, 0, (num10 - num9) + 1, base.ClientSize.Height);
+                                int left = (11 + ((int)(this.m_SelectionStopBar * this.m_logicalBarWidth))) - this.m_Owner.m_zoomPixelOffset;
+                                int right = ((11 + ((int)((this.m_SelectionStartBar + 1) * this.m_logicalBarWidth))) - 1) - this.m_Owner.m_zoomPixelOffset;
+                                newSpan = new Rectangle(left, 0, (right - left) + 1, base.ClientSize.Height);
                             }
-                            Rectangle invalidRect = RectangleUnion(rectangle, rectangle2);
+                            Rectangle invalidRect = RectangleUnion(newSpan, oldSpan);
                             base.Invalidate(invalidRect);
                         }
                     }
@@ -2330,8 +2330,8 @@ namespace PELMEDEX.LogViewer
                 {
                     return -1;
                 }
-                double num = (LocationX - 11) + this.m_Owner.m_zoomPixelOffset;
-                int num2 = (int)(num / this.m_logicalBarWidth);
+                double logicalX = (LocationX - 11) + this.m_Owner.m_zoomPixelOffset;
+                int num2 = (int)(logicalX / this.m_logicalBarWidth);
                 return num2;
             }
 
@@ -2350,14 +2350,14 @@ namespace PELMEDEX.LogViewer
             {
                 var data = new BucketData();
                 uint index = ((uint)barNum) * this.m_Owner.m_numberOfBucketsPerBar;
-                uint num2 = System.Math.Min((uint)(index + this.m_Owner.m_numberOfBucketsPerBar), (uint)this.m_Owner.m_virtualBuckets.Count);
-                for (uint i = index; i < num2; i++)
+                uint endIndex = System.Math.Min((uint)(index + this.m_Owner.m_numberOfBucketsPerBar), (uint)this.m_Owner.m_virtualBuckets.Count);
+                for (uint i = index; i < endIndex; i++)
                 {
-                    BucketData data2 = this.m_Owner.m_virtualBuckets[(int)i];
-                    data.numNotes += data2.numNotes;
-                    data.numErrors += data2.numErrors;
-                    data.numWarnings += data2.numWarnings;
-                    data.finalized = data2.finalized;
+                    BucketData bucket = this.m_Owner.m_virtualBuckets[(int)i];
+                    data.numNotes += bucket.numNotes;
+                    data.numErrors += bucket.numErrors;
+                    data.numWarnings += bucket.numWarnings;
+                    data.finalized = bucket.finalized;
                 }
                 return data;
             }
