@@ -2404,61 +2404,61 @@ namespace PELMEDEX.LogViewer
                     {
                         return string.Empty;
                     }
-                    int num;
-                    int num2;
+                    int firstBar;
+                    int lastBar;
                     if (this.m_SelectionStartBar <= this.m_SelectionStopBar)
                     {
-                        num = this.m_SelectionStartBar;
-                        num2 = this.m_SelectionStopBar;
+                        firstBar = this.m_SelectionStartBar;
+                        lastBar = this.m_SelectionStopBar;
                     }
                     else
                     {
-                        num = this.m_SelectionStopBar;
-                        num2 = this.m_SelectionStartBar;
+                        firstBar = this.m_SelectionStopBar;
+                        lastBar = this.m_SelectionStartBar;
                     }
-                    if ((bucketNum < num) || (bucketNum > num2))
+                    if ((bucketNum < firstBar) || (bucketNum > lastBar))
                     {
                         return string.Empty;
                     }
                     var builder = new StringBuilder();
                     builder.Append("Selection: [");
-                    builder.Append(Helpers.timestamp_as_string(this.ComputeStartTimeForBar(num), this.m_offsetFromUTC, false));
+                    builder.Append(Helpers.timestamp_as_string(this.ComputeStartTimeForBar(firstBar), this.m_offsetFromUTC, false));
                     builder.Append("-");
-                    builder.Append(Helpers.timestamp_as_string(this.ComputeStopTimeForBar(num2), this.m_offsetFromUTC, false));
+                    builder.Append(Helpers.timestamp_as_string(this.ComputeStopTimeForBar(lastBar), this.m_offsetFromUTC, false));
                     builder.Append(")\n");
                     builder.Append("Bar ");
-                    builder.Append((long)num);
-                    if (num != num2)
+                    builder.Append((long)firstBar);
+                    if (firstBar != lastBar)
                     {
                         builder.Append(" to ");
-                        builder.Append((long)num2);
+                        builder.Append((long)lastBar);
                     }
                     builder.Append("\n");
-                    int num3 = 0;
-                    int num4 = 0;
-                    int num5 = 0;
-                    for (int i = num; i <= num2; i++)
+                    int totalErrors = 0;
+                    int totalWarnings = 0;
+                    int totalNotes = 0;
+                    for (int i = firstBar; i <= lastBar; i++)
                     {
                         BucketData data = this.ComputeBucketDataForBar(i);
                         if (!data.finalized)
                         {
-                            num3 = -1;
+                            totalErrors = -1;
                             break;
                         }
-                        num3 += data.numErrors;
-                        num4 += data.numWarnings;
-                        num5 += data.numNotes;
+                        totalErrors += data.numErrors;
+                        totalWarnings += data.numWarnings;
+                        totalNotes += data.numNotes;
                     }
-                    if (num3 > -1)
+                    if (totalErrors > -1)
                     {
                         builder.Append("Error:\t");
-                        builder.Append(num3);
+                        builder.Append(totalErrors);
                         builder.Append("\nWarn:\t");
-                        builder.Append(num4);
+                        builder.Append(totalWarnings);
                         builder.Append("\nNote:\t");
-                        builder.Append(num5);
+                        builder.Append(totalNotes);
                         builder.Append("\nTotal:\t");
-                        builder.Append((long)(num5 + num4) + num3);
+                        builder.Append((long)(totalNotes + totalWarnings) + totalErrors);
                     }
                     else
                     {
@@ -2506,10 +2506,10 @@ namespace PELMEDEX.LogViewer
             {
                 if (this.m_Owner != null)
                 {
-                    int num = (base.ClientRectangle.Width - 8) - 11;
-                    int num2 = (int)(num * this.m_Owner.m_zoomFactor);
-                    int num3 = (int)System.Math.Ceiling((double)(((double)this.m_Owner.m_virtualBuckets.Count) / ((double)this.m_Owner.m_numberOfBucketsPerBar)));
-                    this.m_logicalBarWidth = ((double)num2) / ((double)num3);
+                    int usableWidth = (base.ClientRectangle.Width - 8) - 11;
+                    int logicalWidth = (int)(usableWidth * this.m_Owner.m_zoomFactor);
+                    int barCount = (int)System.Math.Ceiling((double)(((double)this.m_Owner.m_virtualBuckets.Count) / ((double)this.m_Owner.m_numberOfBucketsPerBar)));
+                    this.m_logicalBarWidth = ((double)logicalWidth) / ((double)barCount);
                     if (this.m_logicalBarWidth > 70.0)
                     {
                         this.m_barPadding = 20;
@@ -2571,58 +2571,58 @@ namespace PELMEDEX.LogViewer
                     {
                         e.Graphics.DrawLine(SystemPens.WindowText, 0, y, 6, y);
                     }
-                    int num2 = (int)System.Math.Ceiling((double)(((double)this.m_Owner.m_virtualBuckets.Count) / ((double)this.m_Owner.m_numberOfBucketsPerBar)));
-                    int num3 = -1;
-                    int num4 = -1;
+                    int barCount = (int)System.Math.Ceiling((double)(((double)this.m_Owner.m_virtualBuckets.Count) / ((double)this.m_Owner.m_numberOfBucketsPerBar)));
+                    int selFirstBar = -1;
+                    int selLastBar = -1;
                     if ((this.m_SelectionStartBar != -1) && (this.m_SelectionStopBar != -1))
                     {
-                        int num5;
-                        int num6;
+                        int selLeft;
+                        int selRight;
                         if (this.m_SelectionStartBar <= this.m_SelectionStopBar)
                         {
-                            num5 = (11 + ((int)(this.m_SelectionStartBar * this.m_logicalBarWidth))) - this.m_Owner.m_zoomPixelOffset;
-                            num6 = (((11 + ((int)((this.m_SelectionStopBar + 1) * this.m_logicalBarWidth))) - 1) - this.m_Owner.m_zoomPixelOffset) - this.m_barPadding;
-                            num3 = this.m_SelectionStartBar;
-                            num4 = this.m_SelectionStopBar;
+                            selLeft = (11 + ((int)(this.m_SelectionStartBar * this.m_logicalBarWidth))) - this.m_Owner.m_zoomPixelOffset;
+                            selRight = (((11 + ((int)((this.m_SelectionStopBar + 1) * this.m_logicalBarWidth))) - 1) - this.m_Owner.m_zoomPixelOffset) - this.m_barPadding;
+                            selFirstBar = this.m_SelectionStartBar;
+                            selLastBar = this.m_SelectionStopBar;
                         }
                         else
                         {
-                            num5 = (11 + ((int)(this.m_SelectionStopBar * this.m_logicalBarWidth))) - this.m_Owner.m_zoomPixelOffset;
-                            num6 = (((11 + ((int)((this.m_SelectionStartBar + 1) * this.m_logicalBarWidth))) - 1) - this.m_Owner.m_zoomPixelOffset) - this.m_barPadding;
-                            num3 = this.m_SelectionStopBar;
-                            num4 = this.m_SelectionStartBar;
+                            selLeft = (11 + ((int)(this.m_SelectionStopBar * this.m_logicalBarWidth))) - this.m_Owner.m_zoomPixelOffset;
+                            selRight = (((11 + ((int)((this.m_SelectionStartBar + 1) * this.m_logicalBarWidth))) - 1) - this.m_Owner.m_zoomPixelOffset) - this.m_barPadding;
+                            selFirstBar = this.m_SelectionStopBar;
+                            selLastBar = this.m_SelectionStartBar;
                         }
                         // The selection highlight is drawn before the bars, and each bar then
                         // paints its unused height in the highlight colour.
-                        e.Graphics.FillRectangle(SystemBrushes.Highlight, num5, 0, num6 - num5, clientRectangle.Bottom);
+                        e.Graphics.FillRectangle(SystemBrushes.Highlight, selLeft, 0, selRight - selLeft, clientRectangle.Bottom);
                     }
                     e.Graphics.FillRectangle(SystemBrushes.Window, this.ClientSize.Width - 10, 0, 10, base.ClientRectangle.Height);
-                    if ((this.m_Owner != null) && (num2 > 0) && (this.m_Owner.m_settings != null))
+                    if ((this.m_Owner != null) && (barCount > 0) && (this.m_Owner.m_settings != null))
                     {
                         RectangleF clipBounds = e.Graphics.ClipBounds;
                         e.Graphics.SetClip(new Rectangle(11, 0, (this.ClientSize.Width - 11) - 8, this.ClientSize.Height));
                         BucketData data = new BucketData();
-                        uint num7 = 0;
+                        uint currentBar = 0;
                         for (int i = 0; i < this.m_Owner.m_virtualBuckets.Count; i++)
                         {
-                            uint num9 = ((uint)i) / this.m_Owner.m_numberOfBucketsPerBar;
-                            if (num9 > num7)
+                            uint bucketBar = ((uint)i) / this.m_Owner.m_numberOfBucketsPerBar;
+                            if (bucketBar > currentBar)
                             {
-                                bool bSelected = (num7 >= num3) && (num7 <= num4);
-                                bool rightEdgeOfSelection = num7 == num4;
-                                this.OnPaintSingleBar(e, num7, data, bSelected, rightEdgeOfSelection);
+                                bool bSelected = (currentBar >= selFirstBar) && (currentBar <= selLastBar);
+                                bool rightEdgeOfSelection = currentBar == selLastBar;
+                                this.OnPaintSingleBar(e, currentBar, data, bSelected, rightEdgeOfSelection);
                                 data.reset();
-                                num7 = num9;
+                                currentBar = bucketBar;
                             }
-                            BucketData data2 = this.m_Owner.m_virtualBuckets[i];
-                            data.numNotes += data2.numNotes;
-                            data.numErrors += data2.numErrors;
-                            data.numWarnings += data2.numWarnings;
-                            data.finalized = data2.finalized;
+                            BucketData bucket = this.m_Owner.m_virtualBuckets[i];
+                            data.numNotes += bucket.numNotes;
+                            data.numErrors += bucket.numErrors;
+                            data.numWarnings += bucket.numWarnings;
+                            data.finalized = bucket.finalized;
                         }
-                        bool flag2 = (num7 >= num3) && (num7 <= num4);
-                        bool flag3 = num7 == num4;
-                        this.OnPaintSingleBar(e, num7, data, flag2, flag3);
+                        bool lastBarSelected = (currentBar >= selFirstBar) && (currentBar <= selLastBar);
+                        bool lastBarIsSelectionEnd = currentBar == selLastBar;
+                        this.OnPaintSingleBar(e, currentBar, data, lastBarSelected, lastBarIsSelectionEnd);
                         e.Graphics.SetClip(clipBounds);
                     }
                     // Red chevrons at the bottom corners show that more bars lie to the left or
@@ -2664,99 +2664,99 @@ namespace PELMEDEX.LogViewer
             /// </summary>
             private void OnPaintSingleBar(PaintEventArgs e, uint barNum, BucketData data, bool bSelected, bool RightEdgeOfSelection)
             {
-                int num = 0;
-                int num2 = (11 + ((int)(barNum * this.m_logicalBarWidth))) - this.m_Owner.m_zoomPixelOffset;
-                int num3 = ((11 + ((int)((barNum + 1) * this.m_logicalBarWidth))) - 1) - this.m_Owner.m_zoomPixelOffset;
-                if (((num3 >= 11) && (num2 <= (base.ClientRectangle.Right - 8))))
+                int barTotal = 0;
+                int barLeft = (11 + ((int)(barNum * this.m_logicalBarWidth))) - this.m_Owner.m_zoomPixelOffset;
+                int barRight = ((11 + ((int)((barNum + 1) * this.m_logicalBarWidth))) - 1) - this.m_Owner.m_zoomPixelOffset;
+                if (((barRight >= 11) && (barLeft <= (base.ClientRectangle.Right - 8))))
                 {
-                    int num4 = 0;
-                    int width = (num3 - num2) - this.m_barPadding;
+                    int stackHeight = 0;
+                    int width = (barRight - barLeft) - this.m_barPadding;
                     width++;
                     if ((data.numErrors > 0) && this.m_Owner.m_settings.showErrors)
                     {
-                        int height = (int)(data.numErrors / this.m_Owner.m_settings.YAxisMessagesPerPixel);
-                        height = System.Math.Max(height, 4);
-                        Color primaryColor = Color.LightPink;
+                        int errorsHeight = (int)(data.numErrors / this.m_Owner.m_settings.YAxisMessagesPerPixel);
+                        errorsHeight = System.Math.Max(errorsHeight, 4);
+                        Color errorsColor = Color.LightPink;
                         if (data.finalized && !bSelected)
                         {
-                            primaryColor = Color.Red;
+                            errorsColor = Color.Red;
                         }
-                        this.OnPaintMy3dBar(e.Graphics, new Rectangle(num2, ((base.ClientRectangle.Bottom - num4) - 1) - height, width, height), primaryColor);
-                        num4 += height;
-                        num += data.numErrors;
+                        this.OnPaintMy3dBar(e.Graphics, new Rectangle(barLeft, ((base.ClientRectangle.Bottom - stackHeight) - 1) - errorsHeight, width, errorsHeight), errorsColor);
+                        stackHeight += errorsHeight;
+                        barTotal += data.numErrors;
                     }
                     if ((data.numWarnings > 0) && this.m_Owner.m_settings.showWarnings)
                     {
-                        int num6 = (int)(data.numWarnings / this.m_Owner.m_settings.YAxisMessagesPerPixel);
-                        num6 = System.Math.Max(num6, 4);
-                        Color color2 = Color.LightYellow;
+                        int warningsHeight = (int)(data.numWarnings / this.m_Owner.m_settings.YAxisMessagesPerPixel);
+                        warningsHeight = System.Math.Max(warningsHeight, 4);
+                        Color warningsColor = Color.LightYellow;
                         if (data.finalized && !bSelected)
                         {
-                            color2 = Color.DarkGoldenrod;
+                            warningsColor = Color.DarkGoldenrod;
                         }
-                        this.OnPaintMy3dBar(e.Graphics, new Rectangle(num2, ((base.ClientRectangle.Bottom - num4) - 1) - num6, width, num6), color2);
-                        num4 += num6;
-                        num += data.numWarnings;
+                        this.OnPaintMy3dBar(e.Graphics, new Rectangle(barLeft, ((base.ClientRectangle.Bottom - stackHeight) - 1) - warningsHeight, width, warningsHeight), warningsColor);
+                        stackHeight += warningsHeight;
+                        barTotal += data.numWarnings;
                     }
                     if ((data.numNotes > 0) && this.m_Owner.m_settings.showNotes)
                     {
-                        int num7 = (int)(data.numNotes / this.m_Owner.m_settings.YAxisMessagesPerPixel);
-                        num7 = System.Math.Max(num7, 4);
-                        Color color3 = Color.LightGreen;
+                        int notesHeight = (int)(data.numNotes / this.m_Owner.m_settings.YAxisMessagesPerPixel);
+                        notesHeight = System.Math.Max(notesHeight, 4);
+                        Color notesColor = Color.LightGreen;
                         if (data.finalized && !bSelected)
                         {
-                            color3 = Color.Green;
+                            notesColor = Color.Green;
                         }
-                        this.OnPaintMy3dBar(e.Graphics, new Rectangle(num2, ((base.ClientRectangle.Bottom - num4) - 1) - num7, width, num7), color3);
-                        num4 += num7;
-                        num += data.numNotes;
+                        this.OnPaintMy3dBar(e.Graphics, new Rectangle(barLeft, ((base.ClientRectangle.Bottom - stackHeight) - 1) - notesHeight, width, notesHeight), notesColor);
+                        stackHeight += notesHeight;
+                        barTotal += data.numNotes;
                     }
-                    if (num4 < base.ClientRectangle.Height)
+                    if (stackHeight < base.ClientRectangle.Height)
                     {
-                        e.Graphics.FillRectangle(bSelected ? SystemBrushes.Highlight : SystemBrushes.Window, num2, 0, width, base.ClientRectangle.Bottom - num4);
+                        e.Graphics.FillRectangle(bSelected ? SystemBrushes.Highlight : SystemBrushes.Window, barLeft, 0, width, base.ClientRectangle.Bottom - stackHeight);
                     }
                     if (this.m_barPadding > 0)
                     {
                         // Padding inside a selection is highlighted, except after the last
                         // selected bar, so the selection looks like one block.
-                        e.Graphics.FillRectangle((bSelected && !RightEdgeOfSelection) ? SystemBrushes.Highlight : SystemBrushes.Window, num2 + width, 0, this.m_barPadding, base.ClientRectangle.Height);
+                        e.Graphics.FillRectangle((bSelected && !RightEdgeOfSelection) ? SystemBrushes.Highlight : SystemBrushes.Window, barLeft + width, 0, this.m_barPadding, base.ClientRectangle.Height);
                     }
                     if (width > 30)
                     {
-                        RectangleF ef;
+                        RectangleF labelRect;
                         Brush brush = null;
                         Pen pen = null;
-                        bool flag = false;
-                        if (num4 < (base.ClientRectangle.Height - 20))
+                        bool labelAtTop = false;
+                        if (stackHeight < (base.ClientRectangle.Height - 20))
                         {
-                            ef = new RectangleF((float)num2, (float)(((base.ClientRectangle.Bottom - num4) - 3) - 15), (float)width, 15f);
+                            labelRect = new RectangleF((float)barLeft, (float)(((base.ClientRectangle.Bottom - stackHeight) - 3) - 15), (float)width, 15f);
                             brush = data.finalized ? Brushes.Black : Brushes.LightGray;
                             pen = data.finalized ? Pens.Black : Pens.LightGray;
                         }
-                        else if (num4 < base.ClientRectangle.Height)
+                        else if (stackHeight < base.ClientRectangle.Height)
                         {
-                            ef = new RectangleF((float)num2, (float)((base.ClientRectangle.Bottom - num4) + 3), (float)width, 15f);
+                            labelRect = new RectangleF((float)barLeft, (float)((base.ClientRectangle.Bottom - stackHeight) + 3), (float)width, 15f);
                             brush = data.finalized ? Brushes.White : Brushes.Gray;
                             pen = data.finalized ? Pens.White : Pens.Gray;
                         }
                         else
                         {
-                            ef = new RectangleF((float)num2, (float)(base.ClientRectangle.Top + 3), (float)width, 15f);
+                            labelRect = new RectangleF((float)barLeft, (float)(base.ClientRectangle.Top + 3), (float)width, 15f);
                             brush = data.finalized ? Brushes.White : Brushes.Gray;
                             pen = data.finalized ? Pens.White : Pens.Gray;
-                            flag = true;
+                            labelAtTop = true;
                         }
                         var format = new StringFormat(StringFormatFlags.NoWrap)
                         {
                             Alignment = StringAlignment.Center
                         };
-                        e.Graphics.DrawString(num.ToString(), this.Font, brush, ef, format);
-                        if (flag)
+                        e.Graphics.DrawString(barTotal.ToString(), this.Font, brush, labelRect, format);
+                        if (labelAtTop)
                         {
-                            float x = (ef.Right + ef.Left) / 2f;
-                            e.Graphics.DrawLine(pen, x, ef.Bottom + 2f, x, ef.Bottom + 12f);
-                            e.Graphics.DrawLine(pen, x, ef.Bottom + 2f, x - 3f, ef.Bottom + 6f);
-                            e.Graphics.DrawLine(pen, x, ef.Bottom + 2f, x + 3f, ef.Bottom + 6f);
+                            float x = (labelRect.Right + labelRect.Left) / 2f;
+                            e.Graphics.DrawLine(pen, x, labelRect.Bottom + 2f, x, labelRect.Bottom + 12f);
+                            e.Graphics.DrawLine(pen, x, labelRect.Bottom + 2f, x - 3f, labelRect.Bottom + 6f);
+                            e.Graphics.DrawLine(pen, x, labelRect.Bottom + 2f, x + 3f, labelRect.Bottom + 6f);
                         }
                     }
                 }
@@ -2777,24 +2777,24 @@ namespace PELMEDEX.LogViewer
                 }
                 else
                 {
-                    using (var pen = new Pen(ControlPaint.Light(primaryColor)))
+                    using (var highlightPen = new Pen(ControlPaint.Light(primaryColor)))
                     {
-                        graphics.DrawLine(pen, rect.Left, rect.Top, rect.Right - 2, rect.Top);
-                        graphics.DrawLine(pen, rect.Left, rect.Top, rect.Left, rect.Bottom - 2);
+                        graphics.DrawLine(highlightPen, rect.Left, rect.Top, rect.Right - 2, rect.Top);
+                        graphics.DrawLine(highlightPen, rect.Left, rect.Top, rect.Left, rect.Bottom - 2);
                     }
-                    using (var pen2 = new Pen(ControlPaint.DarkDark(primaryColor)))
+                    using (var shadowPen = new Pen(ControlPaint.DarkDark(primaryColor)))
                     {
-                        graphics.DrawLine(pen2, rect.Right, rect.Top, rect.Right, rect.Bottom - 2);
-                        graphics.DrawLine(pen2, rect.Left, rect.Bottom - 1, rect.Right, rect.Bottom - 1);
+                        graphics.DrawLine(shadowPen, rect.Right, rect.Top, rect.Right, rect.Bottom - 2);
+                        graphics.DrawLine(shadowPen, rect.Left, rect.Bottom - 1, rect.Right, rect.Bottom - 1);
                     }
-                    using (var pen3 = new Pen(ControlPaint.Dark(primaryColor)))
+                    using (var innerShadowPen = new Pen(ControlPaint.Dark(primaryColor)))
                     {
-                        graphics.DrawLine(pen3, rect.Right - 2, rect.Top + 1, rect.Right - 2, rect.Bottom - 2);
-                        graphics.DrawLine(pen3, rect.Left + 1, rect.Bottom - 2, rect.Right - 2, rect.Bottom - 2);
+                        graphics.DrawLine(innerShadowPen, rect.Right - 2, rect.Top + 1, rect.Right - 2, rect.Bottom - 2);
+                        graphics.DrawLine(innerShadowPen, rect.Left + 1, rect.Bottom - 2, rect.Right - 2, rect.Bottom - 2);
                     }
-                    using (var brush2 = new SolidBrush(primaryColor))
+                    using (var faceBrush = new SolidBrush(primaryColor))
                     {
-                        graphics.FillRectangle(brush2, rect.Left + 1, rect.Top + 1, rect.Width - 3, rect.Height - 2);
+                        graphics.FillRectangle(faceBrush, rect.Left + 1, rect.Top + 1, rect.Width - 3, rect.Height - 2);
                     }
                 }
             }
