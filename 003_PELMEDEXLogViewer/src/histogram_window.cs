@@ -320,7 +320,7 @@ namespace PELMEDEX.LogViewer
                             {
                                 if (msgBucket > currentBucket)
                                 {
-                                    BucketData data2 = new BucketData
+                                    BucketData finishedBucket = new BucketData
                                     {
                                         numErrors = numErrors,
                                         numWarnings = numWarnings,
@@ -331,21 +331,21 @@ namespace PELMEDEX.LogViewer
                                     // skipped buckets that follow are then sent as finalized zero
                                     // buckets, so the UI can tell "empty" apart from "still
                                     // loading".
-                                    this.LogWorkerThreadThowBucketToInterface(schemaNum, currentBucket, data2, false);
+                                    this.LogWorkerThreadThowBucketToInterface(schemaNum, currentBucket, finishedBucket, false);
                                     currentBucket++;
                                     numWarnings = 0;
                                     numErrors = 0;
                                     numNotes = 0;
                                     while (currentBucket < msgBucket)
                                     {
-                                        data2 = new BucketData
+                                        finishedBucket = new BucketData
                                         {
                                             numErrors = numErrors,
                                             numWarnings = numWarnings,
                                             numNotes = numNotes,
                                             finalized = true
                                         };
-                                        this.LogWorkerThreadThowBucketToInterface(schemaNum, currentBucket, data2, false);
+                                        this.LogWorkerThreadThowBucketToInterface(schemaNum, currentBucket, finishedBucket, false);
                                         currentBucket++;
                                     }
                                     // After the gap loop the current bucket is the message's own
@@ -385,7 +385,7 @@ namespace PELMEDEX.LogViewer
                         }
                     }
                     while (logReader.next(cur_msg, this.m_WorkThreadParams.readerControl));
-                    var data3 = new BucketData
+                    var lastBucket = new BucketData
                     {
                         numErrors = numErrors,
                         numWarnings = numWarnings,
@@ -394,7 +394,7 @@ namespace PELMEDEX.LogViewer
                     };
                     // The last bucket is forced through to the UI even if the batching limits were
                     // not reached, so the tail of the log always shows.
-                    this.LogWorkerThreadThowBucketToInterface(schemaNum, currentBucket, data3, true);
+                    this.LogWorkerThreadThowBucketToInterface(schemaNum, currentBucket, lastBucket, true);
                     DateTime finished = DateTime.Now;
                     TimeSpan span = (TimeSpan)(finished - now);
                     System.Console.WriteLine(string.Format("Total seconds to display hist = {0}", span.TotalSeconds));
@@ -1637,11 +1637,11 @@ namespace PELMEDEX.LogViewer
                             bucketRecalcCounts.reset();
                             lastBar = bar;
                         }
-                        BucketData data2 = this.m_virtualBuckets[i];
-                        bucketRecalcCounts.numNotes += data2.numNotes;
-                        bucketRecalcCounts.numErrors += data2.numErrors;
-                        bucketRecalcCounts.numWarnings += data2.numWarnings;
-                        bucketRecalcCounts.finalized = data2.finalized;
+                        BucketData bucket = this.m_virtualBuckets[i];
+                        bucketRecalcCounts.numNotes += bucket.numNotes;
+                        bucketRecalcCounts.numErrors += bucket.numErrors;
+                        bucketRecalcCounts.numWarnings += bucket.numWarnings;
+                        bucketRecalcCounts.finalized = bucket.finalized;
                     }
                 }
                 int lastBarCount = 0;
