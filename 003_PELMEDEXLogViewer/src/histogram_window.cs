@@ -1957,8 +1957,7 @@ namespace PELMEDEX.LogViewer
 
         private ulong NormalizeLowerTime(ulong time, ulong ns_interval)
         {
-            ulong num = (time / ns_interval) * ns_interval;
-            return num;
+            return (time / ns_interval) * ns_interval;
         }
 
         private ulong NormalizeUpperTime(ulong time, ulong ns_interval)
@@ -1967,8 +1966,7 @@ namespace PELMEDEX.LogViewer
             {
                 return time;
             }
-            ulong num = ((time / ns_interval) + 1) * ns_interval;
-            return num;
+            return ((time / ns_interval) + 1) * ns_interval;
         }
 
         /// <summary>
@@ -2331,14 +2329,12 @@ namespace PELMEDEX.LogViewer
                     return -1;
                 }
                 double logicalX = (LocationX - 11) + this.m_Owner.m_zoomPixelOffset;
-                int num2 = (int)(logicalX / this.m_logicalBarWidth);
-                return num2;
+                return (int)(logicalX / this.m_logicalBarWidth);
             }
 
             internal int LeftPositionOfBar(int barNum)
             {
-                int num = (11 + ((int)(barNum * this.m_logicalBarWidth))) - this.m_Owner.m_zoomPixelOffset;
-                return num;
+                return (11 + ((int)(barNum * this.m_logicalBarWidth))) - this.m_Owner.m_zoomPixelOffset;
             }
 
             /// <summary>
@@ -2369,8 +2365,7 @@ namespace PELMEDEX.LogViewer
             /// </summary>
             internal ulong ComputeStartTimeForBar(int barNum)
             {
-                ulong num = this.m_Owner.m_settings.startTimeBar + ((ulong)((long)barNum * (this.m_Owner.m_settings.millisecondsPerBar * 0xf4240L)));
-                return num;
+                return this.m_Owner.m_settings.startTimeBar + ((ulong)((long)barNum * (this.m_Owner.m_settings.millisecondsPerBar * 0xf4240L)));
             }
 
             internal ulong ComputeStopTimeForBar(int barNum)
@@ -2378,8 +2373,7 @@ namespace PELMEDEX.LogViewer
                 // The multiplication is done before the long widening, in long because
                 // millisecondsPerBar is long. The stop time is exclusive: it equals the start of
                 // the next bar, which is why the tooltips close the range with ")".
-                ulong num = this.m_Owner.m_settings.startTimeBar + ((ulong)((long)((barNum + 1) * (this.m_Owner.m_settings.millisecondsPerBar * 0xf4240L))));
-                return num;
+                return this.m_Owner.m_settings.startTimeBar + ((ulong)((long)((barNum + 1) * (this.m_Owner.m_settings.millisecondsPerBar * 0xf4240L))));
             }
 
             private Rectangle RectangleUnion(Rectangle one, Rectangle two)
