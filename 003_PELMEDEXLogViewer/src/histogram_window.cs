@@ -944,7 +944,7 @@ namespace PELMEDEX.LogViewer
                 this.hScrollBar1.SmallChange = 10;
                 this.hScrollBar1.LargeChange = 50;
                 this.hScrollBar1.Minimum = 0;
-                this.hScrollBar1.Maximum = (((int)(((this.barGraph.ClientSize.Width - 11) - 8) * this.m_zoomFactor)) - this.barGraph.ClientSize.Width) + this.hScrollBar1.LargeChange;
+                this.hScrollBar1.Maximum = (((int)(((this.barGraph.ClientSize.Width - LEFT_PIXEL_BOUNDRY) - RIGHT_PIXEL_BOUNDRY) * this.m_zoomFactor)) - this.barGraph.ClientSize.Width) + this.hScrollBar1.LargeChange;
                 this.barGraph.OnUpdateNumberOfBuckets();
                 this.RelabelHorizontalAxis();
                 this.barGraph.Invalidate();
@@ -974,7 +974,7 @@ namespace PELMEDEX.LogViewer
                     this.hScrollBar1.SmallChange = 10;
                     this.hScrollBar1.LargeChange = 50;
                     this.hScrollBar1.Minimum = 0;
-                    this.hScrollBar1.Maximum = (((int)(((this.barGraph.ClientSize.Width - 11) - 8) * this.m_zoomFactor)) - this.barGraph.ClientSize.Width) + this.hScrollBar1.LargeChange;
+                    this.hScrollBar1.Maximum = (((int)(((this.barGraph.ClientSize.Width - LEFT_PIXEL_BOUNDRY) - RIGHT_PIXEL_BOUNDRY) * this.m_zoomFactor)) - this.barGraph.ClientSize.Width) + this.hScrollBar1.LargeChange;
                     if (this.hScrollBar1.Value > this.hScrollBar1.Maximum)
                     {
                         this.hScrollBar1.Value = this.hScrollBar1.Maximum;
@@ -1494,7 +1494,7 @@ namespace PELMEDEX.LogViewer
                 {
                     // The selection bounds are inclusive, so the bar count is stop - start + 1.
                     int selectedBarCount = (barStop - barStart) + 1;
-                    int usableWidth = (this.barGraph.ClientSize.Width - 11) - 8;
+                    int usableWidth = (this.barGraph.ClientSize.Width - LEFT_PIXEL_BOUNDRY) - RIGHT_PIXEL_BOUNDRY;
                     double pixelsPerBar = ((double)usableWidth) / ((double)selectedBarCount);
                     ulong rangeMs = (this.m_settings.stopTimeBar - this.m_settings.startTimeBar) / NS_IN_ONE_MS;
                     int totalBars = (int)System.Math.Ceiling((double)(((double)rangeMs) / ((double)this.m_settings.millisecondsPerBar)));
@@ -1506,13 +1506,13 @@ namespace PELMEDEX.LogViewer
                     // starting bar can be worked out. The offset was reset to 0 above, so this
                     // gives the bar's absolute logical position.
                     this.barGraph.OnUpdateNumberOfBuckets();
-                    int startBarLeft = (11 + ((int)(barStart * this.barGraph.m_logicalBarWidth))) - this.m_zoomPixelOffset;
-                    this.m_zoomPixelOffset = startBarLeft - 11;
+                    int startBarLeft = (LEFT_PIXEL_BOUNDRY + ((int)(barStart * this.barGraph.m_logicalBarWidth))) - this.m_zoomPixelOffset;
+                    this.m_zoomPixelOffset = startBarLeft - LEFT_PIXEL_BOUNDRY;
                     this.hScrollBar1.Enabled = true;
                     this.hScrollBar1.SmallChange = 10;
                     this.hScrollBar1.LargeChange = 50;
                     this.hScrollBar1.Minimum = 0;
-                    this.hScrollBar1.Maximum = (((int)(((this.barGraph.ClientSize.Width - 11) - 8) * this.m_zoomFactor)) - this.barGraph.ClientSize.Width) + this.hScrollBar1.LargeChange;
+                    this.hScrollBar1.Maximum = (((int)(((this.barGraph.ClientSize.Width - LEFT_PIXEL_BOUNDRY) - RIGHT_PIXEL_BOUNDRY) * this.m_zoomFactor)) - this.barGraph.ClientSize.Width) + this.hScrollBar1.LargeChange;
                     this.hScrollBar1.Value = this.m_zoomPixelOffset;
                     this.RelabelHorizontalAxis();
                     this.barGraph.ClearSelection();
@@ -1605,8 +1605,8 @@ namespace PELMEDEX.LogViewer
         {
             try
             {
-                int visibleLeft = 11;
-                int visibleRight = (this.barGraph.ClientSize.Width - 11) - 8;
+                int visibleLeft = LEFT_PIXEL_BOUNDRY;
+                int visibleRight = (this.barGraph.ClientSize.Width - LEFT_PIXEL_BOUNDRY) - RIGHT_PIXEL_BOUNDRY;
                 int maxBarCount = 0;
 
                 var bucketRecalcCounts = new BucketData();
@@ -1614,8 +1614,8 @@ namespace PELMEDEX.LogViewer
                 for (int i = 0; i < this.m_virtualBuckets.Count; i++)
                 {
                     int bar = i / ((int)this.m_numberOfBucketsPerBar);
-                    int barLeft = (11 + ((int)(bar * this.barGraph.m_logicalBarWidth))) - this.m_zoomPixelOffset;
-                    int barRight = ((11 + ((int)((bar + 1) * this.barGraph.m_logicalBarWidth))) - 1) - this.m_zoomPixelOffset;
+                    int barLeft = (LEFT_PIXEL_BOUNDRY + ((int)(bar * this.barGraph.m_logicalBarWidth))) - this.m_zoomPixelOffset;
+                    int barRight = ((LEFT_PIXEL_BOUNDRY + ((int)((bar + 1) * this.barGraph.m_logicalBarWidth))) - 1) - this.m_zoomPixelOffset;
                     if (((this.m_settings != null) && this.m_settings.YAxisAutoScale) || ((barRight >= visibleLeft) && (barLeft <= visibleRight)))
                     {
                         if (bar > lastBar)
@@ -1794,7 +1794,7 @@ namespace PELMEDEX.LogViewer
                     int index = 0;
                     // When zoomed, labelling starts at the first bar visible at the left margin
                     // and not at bar 0.
-                    int bar = (this.m_zoomFactor > 1.0) ? this.barGraph.BarFromPosition(11) : 0;
+                    int bar = (this.m_zoomFactor > 1.0) ? this.barGraph.BarFromPosition(LEFT_PIXEL_BOUNDRY) : 0;
                     while (bar < barCount)
                     {
                         int x = this.barGraph.Left + this.barGraph.LeftPositionOfBar(bar);
@@ -1802,7 +1802,7 @@ namespace PELMEDEX.LogViewer
                         {
                             break;
                         }
-                        if (x >= (this.barGraph.Left + 11))
+                        if (x >= (this.barGraph.Left + LEFT_PIXEL_BOUNDRY))
                         {
                             Label label;
                             if (index < this.m_horzTimeLabels.Count)
@@ -1836,7 +1836,7 @@ namespace PELMEDEX.LogViewer
                 else
                 {
                     int index = 0;
-                    for (int x = this.barGraph.Left + 11; (x + bucketDisplayStringWidth) < labelsRight; x += bucketDisplayStringWidth * 3)
+                    for (int x = this.barGraph.Left + LEFT_PIXEL_BOUNDRY; (x + bucketDisplayStringWidth) < labelsRight; x += bucketDisplayStringWidth * 3)
                     {
                         Label label;
                         if (index < this.m_horzTimeLabels.Count)
@@ -1858,7 +1858,7 @@ namespace PELMEDEX.LogViewer
                         // spaced from there. The spacing therefore follows the bars and not fixed
                         // pixels.
                         x = this.barGraph.Left + this.barGraph.LeftPositionOfBar(barNum);
-                        if (x >= (this.barGraph.Left + 11))
+                        if (x >= (this.barGraph.Left + LEFT_PIXEL_BOUNDRY))
                         {
                             ulong barStart = this.barGraph.ComputeStartTimeForBar(barNum);
                             string barStartText = Helpers.timestamp_as_string(barStart, this.m_settings.offsetFromUTC, false);
@@ -2058,14 +2058,14 @@ namespace PELMEDEX.LogViewer
                 Rectangle invalidRect;
                 if (iBarStart <= iBarStop)
                 {
-                    int left = (11 + ((int)(iBarStart * this.m_logicalBarWidth))) - this.m_Owner.m_zoomPixelOffset;
-                    int right = ((11 + ((int)((iBarStop + 1) * this.m_logicalBarWidth))) - 1) - this.m_Owner.m_zoomPixelOffset;
+                    int left = (LEFT_PIXEL_BOUNDRY + ((int)(iBarStart * this.m_logicalBarWidth))) - this.m_Owner.m_zoomPixelOffset;
+                    int right = ((LEFT_PIXEL_BOUNDRY + ((int)((iBarStop + 1) * this.m_logicalBarWidth))) - 1) - this.m_Owner.m_zoomPixelOffset;
                     invalidRect = new Rectangle(left, 0, (right - left) + 1, base.ClientSize.Height);
                 }
                 else
                 {
-                    int left = (11 + ((int)(iBarStop * this.m_logicalBarWidth))) - this.m_Owner.m_zoomPixelOffset;
-                    int right = ((11 + ((int)((iBarStart + 1) * this.m_logicalBarWidth))) - 1) - this.m_Owner.m_zoomPixelOffset;
+                    int left = (LEFT_PIXEL_BOUNDRY + ((int)(iBarStop * this.m_logicalBarWidth))) - this.m_Owner.m_zoomPixelOffset;
+                    int right = ((LEFT_PIXEL_BOUNDRY + ((int)((iBarStart + 1) * this.m_logicalBarWidth))) - 1) - this.m_Owner.m_zoomPixelOffset;
                     invalidRect = new Rectangle(left, 0, (right - left) + 1, base.ClientSize.Height);
                 }
                 base.Invalidate(invalidRect);
@@ -2083,7 +2083,7 @@ namespace PELMEDEX.LogViewer
                     this.m_Owner.RelabelHorizontalAxis();
                     if (this.m_Owner.m_zoomFactor > 1.0)
                     {
-                        this.m_Owner.hScrollBar1.Maximum = (((int)(((base.ClientSize.Width - 11) - 8) * this.m_Owner.m_zoomFactor)) - base.ClientSize.Width) + this.m_Owner.hScrollBar1.LargeChange;
+                        this.m_Owner.hScrollBar1.Maximum = (((int)(((base.ClientSize.Width - LEFT_PIXEL_BOUNDRY) - RIGHT_PIXEL_BOUNDRY) * this.m_Owner.m_zoomFactor)) - base.ClientSize.Width) + this.m_Owner.hScrollBar1.LargeChange;
                     }
                 }
                 this.ClearSelection();
@@ -2259,27 +2259,27 @@ namespace PELMEDEX.LogViewer
                             }
                             if (this.m_SelectionStartBar <= oldStopBar)
                             {
-                                oldLeft = (11 + ((int)(this.m_SelectionStartBar * this.m_logicalBarWidth))) - this.m_Owner.m_zoomPixelOffset;
-                                oldRight = ((11 + ((int)((oldStopBar + 1) * this.m_logicalBarWidth))) - 1) - this.m_Owner.m_zoomPixelOffset;
+                                oldLeft = (LEFT_PIXEL_BOUNDRY + ((int)(this.m_SelectionStartBar * this.m_logicalBarWidth))) - this.m_Owner.m_zoomPixelOffset;
+                                oldRight = ((LEFT_PIXEL_BOUNDRY + ((int)((oldStopBar + 1) * this.m_logicalBarWidth))) - 1) - this.m_Owner.m_zoomPixelOffset;
                                 oldSpan = new Rectangle(oldLeft, 0, (oldRight - oldLeft) + 1, base.ClientSize.Height);
                             }
                             else
                             {
-                                oldLeft = (11 + ((int)(oldStopBar * this.m_logicalBarWidth))) - this.m_Owner.m_zoomPixelOffset;
-                                oldRight = ((11 + ((int)((this.m_SelectionStartBar + 1) * this.m_logicalBarWidth))) - 1) - this.m_Owner.m_zoomPixelOffset;
+                                oldLeft = (LEFT_PIXEL_BOUNDRY + ((int)(oldStopBar * this.m_logicalBarWidth))) - this.m_Owner.m_zoomPixelOffset;
+                                oldRight = ((LEFT_PIXEL_BOUNDRY + ((int)((this.m_SelectionStartBar + 1) * this.m_logicalBarWidth))) - 1) - this.m_Owner.m_zoomPixelOffset;
                                 oldSpan = new Rectangle(oldLeft, 0, (oldRight - oldLeft) + 1, base.ClientSize.Height);
                             }
                             Rectangle newSpan;
                             if (this.m_SelectionStartBar <= this.m_SelectionStopBar)
                             {
-                                int left = (11 + ((int)(this.m_SelectionStartBar * this.m_logicalBarWidth))) - this.m_Owner.m_zoomPixelOffset;
-                                int right = ((11 + ((int)((this.m_SelectionStopBar + 1) * this.m_logicalBarWidth))) - 1) - this.m_Owner.m_zoomPixelOffset;
+                                int left = (LEFT_PIXEL_BOUNDRY + ((int)(this.m_SelectionStartBar * this.m_logicalBarWidth))) - this.m_Owner.m_zoomPixelOffset;
+                                int right = ((LEFT_PIXEL_BOUNDRY + ((int)((this.m_SelectionStopBar + 1) * this.m_logicalBarWidth))) - 1) - this.m_Owner.m_zoomPixelOffset;
                                 newSpan = new Rectangle(left, 0, (right - left) + 1, base.ClientSize.Height);
                             }
                             else
                             {
-                                int left = (11 + ((int)(this.m_SelectionStopBar * this.m_logicalBarWidth))) - this.m_Owner.m_zoomPixelOffset;
-                                int right = ((11 + ((int)((this.m_SelectionStartBar + 1) * this.m_logicalBarWidth))) - 1) - this.m_Owner.m_zoomPixelOffset;
+                                int left = (LEFT_PIXEL_BOUNDRY + ((int)(this.m_SelectionStopBar * this.m_logicalBarWidth))) - this.m_Owner.m_zoomPixelOffset;
+                                int right = ((LEFT_PIXEL_BOUNDRY + ((int)((this.m_SelectionStartBar + 1) * this.m_logicalBarWidth))) - 1) - this.m_Owner.m_zoomPixelOffset;
                                 newSpan = new Rectangle(left, 0, (right - left) + 1, base.ClientSize.Height);
                             }
                             Rectangle invalidRect = RectangleUnion(newSpan, oldSpan);
@@ -2324,17 +2324,17 @@ namespace PELMEDEX.LogViewer
 
             internal int BarFromPosition(int LocationX)
             {
-                if (((LocationX < 11) || (LocationX >= (base.ClientSize.Width - 8))))
+                if (((LocationX < LEFT_PIXEL_BOUNDRY) || (LocationX >= (base.ClientSize.Width - RIGHT_PIXEL_BOUNDRY))))
                 {
                     return -1;
                 }
-                double logicalX = (LocationX - 11) + this.m_Owner.m_zoomPixelOffset;
+                double logicalX = (LocationX - LEFT_PIXEL_BOUNDRY) + this.m_Owner.m_zoomPixelOffset;
                 return (int)(logicalX / this.m_logicalBarWidth);
             }
 
             internal int LeftPositionOfBar(int barNum)
             {
-                return (11 + ((int)(barNum * this.m_logicalBarWidth))) - this.m_Owner.m_zoomPixelOffset;
+                return (LEFT_PIXEL_BOUNDRY + ((int)(barNum * this.m_logicalBarWidth))) - this.m_Owner.m_zoomPixelOffset;
             }
 
             /// <summary>
@@ -2500,7 +2500,7 @@ namespace PELMEDEX.LogViewer
             {
                 if (this.m_Owner != null)
                 {
-                    int usableWidth = (base.ClientRectangle.Width - 8) - 11;
+                    int usableWidth = (base.ClientRectangle.Width - RIGHT_PIXEL_BOUNDRY) - LEFT_PIXEL_BOUNDRY;
                     int logicalWidth = (int)(usableWidth * this.m_Owner.m_zoomFactor);
                     int barCount = (int)System.Math.Ceiling((double)(((double)this.m_Owner.m_virtualBuckets.Count) / ((double)this.m_Owner.m_numberOfBucketsPerBar)));
                     this.m_logicalBarWidth = ((double)logicalWidth) / ((double)barCount);
@@ -2559,7 +2559,7 @@ namespace PELMEDEX.LogViewer
                 base.OnPaint(e);
                 try
                 {
-                    e.Graphics.FillRectangle(SystemBrushes.Window, 0, 0, 11, base.ClientRectangle.Height);
+                    e.Graphics.FillRectangle(SystemBrushes.Window, 0, 0, LEFT_PIXEL_BOUNDRY, base.ClientRectangle.Height);
                     Rectangle clientRectangle = base.ClientRectangle;
                     for (int y = clientRectangle.Bottom; y > clientRectangle.Top; y -= 20)
                     {
@@ -2574,15 +2574,15 @@ namespace PELMEDEX.LogViewer
                         int selRight;
                         if (this.m_SelectionStartBar <= this.m_SelectionStopBar)
                         {
-                            selLeft = (11 + ((int)(this.m_SelectionStartBar * this.m_logicalBarWidth))) - this.m_Owner.m_zoomPixelOffset;
-                            selRight = (((11 + ((int)((this.m_SelectionStopBar + 1) * this.m_logicalBarWidth))) - 1) - this.m_Owner.m_zoomPixelOffset) - this.m_barPadding;
+                            selLeft = (LEFT_PIXEL_BOUNDRY + ((int)(this.m_SelectionStartBar * this.m_logicalBarWidth))) - this.m_Owner.m_zoomPixelOffset;
+                            selRight = (((LEFT_PIXEL_BOUNDRY + ((int)((this.m_SelectionStopBar + 1) * this.m_logicalBarWidth))) - 1) - this.m_Owner.m_zoomPixelOffset) - this.m_barPadding;
                             selFirstBar = this.m_SelectionStartBar;
                             selLastBar = this.m_SelectionStopBar;
                         }
                         else
                         {
-                            selLeft = (11 + ((int)(this.m_SelectionStopBar * this.m_logicalBarWidth))) - this.m_Owner.m_zoomPixelOffset;
-                            selRight = (((11 + ((int)((this.m_SelectionStartBar + 1) * this.m_logicalBarWidth))) - 1) - this.m_Owner.m_zoomPixelOffset) - this.m_barPadding;
+                            selLeft = (LEFT_PIXEL_BOUNDRY + ((int)(this.m_SelectionStopBar * this.m_logicalBarWidth))) - this.m_Owner.m_zoomPixelOffset;
+                            selRight = (((LEFT_PIXEL_BOUNDRY + ((int)((this.m_SelectionStartBar + 1) * this.m_logicalBarWidth))) - 1) - this.m_Owner.m_zoomPixelOffset) - this.m_barPadding;
                             selFirstBar = this.m_SelectionStopBar;
                             selLastBar = this.m_SelectionStartBar;
                         }
@@ -2594,7 +2594,7 @@ namespace PELMEDEX.LogViewer
                     if ((this.m_Owner != null) && (barCount > 0) && (this.m_Owner.m_settings != null))
                     {
                         RectangleF clipBounds = e.Graphics.ClipBounds;
-                        e.Graphics.SetClip(new Rectangle(11, 0, (this.ClientSize.Width - 11) - 8, this.ClientSize.Height));
+                        e.Graphics.SetClip(new Rectangle(LEFT_PIXEL_BOUNDRY, 0, (this.ClientSize.Width - LEFT_PIXEL_BOUNDRY) - RIGHT_PIXEL_BOUNDRY, this.ClientSize.Height));
                         BucketData data = new BucketData();
                         uint currentBar = 0;
                         for (int i = 0; i < this.m_Owner.m_virtualBuckets.Count; i++)
@@ -2659,9 +2659,9 @@ namespace PELMEDEX.LogViewer
             private void OnPaintSingleBar(PaintEventArgs e, uint barNum, BucketData data, bool bSelected, bool RightEdgeOfSelection)
             {
                 int barTotal = 0;
-                int barLeft = (11 + ((int)(barNum * this.m_logicalBarWidth))) - this.m_Owner.m_zoomPixelOffset;
-                int barRight = ((11 + ((int)((barNum + 1) * this.m_logicalBarWidth))) - 1) - this.m_Owner.m_zoomPixelOffset;
-                if (((barRight >= 11) && (barLeft <= (base.ClientRectangle.Right - 8))))
+                int barLeft = (LEFT_PIXEL_BOUNDRY + ((int)(barNum * this.m_logicalBarWidth))) - this.m_Owner.m_zoomPixelOffset;
+                int barRight = ((LEFT_PIXEL_BOUNDRY + ((int)((barNum + 1) * this.m_logicalBarWidth))) - 1) - this.m_Owner.m_zoomPixelOffset;
+                if (((barRight >= LEFT_PIXEL_BOUNDRY) && (barLeft <= (base.ClientRectangle.Right - RIGHT_PIXEL_BOUNDRY))))
                 {
                     int stackHeight = 0;
                     int width = (barRight - barLeft) - this.m_barPadding;
