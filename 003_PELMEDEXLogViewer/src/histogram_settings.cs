@@ -25,10 +25,10 @@ namespace PELMEDEX.LogViewer
         /// <summary>
         /// Nanoseconds per unit, used to round the raw start and stop times.
         /// </summary>
-        private ulong NS_IN_ONE_MS = ((ulong)(1000000UL));
-        private ulong NS_IN_ONE_SEC = ((ulong)(1000000000UL));
-        private ulong NS_IN_ONE_MIN = ((ulong)(60000000000UL));
-        private ulong NS_IN_ONE_HR = ((ulong)(3600000000000UL));
+        private ulong NS_IN_ONE_MS = 1000000UL;
+        private ulong NS_IN_ONE_SEC = 1000000000UL;
+        private ulong NS_IN_ONE_MIN = 60000000000UL;
+        private ulong NS_IN_ONE_HR = 3600000000000UL;
 
         private System.Windows.Forms.CheckBox checkHorzNormalizeUnits;
         private System.Windows.Forms.Button buttonOk;

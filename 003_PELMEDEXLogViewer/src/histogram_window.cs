@@ -313,7 +313,7 @@ namespace PELMEDEX.LogViewer
                             // value, and Convert.ToInt32 then throws OverflowException. That
                             // exception is caught below and reported as a time-out-of-order
                             // warning.
-                            int msgBucket = System.Convert.ToInt32((ulong)((ulong)((long)(timeValue - normalizedStartTime)) / (ulong)(this.m_WorkThreadParams.millisecondsPerVirtualBucket * NS_IN_ONE_MS)));
+                            int msgBucket = System.Convert.ToInt32((timeValue - normalizedStartTime) / (this.m_WorkThreadParams.millisecondsPerVirtualBucket * NS_IN_ONE_MS));
                             // A message whose bucket is lower than the current one is not moved
                             // backwards. It is counted in the bucket still being filled.
                             if (msgBucket != currentBucket)
@@ -396,7 +396,7 @@ namespace PELMEDEX.LogViewer
                     // not reached, so the tail of the log always shows.
                     this.LogWorkerThreadThowBucketToInterface(schemaNum, currentBucket, lastBucket, true);
                     DateTime finished = DateTime.Now;
-                    TimeSpan span = (TimeSpan)(finished - now);
+                    TimeSpan span = finished - now;
                     System.Console.WriteLine(string.Format("Total seconds to display hist = {0}", span.TotalSeconds));
                 }
             }
@@ -903,19 +903,19 @@ namespace PELMEDEX.LogViewer
                 double newMessagesPerStep = messagesPerStep / 0.75;
                 if (newMessagesPerStep > 1000.0)
                 {
-                    newMessagesPerStep = System.Math.Ceiling((double)(newMessagesPerStep / 100.0)) * 100.0;
+                    newMessagesPerStep = System.Math.Ceiling(newMessagesPerStep / 100.0) * 100.0;
                 }
                 else if (newMessagesPerStep > 100.0)
                 {
-                    newMessagesPerStep = System.Math.Ceiling((double)(newMessagesPerStep / 10.0)) * 10.0;
+                    newMessagesPerStep = System.Math.Ceiling(newMessagesPerStep / 10.0) * 10.0;
                 }
                 else if (newMessagesPerStep > 10.0)
                 {
-                    newMessagesPerStep = System.Math.Ceiling((double)(newMessagesPerStep / 5.0)) * 5.0;
+                    newMessagesPerStep = System.Math.Ceiling(newMessagesPerStep / 5.0) * 5.0;
                 }
                 else
                 {
-                    newMessagesPerStep = System.Math.Ceiling((double)(newMessagesPerStep / 1.0)) * 1.0;
+                    newMessagesPerStep = System.Math.Ceiling(newMessagesPerStep / 1.0) * 1.0;
                 }
                 newMessagesPerStep = System.Math.Max(newMessagesPerStep, 1);
                 this.m_settings.YAxisMessagesPerPixel = newMessagesPerStep / 40.0;
@@ -969,7 +969,7 @@ namespace PELMEDEX.LogViewer
                 }
                 else
                 {
-                    this.m_zoomFactor = System.Math.Max((double)(this.m_zoomFactor - 1.0), 1.0);
+                    this.m_zoomFactor = System.Math.Max(this.m_zoomFactor - 1.0, 1.0);
                     this.hScrollBar1.Enabled = true;
                     this.hScrollBar1.SmallChange = 10;
                     this.hScrollBar1.LargeChange = 50;
@@ -1008,10 +1008,10 @@ namespace PELMEDEX.LogViewer
         {
             try
             {
-                this.m_settings.millisecondsPerBar /= (long)2L;
+                this.m_settings.millisecondsPerBar /= 2L;
                 this.m_settings.millisecondsPerBar = System.Math.Max(this.m_settings.millisecondsPerBar, (long)this.m_settings.virtualBucketTimeInMs);
-                this.m_settings.millisecondsPerBar = ((long)System.Math.Ceiling((double)(((double)this.m_settings.millisecondsPerBar) / ((double)this.m_settings.virtualBucketTimeInMs)))) * ((long)this.m_settings.virtualBucketTimeInMs);
-                this.m_numberOfBucketsPerBar = (uint)System.Math.Ceiling((double)(((double)this.m_settings.millisecondsPerBar) / ((double)this.m_settings.virtualBucketTimeInMs)));
+                this.m_settings.millisecondsPerBar = ((long)System.Math.Ceiling(((double)this.m_settings.millisecondsPerBar) / ((double)this.m_settings.virtualBucketTimeInMs))) * ((long)this.m_settings.virtualBucketTimeInMs);
+                this.m_numberOfBucketsPerBar = (uint)System.Math.Ceiling(((double)this.m_settings.millisecondsPerBar) / ((double)this.m_settings.virtualBucketTimeInMs));
                 this.m_numberOfBucketsPerBar = System.Math.Max(this.m_numberOfBucketsPerBar, 1);
                 this.barGraph.OnUpdateNumberOfBuckets();
                 this.barGraph.ClearSelection();
@@ -1036,12 +1036,12 @@ namespace PELMEDEX.LogViewer
         {
             try
             {
-                this.m_settings.millisecondsPerBar = (long)(this.m_settings.millisecondsPerBar * 2L);
+                this.m_settings.millisecondsPerBar = this.m_settings.millisecondsPerBar * 2L;
                 this.m_settings.millisecondsPerBar = System.Math.Max(this.m_settings.millisecondsPerBar, (long)((int)this.m_settings.virtualBucketTimeInMs));
                 // The result passes through int, so bar times above int.MaxValue milliseconds do
                 // not survive this line.
-                this.m_settings.millisecondsPerBar = (int)(System.Math.Ceiling((double)(((double)this.m_settings.millisecondsPerBar) / ((double)this.m_settings.virtualBucketTimeInMs))) * ((double)((int)this.m_settings.virtualBucketTimeInMs)));
-                this.m_numberOfBucketsPerBar = (uint)System.Math.Ceiling((double)(((double)this.m_settings.millisecondsPerBar) / ((double)this.m_settings.virtualBucketTimeInMs)));
+                this.m_settings.millisecondsPerBar = (int)(System.Math.Ceiling(((double)this.m_settings.millisecondsPerBar) / ((double)this.m_settings.virtualBucketTimeInMs)) * ((double)((int)this.m_settings.virtualBucketTimeInMs)));
+                this.m_numberOfBucketsPerBar = (uint)System.Math.Ceiling(((double)this.m_settings.millisecondsPerBar) / ((double)this.m_settings.virtualBucketTimeInMs));
                 this.m_numberOfBucketsPerBar = System.Math.Max(this.m_numberOfBucketsPerBar, 1);
                 this.barGraph.OnUpdateNumberOfBuckets();
                 this.barGraph.ClearSelection();
@@ -1169,7 +1169,7 @@ namespace PELMEDEX.LogViewer
                     // to a whole multiple of it. For example, 2500 ms with 1000 ms buckets becomes
                     // 3000 ms, so a bar is always made of complete buckets.
                     this.m_settings.millisecondsPerBar = System.Math.Max(this.m_settings.millisecondsPerBar, (long)this.m_settings.virtualBucketTimeInMs);
-                    this.m_settings.millisecondsPerBar = ((long)System.Math.Ceiling((double)(((double)this.m_settings.millisecondsPerBar) / ((double)this.m_settings.virtualBucketTimeInMs)))) * ((long)this.m_settings.virtualBucketTimeInMs);
+                    this.m_settings.millisecondsPerBar = ((long)System.Math.Ceiling(((double)this.m_settings.millisecondsPerBar) / ((double)this.m_settings.virtualBucketTimeInMs))) * ((long)this.m_settings.virtualBucketTimeInMs);
                     this.m_zoomFactor = 1.0;
                     this.m_zoomPixelOffset = 0;
                     this.hScrollBar1.Enabled = false;
@@ -1497,10 +1497,10 @@ namespace PELMEDEX.LogViewer
                     int usableWidth = (this.barGraph.ClientSize.Width - LEFT_PIXEL_BOUNDRY) - RIGHT_PIXEL_BOUNDRY;
                     double pixelsPerBar = ((double)usableWidth) / ((double)selectedBarCount);
                     ulong rangeMs = (this.m_settings.stopTimeBar - this.m_settings.startTimeBar) / NS_IN_ONE_MS;
-                    int totalBars = (int)System.Math.Ceiling((double)(((double)rangeMs) / ((double)this.m_settings.millisecondsPerBar)));
+                    int totalBars = (int)System.Math.Ceiling(((double)rangeMs) / ((double)this.m_settings.millisecondsPerBar));
                     totalBars = System.Math.Max(totalBars, 1);
                     int neededWidth = (int)(pixelsPerBar * ((double)totalBars));
-                    this.m_zoomFactor = System.Math.Max((double)(((double)neededWidth) / ((double)usableWidth)), (double)1);
+                    this.m_zoomFactor = System.Math.Max(((double)neededWidth) / ((double)usableWidth), 1.0);
                     this.m_zoomPixelOffset = 0;
                     // Bar widths must be recomputed at the new zoom before the offset of the
                     // starting bar can be worked out. The offset was reset to 0 above, so this
@@ -1544,7 +1544,7 @@ namespace PELMEDEX.LogViewer
                     dialog.saveSettings(settings);
                     this.NormalizeTimeSettingsToResolutionOfVirtualBucketSize(settings);
                     settings.millisecondsPerBar = System.Math.Max(settings.millisecondsPerBar, (long)settings.virtualBucketTimeInMs);
-                    settings.millisecondsPerBar = ((long)System.Math.Ceiling((double)(((double)settings.millisecondsPerBar) / ((double)settings.virtualBucketTimeInMs)))) * ((long)settings.virtualBucketTimeInMs);
+                    settings.millisecondsPerBar = ((long)System.Math.Ceiling(((double)settings.millisecondsPerBar) / ((double)settings.virtualBucketTimeInMs))) * ((long)settings.virtualBucketTimeInMs);
                     // Any change to the bucket size or the time range means the existing bucket
                     // counts no longer fit, so the log is read again. A change to bar width alone
                     // only regroups the existing buckets.
@@ -1581,7 +1581,7 @@ namespace PELMEDEX.LogViewer
                     }
                     else if (barWidthChanged)
                     {
-                        this.m_numberOfBucketsPerBar = (uint)System.Math.Ceiling((double)(((double)this.m_settings.millisecondsPerBar) / ((double)this.m_settings.virtualBucketTimeInMs)));
+                        this.m_numberOfBucketsPerBar = (uint)System.Math.Ceiling(((double)this.m_settings.millisecondsPerBar) / ((double)this.m_settings.virtualBucketTimeInMs));
                         this.m_numberOfBucketsPerBar = System.Math.Max(this.m_numberOfBucketsPerBar, 1);
                         this.barGraph.OnUpdateNumberOfBuckets();
                     }
@@ -1668,11 +1668,11 @@ namespace PELMEDEX.LogViewer
                 double messagesPerPixel = ((double)maxBarCount) / ((double)this.barGraph.ClientRectangle.Height);
                 if ((messagesPerPixel * 40.0) > 100.0)
                 {
-                    messagesPerPixel = (System.Math.Ceiling((double)((messagesPerPixel * 40.0) / 100.0)) * 100.0) / 40.0;
+                    messagesPerPixel = (System.Math.Ceiling((messagesPerPixel * 40.0) / 100.0) * 100.0) / 40.0;
                 }
                 else
                 {
-                    messagesPerPixel = (System.Math.Ceiling((double)((messagesPerPixel * 40.0) / 10.0)) * 10.0) / 40.0;
+                    messagesPerPixel = (System.Math.Ceiling((messagesPerPixel * 40.0) / 10.0) * 10.0) / 40.0;
                 }
                 // The labels and graph are refreshed only when the scale really changed, since
                 // this runs after every batch during loading.
@@ -1788,7 +1788,7 @@ namespace PELMEDEX.LogViewer
                             break;
                         }
                 }
-                int barCount = (int)System.Math.Ceiling((double)(((double)this.m_virtualBuckets.Count) / ((double)this.m_numberOfBucketsPerBar)));
+                int barCount = (int)System.Math.Ceiling(((double)this.m_virtualBuckets.Count) / ((double)this.m_numberOfBucketsPerBar));
                 if ((bucketDisplayStringWidth * 2) <= (int)this.barGraph.m_logicalBarWidth)
                 {
                     int index = 0;
@@ -1913,7 +1913,7 @@ namespace PELMEDEX.LogViewer
             try
             {
                 ulong rangeMs = ((this.m_settings.stopTimeBar - this.m_settings.startTimeBar) / NS_IN_ONE_MS);
-                int count = (int)System.Math.Ceiling((double)(((double)rangeMs) / ((double)this.m_settings.virtualBucketTimeInMs)));
+                int count = (int)System.Math.Ceiling(((double)rangeMs) / ((double)this.m_settings.virtualBucketTimeInMs));
                 count = System.Math.Max(count, 1);
                 if (this.m_virtualBuckets.Count < count)
                 {
@@ -1934,7 +1934,7 @@ namespace PELMEDEX.LogViewer
                 }
                 // The number of buckets per bar is kept at 1 or more, because paint and
                 // hit-testing divide by it.
-                this.m_numberOfBucketsPerBar = (uint)System.Math.Ceiling((double)(((double)this.m_settings.millisecondsPerBar) / ((double)this.m_settings.virtualBucketTimeInMs)));
+                this.m_numberOfBucketsPerBar = (uint)System.Math.Ceiling(((double)this.m_settings.millisecondsPerBar) / ((double)this.m_settings.virtualBucketTimeInMs));
                 this.m_numberOfBucketsPerBar = System.Math.Max(this.m_numberOfBucketsPerBar, 1);
                 this.barGraph.OnUpdateNumberOfBuckets();
             }
@@ -2346,7 +2346,7 @@ namespace PELMEDEX.LogViewer
             {
                 var data = new BucketData();
                 uint index = ((uint)barNum) * this.m_Owner.m_numberOfBucketsPerBar;
-                uint endIndex = System.Math.Min((uint)(index + this.m_Owner.m_numberOfBucketsPerBar), (uint)this.m_Owner.m_virtualBuckets.Count);
+                uint endIndex = System.Math.Min(index + this.m_Owner.m_numberOfBucketsPerBar, (uint)this.m_Owner.m_virtualBuckets.Count);
                 for (uint i = index; i < endIndex; i++)
                 {
                     BucketData bucket = this.m_Owner.m_virtualBuckets[(int)i];
@@ -2502,7 +2502,7 @@ namespace PELMEDEX.LogViewer
                 {
                     int usableWidth = (base.ClientRectangle.Width - RIGHT_PIXEL_BOUNDRY) - LEFT_PIXEL_BOUNDRY;
                     int logicalWidth = (int)(usableWidth * this.m_Owner.m_zoomFactor);
-                    int barCount = (int)System.Math.Ceiling((double)(((double)this.m_Owner.m_virtualBuckets.Count) / ((double)this.m_Owner.m_numberOfBucketsPerBar)));
+                    int barCount = (int)System.Math.Ceiling(((double)this.m_Owner.m_virtualBuckets.Count) / ((double)this.m_Owner.m_numberOfBucketsPerBar));
                     this.m_logicalBarWidth = ((double)logicalWidth) / ((double)barCount);
                     if (this.m_logicalBarWidth > 70.0)
                     {
@@ -2565,7 +2565,7 @@ namespace PELMEDEX.LogViewer
                     {
                         e.Graphics.DrawLine(SystemPens.WindowText, 0, y, 6, y);
                     }
-                    int barCount = (int)System.Math.Ceiling((double)(((double)this.m_Owner.m_virtualBuckets.Count) / ((double)this.m_Owner.m_numberOfBucketsPerBar)));
+                    int barCount = (int)System.Math.Ceiling(((double)this.m_Owner.m_virtualBuckets.Count) / ((double)this.m_Owner.m_numberOfBucketsPerBar));
                     int selFirstBar = -1;
                     int selLastBar = -1;
                     if ((this.m_SelectionStartBar != -1) && (this.m_SelectionStopBar != -1))
