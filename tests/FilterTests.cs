@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using Xunit;
 
-// The log filters through the 001_part proxies: each kind over the records of the sample log,
+// The log filters through the norsavio_interop proxies: each kind over the records of the sample log,
 // AND / OR / NOT, and XML round trips of filter trees and named filters.
 public class FilterTests
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using Xunit;
 
-// Reading logs through the 001_part proxies, over the sample logs in stubs/samples.
+// Reading logs through the norsavio_interop proxies, over the sample logs in stubs/samples.
 public class LibraryTests
 {
     static string Sample(string name)

@@ -1,11 +1,11 @@
 /*
- * Sspi_CAPIA: a plain stand-in for the native SSPI helper (Sspi_CAPIA.dll) that 002_InteropSspi
+ * Sspi_CAPIA: a plain stand-in for the native SSPI helper (Sspi_CAPIA.dll) that Interop.Sspi
  * calls. SSPI is a sign-in service; this stand-in signs nobody in. It keeps real client handles
  * and real buffers, knows the packages "Negotiate", "Kerberos" and "NTLM" (any case), and
  * computes each outbound token from the package, the target, the credentials and the input
  * token. No cryptography is involved.
  *
- * Built by 002_InteropSspi.csproj with gcc into libSspi_CAPIA.so, the name Mono loads for
+ * Built by Interop.Sspi.csproj with gcc into libSspi_CAPIA.so, the name Mono loads for
  * DllImport("Sspi_CAPIA.dll"), beside Interop.Sspi.dll.
  *
  * Codes: 0 is success; failures use the SSPI status values below.

@@ -1,4 +1,4 @@
-// Stand-in for the native trace-reading library behind the 001_part proxies. It is managed C#
+// Stand-in for the native trace-reading library behind the norsavio_interop proxies. It is managed C#
 // compiled into the same assembly: each "native pointer" is a GCHandle to a managed object, and a
 // native error is recorded as a pending exception that the proxies throw after the call.
 // The partial class is split by area: readers and log files, filters, crypto, topics.

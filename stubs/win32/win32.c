@@ -1,5 +1,5 @@
 /*
- * win32: a stand-in for the Windows DLL functions the log viewer (003_PELMEDEXLogViewer, LogWindow.cs)
+ * win32: a stand-in for the Windows DLL functions the log viewer (PELMEDEX.LogViewer, LogWindow.cs)
  * calls where Mono has no equivalent, for running under Mono on X11:
  *   user32    RegisterClipboardFormatA, OpenClipboard, EmptyClipboard, SetClipboardData, CloseClipboard
  *   kernel32  GlobalAlloc, GlobalLock, GlobalUnlock
