@@ -131,17 +131,17 @@ namespace PELMEDEX.LogViewer
                 
                 // The cast in the foreach assumes every item is a menu item; a separator added to
                 // these drop-downs would throw here.
-                foreach (System.Windows.Forms.ToolStripMenuItem topicInfoPageToolStripComboBox3_stateCombo in buttonBankAdHoc1ToolStripDropDown.Items)
+                foreach (System.Windows.Forms.ToolStripMenuItem bankMenuItem in buttonBankAdHoc1ToolStripDropDown.Items)
 				{
-					topicInfoPageToolStripComboBox3_stateCombo.Tag = 1;
+					bankMenuItem.Tag = 1;
 				}
-				foreach (System.Windows.Forms.ToolStripMenuItem topicInfoPageToolStripComboBox3_stateCombo in buttonBankAdHoc2ToolStripDropDown.Items)
+				foreach (System.Windows.Forms.ToolStripMenuItem bankMenuItem in buttonBankAdHoc2ToolStripDropDown.Items)
 				{
-					topicInfoPageToolStripComboBox3_stateCombo.Tag = 2;
+					bankMenuItem.Tag = 2;
 				}
-				foreach (System.Windows.Forms.ToolStripMenuItem topicInfoPageToolStripComboBox3_stateCombo in buttonBankAdHoc3ToolStripDropDown.Items)
+				foreach (System.Windows.Forms.ToolStripMenuItem bankMenuItem in buttonBankAdHoc3ToolStripDropDown.Items)
 				{
-					topicInfoPageToolStripComboBox3_stateCombo.Tag = 3;
+					bankMenuItem.Tag = 3;
 				}
 			}  
 			catch(Exception)

@@ -168,9 +168,9 @@ namespace PELMEDEX.LogViewer
 					for (int i = 0; i <= m_iNumberOfVisibleRows; i++)
 					{
 						// we go one past the end
-						LogMessage tmp_msg = rowEnumerator.Current;
+						LogMessage rowMessage = rowEnumerator.Current;
 
-						if (msg.equals(tmp_msg))
+						if (msg.equals(rowMessage))
 						{
 							InvalidateItem(i + totalOffset + offset);
 							return;
