@@ -277,9 +277,8 @@ namespace PELMEDEX.LogViewer
 
         /// <summary>
         /// Tests one piece of message text for a smart tag under the point. In info mode the hit
-        /// area is the replacement box, replacement width plus 8, placed as draw_smart_tags places
-        /// it over the tag text. Otherwise the hit area is
-        /// a square at the tag's bottom-right corner matching the red triangle from
+        /// area is the info box that draw_smart_tags paints (smart_tag_info_box). Otherwise the hit
+        /// area is a square at the tag's bottom-right corner matching the red triangle from
         /// draw_smart_tags.
         /// </summary>
         private bool get_smart_tag_for_location_aux(PointF location, System.String textString, Graphics g, Font font, RectangleF layoutRect, StringFormat fmt, System.String smartTag, System.String smartTagRepl) {
@@ -300,12 +299,9 @@ namespace PELMEDEX.LogViewer
                     RectangleF tagBounds = regions[0].GetBounds(g);
 
                     if (m_smartTagDrawnAsInfo) {
-                        int w = DoMeasureText(g, font, layoutRect, smartTagRepl, fmt);
-                        w += 8;
+                        RectangleF box = smart_tag_info_box(g, font, fmt, tagBounds, smartTagRepl);
 
-                        float x = (w < tagBounds.Width) ? ((tagBounds.Width - ((float)w)) / 2.0f) + tagBounds.Left : tagBounds.Left;
-
-                        if ((location.X >= x) && (location.X <= x + w) && (location.Y >= tagBounds.Top) && (location.Y <= tagBounds.Bottom)) {
+                        if ((location.X >= box.Left) && (location.X <= box.Right) && (location.Y >= box.Top) && (location.Y <= box.Bottom)) {
                             return true;
                         }
                     }
@@ -326,6 +322,30 @@ namespace PELMEDEX.LogViewer
             }
 
             return false;
+        }
+
+        /// <summary>
+        /// The info box over a tag in info mode, as draw_smart_tags paints it and
+        /// get_smart_tag_for_location_aux hit-tests it: the replacement's width, measured within the
+        /// tag's bounds, plus 8, and the tag's height.
+        /// </summary>
+        private RectangleF smart_tag_info_box(Graphics g, Font font, StringFormat fmt, RectangleF tagBounds, System.String replacement) {
+            int w = DoMeasureText(g, font, tagBounds, replacement, fmt);
+            w += 8;
+
+            float x;
+            // The box is centred on the tag text when it is narrower; a wider box
+            // starts at the tag's left edge and overhangs to the right. For a tag
+            // 60 wide and a replacement 30 wide plus 8, the box is 38 wide and
+            // starts 11 pixels in.
+            if (w < tagBounds.Width) {
+                x = ((tagBounds.Width - ((float)w)) / 2.0f) + tagBounds.Left;
+            }
+            else {
+                x = tagBounds.Left;
+            }
+
+            return new RectangleF(x, tagBounds.Top, w, tagBounds.Height);
         }
 
         /// <summary>
@@ -350,26 +370,11 @@ namespace PELMEDEX.LogViewer
                         RectangleF tagBounds = regions[0].GetBounds(g);
 
                         if (m_smartTagDrawnAsInfo) {
-                            RectangleF replacementLayout = tagBounds;
+                            RectangleF box = smart_tag_info_box(g, font, fmt, tagBounds, kvp.Value);
 
-                            int w = DoMeasureText(g, font, replacementLayout, kvp.Value, fmt);
-                            w += 8;
-
-                            float x;
-                            // The box is centred on the tag text when it is narrower; a wider box
-                            // starts at the tag's left edge and overhangs to the right. For a tag
-                            // 60 wide and a replacement 30 wide plus 8, the box is 38 wide and
-                            // starts 11 pixels in.
-                            if (w < tagBounds.Width) {
-                                x = ((tagBounds.Width - ((float)w)) / 2.0f) + tagBounds.Left;
-                            }
-                            else {
-                                x = tagBounds.Left;
-                            }
-
-                            g.FillRectangle(SystemBrushes.Info, x, tagBounds.Top, ((float)w), tagBounds.Height);
-                            g.DrawRectangle(SystemPens.InfoText, x, tagBounds.Top, ((float)w), tagBounds.Height);
-                            g.DrawString(kvp.Value, font, SystemBrushes.InfoText, new RectangleF(x + 2.0f, tagBounds.Top, ((float)(w - 2)), tagBounds.Height), fmt);
+                            g.FillRectangle(SystemBrushes.Info, box.X, box.Y, box.Width, box.Height);
+                            g.DrawRectangle(SystemPens.InfoText, box.X, box.Y, box.Width, box.Height);
+                            g.DrawString(kvp.Value, font, SystemBrushes.InfoText, new RectangleF(box.X + 2.0f, box.Y, box.Width - 2, box.Height), fmt);
                         }
                         else {
                             int triangleSize = 6;
