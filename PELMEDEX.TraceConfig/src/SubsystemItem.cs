@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Security;
 using System.Text;
 using System.Windows.Forms;
 
@@ -71,8 +70,7 @@ namespace PELMEDEX.TraceConfig
         }
         /// <summary>
         /// Emits one Topic element per topic; with includeHeaderElement false the caller supplies
-        /// the root element, so several subsystems can share one document. Text values are
-        /// XML-escaped before they are written.
+        /// the root element, so several subsystems can share one document.
         /// </summary>
         public string xml(bool includeHeaderElement)
         {
@@ -84,17 +82,7 @@ namespace PELMEDEX.TraceConfig
 
             foreach (TopicItem topic in this.Topics)
             {
-                sb.Append(" <Topic ");
-                sb.Append(String.Format("subsystem=\"{0}\"", SecurityElement.Escape(topic.subsystem)));
-                sb.Append(String.Format(" name=\"{0}\"", SecurityElement.Escape(topic.name)));
-                sb.Append(String.Format(" level=\"{0}\"", topic.level));
-                sb.Append(String.Format(" initialLevel=\"{0}\"", topic.initialLevel));
-
-                foreach (KeyValuePair<string, string> kvp in topic.extra_attributes)
-                {
-                    sb.Append(String.Format(" {0}=\"{1}\"", kvp.Key, SecurityElement.Escape(kvp.Value)));
-                }
-                sb.AppendLine("/>");
+                sb.Append(topic.topic_element);
             }
 
             if (includeHeaderElement)

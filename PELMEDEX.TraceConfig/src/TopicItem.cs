@@ -141,15 +141,14 @@ namespace PELMEDEX.TraceConfig
             }
         }
         /// <summary>
-        /// A complete single-topic document, written in the same attribute order as
-        /// SubsystemItem.xml.
+        /// This topic's Topic element on a line of its own, with its text values XML-escaped. Both
+        /// xml and SubsystemItem.xml write it.
         /// </summary>
-        public string xml
+        internal string topic_element
         {
             get
             {
-                StringBuilder sb = new StringBuilder("<PELMEDEXTraceTopics>\n");
-                sb.Append(" <Topic ");
+                StringBuilder sb = new StringBuilder(" <Topic ");
                 sb.Append(String.Format("subsystem=\"{0}\"", SecurityElement.Escape(subsystem)));
                 sb.Append(String.Format(" name=\"{0}\"", SecurityElement.Escape(name)));
                 sb.Append(String.Format(" level=\"{0}\"", level));
@@ -161,6 +160,19 @@ namespace PELMEDEX.TraceConfig
                 }
 
                 sb.AppendLine("/>");
+
+                return sb.ToString();
+            }
+        }
+        /// <summary>
+        /// A complete single-topic document.
+        /// </summary>
+        public string xml
+        {
+            get
+            {
+                StringBuilder sb = new StringBuilder("<PELMEDEXTraceTopics>\n");
+                sb.Append(topic_element);
 
                 sb.AppendLine("</PELMEDEXTraceTopics>");
 
