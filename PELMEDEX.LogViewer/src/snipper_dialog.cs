@@ -179,7 +179,8 @@ namespace PELMEDEX.LogViewer {
                 if (!dontRestrictStartTime.Checked) {
                     // The date picker's custom format yields "yyyy-MM-dd", joined with '@' to the
                     // normalised time text.
-                    string actualTime = string.Format("{0}@{1}", dateStartDay.Text, Helpers.massage_time_string(textStartTime.Text));
+                    string startTime = Helpers.massage_time_string(textStartTime.Text);
+                    string actualTime = string.Format("{0}@{1}", dateStartDay.Text, startTime);
                     if (startRangeMode.SelectedIndex == 0) {
                         // this is slightly awkward since DateTime get mad if we try to create a date  that
                         // falls into the bit bucket (ex is Local, spring-forward, and creating a date in the missing hour)
@@ -188,7 +189,7 @@ namespace PELMEDEX.LogViewer {
                         // in effect at that date and time, then formats it back with a zero offset.
                         // The result is the same instant in UTC, and the tool only receives UTC
                         // values.
-                        Helpers.string_as_timestamp(actualTime, zone_offset_at(dateStartDay.Value, Helpers.massage_time_string(textStartTime.Text)), ref ts);
+                        Helpers.string_as_timestamp(actualTime, zone_offset_at(dateStartDay.Value, startTime), ref ts);
                         actualTime = Helpers.timestamp_as_string(ts.m_time.m_TimeValue, 0, true);
                         // The formatted string is "yyyy-MM-dd" (10 chars), one separator, then the
                         // time. The separator at index 10 is swapped for '@' to match the tool's
@@ -202,14 +203,15 @@ namespace PELMEDEX.LogViewer {
                     args.Append("Z");
                 }
                 if (!dontRestrictStopTime.Checked) {
-                    string actualTime = string.Format("{0}@{1}", dateStopDay.Text, Helpers.massage_time_string(textStopTime.Text));
+                    string stopTime = Helpers.massage_time_string(textStopTime.Text);
+                    string actualTime = string.Format("{0}@{1}", dateStopDay.Text, stopTime);
                     if (stopRangeMode.SelectedIndex == 0) {
                         // this is slightly awkward since DateTime get mad if we try to create a date  that
                         // falls into the bit bucket (ex is Local, spring-forward, and creating a date in the missing hour)
                         MessageTimestamp ts = new MessageTimestamp();
                         // Same local-to-UTC conversion as for the start time; keep both branches
                         // in step if the format changes.
-                        Helpers.string_as_timestamp(actualTime, zone_offset_at(dateStopDay.Value, Helpers.massage_time_string(textStopTime.Text)), ref ts);
+                        Helpers.string_as_timestamp(actualTime, zone_offset_at(dateStopDay.Value, stopTime), ref ts);
                         actualTime = Helpers.timestamp_as_string(ts.m_time.m_TimeValue, 0, true);
                         actualTime = actualTime.Substring(0, 10) + "@" + actualTime.Substring(11);
                     }
