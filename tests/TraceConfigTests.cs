@@ -224,6 +224,7 @@ public class TraceConfigTests : IDisposable
     {
         Seed(Sample);
         string old = WriteFile("old.trConfig",
+            "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n" +
             "<I3TraceLib_TopicConfiguration>\n" +
             " <Topic level=\"81\">SIPEngine/Calls</Topic>\n" +
             " <Topic level=\"150\">Reporting/Exports</Topic>\n" +
@@ -278,6 +279,22 @@ public class TraceConfigTests : IDisposable
         finally { form.Close(); }
         doc.Load(ampersand);
         Assert.Equal("ops & qa", ((XmlElement)doc.SelectSingleNode("//*[@owner]")).GetAttribute("owner"));
+    }
+
+    [Fact]
+    public void ObfuscationFromTheToolsMenuWritesAKeyAndStoresTheSetting()
+    {
+        Seed(Sample.Replace("<PELMEDEXTraceTopics>\n", "<PELMEDEXTraceTopics>\n <Topic subsystem=\"[System]\" name=\"[System Topic]\" level=\"0\" initialLevel=\"0\"/>\n"));
+        MainForm form = Open();
+        try
+        {
+            Answering(() => Menu(form, "&Tools", "Personal Data &Obfuscation...").PerformClick(), "Yes");
+            string key = File.ReadAllText(Path.Combine(root, "pelmedex_pii_obfuscation.key"));
+            Assert.Equal("yes", Stored()["[System]/[System Topic]"].GetAttribute("piiObfuscationEnabled"));
+            Answering(() => Menu(form, "&Tools", "New Obfuscation &Key...").PerformClick(), "Yes");
+            Assert.NotEqual(key, File.ReadAllText(Path.Combine(root, "pelmedex_pii_obfuscation.key")));
+        }
+        finally { form.Close(); }
     }
 
     [Fact]

@@ -1302,13 +1302,13 @@ namespace PELMEDEX.TraceConfig
 				doc.XmlResolver = null;
 				doc.LoadXml( xml );
 
-				if ((doc.FirstChild != null) && (doc.FirstChild.Name == "I3TraceLib_TopicConfiguration"))
+				if ((doc.DocumentElement != null) && (doc.DocumentElement.Name == "I3TraceLib_TopicConfiguration"))
 				{
 					XmlDocument nd = new XmlDocument();
 					XmlElement top = nd.CreateElement( "PELMEDEXTraceTopics" );
 					nd.AppendChild( top );
 
-					foreach (XmlElement node in doc.FirstChild.ChildNodes)
+					foreach (XmlElement node in doc.DocumentElement.ChildNodes)
 					{
 						if ( node == null || node.Name != "Topic" )
 							continue;
@@ -1591,7 +1591,9 @@ namespace PELMEDEX.TraceConfig
 			this.toolsToolStripMenuItem.DropDownItems.AddRange( new ToolStripItem[] {
 				this.toolsSetTraceLevelStripMenuItem,
 				this.toolsSetDefaultLevelStripMenuItem,
-				this.toolsSetTraceRootToolStripMenuItem } );
+				this.toolsSetTraceRootToolStripMenuItem,
+				this.toolsObfuscationEnableStripMenuItem,
+				this.toolsObfuscationKeyStripMenuItem } );
 			this.toolsToolStripMenuItem.Name = "toolsToolStripMenuItem";
 			this.toolsToolStripMenuItem.Size = new Size( 41, 20 );
 			this.toolsToolStripMenuItem.Text = "&Tools";
@@ -1616,6 +1618,18 @@ namespace PELMEDEX.TraceConfig
 			this.toolsSetTraceRootToolStripMenuItem.Name = "toolsSetTraceRootToolStripMenuItem";
 			this.toolsSetTraceRootToolStripMenuItem.Size = new Size( 191, 22 );
 			this.toolsSetTraceRootToolStripMenuItem.Text = "Set Trace &Root Path...";
+			// 
+			// toolsObfuscationEnableStripMenuItem
+			// 
+			this.toolsObfuscationEnableStripMenuItem.Name = "toolsObfuscationEnableStripMenuItem";
+			this.toolsObfuscationEnableStripMenuItem.Size = new Size( 191, 22 );
+			this.toolsObfuscationEnableStripMenuItem.Text = "Personal Data &Obfuscation...";
+			// 
+			// toolsObfuscationKeyStripMenuItem
+			// 
+			this.toolsObfuscationKeyStripMenuItem.Name = "toolsObfuscationKeyStripMenuItem";
+			this.toolsObfuscationKeyStripMenuItem.Size = new Size( 191, 22 );
+			this.toolsObfuscationKeyStripMenuItem.Text = "New Obfuscation &Key...";
 			// 
 			// helpToolStripMenuItem
 			// 
