@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -211,6 +213,11 @@ public class NavigationTests
             Clipboard.SetText(" 09:00:00.550 ");
             Handler(v.Window, "editPasteToolStripMenuItem_Click");
             UntilFocused(v.Window, "2026-12-01 14:00:00.5500000_0000");
+            // Shown ten hours east of UTC the log starts on 2026-12-02, the day a time alone takes.
+            typeof(LogWindow).GetField("m_EffectiveZoneOffset", Any).SetValue(v.Window, -600);
+            Clipboard.SetText("00:00:00.650");
+            Handler(v.Window, "editPasteToolStripMenuItem_Click");
+            UntilFocused(v.Window, "2026-12-01 14:00:00.6500000_0000");
         }
     }
 
@@ -351,6 +358,20 @@ public class NavigationTests
     }
 
     [Fact]
+    public void RowColoringFromAClickedValueMatchesItLiterally()
+    {
+        using (Viewer v = new Viewer("sample.ininlog"))
+        {
+            ContextMenuStrip menu = new ContextMenuStrip();
+            v.Window.GetType().GetMethod("build_hot_track_context_menu", Any)
+                .Invoke(v.Window, new object[] { menu, Point.Empty, "Retry (3", v.Window.m_focusedMessage });
+            menu.Items.Cast<ToolStripItem>().Single(i => i.Text == "Set row coloring").PerformClick();
+            Regex coloring = Assert.Single((List<Regex>)Field(v.Window, "m_ColoringRegexs"));
+            Assert.True(coloring.IsMatch("Retry (3 of 5 left"));
+        }
+    }
+
+    [Fact]
     public void JumpToTimestampTakesUtcOrTheLogsZoneAndASequenceNumber()
     {
         using (Viewer v = new Viewer("sample.ininlog"))
@@ -476,6 +497,13 @@ public class NavigationTests
             v.Window.JumpToTimestamp("2026-12-01", "14:00:01", true, true);
             UntilFocused(v.Window, "2026-12-01 14:00:01.0000000_0000");
             Assert.Equal("<HTML><BODY>Unknown function name in URL</BODY></HTML>", Request(v, "nosuchthing"));
+
+            // A filter that fails to change leaves the window reading under the current one.
+            v.Window.m_filterStringStack1.push("not a filter", v.Window.m_filterStringStack1.CurrentAdHocXml, v.Window.m_filterStringStack1.CurrentCombinedXml);
+            OnNextDialog(dlg => dlg.Close());
+            Request(v, "setfilter", new LogFilterOnThreadId(0xf10).to_xml());
+            v.Window.JumpToTimestamp("2026-12-01", "14:00:00.3", true, true);
+            UntilFocused(v.Window, "2026-12-01 14:00:00.3000000_0000");
         }
     }
 

@@ -85,6 +85,15 @@ public class ViewerFormsTests
         Assert.Equal(start, built.abs_time_start.m_time.m_TimeValue);
         Assert.Equal(7u, built.abs_time_start.m_sequenceId);
         Assert.Equal(stop, built.abs_time_stop.m_time.m_TimeValue);
+
+        // A date-less range shows the log creator's zone as the combo's first entry, and UTC as its last.
+        Load(node, new LogFilterOnTimeRange(LogFilterOnTimeRange.EMode.eFilterModeRelativeFromLogLocal, 3600000, 7200000));
+        object form = node.GetType().GetField("m_editForm").GetValue(node);
+        ComboBox zone = (ComboBox)form.GetType().GetField("comboTimeZone", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+        Assert.Equal(0, zone.SelectedIndex);
+        Assert.Equal(LogFilterOnTimeRange.EMode.eFilterModeRelativeFromLogLocal, ((LogFilterOnTimeRange)Build(node)).mode);
+        zone.SelectedIndex = 2;
+        Assert.Equal(LogFilterOnTimeRange.EMode.eFilterModeRelativeFromUTC, ((LogFilterOnTimeRange)Build(node)).mode);
     }
 
     [Fact]

@@ -743,13 +743,13 @@ namespace PELMEDEX.LogViewer
 						switch(editFrm.comboTimeZone.SelectedIndex)
 						{
 							case 0:
-								filter.mode = LogFilterOnTimeRange.EMode.eFilterModeRelativeFromUTC;
+								filter.mode = LogFilterOnTimeRange.EMode.eFilterModeRelativeFromLogLocal;
 								break;
 							case 1:
 								filter.mode = LogFilterOnTimeRange.EMode.eFilterModeRelativeFromMyLocal;
 								break;
 							case 2:
-								filter.mode = LogFilterOnTimeRange.EMode.eFilterModeRelativeFromLogLocal;
+								filter.mode = LogFilterOnTimeRange.EMode.eFilterModeRelativeFromUTC;
 								break;
 							default:
 								filter.mode = LogFilterOnTimeRange.EMode.eFilterModeRelativeFromUTC;
@@ -973,11 +973,11 @@ namespace PELMEDEX.LogViewer
 							editFrm.comboTimeZone.SelectedIndex = 1;
 							break;
 						case LogFilterOnTimeRange.EMode.eFilterModeRelativeFromLogLocal:
-							editFrm.comboTimeZone.SelectedIndex = 2;
+							editFrm.comboTimeZone.SelectedIndex = 0;
 							break;
 						case LogFilterOnTimeRange.EMode.eFilterModeRelativeFromUTC:
 						default:
-							editFrm.comboTimeZone.SelectedIndex = 0;
+							editFrm.comboTimeZone.SelectedIndex = 2;
 							break;
 					}
 				}

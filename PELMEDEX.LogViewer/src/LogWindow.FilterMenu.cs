@@ -750,7 +750,7 @@ namespace PELMEDEX.LogViewer
             try
             {
                 // The reader thread stops before the filters change; if an exception occurs later,
-                // it is not restarted here.
+                // it is restarted on the current filter.
                 kill_log_read_thread();
                 // We need to modify our existing filter to include the specified filter along with the named filters only
                 // If the adhoc filter includes named filters, we need to throw those away, otherwise we'll end up repopping those
@@ -833,6 +833,7 @@ namespace PELMEDEX.LogViewer
             catch (Exception ex)
             {
                 ShowStandardException(ex, "An error occurred while changing the filter.");
+                rebuild_all_filter_objects_and_start_worker_thread();
             }
         }
         public void refresh_log()

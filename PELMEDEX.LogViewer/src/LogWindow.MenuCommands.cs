@@ -567,8 +567,8 @@ namespace PELMEDEX.LogViewer
                     if (null == recognizedTimestamp)
                     {
                         // This accepts a time with no date, such as "12:34:56" or
-                        // "12:34:56.123_2". The date of the log's first message in UTC is
-                        // prefixed, so the jump lands on the log's first day.
+                        // "12:34:56.123_2". The date of the log's first message in the shown zone
+                        // is prefixed, so the jump lands on the log's first day.
                         Regex timeOnlyWithOptionalLogNumberRegex =
                             new Regex(
                             "^\\s*\\d\\d:\\d\\d:\\d\\d(\\.\\d{3,9})?(_\\d+)?\\s*$",
@@ -578,7 +578,7 @@ namespace PELMEDEX.LogViewer
                         {
                             DateTime startTime =
                                 DateTime.FromFileTimeUtc((long)m_tmWholeLogStart.m_time.
-                                                            as_filetime_value());
+                                                            as_filetime_value()).AddMinutes(-(double)m_EffectiveZoneOffset);
                             targetString = startTime.ToString("yyyy-MM-dd ") +
                                                 Helpers.massage_time_string(targetString.Trim());
                             recognizedTimestamp = new MessageTimestamp();

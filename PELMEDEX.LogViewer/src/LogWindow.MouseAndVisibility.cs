@@ -677,10 +677,9 @@ namespace PELMEDEX.LogViewer
 			menu.Items.Add("Set row coloring", null, delegate
 			{
 				m_ColoringRegexs.Clear();
-				// Row colouring keeps just one pattern, the clicked value used as a regular
-				// expression. The value is not escaped, so regex characters in it take their regex
-				// meaning.
-				m_ColoringRegexs.Add(new Regex(hotTrackValue,
+				// Row colouring keeps just one pattern, the clicked value escaped into a regular
+				// expression, so regex characters in it match themselves.
+				m_ColoringRegexs.Add(new Regex(Regex.Escape(hotTrackValue),
 											   RegexOptions.IgnoreCase |
 											   RegexOptions.Compiled |
 											   RegexOptions.Singleline |

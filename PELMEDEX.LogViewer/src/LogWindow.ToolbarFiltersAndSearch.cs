@@ -92,9 +92,9 @@ namespace PELMEDEX.LogViewer
             {
                 byte tracelevel;
 
-                // Levels run from 100 for all messages down to 20 for errors; a lower number keeps
-                // fewer, more severe messages. Critical uses a named constant, and other menu
-                // items carry their level in Tag, which must convert to a byte.
+                // Levels run from 100 for all messages down to 10 for critical errors; a lower
+                // number keeps fewer, more severe messages. Other menu items carry their level in
+                // Tag, which must convert to a byte.
                 if (sender == filterSetTraceLevelAllToolStripMenuItem)
                     tracelevel = 100;
                 else if (sender == filterSetTraceLevelVerboseToolStripMenuItem)
@@ -108,7 +108,7 @@ namespace PELMEDEX.LogViewer
                 else if (sender == filterSetTraceLevelErrorToolStripMenuItem)
                     tracelevel = 20;
                 else if (sender == filterSetTraceLevelCriticalToolStripMenuItem)
-                    tracelevel = IMAGE_CTRL_ADDTOPIC;
+                    tracelevel = 10;
                 else
                     tracelevel = Convert.ToByte((sender as System.Windows.Forms.ToolStripMenuItem).Tag);
 
