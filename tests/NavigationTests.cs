@@ -497,13 +497,29 @@ public class NavigationTests
             v.Window.JumpToTimestamp("2026-12-01", "14:00:01", true, true);
             UntilFocused(v.Window, "2026-12-01 14:00:01.0000000_0000");
             Assert.Equal("<HTML><BODY>Unknown function name in URL</BODY></HTML>", Request(v, "nosuchthing"));
+        }
+    }
 
-            // A filter that fails to change leaves the window reading under the current one.
-            v.Window.m_filterStringStack1.push("not a filter", v.Window.m_filterStringStack1.CurrentAdHocXml, v.Window.m_filterStringStack1.CurrentCombinedXml);
-            OnNextDialog(dlg => dlg.Close());
-            Request(v, "setfilter", new LogFilterOnThreadId(0xf10).to_xml());
-            v.Window.JumpToTimestamp("2026-12-01", "14:00:00.3", true, true);
-            UntilFocused(v.Window, "2026-12-01 14:00:00.3000000_0000");
+    [Fact]
+    public void FilterChangesThatFailLeaveTheWindowReadingUnderTheCurrentFilter()
+    {
+        using (Viewer v = new Viewer("sample.ininlog"))
+        {
+            LogWindowFilterStack stack = v.Window.m_filterStringStack1;
+            stack.push("not a filter", "not a filter", stack.CurrentCombinedXml);
+            foreach (Action change in new Action[] {
+                () => Request(v, "setfilter", new LogFilterOnThreadId(0xf10).to_xml()),
+                () => Handler(v.Window, "filterClearAllToolStripMenuItem_Click"),
+                () => v.Window.add_current_message_to_filter_common(new LogFilterOnTraceLevel(20)) })
+            {
+                // Each change stops the reader first; after its error a reader runs again.
+                Thread reader = (Thread)Field(v.Window, "m_workerThread");
+                string shown = null;
+                OnNextDialog(dlg => { shown = dlg.Text; dlg.Close(); });
+                change();
+                Until(() => shown != null);
+                Until(() => Field(v.Window, "m_workerThread") != reader && ((Thread)Field(v.Window, "m_workerThread")).IsAlive);
+            }
         }
     }
 

@@ -660,6 +660,7 @@ namespace PELMEDEX.LogViewer
             catch (Exception tx)
             {
                 ShowStandardException(tx, "An exception occured while modifying the current filter.");
+                rebuild_all_filter_objects_and_start_worker_thread();
             }
         }
 

@@ -83,6 +83,7 @@ namespace PELMEDEX.LogViewer
             catch (Exception x)
             {
                 ShowStandardException(x, "An error occurred while changing the filter.");
+                rebuild_all_filter_objects_and_start_worker_thread();
             }
         }
 
