@@ -576,11 +576,8 @@ namespace PELMEDEX.LogViewer
                         Match timeOnlyWithOptionalLogNumberRegex_match = timeOnlyWithOptionalLogNumberRegex.Match(targetString);
                         if (timeOnlyWithOptionalLogNumberRegex_match.Success)
                         {
-                            DateTime startTime =
-                                DateTime.FromFileTimeUtc((long)m_tmWholeLogStart.m_time.
-                                                            as_filetime_value()).AddMinutes(-(double)m_EffectiveZoneOffset);
-                            targetString = startTime.ToString("yyyy-MM-dd ") +
-                                                Helpers.massage_time_string(targetString.Trim());
+                            targetString = Helpers.timestamp_as_string(m_tmWholeLogStart.m_time, m_EffectiveZoneOffset, true).Substring(0, 10) +
+                                                " " + Helpers.massage_time_string(targetString.Trim());
                             recognizedTimestamp = new MessageTimestamp();
                             Helpers.string_as_timestamp(targetString, m_EffectiveZoneOffset, ref recognizedTimestamp);
                         }
