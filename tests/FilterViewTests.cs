@@ -184,7 +184,9 @@ public class FilterViewTests
         {
             Call(window, "filterConfigToolStripMenuItem_OnApply", new LogFilterOperatorAnd(),
                 ILogFilter.create_from_xml("<LogFilterOperatorAnd enabled=\"true\"><LogFilterOnThreadId enabled=\"true\"><Value>6976</Value></LogFilterOnThreadId></LogFilterOperatorAnd>"));
-            NavigationTests.Until(() => window.m_firstVisibleMsg != null && window.m_firstVisibleMsg.thread_id() == 0x1b40);
+            // Rows can still be arriving after the first visible one, so the wait includes the read row.
+            NavigationTests.Until(() => window.m_firstVisibleMsg != null && window.m_firstVisibleMsg.thread_id() == 0x1b40
+                && LoadedRows(window).Exists(m => m.function_name() == "Connection::read"));
 
             List<LogMessage> rows = LoadedRows(window);
             Assert.All(rows, m => Assert.Equal(0x1b40ul, m.thread_id()));
